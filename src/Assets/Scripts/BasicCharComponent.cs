@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace PRIRALIX
+{
+	public class BaseCharComponent : MonoBehaviour{
+
+		public virtual void UpdateComponent(float fDT){
+			
+		}
+
+		public virtual void Reset(){
+
+		}
+
+	}
+}

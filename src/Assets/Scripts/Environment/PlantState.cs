@@ -1,0 +1,7 @@
+public enum PlantState
+{
+    BULB = 0,
+    BASE = 1,
+    GROWTH = 2,
+    COUNT = 3,
+}

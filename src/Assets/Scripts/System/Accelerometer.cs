@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class Accelerometer
+{
+    #region Methods
+    public static void Play()
+    {
+    }
+
+    public static void Stop()
+    {
+    }
+    #endregion
+
+}

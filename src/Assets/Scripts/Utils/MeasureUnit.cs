@@ -1,0 +1,6 @@
+public enum MeasureUnit
+{
+    Ticks = 0,
+    Milliseconds = 1,
+    Seconds = 2,
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DontKill : MonoBehaviour {
+
+	void Start () {
+	
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PRIRALIXEditorLicense
+{
+    public static bool IsLicensed
+    {
+        get { return true; }
+    }
+
+    
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TriggeredWithStay : TriggeredWith 
+{
+	protected void OnTriggerStay(Collider other)
+	{
+		OnTriggerEnter (other);
+	}
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class CursorData : MonoBehaviour
+{
+    #region Structs and enumerations
+    #endregion
+
+    #region Attributes, properties
+    [SerializeField]
+    private Sprite[] m_aoCursorImages;
+    #endregion
+
+    #region Private funcitons
+    #endregion
+
+    #region Public functions
+    public Sprite GetCursorImage(CursorType eCursorType)
+    {
+        if(eCursorType < CursorType.ENUM_CURSOR_SIZE && 
+            (int)eCursorType < m_aoCursorImages.Length)
+        {
+            return m_aoCursorImages[(int)eCursorType];
+        }
+        
+        return null;
+    }
+    #endregion
+}

@@ -1,0 +1,5 @@
+using LantaRa;
+
+public class GameCenter : Singleton<GameCenter>
+{
+}
