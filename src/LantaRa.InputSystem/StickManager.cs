@@ -388,11 +388,11 @@ namespace LantaRa.InputSystem
 
         private void UpdateTouchData()
         {
-            m_oTempStickInput = m_aoStickInputs[(int)InputPriority.TOUCH];
-            if (m_oTempStickInput.m_iID != -1)
+            StickInput oTouchStickInput = m_aoStickInputs[(int)InputPriority.TOUCH];
+            if (oTouchStickInput.m_iID != -1)
             {
-                m_oInputManager.GetTouchPointExtraData(m_oTempStickInput.m_iID, out m_oTempPointExtraData);
-                m_oTempStickInput.m_v3StickDirection = m_oStickGUIInterface.MoveVirtualStickGUI(m_oTempPointExtraData.LastScreenPosition);
+                m_oInputManager.GetTouchPointExtraData(oTouchStickInput.m_iID, out m_oTempPointExtraData);
+                oTouchStickInput.m_v3StickDirection = m_oStickGUIInterface.MoveVirtualStickGUI(m_oTempPointExtraData.LastScreenPosition);
             }
         }
 

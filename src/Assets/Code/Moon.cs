@@ -240,7 +240,7 @@ public class Moon : GameComponent {
     {
         PointerEventData oPointerEvent;
 
-        if (InputSystem.InputSystem.GetPointerEventData(m_iMySelectionID, out oPointerEvent))
+        if (InputSystem.GetPointerEventData(m_iMySelectionID, out oPointerEvent))
         {
             Vector3 v3CurrentViewportPosition = Camera.main.ScreenToViewportPoint(oPointerEvent.position);
             Vector3 v3DeltaViewport = v3CurrentViewportPosition - m_vLastViewportPosition;

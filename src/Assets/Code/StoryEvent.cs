@@ -144,7 +144,7 @@ public class StoryEvent : GameComponent {
     {
         base.Start();
 
-        if ((m_eName > StoryChapterName.NONE) && (m_eName < StoryChapterName.TOTAL_NUMBER) && (LantaRa.SaveLoad.GetInt(m_eName.ToString(), 0) == 1))
+        if ((m_eName > StoryChapterName.NONE) && (m_eName < StoryChapterName.COUNT) && (LantaRa.SaveLoad.GetInt(m_eName.ToString(), 0) == 1))
         {
             m_oTriggeredByTramp.enabled = false;
 
@@ -413,7 +413,7 @@ public class StoryEvent : GameComponent {
 
         m_bSkipEnable = false;
 
-        if ((m_eName > StoryChapterName.NONE) && (m_eName < StoryChapterName.TOTAL_NUMBER))
+        if ((m_eName > StoryChapterName.NONE) && (m_eName < StoryChapterName.COUNT))
         {
             int iTipCounter = LantaRa.SaveLoad.GetInt(global::GameManager.KeyUnseenMemory, 0);
             LantaRa.SaveLoad.SetInt(global::GameManager.KeyUnseenMemory, iTipCounter + 1);

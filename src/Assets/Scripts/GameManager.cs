@@ -5,6 +5,11 @@ using LantaRa;
 
 public class GameManager : FSM
 {
+    /// <summary>
+    /// The levels, in the order of Statistics' level names
+    /// </summary>
+    public enum GameLevel { LEVEL_01, LEVEL_02a, LEVEL_03, LEVEL_04, LEVEL_02b, LEVEL_05 }
+
     public delegate void GameEvent();
     public event GameEvent OnGameStarted;
     public event GameEvent OnGameFinished;
@@ -253,7 +258,7 @@ public class GameManager : FSM
         m_oLevelMusicFade.FadeOutAndStop(0.0f);
     }
 
-    public void FadeOutLevelMusic(float fTime)
+    public void FadeOutLevelMusic(float fTime = 1.0f)
     {
         m_oLevelMusicFade.FadeOutAndStop(fTime);
     }

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections;
 using LantaRa;
-using Timer = LantaRa.Timer;
 
 public class Statistics : GameComponent
 {
@@ -90,7 +89,7 @@ public class Statistics : GameComponent
     {
     	base.Awake();
 		
-        m_abAchievementDone	= new bool[(int)AchievementType.AchievementsCount];
+        m_abAchievementDone	= new bool[(int)AchievementType.COUNT];
 		 
         m_oCollectibleTimer	= gameObject.AddComponent<Timer>();
 				
@@ -513,12 +512,12 @@ public class Statistics : GameComponent
 	{
         m_oLevelCollectablesTotal = new Hashtable();
 
-		m_oLevelCollectablesTotal.Add(mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_01], 	AchievementType.COLLECT_2_LEVEL_1);
-		m_oLevelCollectablesTotal.Add(mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_02a], AchievementType.COLLECT_3_LEVEL_2A);
-		m_oLevelCollectablesTotal.Add(mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_03], 	AchievementType.COLLECT_4_LEVEL_3);
-		m_oLevelCollectablesTotal.Add(mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_04], 	AchievementType.COLLECT_5_LEVEL_4);
-		m_oLevelCollectablesTotal.Add(mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_02b], AchievementType.COLLECT_6_LEVEL_2B);
-		m_oLevelCollectablesTotal.Add(mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_05], 	AchievementType.COLLECT_1_LEVEL_5);
+		m_oLevelCollectablesTotal.Add(mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_01], 	AchievementType.COLLECTIBLE_LEV_1);
+		m_oLevelCollectablesTotal.Add(mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_02a], AchievementType.COLLECTIBLE_LEV_2A);
+		m_oLevelCollectablesTotal.Add(mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_03], 	AchievementType.COLLECTIBLE_LEV_3);
+		m_oLevelCollectablesTotal.Add(mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_04], 	AchievementType.COLLECTIBLE_LEV_4);
+		m_oLevelCollectablesTotal.Add(mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_02b], AchievementType.COLLECTIBLE_LEV_2B);
+		m_oLevelCollectablesTotal.Add(mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_05], 	AchievementType.COLLECTIBLE_LEV_5);
 	}
 
 	private void SetupLimitHashTable()
@@ -559,7 +558,7 @@ public class Statistics : GameComponent
 
 	private void UpdateAchievementStatus()
 	{
-        for (AchievementType eAchievement = AchievementType.RIDE_ETERNAL; eAchievement < AchievementType.AchievementsCount; eAchievement++)
+        for (AchievementType eAchievement = AchievementType.RIDE_ETERNAL; eAchievement < AchievementType.COUNT; eAchievement++)
         	m_abAchievementDone[(int)eAchievement] = UnityAchievementManager.IsAchievementDone(eAchievement);
 			
 		SetupLimitHashTable();

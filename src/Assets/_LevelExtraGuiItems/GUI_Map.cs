@@ -130,7 +130,7 @@ public class GUI_Map : MonoBehaviour
     /* Keys */
     private void UpdateKey( string sLevelName, Image iKey )
     {
-        bool bKey = (SaveLoad.GetInt(sLevelName + iKey.gameObject.name + KeyManager.KeyOwnedSave, 0) == 0);
+        bool bKey = (LantaRa.SaveLoad.GetInt(sLevelName + iKey.gameObject.name + KeyManager.KeyOwnedSave, 0) == 0);
         if( !bKey )
         {
             iKey.color = ms_cKeyTaken;

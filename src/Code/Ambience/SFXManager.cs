@@ -70,7 +70,7 @@ public class SFXManager : MonoBehaviour
     /// <param name="eType">SFX enum</param>
     /// <param name="vPos">Position</param>
     /// <param name="bLoop">If set to <c>true</c>, the sfx will start playing constantly, no need to stop it to play again.</param>
-    public int Play(SFXEnum eType, Vector3 vPos, bool bLoop)
+    public int Play(SFXEnum eType, Vector3 vPos, bool bLoop = false)
     {
         return Play(eType, vPos, null, null, bLoop);
     }
@@ -138,7 +138,7 @@ public class SFXManager : MonoBehaviour
     /// <param name="eType">SFX enum</param>
     /// <param name="iElement">Index given on Play()</param>
     /// <param name="bNow">If set to <c>true</c>, then particles are instantly removed, otherwise they fade out.</param>
-    public void Stop(SFXEnum eType, int iElement, bool bNow)
+    public void Stop(SFXEnum eType, int iElement, bool bNow = false)
     {
         if(m_dPools.ContainsKey(eType))
         {

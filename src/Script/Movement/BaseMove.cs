@@ -231,7 +231,7 @@ public class BaseMove : BaseMovementComponent
     }
 
 
-    public virtual void StopMove( bool bLaunchEvent )
+    public virtual void StopMove( bool bLaunchEvent = true )
     {
 		m_v3PointToReach = m_kfInvalidPointToReach * Vector3.one;
         m_v3Dir = Vector3.zero;

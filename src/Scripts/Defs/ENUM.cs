@@ -9,6 +9,7 @@ public enum AchievementType
     COLLECTIBLE_LEV_3,
     COLLECTIBLE_LEV_4,
     COLLECTIBLE_LEV_2B,
+    COLLECTIBLE_LEV_5,
     DIE_BEGIN,
     ALL_SECRETS_AREAS,
     GOD_SPEED,

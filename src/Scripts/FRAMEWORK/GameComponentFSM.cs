@@ -188,7 +188,7 @@ public class GameComponentFSM : GameComponent
 		return false;
 	}
 		
-	protected void AddState(string sStateName, GameComponentFSM.FSMStateEvent oOnEnter, GameComponentFSM.FSMStateEvent oOnUpdate, GameComponentFSM.FSMStateEvent oOnExit)
+	protected void AddState(string sStateName, GameComponentFSM.FSMStateEvent oOnEnter = null, GameComponentFSM.FSMStateEvent oOnUpdate = null, GameComponentFSM.FSMStateEvent oOnExit = null)
 	{
 		if (m_oaFSMStates.ContainsKey(sStateName) == true)
 		{
@@ -206,7 +206,7 @@ public class GameComponentFSM : GameComponent
 		m_oaFSMStates.Add(sStateName, nState);
 	}
 	
-	protected void AddTransition(string sFromState, string sToState, GameComponentFSM.FSMTransitionEvent oOnTransition)
+	protected void AddTransition(string sFromState, string sToState, GameComponentFSM.FSMTransitionEvent oOnTransition = null)
 	{
 		if (m_oaFSMStates.ContainsKey(sFromState) == false || m_oaFSMStates.ContainsKey(sToState) == false)
 		{

@@ -16,7 +16,7 @@ public class CursorData : MonoBehaviour
     #region Public functions
     public Sprite GetCursorImage(CursorType eCursorType)
     {
-        if(eCursorType < CursorType.ENUM_CURSOR_SIZE && 
+        if(eCursorType < CursorType.COUNT && 
             (int)eCursorType < m_aoCursorImages.Length)
         {
             return m_aoCursorImages[(int)eCursorType];

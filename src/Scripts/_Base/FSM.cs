@@ -79,7 +79,7 @@ public class FSM : MonoBehaviour
         return false;
     }
 
-    protected void AddState(string sStateName, FSMStateEvent oOnEnter, FSMStateEvent oOnUpdate, FSMStateEvent oOnExit)
+    protected void AddState(string sStateName, FSMStateEvent oOnEnter = null, FSMStateEvent oOnUpdate = null, FSMStateEvent oOnExit = null)
     {
         if (m_oaFSMStates.ContainsKey(sStateName))
         {
@@ -97,7 +97,7 @@ public class FSM : MonoBehaviour
         m_oaFSMStates.Add(sStateName, oFSMState);
     }
 
-    protected void AddTransition(string sFromState, string sToState, FSMTransitionEvent oOnTransition)
+    protected void AddTransition(string sFromState, string sToState, FSMTransitionEvent oOnTransition = null)
     {
         if (!m_oaFSMStates.ContainsKey(sFromState) ||
             !m_oaFSMStates.ContainsKey(sToState))

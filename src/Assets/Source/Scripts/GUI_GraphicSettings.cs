@@ -91,9 +91,9 @@ public class GUI_GraphicSettings : MonoBehaviour
 		}
         switch (Quality.QualityLevel)
         {
-            case QualityLevel.HIGH: { m_oQualityDropdown.value = 0; } break;
-            case QualityLevel.MEDIUM: { m_oQualityDropdown.value = 1; } break;
-            case QualityLevel.LOW: { m_oQualityDropdown.value = 2; } break;
+            case LantaRa.QualityLevel.HIGH: { m_oQualityDropdown.value = 0; } break;
+            case LantaRa.QualityLevel.MEDIUM: { m_oQualityDropdown.value = 1; } break;
+            case LantaRa.QualityLevel.LOW: { m_oQualityDropdown.value = 2; } break;
         }
 
 		m_aoResolution = Screen.resolutions;
@@ -160,11 +160,11 @@ public class GUI_GraphicSettings : MonoBehaviour
 			case 1: { m_iNewAA = 4; } break;
 			case 2: { m_iNewAA = 2; } break;
 		}
-		m_iNewQuality = (int)QualityLevel.LOW;
+		m_iNewQuality = (int)LantaRa.QualityLevel.LOW;
         switch (m_oQualityDropdown.value)
         {
-            case 0: { m_iNewQuality = (int)QualityLevel.HIGH; } break;
-            case 1: { m_iNewQuality = (int)QualityLevel.MEDIUM; } break;
+            case 0: { m_iNewQuality = (int)LantaRa.QualityLevel.HIGH; } break;
+            case 1: { m_iNewQuality = (int)LantaRa.QualityLevel.MEDIUM; } break;
         }
 
 		if (m_iNewResIndex != m_iActualResIndex

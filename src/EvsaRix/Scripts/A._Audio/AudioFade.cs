@@ -129,7 +129,7 @@ public class AudioFade : MonoBehaviour
 		}
 	}
 
-	public void PlayAndFadeIn(string sSound, Vector3 vPosition, float fFadeInTime, float fMaxDistance, bool bMusic = false)
+	public void PlayAndFadeIn(string sSound, Vector3 vPosition, float fFadeInTime, float fMaxDistance = 0.0f, bool bMusic = false)
 	{
 		// We play the sound
 		if (m_oSoundResult == null || !m_oSoundResult.ActingVariation.IsPlaying)

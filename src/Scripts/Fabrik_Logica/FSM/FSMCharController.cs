@@ -21,7 +21,7 @@ namespace PRIRALIX
         #endregion
 
         #region ENUM
-        public enum JumpDirection { UP, LEFT, RIGHT }
+        public enum JumpDirection { UP, LEFT, RIGHT, DEFAULT }
         #endregion
 
         #region INSPECTOR

@@ -1,4 +1,3 @@
-using LantaRa.StateMachine;
 using UnityEngine;
 using LantaRa.InputSystem;
 using LantaRa;
@@ -24,8 +23,8 @@ namespace PRIRALIX
         {
             base.OnEnable();
 
-            LantaRa.InputSystem.InputDispatcher.RegisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.DOWN, LantaRa.InputSystem.eInputCommand.TOUCH_VIRTUAL_STICK, new LantaRa.InputSystem.InputEvent(DownTouch));
-			LantaRa.InputSystem.InputDispatcher.RegisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.UP, LantaRa.InputSystem.eInputCommand.TOUCH, new LantaRa.InputSystem.InputEvent(UpTouch));
+            InputSystem.InputDispatcher.RegisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.DOWN, LantaRa.InputSystem.eInputCommand.TOUCH_VIRTUAL_STICK, new LantaRa.InputSystem.InputEvent(DownTouch));
+			InputSystem.InputDispatcher.RegisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.UP, LantaRa.InputSystem.eInputCommand.TOUCH, new LantaRa.InputSystem.InputEvent(UpTouch));
 
             m_oStickManager.StickGUIInterface = this;
         }
@@ -34,8 +33,8 @@ namespace PRIRALIX
         {
             base.OnDisable();
 
-            LantaRa.InputSystem.InputDispatcher.DeregisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.DOWN, LantaRa.InputSystem.eInputCommand.TOUCH_VIRTUAL_STICK, new LantaRa.InputSystem.InputEvent(DownTouch));
-			LantaRa.InputSystem.InputDispatcher.DeregisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.UP, LantaRa.InputSystem.eInputCommand.TOUCH, new LantaRa.InputSystem.InputEvent(UpTouch));
+            InputSystem.InputDispatcher.DeregisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.DOWN, LantaRa.InputSystem.eInputCommand.TOUCH_VIRTUAL_STICK, new LantaRa.InputSystem.InputEvent(DownTouch));
+			InputSystem.InputDispatcher.DeregisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.UP, LantaRa.InputSystem.eInputCommand.TOUCH, new LantaRa.InputSystem.InputEvent(UpTouch));
 
             m_oStickManager.DeactivateAndResetStick();
             m_oStickManager.DeregisterInput();

@@ -102,13 +102,13 @@ namespace PRIRALIX
         {
             base.OnEnable();
 
-            LantaRa.InputSystem.InputDispatcher.RegisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.TAPUP, LantaRa.InputSystem.eInputCommand.TOUCH, new LantaRa.InputSystem.InputEvent(MovePoint));
-            LantaRa.InputSystem.InputDispatcher.RegisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.DOWN, LantaRa.InputSystem.eInputCommand.TOUCH_VIRTUAL_STICK, new LantaRa.InputSystem.InputEvent(DownTouch));
-            LantaRa.InputSystem.InputDispatcher.RegisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.DOWN, LantaRa.InputSystem.eInputCommand.JUMP, new LantaRa.InputSystem.InputEvent(DownJump));
-            LantaRa.InputSystem.InputDispatcher.RegisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.UP, LantaRa.InputSystem.eInputCommand.TOUCH_VIRTUAL_STICK, new LantaRa.InputSystem.InputEvent(UpTouch));
+            InputSystem.InputDispatcher.RegisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.TAPUP, LantaRa.InputSystem.eInputCommand.TOUCH, new LantaRa.InputSystem.InputEvent(MovePoint));
+            InputSystem.InputDispatcher.RegisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.DOWN, LantaRa.InputSystem.eInputCommand.TOUCH_VIRTUAL_STICK, new LantaRa.InputSystem.InputEvent(DownTouch));
+            InputSystem.InputDispatcher.RegisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.DOWN, LantaRa.InputSystem.eInputCommand.JUMP, new LantaRa.InputSystem.InputEvent(DownJump));
+            InputSystem.InputDispatcher.RegisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.UP, LantaRa.InputSystem.eInputCommand.TOUCH_VIRTUAL_STICK, new LantaRa.InputSystem.InputEvent(UpTouch));
 
-            LantaRa.InputSystem.InputSystem.OnStateChanged += Reset;
-            LantaRa.InputSystem.InputSystem.OnInputDeactivate += Reset;
+            InputSystem.OnStateChanged += Reset;
+            InputSystem.OnInputDeactivate += Reset;
 
             m_oStickManager.OnStick += MoveDir;
         }
@@ -117,13 +117,13 @@ namespace PRIRALIX
         {
             base.OnDisable();
 
-            LantaRa.InputSystem.InputDispatcher.DeregisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.TAPUP, LantaRa.InputSystem.eInputCommand.TOUCH, new LantaRa.InputSystem.InputEvent(MovePoint));
-            LantaRa.InputSystem.InputDispatcher.DeregisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.DOWN, LantaRa.InputSystem.eInputCommand.TOUCH_VIRTUAL_STICK, new LantaRa.InputSystem.InputEvent(DownTouch));
-            LantaRa.InputSystem.InputDispatcher.DeregisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.DOWN, LantaRa.InputSystem.eInputCommand.JUMP, new LantaRa.InputSystem.InputEvent(DownJump));
-            LantaRa.InputSystem.InputDispatcher.DeregisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.UP, LantaRa.InputSystem.eInputCommand.TOUCH_VIRTUAL_STICK, new LantaRa.InputSystem.InputEvent(UpTouch));
+            InputSystem.InputDispatcher.DeregisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.TAPUP, LantaRa.InputSystem.eInputCommand.TOUCH, new LantaRa.InputSystem.InputEvent(MovePoint));
+            InputSystem.InputDispatcher.DeregisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.DOWN, LantaRa.InputSystem.eInputCommand.TOUCH_VIRTUAL_STICK, new LantaRa.InputSystem.InputEvent(DownTouch));
+            InputSystem.InputDispatcher.DeregisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.DOWN, LantaRa.InputSystem.eInputCommand.JUMP, new LantaRa.InputSystem.InputEvent(DownJump));
+            InputSystem.InputDispatcher.DeregisterTo(LantaRa.InputSystem.eInputState.HUMANSTATE, LantaRa.InputSystem.eInputType.UP, LantaRa.InputSystem.eInputCommand.TOUCH_VIRTUAL_STICK, new LantaRa.InputSystem.InputEvent(UpTouch));
 
-            LantaRa.InputSystem.InputSystem.OnStateChanged -= Reset;
-            LantaRa.InputSystem.InputSystem.OnInputDeactivate -= Reset;
+            InputSystem.OnStateChanged -= Reset;
+            InputSystem.OnInputDeactivate -= Reset;
 
             m_oStickManager.OnStick -= MoveDir;
         }

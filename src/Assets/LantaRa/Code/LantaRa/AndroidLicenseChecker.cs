@@ -1,4 +1,3 @@
-using LantaRa.GameElements;
 using UnityEngine;
 using System.Security.Cryptography;
 using System;

@@ -100,7 +100,7 @@ public class EarthRotateTouch : EarthRotateBase
 
     private void SelectGroundTouch(Vector3 v3Point, Int32 iID)
     {
-		if (this.m_bActive && this.m_oEarthRotatePower.CheckSunAndMoon() && m_oInputManager.GetCurrentInputControllerProcessed() == EInputController.eTOUCH)
+		if (this.m_bActive && this.m_oEarthRotatePower.CheckSunAndMoon() && m_oInputManager.GetCurrentInputControllerProcessed() == eInputController.TOUCH)
 		{
 			if (this.m_iFirstTouchID == -1)
 			{
@@ -115,7 +115,7 @@ public class EarthRotateTouch : EarthRotateBase
 
     private void DeselectGroundTouch(Vector3 v3Point, Int32 iID)
     {
-		if (this.m_bActive && m_oInputManager.GetCurrentInputControllerProcessed() == EInputController.eTOUCH)
+		if (this.m_bActive && m_oInputManager.GetCurrentInputControllerProcessed() == eInputController.TOUCH)
 		{
 			if (iID == this.m_iFirstTouchID)
 			{

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections;
-using EZCameraShake;
 
 
-public enum EFinalFightPhase { INVALID = -1, PHASE1 = 0, PHASE2, PHASE3 }
 
 public class FinalBoss : BaseCharacter
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LantaRa.ExtensionClasses;
 
 public class DeviceInformation 
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections;
 using System.Runtime.Serialization.Formatters.Binary;
 using LantaRa;
-using LantaRa.GameElements;
 using UnityEngine;
 
 namespace LantaRa
@@ -132,7 +131,7 @@ namespace LantaRa
 
         public static bool CheckSpaceAvailable()
         {
-            return SaveLoadAndroidAccess.IsSpaceAvailable(sDirectoryPath + sFileName, m_lBytesSpaceNeeded);
+            return Application.platform == RuntimePlatform.Android ? SaveLoadAndroidAccess.IsSpaceAvailable(sDirectoryPath + sFileName, m_lBytesSpaceNeeded) : SaveLoadPCAccess.IsSpaceAvailable(sDirectoryPath + sFileName, m_lBytesSpaceNeeded);
         }
 
         /*******************************************************************************
@@ -160,7 +159,7 @@ namespace LantaRa
         /// Encodes the current game state to a file and saves it.
         /// Will be automatically saved on cloud
         /// </summary>
-        public static void Save(bool bSaveOnCloud)
+        public static void Save(bool bSaveOnCloud = true)
         {
             if (!Directory.Exists(sDirectoryPath))
             {

@@ -89,7 +89,7 @@ public class FadeTextTrigger : GameComponent
         }
 
         if( (m_bSaveAtNextSpawnPoint && m_bExecuteOnce && m_bFadeIn && m_oReferenceProgression.IsSpawnPointFired) ||
-            (m_bExecuteOnce && m_bFadeIn && m_sSaveName != string.Empty && LantaRa.SaveLoad.GetInt(m_sSaveName, defaultValue: 0) == 1) )
+            (m_bExecuteOnce && m_bFadeIn && m_sSaveName != string.Empty && LantaRa.SaveLoad.GetInt(m_sSaveName, 0) == 1) )
         { // si on a deja fait le fade il y a plus d'un level on le fait d'office
             Fade();
             FadeToEnd();
@@ -267,7 +267,7 @@ public class FadeTextTrigger : GameComponent
         OnFinishFade = null;
 
         if ((m_bSaveAtNextSpawnPoint && m_bExecuteOnce && m_bFadeIn && m_oReferenceProgression.IsSpawnPointFired) ||
-            (m_bExecuteOnce && m_bFadeIn && m_sSaveName != string.Empty && LantaRa.SaveLoad.GetInt(m_sSaveName, defaultValue: 0) == 1))
+            (m_bExecuteOnce && m_bFadeIn && m_sSaveName != string.Empty && LantaRa.SaveLoad.GetInt(m_sSaveName, 0) == 1))
         { // si on a deja fait le fade il y a plus d'un level on le fait d'office
             Fade();
             FadeToEnd();

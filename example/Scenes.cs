@@ -1,0 +1,70 @@
+// The scenes of the build, made in code as Unity would load them from their files: the boot scene, the main menu
+// and the levels. Only what the game's code looks up is there.
+using LantaRa;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Example
+{
+    /// <summary>
+    /// The scenes the start registers.
+    /// </summary>
+    public static class Scenes
+    {
+        public const string Boot = "Boot";
+        public const string MainMenu = "GUI_MainMenu";
+        public const string FirstLevel = "Level_01";
+
+        /// <summary>
+        /// Registers the scenes of the build and the asset bundles' manifest.
+        /// </summary>
+        public static void Register()
+        {
+            Host.RegisterAssetBundle("AssetBundles");
+            Host.RegisterScene(Boot, 0, BuildBoot);
+            Host.RegisterScene(MainMenu, 1, BuildMainMenu);
+        }
+
+        /// <summary>
+        /// The active scene, and the Tramp's position and state when the scene has one.
+        /// </summary>
+        public static string Status()
+        {
+            string sStatus = "scene=" + SceneManager.GetActiveScene().name;
+            Keeper oKeeper = Object.FindObjectOfType<Keeper>();
+            if (oKeeper != null && oKeeper.TrampTransform != null)
+            {
+                sStatus += " tramp=" + oKeeper.TrampTransform.position + " state=" + oKeeper.TrampController.CurrentState;
+            }
+            return sStatus;
+        }
+
+        private static void BuildBoot()
+        {
+            SceneKit.NewScene();
+            Boot oBoot = SceneKit.Obj("Boot", null, typeof(Boot)).GetComponent<Boot>();
+            Host.Set(oBoot, "m_sLevelToLoad", FirstLevel);
+        }
+
+        private static void BuildMainMenu()
+        {
+            SceneKit.NewScene();
+            GameObject oCanvas = SceneKit.Obj("Canvas", null, typeof(Canvas));
+            LoadingScreen(oCanvas.transform);
+            SceneKit.Share(SceneKit.Obj("JoystickNavigation", null, typeof(JoystickNavigation)).GetComponent<JoystickNavigation>());
+            SceneKit.Wire(SceneKit.Obj("Advice", oCanvas.transform, typeof(GUI_Advice)).GetComponent<GUI_Advice>(), 2);
+            SceneKit.Wire(SceneKit.Obj("MainMenu", oCanvas.transform, typeof(GUI_MainMenu)).GetComponent<GUI_MainMenu>(), 2);
+        }
+
+        /// <summary>
+        /// The level loader with its Loading screen, shown when the scene starts.
+        /// </summary>
+        private static void LoadingScreen(Transform oParent)
+        {
+            GameObject oLoader = SceneKit.Obj("Loading", oParent, typeof(LevelLoader), typeof(Loading));
+            SceneKit.Share(oLoader.GetComponent<LevelLoader>());
+            Host.Set(oLoader.GetComponent<Loading>(), "m_aoTips", new[] { LocalizationKey.LOC_TUT_TAPTOMOVE_L1 });
+            SceneKit.Wire(oLoader.GetComponent<Loading>(), 1);
+        }
+    }
+}

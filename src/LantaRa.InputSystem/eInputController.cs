@@ -1,0 +1,13 @@
+namespace LantaRa.InputSystem
+{
+    /// <summary>
+    /// The device a BaseInputController reads.
+    /// </summary>
+    public enum eInputController
+    {
+        KEYBOARD,
+        JOYSTICK,
+        MOUSE,
+        TOUCH
+    }
+}
