@@ -22,7 +22,8 @@ namespace Example
         {
             Host.RegisterAssetBundle("AssetBundles");
             Host.RegisterScene(Boot, 0, BuildBoot);
-            Host.RegisterScene(MainMenu, 1, BuildMainMenu);
+            Host.RegisterScene(MainMenu, 1, MainMenuScene.Build);
+            Host.RegisterScene(FirstLevel, 2, LevelScene.Build);
         }
 
         /// <summary>
@@ -44,27 +45,6 @@ namespace Example
             SceneKit.NewScene();
             Boot oBoot = SceneKit.Obj("Boot", null, typeof(Boot)).GetComponent<Boot>();
             Host.Set(oBoot, "m_sLevelToLoad", FirstLevel);
-        }
-
-        private static void BuildMainMenu()
-        {
-            SceneKit.NewScene();
-            GameObject oCanvas = SceneKit.Obj("Canvas", null, typeof(Canvas));
-            LoadingScreen(oCanvas.transform);
-            SceneKit.Share(SceneKit.Obj("JoystickNavigation", null, typeof(JoystickNavigation)).GetComponent<JoystickNavigation>());
-            SceneKit.Wire(SceneKit.Obj("Advice", oCanvas.transform, typeof(GUI_Advice)).GetComponent<GUI_Advice>(), 2);
-            SceneKit.Wire(SceneKit.Obj("MainMenu", oCanvas.transform, typeof(GUI_MainMenu)).GetComponent<GUI_MainMenu>(), 2);
-        }
-
-        /// <summary>
-        /// The level loader with its Loading screen, shown when the scene starts.
-        /// </summary>
-        private static void LoadingScreen(Transform oParent)
-        {
-            GameObject oLoader = SceneKit.Obj("Loading", oParent, typeof(LevelLoader), typeof(Loading));
-            SceneKit.Share(oLoader.GetComponent<LevelLoader>());
-            Host.Set(oLoader.GetComponent<Loading>(), "m_aoTips", new[] { LocalizationKey.LOC_TUT_TAPTOMOVE_L1 });
-            SceneKit.Wire(oLoader.GetComponent<Loading>(), 1);
         }
     }
 }
