@@ -165,6 +165,7 @@ public class GUI_MainMenu : MonoBehaviour
 
     void OnEnable()
     {
+        m_kAdvice = GameObject.FindObjectOfType<GUI_Advice>();
         CloudSaveLoadManager.SetGuiAdvice(m_kAdvice, CloudLoadAdvice);
         UnityAchievementManager.SetGuiAdvice(m_kAdvice);
     }

@@ -1,0 +1,219 @@
+using Example;
+using LantaRa;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The main menu scene driven as the player does: clicks on its buttons, keys and pad.
+    /// </summary>
+    internal static class Menu
+    {
+        /// <summary>
+        /// Loads the main menu and runs its first frames.
+        /// </summary>
+        public static void Open()
+        {
+            Host.LoadScene(Scenes.MainMenu);
+            Host.Step(2);
+        }
+
+        /// <summary>
+        /// Clicks an active button as the event system does, then runs a frame.
+        /// </summary>
+        public static void Click(string sButton)
+        {
+            Assert.True(ExecuteEvents.Execute(GameObject.Find(sButton), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler), sButton);
+            Host.Step();
+        }
+
+        /// <summary>
+        /// Presses and releases a key (or a pad button), a frame each.
+        /// </summary>
+        public static void Press(string sKey)
+        {
+            Host.Key(sKey, true);
+            Host.Step();
+            Host.Key(sKey, false);
+            Host.Step();
+        }
+
+        public static bool Shown(string sObject)
+        {
+            GameObject oObject = GameObject.Find(sObject);
+            return oObject != null && oObject.activeInHierarchy;
+        }
+
+        public static string Selected()
+        {
+            GameObject oSelected = EventSystem.current.currentSelectedGameObject;
+            return oSelected != null ? oSelected.name : null;
+        }
+
+        /// <summary>
+        /// Text of the advice panel while it is shown, else null.
+        /// </summary>
+        public static string Advice()
+        {
+            GUI_Advice oAdvice = Object.FindObjectOfType<GUI_Advice>();
+            return Host.Get<GameObject>(oAdvice, "m_oAdvice").activeInHierarchy ? Host.Get<Text>(oAdvice, "m_txtContent").text : null;
+        }
+    }
+
+    public class MainMenuTests : GameTest
+    {
+        private const string mk_sSaveGameAvailable = "SavegameAvailable";
+
+        private static void SaveGame(string sLevel)
+        {
+            SaveLoad.SetInt(mk_sSaveGameAvailable, 1);
+            SaveLoad.SetString(Savenames.LatestPlayedLevel, sLevel);
+            SaveLoad.SetInt(Savenames.GodPowerPrefix + EPower.RAIN, 1);
+            SaveLoad.Save(false);
+            ForgetSave();
+            Host.RegisterScene(sLevel, 3, () => { });
+        }
+
+        [Fact]
+        public void StartCommandLinesReachTheFirstLevelThroughTheMainMenusPlay()
+        {
+            Host.LoadScene(Scenes.Boot);
+            Host.Step();
+            foreach (string sLine in new[] { "frames 60", "key Return down", "frames 1", "key Return up", "frames 30",
+                "key DownArrow down", "frames 1", "key DownArrow up", "frames 1", "key Return down", "frames 1", "key Return up" })
+            {
+                Assert.Null(Program.Command(sLine));
+            }
+            Assert.Equal("Keyboard", Menu.Selected());
+
+            Host.Step(120);
+
+            Assert.Equal(Scenes.FirstLevel, SceneManager.GetActiveScene().name);
+            Assert.Equal(0, SaveLoad.GetInt(PRIRALIX.TrampPlayerInput.TouchInputTypeKey, -1));
+        }
+
+        [Fact]
+        public void PlayWithoutSaveShowsTheControlsThenFadesInAndLoadsTheFirstLevel()
+        {
+            Menu.Open();
+
+            Menu.Click("Play");
+            Assert.True(Menu.Shown("InputChoice"));
+            Assert.False(Menu.Shown("Components"));
+            Menu.Click("VirtualStick");
+            Host.Step(5);
+            Graphic oPanel = GameObject.Find("Panel").GetComponent<Graphic>();
+            Assert.InRange(oPanel.color.a, 0.01f, 0.99f);
+            Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+            Host.Step(60);
+
+            Assert.Equal(Scenes.FirstLevel, SceneManager.GetActiveScene().name);
+            Assert.Equal(2, SaveLoad.GetInt(PRIRALIX.TrampPlayerInput.TouchInputTypeKey, -1));
+            Assert.Equal(1, SaveLoad.GetInt(mk_sSaveGameAvailable, 0));
+        }
+
+        [Fact]
+        public void PlayWithASaveOffersToContinueTheLevelPlayedLast()
+        {
+            SaveGame("Level_02");
+            Menu.Open();
+
+            Menu.Click("Play");
+            Assert.True(Menu.Shown("NewGame"));
+            Assert.False(Menu.Shown("InputChoice"));
+            Menu.Click("Continue");
+            Host.Step(60);
+
+            Assert.Equal("Level_02", SceneManager.GetActiveScene().name);
+            Assert.Equal(1, SaveLoad.GetInt(Savenames.GodPowerPrefix + EPower.RAIN, 0));
+        }
+
+        [Fact]
+        public void NewGameAsksFirstThenDeletesTheSaveAndStartsTheFirstLevel()
+        {
+            SaveGame("Level_02");
+            Menu.Open();
+            Menu.Click("Play");
+
+            Menu.Click("NewGameButton");
+            Assert.Equal("Start a new game? Your current progress will be lost.", Menu.Advice());
+            Menu.Click("No");
+            Assert.Null(Menu.Advice());
+            Assert.False(Menu.Shown("InputChoice"));
+            Assert.Equal("Level_02", SaveLoad.GetString(Savenames.LatestPlayedLevel, null));
+
+            Menu.Click("NewGameButton");
+            Menu.Click("Yes");
+            Assert.True(Menu.Shown("InputChoice"));
+            Assert.Equal(0, SaveLoad.GetInt(Savenames.GodPowerPrefix + EPower.RAIN, 0));
+            Menu.Click("Keyboard");
+            Host.Step(60);
+
+            Assert.Equal(Scenes.FirstLevel, SceneManager.GetActiveScene().name);
+            ForgetSave();
+            Assert.Equal(0, SaveLoad.GetInt(Savenames.GodPowerPrefix + EPower.RAIN, 0));
+        }
+
+        [Fact]
+        public void BackKeyAsksToQuitItsNoClosesTheAdviceAndYesQuits()
+        {
+            Menu.Open();
+
+            Menu.Press("escape");
+            Assert.Equal("Quit the game?", Menu.Advice());
+            Host.StepSeconds(0.5f);
+            Menu.Press("escape");
+            Assert.Null(Menu.Advice());
+            Assert.False(Host.QuitRequested);
+
+            Menu.Click("Exit");
+            Menu.Click("Yes");
+
+            Assert.True(Host.QuitRequested);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void AchievementsTellToSignInFirstAndSocialLogosOpenTheGamesPages()
+        {
+            Menu.Open();
+
+            Menu.Click("Achievements");
+            Assert.Equal("Achievements (sign in to see them)", Menu.Advice());
+            Assert.False(Menu.Shown("No"));
+            Menu.Click("Yes");
+            Menu.Click("Facebook");
+            Menu.Click("Twitter");
+
+            Assert.Null(Menu.Advice());
+            Assert.Equal(new[] { "https://www.facebook.com/examplegamepage", "https://twitter.com/examplegamepage" }, Host.OpenedUrls);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void KeysMoveTheHighlightThroughTheMenuAndReturnActivatesIt()
+        {
+            Menu.Open();
+            Assert.Equal("Play", Menu.Selected());
+
+            Menu.Press("down");
+            Assert.Equal("OptionsButton", Menu.Selected());
+            Host.Key("down", true);
+            Host.StepSeconds(0.5f);
+            Host.Key("down", false);
+            Host.Step();
+            Assert.Equal("Exit", Menu.Selected());
+            Menu.Press("up");
+            Menu.Press("up");
+            Assert.Equal("OptionsButton", Menu.Selected());
+
+            Menu.Press("return");
+            Assert.True(Menu.Shown("Options"));
+            Assert.False(Menu.Shown("Components"));
+        }
+    }
+}

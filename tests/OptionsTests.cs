@@ -1,0 +1,191 @@
+using System;
+using System.Reflection;
+using Example;
+using LantaRa;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    public class OptionsTests : GameTest, IDisposable
+    {
+        public OptionsTests()
+        {
+            SetLanguageAsAtStart(LanguageCode.EN);
+        }
+
+        void IDisposable.Dispose()
+        {
+            SetLanguageAsAtStart(LanguageCode.EN);
+            Dispose();
+        }
+
+        /// <summary>
+        /// The language the game has before it reads the save (as after a restart).
+        /// </summary>
+        private static void SetLanguageAsAtStart(LanguageCode eCode)
+        {
+            typeof(LocalizationManager).GetField("m_eCurrentLanguage", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, eCode);
+        }
+
+        private static GUI_Options OpenOptions()
+        {
+            Menu.Open();
+            Menu.Click("OptionsButton");
+            return Object.FindObjectOfType<GUI_Options>();
+        }
+
+        private static GUI_Flag[] Flags(GUI_Options oOptions)
+        {
+            return Host.Get<GUI_Flag[]>(oOptions, "m_dFlags");
+        }
+
+        private static bool Selected(GUI_Options oOptions, string sInputButton)
+        {
+            return Host.Get<GUI_InputButtonTransition>(oOptions, sInputButton).Selected;
+        }
+
+        [Fact]
+        public void SoundAndMusicSwitchesReachTheAudioManagerAndAreKeptWhenTheOptionsClose()
+        {
+            GUI_Options oOptions = OpenOptions();
+            AudioSource oMusic = Host.Get<AudioSource>(oOptions, "m_oMusicSource");
+            Assert.True(AudioManager.SoundOn);
+            Assert.True(oMusic.isPlaying);
+
+            Menu.Click("Sound");
+            Menu.Click("Music");
+            Assert.False(AudioManager.SoundOn);
+            Assert.False(AudioManager.MusicOn);
+            Assert.False(oMusic.isPlaying);
+            Assert.True(Menu.Shown("Sound/Off"));
+            Menu.Click("OptionsBack");
+
+            Assert.True(Host.IsAudioGroupMuted("sfx_gui_click"));
+            Assert.True(Menu.Shown("Components"));
+            Assert.False(Options.IsSoundOn());
+            Assert.False(Options.IsMusicOn());
+        }
+
+        [Fact]
+        public void InputTypeIsSavedAndShown()
+        {
+            GUI_Options oOptions = OpenOptions();
+            Assert.True(Selected(oOptions, "m_oInputTouch"));
+
+            Menu.Click("InputVirtualStick");
+
+            Assert.Equal((int)PRIRALIX.TouchInputType.VIRTUAL_STICK, SaveLoad.GetInt(PRIRALIX.TrampPlayerInput.TouchInputTypeKey, -1));
+            Assert.True(Selected(oOptions, "m_oInputVS"));
+            Assert.False(Selected(oOptions, "m_oInputTouch"));
+        }
+
+        [Fact]
+        public void LanguageChangesTheFlagAndTheTextsTheOptionsShow()
+        {
+            GUI_Options oOptions = OpenOptions();
+
+            Menu.Click("Language");
+            Menu.Click("FR");
+            Assert.Equal(LanguageCode.FR, LocalizationManager.CurrentLanguage);
+            Assert.Same(Flags(oOptions)[1].Flag, Host.Get<Image>(oOptions, "m_imgCurrentLanguage").sprite);
+            Assert.False(Menu.Shown("LanguagePanel"));
+
+            Menu.Click("Graphics");
+            GameObject.Find("Resolution").GetComponent<Dropdown>().value = 2;
+            Menu.Click("Close");
+            Assert.Equal("Le jeu doit redémarrer pour utiliser cette résolution. Quitter maintenant ?", Menu.Advice());
+            Menu.Click("Yes");
+
+            Assert.True(Host.QuitRequested);
+            Assert.Equal(640, Screen.width);
+            ForgetSave();
+            Assert.Equal(0, SaveLoad.GetInt("Resolution", -1));
+        }
+
+        [Fact]
+        public void GraphicSettingsAreAppliedAndSavedWhenClosed()
+        {
+            OpenOptions();
+
+            Menu.Click("Graphics");
+            GameObject.Find("Quality").GetComponent<Dropdown>().value = 2;
+            GameObject.Find("Antialiasing").GetComponent<Dropdown>().value = 1;
+            Menu.Click("Windowed");
+            Menu.Click("Close");
+
+            Assert.False(Menu.Shown("GraphicsWindow"));
+            Assert.Equal(4, QualitySettings.antiAliasing);
+            Assert.False(Screen.fullScreen);
+            Assert.Equal(1920, Screen.width);
+            Assert.Equal("Sound", Menu.Selected());
+            ForgetSave();
+            Assert.Equal(LantaRa.QualityLevel.LOW, Quality.QualityLevel);
+            Assert.Equal(4, Quality.AALevel);
+            Assert.Equal(0, SaveLoad.GetInt("Fullscreen", 1));
+        }
+
+        [Fact]
+        public void OptionsSavedAreReadBackAfterARestart()
+        {
+            OpenOptions();
+            Menu.Click("Sound");
+            Menu.Click("Music");
+            Menu.Click("InputVirtualStick");
+            Menu.Click("Language");
+            Menu.Click("FR");
+            Menu.Click("OptionsBack");
+            Menu.Click("OptionsButton");
+            Menu.Click("Graphics");
+            GameObject.Find("Quality").GetComponent<Dropdown>().value = 1;
+            Menu.Click("Close");
+
+            ForgetSave();
+            SetLanguageAsAtStart(LanguageCode.EN);
+            AudioManager.SetSoundOn(true);
+            AudioManager.SetMusicOn(true);
+            Host.LoadScene(Scenes.Boot);
+            Host.Step(5);
+            Menu.Click("OptionsButton");
+            Menu.Click("Graphics");
+
+            GUI_Options oOptions = Object.FindObjectOfType<GUI_Options>();
+            Assert.Equal(LanguageCode.FR, LocalizationManager.CurrentLanguage);
+            Assert.False(AudioManager.SoundOn);
+            Assert.False(AudioManager.MusicOn);
+            Assert.True(Menu.Shown("Sound/Off"));
+            Assert.True(Menu.Shown("Music/Off"));
+            Assert.True(Selected(oOptions, "m_oInputVS"));
+            Assert.Same(Flags(oOptions)[1].Flag, Host.Get<Image>(oOptions, "m_imgCurrentLanguage").sprite);
+            Assert.Equal(1, GameObject.Find("Quality").GetComponent<Dropdown>().value);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void PadMovesTheHighlightThroughTheOptionsItsButtonActivatesAndTheBackKeyCloses()
+        {
+            OpenOptions();
+
+            Host.Axis("joystick 1 analog 1", -1.0f);
+            Host.Step();
+            Host.Axis("joystick 1 analog 1", 0.0f);
+            Host.Step();
+            Assert.Equal("Sound", Menu.Selected());
+            Host.Axis("joystick 1 analog 0", 1.0f);
+            Host.Step();
+            Host.Axis("joystick 1 analog 0", 0.0f);
+            Host.Step();
+            Assert.Equal("Music", Menu.Selected());
+            Menu.Press("joystick button 0");
+            Assert.False(AudioManager.MusicOn);
+
+            Menu.Press("escape");
+
+            Assert.False(Menu.Shown("Options"));
+            Assert.True(Menu.Shown("Components"));
+            Assert.Equal(string.Empty, Errors());
+        }
+    }
+}
