@@ -24,6 +24,7 @@ namespace Example
             Host.RegisterScene(Boot, 0, BuildBoot);
             Host.RegisterScene(MainMenu, 1, MainMenuScene.Build);
             Host.RegisterScene(FirstLevel, 2, LevelScene.Build);
+            Host.RegisterScene(LevelScene.NextLevel, 3, LevelScene.Build);
         }
 
         /// <summary>

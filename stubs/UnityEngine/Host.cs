@@ -260,6 +260,14 @@ namespace UnityEngine
             Application.platform = ePlatform;
         }
 
+        /// <summary>
+        /// Makes the player a development build (Debug.isDebugBuild) or a release one (the default).
+        /// </summary>
+        public static void DevelopmentBuild(bool bDevelopment)
+        {
+            Debug.isDebugBuild = bDevelopment;
+        }
+
         public static void PersistentDataPath(string sPath)
         {
             Application.persistentDataPath = sPath;
@@ -294,6 +302,9 @@ namespace UnityEngine
             s_asLog.Clear();
             s_asOpenedUrls.Clear();
             QuitRequested = false;
+            Application.platform = RuntimePlatform.LinuxPlayer;
+            Debug.isDebugBuild = false;
+            Screen.SetResolution(1280, 720, false);
         }
         #endregion
     }

@@ -250,6 +250,16 @@ public class GameManager : FSM
             OnLoadLevelRequest();
         }
 
+        // Leaving from the pause menu stops the game; leaving while playing ends the level
+        if (IsInState(m_csFSM_Pause))
+        {
+            GameStopped();
+        }
+        else if (IsTransitionPermitted(m_csFSM_EndLevel))
+        {
+            GoToState(m_csFSM_EndLevel);
+        }
+
         StartCoroutine(LaunchMidLevel(sLevelToLoad));
     }
 

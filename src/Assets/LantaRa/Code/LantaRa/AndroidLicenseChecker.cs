@@ -74,7 +74,16 @@ namespace LantaRa
 
             if (!m_bInit)
             {
-                Init();
+                try
+                {
+                    Init();
+                }
+                catch (FormatException)
+                {
+                    // A public key that can't be read verifies no answer: the check fails, as with a bad signature
+                    oCheckLicenseCallback(LicenseResponce.NOT_LICENSED);
+                    return true;
+                }
             }
 
             byte[] abNonce = new byte[4];

@@ -1,0 +1,82 @@
+using Example;
+using LantaRa;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class CloudSaveTests : GameTest
+    {
+        /// <summary>
+        /// Save key that says the save once reached the cloud.
+        /// </summary>
+        private const string mk_sSavedOnCloud = "SaveOnCloud";
+
+        [Fact]
+        public void ASaveAfterTheBootsSilentSignInFailedStaysLocalAndTheCloudAnswersFailure()
+        {
+            Host.LoadScene(Scenes.Boot);
+            Host.Step();
+            Assert.False(CloudSaveLoadManager.IsAuthenticated);
+            Host.ClearLog();
+
+            SaveLoad.SetInt(Savenames.FirstMaskCatched, 7);
+            SaveLoad.Save(true);
+
+            ForgetSave();
+            Assert.Equal(7, SaveLoad.GetInt(Savenames.FirstMaskCatched));
+            Assert.Equal(0, SaveLoad.GetInt(mk_sSavedOnCloud, 0));
+            bool? bSaved = null;
+            Assert.True(CloudSaveLoadManager.SaveToCloud("CloudSaveID", new byte[] { 1 }, b => bSaved = b));
+            Assert.False(bSaved);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void ABootWhoseSaveOnceReachedTheCloudGoesOnWithTheLocalSaveWhenTheCloudLoadFails()
+        {
+            SaveLoad.SetInt(mk_sSavedOnCloud, 1);
+            SaveLoad.SetString(Savenames.LatestPlayedLevel, "Level_03");
+            SaveLoad.Save(false);
+            ForgetSave();
+
+            Host.LoadScene(Scenes.Boot);
+            Host.Step(5);
+
+            Assert.True(SaveLoad.IsLoaded);
+            Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+            ForgetSave();
+            Assert.Equal("Level_03", SaveLoad.GetString(Savenames.LatestPlayedLevel));
+        }
+
+        [Fact]
+        public void TheCloudAskedFromTheOptionsFailsWithTheSignInAdviceAndTheMenuGoesOnWithTheLocalSave()
+        {
+            Host.LoadScene(Scenes.Boot);
+            Host.Step(5);
+            Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+            SaveLoad.SetString(Savenames.LatestPlayedLevel, "Level_03");
+            SaveLoad.Save(false);
+            GameObject.Find("OptionsButton").GetComponent<Button>().onClick.Invoke();
+            Host.Step(30);
+
+            Object.FindObjectOfType<GUI_Options>().OnCloudSaveClick();
+            Host.Step();
+
+            GUI_Advice oAdvice = Object.FindObjectOfType<GUI_Advice>();
+            Assert.True(Host.Get<GameObject>(oAdvice, "m_oAdvice").activeInHierarchy);
+            Assert.StartsWith("Google Play", Host.Get<Text>(oAdvice, "m_txtContent").text);
+            GameObject.Find("Yes").GetComponent<Button>().onClick.Invoke();
+            Host.Step(30);
+            Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+            ForgetSave();
+            Assert.Equal("Level_03", SaveLoad.GetString(Savenames.LatestPlayedLevel));
+
+            bool? bLoaded = null;
+            Assert.True(CloudSaveLoadManager.ShowSavesOnCloud((b, d) => bLoaded = b));
+            Assert.False(bLoaded);
+        }
+    }
+}

@@ -1,0 +1,376 @@
+using System;
+using System.Reflection;
+using Example;
+using LantaRa;
+using PRIRALIX;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The level played from the start: the session, the Tramp's moves on typed input, pause, death, leaving.
+    /// </summary>
+    public class LevelTests : GameTest
+    {
+        #region Helpers
+        // Screen points of the level's camera (1280x720, the Tramp at the origin): the ground 4.5 units to the right,
+        // and high above the Tramp.
+        private const string mk_sTapGroundRight = "887 250";
+        private const string mk_sTapAboveTramp = "640 500";
+
+        private Keeper m_oKeeper;
+
+        public LevelTests()
+        {
+            // The screen points below are for the player's default window (another test may have resized it).
+            Host.ScreenSize(1280, 720);
+        }
+
+        /// <summary>
+        /// Loads Level_01 as the menu does, with the controls chosen in the menus (TouchInputType), and plays until the
+        /// Tramp stands at its spawn point and the input is on (the first play's cinematic included).
+        /// </summary>
+        private void Play(int iTouchInputType = 0)
+        {
+            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, iTouchInputType);
+            Host.LoadScene(Scenes.FirstLevel);
+            Host.Step(200);
+            m_oKeeper = UnityEngine.Object.FindObjectOfType<Keeper>();
+        }
+
+        /// <summary>
+        /// Carries out typed lines as the start reads them.
+        /// </summary>
+        private static void Type(params string[] asLines)
+        {
+            foreach (string sLine in asLines)
+            {
+                Assert.Null(Example.Program.Command(sLine));
+            }
+        }
+
+        private static void Press(string sKey)
+        {
+            Type("key " + sKey + " down", "frames 1", "key " + sKey + " up", "frames 1");
+        }
+
+        private string State
+        {
+            get { return m_oKeeper.TrampController.CurrentState; }
+        }
+
+        private Vector3 Position
+        {
+            get { return m_oKeeper.TrampTransform.position; }
+        }
+
+        private string GameState
+        {
+            get
+            {
+                object oState = typeof(FSM).GetField("m_oCurrentState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_oKeeper.GameManager);
+                return ((FSM.FSM_State)oState).m_sStateName;
+            }
+        }
+        #endregion
+
+        #region The level session
+        [Fact]
+        public void TheLevelStartsPlayingWithTheTrampRespawnedAtTheFirstSpawnPointAndTheInputOn()
+        {
+            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, 0);
+            Host.LoadScene(Scenes.FirstLevel);
+            Host.Step(5);
+            m_oKeeper = UnityEngine.Object.FindObjectOfType<Keeper>();
+            Assert.Equal("Play", GameState);
+            Assert.False(m_oKeeper.InputSystem.IsInputActive);
+
+            Host.Step(195);
+
+            Assert.Equal("CharIdle", State);
+            Assert.Equal(Vector3.zero, Position);
+            Assert.True(m_oKeeper.GameManager.GameStarted);
+            Assert.True(m_oKeeper.InputSystem.IsInputActive);
+            Assert.Equal("SpawnPoint", m_oKeeper.RespawnManager.LastSpawnPointFired.name);
+            Assert.Equal("SpawnPoint", SaveLoad.GetString(Savenames.LastSpawnPointOnLevel + Scenes.FirstLevel, string.Empty));
+            Assert.Equal(Scenes.FirstLevel, SaveLoad.GetString(Savenames.LatestPlayedLevel, string.Empty));
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheFirstPlayKeepsTheInputOffAndTheHudHiddenDuringItsCinematic()
+        {
+            Host.LoadScene(Scenes.FirstLevel);
+            Host.Step(110);
+            m_oKeeper = UnityEngine.Object.FindObjectOfType<Keeper>();
+
+            Assert.Equal("CharIdle", State);
+            Assert.False(m_oKeeper.InputSystem.IsInputActive);
+            Assert.False(GameObject.Find("PauseButton") != null);
+            Assert.Equal(1, SaveLoad.GetInt("FirstPlayCinematic", 0));
+
+            Host.Step(90);
+
+            Assert.True(m_oKeeper.InputSystem.IsInputActive);
+            Assert.True(GameObject.Find("PauseButton").activeInHierarchy);
+        }
+
+        [Fact]
+        public void ALaterPlayStartsAtTheSavedSpawnPointWithTheHudAndNoCinematic()
+        {
+            SaveLoad.SetInt("FirstPlayCinematic", 1);
+            SaveLoad.SetString(Savenames.LastSpawnPointOnLevel + Scenes.FirstLevel, "SpawnPoint_02");
+
+            Play();
+
+            Assert.Equal("CharIdle", State);
+            Assert.Equal(new Vector3(20.0f, 0.0f, 0.0f), Position);
+            Assert.True(GameObject.Find("PauseButton").activeInHierarchy);
+            Assert.DoesNotContain(Host.Log, s => s.Contains("PlayFullScreenMovie"));
+        }
+        #endregion
+
+        #region Walking and jumping
+        [Fact]
+        public void ATapOnTheGroundWalksTheTrampToThePointWhereItStops()
+        {
+            Play();
+
+            Type("tap " + mk_sTapGroundRight, "frames 20");
+            Assert.Equal("CharWalk", State);
+
+            Type("frames 100");
+            Assert.Equal("CharIdle", State);
+            Assert.InRange(Position.x, 3.5f, 5.0f);
+            Assert.Equal(0.0f, Position.y, 3);
+        }
+
+        [Fact]
+        public void ATapHighAboveTheTrampMakesItJumpUpAndLand()
+        {
+            Play();
+
+            Type("tap " + mk_sTapAboveTramp, "frames 20");
+            Assert.Equal("CharJump", State);
+            Assert.True(Position.y > 3.0f);
+
+            Type("frames 60");
+            Assert.Equal("CharIdle", State);
+            Assert.Equal(new Vector3(0.0f, 0.0f, 0.0f), Position);
+        }
+
+        [Fact]
+        public void AMouseClickIsTheJumpButtonNotAMoveToThePoint()
+        {
+            Play();
+
+            Type("click " + mk_sTapGroundRight, "frames 15");
+
+            Assert.Equal("CharJump", State);
+            Assert.Equal(0.0f, Position.x, 3);
+        }
+
+        [Fact]
+        public void ArrowKeysWalkTheTrampWithTheVirtualStickControls()
+        {
+            Play((int)TouchInputType.VIRTUAL_STICK);
+
+            Type("key RightArrow down", "frames 60");
+            Assert.Equal("CharWalk", State);
+            Assert.True(Position.x > 2.0f);
+
+            Type("key RightArrow up", "frames 60");
+            float fStop = Position.x;
+            Assert.Equal("CharIdle", State);
+
+            Type("key LeftArrow down", "frames 30", "key LeftArrow up", "frames 60");
+            Assert.True(Position.x < fStop);
+        }
+
+        [Fact]
+        public void ArrowKeysDoNotMoveTheTrampWithTheTouchControls()
+        {
+            Play((int)TouchInputType.GESTURE);
+
+            Type("key RightArrow down", "frames 60", "key RightArrow up", "frames 10");
+
+            Assert.Equal("CharIdle", State);
+            Assert.Equal(0.0f, Position.x, 3);
+        }
+
+        [Fact]
+        public void AFingerDraggedOnTheLeftHalfIsAVirtualStickThatWalksTheTramp()
+        {
+            Play((int)TouchInputType.VIRTUAL_STICK);
+
+            Type("touch 0 300 300 down", "frames 2", "touch 0 400 300 down", "frames 60");
+            Assert.Equal("CharWalk", State);
+            Assert.True(Position.x > 2.0f);
+
+            Type("touch 0 400 300 up", "frames 60");
+            Assert.Equal("CharIdle", State);
+        }
+
+        [Fact]
+        public void TheJumpKeyMakesTheTrampJumpAndLand()
+        {
+            Play((int)TouchInputType.VIRTUAL_STICK);
+
+            Press("Space");
+            Type("frames 20");
+            Assert.Equal("CharJump", State);
+            Assert.True(Position.y > 3.0f);
+
+            Type("frames 60");
+            Assert.Equal("CharIdle", State);
+            Assert.Equal(0.0f, Position.y, 3);
+        }
+
+        [Fact]
+        public void JumpingWhileWalkingLandsWalkingFartherOn()
+        {
+            Play((int)TouchInputType.VIRTUAL_STICK);
+
+            Type("key RightArrow down", "frames 30");
+            Press("Space");
+            Type("frames 20");
+            Assert.Equal("CharJump", State);
+
+            Type("frames 40");
+            Assert.Equal("CharWalk", State);
+            Assert.True(Position.x > 5.0f);
+            Assert.Equal(0.0f, Position.y, 3);
+        }
+        #endregion
+
+        #region Pause, death, restart
+        [Fact]
+        public void TheHudPausesAndUnpausesTheGame()
+        {
+            Play();
+            int iPauses = 0;
+            int iUnpauses = 0;
+            m_oKeeper.GameManager.OnPause += () => ++iPauses;
+            m_oKeeper.GameManager.OnUnPause += () => ++iUnpauses;
+
+            Press("Escape");
+            Assert.Equal("Pause", GameState);
+            Assert.True(GameObject.Find("BackButton").activeInHierarchy);
+            Type("tap " + mk_sTapGroundRight, "frames 60");
+            Assert.Equal(0.0f, Position.x, 3);
+
+            Press("Escape");
+            Assert.Equal("Play", GameState);
+            Type("tap " + mk_sTapGroundRight, "frames 120");
+            Assert.True(Position.x > 3.5f);
+            Assert.Equal(1, iPauses);
+            Assert.Equal(1, iUnpauses);
+        }
+
+        [Fact]
+        public void LosingTheFocusPausesTheGameUntilItComesBack()
+        {
+            Play();
+            int iPauses = 0;
+            m_oKeeper.GameManager.OnPause += () => ++iPauses;
+
+            Type("focus off", "frames 5", "tap " + mk_sTapGroundRight, "frames 60");
+            Assert.Equal(1, iPauses);
+            Assert.Equal(0.0f, Position.x, 3);
+
+            Type("focus on", "frames 5", "tap " + mk_sTapGroundRight, "frames 120");
+            Assert.True(Position.x > 3.5f);
+        }
+
+        [Fact]
+        public void FallingInThePitKillsTheTrampWhichRespawnsAtTheLastSpawnPoint()
+        {
+            Play((int)TouchInputType.VIRTUAL_STICK);
+            bool bDead = false;
+            m_oKeeper.TrampController.OnDead += () => bDead = true;
+
+            Type("key RightArrow down", "frames 240", "key RightArrow up", "frames 90");
+            Assert.True(bDead);
+            Assert.Equal("CharDead", State);
+
+            Type("frames 240");
+            Assert.Equal("CharIdle", State);
+            Assert.Equal(Vector3.zero, Position);
+            Assert.False(m_oKeeper.TrampController.IsDead);
+        }
+
+        [Fact]
+        public void RestartingGoesBackToTheStartAndPlaysAgainFromTheSpawnPoint()
+        {
+            Play();
+            int iRestarts = 0;
+            int iStarts = 0;
+            m_oKeeper.GameManager.OnGameRestarted += () => ++iRestarts;
+            m_oKeeper.GameManager.OnGameStarted += () => ++iStarts;
+            Type("tap " + mk_sTapGroundRight, "frames 120");
+
+            m_oKeeper.GameManager.Restart();
+            Assert.Equal("Start", GameState);
+            Assert.Null(m_oKeeper.RespawnManager.LastSpawnPointFired);
+            Type("frames 120");
+
+            Assert.Equal(1, iRestarts);
+            Assert.Equal(1, iStarts);
+            Assert.Equal("Play", GameState);
+            Assert.Equal("CharIdle", State);
+            Assert.Equal(Vector3.zero, Position);
+            Press("Escape");
+            Assert.Equal("Pause", GameState);
+        }
+        #endregion
+
+        #region Leaving the level
+        [Fact]
+        public void ThePauseMenuGoesBackToTheMainMenuOnceTheAdviceIsAnswered()
+        {
+            Play();
+            bool bStopped = false;
+            m_oKeeper.GameManager.OnGameStopped += () => bStopped = true;
+
+            Press("Escape");
+            Press("DownArrow");
+            Press("DownArrow");
+            Press("Return");
+            Assert.True(GameObject.Find("AdvicePanel").activeInHierarchy);
+            Press("RightArrow");
+            Press("Return");
+            Assert.True(bStopped);
+            Type("frames 60");
+
+            Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void TheAreaAtTheEndLoadsTheNextLevelBehindTheLoadingFades()
+        {
+            Host.RegisterScene(LevelScene.NextLevel, 3, LevelScene.Build);
+            Play((int)TouchInputType.VIRTUAL_STICK);
+            bool bFinished = false;
+            m_oKeeper.GameManager.OnGameFinished += () => bFinished = true;
+
+            Type("key RightArrow down", "frames 125");
+            Press("Space");
+            Type("frames 180");
+            Assert.True(bFinished);
+            Assert.Equal("SpawnPoint_02", m_oKeeper.RespawnManager.LastSpawnPointFired.name);
+            Assert.True(UnityEngine.Object.FindObjectOfType<Loading>().IsFading);
+            Type("key RightArrow up", "frames 60");
+
+            Assert.Equal(LevelScene.NextLevel, SceneManager.GetActiveScene().name);
+            m_oKeeper = UnityEngine.Object.FindObjectOfType<Keeper>();
+            Type("frames 120");
+            Assert.Equal("CharIdle", State);
+            Assert.Equal(Vector3.zero, Position);
+            Assert.Equal(LevelScene.NextLevel, SaveLoad.GetString(Savenames.LatestPlayedLevel, string.Empty));
+            Assert.Equal(string.Empty, Errors());
+        }
+        #endregion
+    }
+}

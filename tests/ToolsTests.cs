@@ -1,0 +1,265 @@
+using System.Collections.Generic;
+using Example;
+using LantaRa;
+using LantaRa.InputSystem;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityStandardAssets.Utility;
+using Xunit;
+
+namespace Tests
+{
+    public class ToolsTests : GameTest
+    {
+        public ToolsTests()
+        {
+            ToolScenes.Register();
+        }
+
+        #region Asset-bundle caching
+        [Fact]
+        public void TheCachingGaugeFillsWithTheShareOfBundlesCachedThenTheNextLevelLoads()
+        {
+            Host.LoadScene(ToolScenes.Cacher);
+            GUI_Cacher oGauge = Object.FindObjectOfType<GUI_Cacher>();
+            Image oFiller = Host.Get<Image>(oGauge, "m_imgFiller");
+            GameObject oMediumGlow = Host.Get<GameObject>(oGauge, "m_oMediumGlow");
+            GameObject oMajorGlow = Host.Get<GameObject>(oGauge, "m_oMajorGlow");
+            List<float> afFill = new List<float>();
+            for (int i = 0; i < 120 && SceneManager.GetActiveScene().name == ToolScenes.Cacher; ++i)
+            {
+                Host.Step();
+                if (afFill.Count == 0 || afFill[afFill.Count - 1] != oFiller.fillAmount)
+                {
+                    afFill.Add(oFiller.fillAmount);
+                }
+                Assert.Equal(oFiller.fillAmount >= 0.33f, oMediumGlow.activeSelf);
+                Assert.Equal(oFiller.fillAmount >= 0.66f, oMajorGlow.activeSelf);
+            }
+
+            Assert.Equal(new[] { 0.0f, 1.0f / 3.0f, 2.0f / 3.0f }, afFill);
+            Assert.Equal(Scenes.FirstLevel, SceneManager.GetActiveScene().name);
+            Assert.Contains("environment_hq", KeptBundles());
+            Assert.DoesNotContain("environment_lq", KeptBundles());
+        }
+
+        [Fact]
+        public void InLowQualityTheCacherLoadsTheLowQualityBundles()
+        {
+            SaveLoad.SetInt("Quality", (int)LantaRa.QualityLevel.LOW);
+
+            Host.LoadScene(ToolScenes.Cacher);
+            Host.Step(120);
+
+            Assert.Contains("environment_lq", KeptBundles());
+            Assert.DoesNotContain("environment_hq", KeptBundles());
+        }
+
+        private static IEnumerable<string> KeptBundles()
+        {
+            return Host.Get<Dictionary<string, AssetBundle>>(ABManager.Instance, "m_dBundles").Keys;
+        }
+        #endregion
+
+        #region Debug tools
+        [Fact]
+        public void InADevelopmentBuildTheDebugOverlayShowsOnXWithTheLogLinesCollected()
+        {
+            Host.DevelopmentBuild(true);
+            Host.LoadScene(ToolScenes.Debug);
+            Host.Step();
+            GameObject oCanvas = GameObject.Find("DebugCanvas");
+            Assert.Null(oCanvas);
+
+            Debug.Log("Checkpoint reached");
+            Press(KeyCode.X);
+            Assert.True(Object.FindObjectOfType<DebugGUI>().IsActive);
+            GameObject.Find("DebugButton").GetComponent<Button>().onClick.Invoke();
+            Host.Step();
+
+            Assert.Contains("\nCheckpoint reached", GameObject.Find("DebugText").GetComponent<Text>().text);
+            Assert.Equal("Debug On", GameObject.Find("Label").GetComponent<Text>().text);
+            Press(KeyCode.X);
+            Assert.False(Object.FindObjectOfType<DebugGUI>().IsActive);
+            Assert.Null(GameObject.Find("DebugText"));
+        }
+
+        [Fact]
+        public void InAReleaseBuildTheDebugOverlayStaysHidden()
+        {
+            Host.LoadScene(ToolScenes.Debug);
+            Press(KeyCode.X);
+
+            Assert.False(Object.FindObjectOfType<DebugGUI>().IsActive);
+            Assert.Null(GameObject.Find("DebugCanvas"));
+        }
+
+        [Fact]
+        public void TheFPSCounterShowsTheFrameRateOverHalfSecondsRedBelowThirty()
+        {
+            Host.LoadScene(ToolScenes.Debug);
+            Text oLabel = GameObject.Find("FPSText").GetComponent<Text>();
+            Host.StepSeconds(1.0f);
+            Assert.Equal("Real: 60.00 FPS- Unity: 60.00 FPS Audio: True", oLabel.text);
+            Assert.Equal(Color.black, oLabel.color);
+
+            float fFrameTime = Host.FrameTime;
+            try
+            {
+                Host.FrameTime = 1.0f / 20.0f;
+                Host.StepSeconds(1.5f);
+            }
+            finally
+            {
+                Host.FrameTime = fFrameTime;
+            }
+            Assert.StartsWith("Real: 20.00 FPS", oLabel.text);
+            Assert.Equal(Color.red, oLabel.color);
+        }
+
+        [Fact]
+        public void TheFrameDebuggerOutlivesSceneLoadsCountingFramesPerSecond()
+        {
+            Host.LoadScene(ToolScenes.Debug);
+            Host.Step();
+            Host.LoadScene(ToolScenes.Cacher);
+            Host.StepSeconds(1.0f);
+
+            FrameDebugger oDebugger = Object.FindObjectOfType<FrameDebugger>();
+            Assert.NotNull(oDebugger);
+            Assert.InRange(Host.Get<float>(oDebugger, "m_fFPS"), 55.0f, 60.5f);
+        }
+
+        [Fact]
+        public void TheEnableDebuggerRestartsItsPrintTimerEachPeriod()
+        {
+            Host.LoadScene(ToolScenes.Debug);
+            Host.StepSeconds(25.0f);
+
+            Assert.True(GameObject.Find("OnEnableDebugger").GetComponent<Timer>().IsRunning);
+        }
+
+        [Fact]
+        public void TheCheckingDensityManagerSwapsTheMaterialsForDensityOnesKeepingTexturesAndTiling()
+        {
+            Host.LoadScene(ToolScenes.Debug);
+            Host.Step();
+
+            Material[] aoMaterials = GameObject.Find("Rock").GetComponent<MeshRenderer>().sharedMaterials;
+            Assert.Equal(2, aoMaterials.Length);
+            Assert.All(aoMaterials, o => Assert.Equal("Debug/TexelDensity", o.shader.name));
+            Assert.Equal("RockSide", aoMaterials[1].mainTexture.name);
+            Assert.Equal(new Vector2(4.0f, 4.0f), aoMaterials[1].mainTextureScale);
+        }
+
+        [Fact]
+        public void ASecondDensityManagerDestroysItselfAndACheckerWithoutRendererSaysSo()
+        {
+            Host.LoadScene(ToolScenes.Debug);
+            Host.Step();
+            Host.Build(() =>
+            {
+                new GameObject("TextureDensityManager 2").AddComponent<TextureDensityManager>();
+                new GameObject("Empty").AddComponent<TexelDensityChecker>();
+            });
+            Host.Step(2);
+
+            Assert.Null(GameObject.Find("TextureDensityManager 2"));
+            Assert.True(TextureDensityManager.Instance.IsChecking);
+            Assert.Contains("[Error] TextureDensityChecker - OBJ: Empty - The obj has no Render!", Host.Log);
+        }
+
+        [Fact]
+        public void OnAComputerTheDeviceAsksForLowGraphics()
+        {
+            DeviceInformation.Init();
+
+            Assert.True(DeviceInformation.UseLowGraphic);
+        }
+
+        [Fact]
+        public void ASequenceWithAMissingObjectOrAnAnimatedObjectWithoutAnimatorSaysWhichAndDoesNothing()
+        {
+            GameObject oDoor = null;
+            Host.Build(() =>
+            {
+                oDoor = new GameObject("Door");
+                Sequence("Good", new[] { oDoor }, new GameObject[0]);
+                Sequence("Missing", new[] { oDoor, null }, new GameObject[0]);
+                Sequence("NoAnimator", new[] { oDoor }, new[] { new GameObject("Statue") });
+            });
+
+            Assert.Equal("[Error] Missing - Object array with 2 has element 1 null!!!\n"
+                + "[Error] NoAnimator - Object array with 1 has element 0 with no Animator component!!!", Errors());
+            Assert.False(oDoor.activeSelf);
+        }
+
+        private static void Sequence(string sName, GameObject[] aoObjects, GameObject[] aoAnimated)
+        {
+            ActivateAndPlayObjFXAnim oSequence = new GameObject(sName).AddComponent<ActivateAndPlayObjFXAnim>();
+            Host.Set(oSequence, "m_oGeneralAnimClipToPlay", Host.Clip("Open", 1.0f, WrapMode.Once));
+            Host.Set(oSequence, "m_aoObj", aoObjects);
+            Host.Set(oSequence, "m_aoObjWithAnim", aoAnimated);
+            Host.Set(oSequence, "m_bDeactivateAllOnAwake", true);
+        }
+
+        private static void Press(KeyCode eKey)
+        {
+            Host.Key(eKey, true);
+            Host.Step();
+            Host.Key(eKey, false);
+            Host.Step();
+        }
+        #endregion
+
+        #region Input test scene
+        [Fact]
+        public void TheInputTestListenerHearsEachEventOncePerRegistrationInTheStateTheTestManagerSets()
+        {
+            Host.LoadScene(ToolScenes.InputTest);
+            Test oTest = Object.FindObjectOfType<Test>();
+
+            Press(KeyCode.DownArrow);
+            Press(KeyCode.UpArrow);
+            Assert.Equal(10, Host.Get<int>(oTest, "m_iCount_DownHS"));
+            Assert.Equal(10, Host.Get<int>(oTest, "m_iCount_TapUpVARIANT2HS"));
+            Assert.Equal(0, Host.Get<int>(oTest, "m_iCount_DownGS"));
+
+            Host.StepSeconds(6.0f);
+            Press(KeyCode.DownArrow);
+
+            Assert.Equal(eInputState.GODSTATE, Object.FindObjectOfType<InputManager>().InputState);
+            Assert.Equal(10, Host.Get<int>(oTest, "m_iCount_DownGS"));
+            Assert.Equal(new[] { "TestManager - HUMANSTATE", "TestManager - GODSTATE" }, Host.Log);
+        }
+        #endregion
+
+        #region Tween
+        [Fact]
+        public void TheCrystalInItsSpotIsTweenedToTheSnapOverItsTimeThenTheMachineStarts()
+        {
+            Host.LoadScene(ToolScenes.CristalPuzzle);
+            Host.Step(2);
+            Transform oBall = GameObject.Find("CristalBall").transform;
+            Animator oMachine = GameObject.Find("Machine").GetComponent<Animator>();
+            Host.ClearLog();
+
+            oBall.position = new Vector3(50.0f, 1.0f, 0.0f);
+            Host.Step();
+            Host.StepSeconds(0.5f);
+            Assert.InRange(oBall.position.y, 1.9f, 2.1f);
+            Assert.False(DarkTonic.MasterAudio.MasterAudio.IsPlayingASourceInGroup("sfx_objects_ancient_machinery"));
+            Host.StepSeconds(0.55f);
+
+            Assert.Equal(new Vector3(50.0f, 3.0f, 0.0f), oBall.position);
+            Assert.Equal(90.0f, oBall.rotation.eulerAngles.y, 2);
+            Host.Step();
+            Assert.Equal(Animator.StringToHash("Base.Level4_machine_activationanimator"), oMachine.GetCurrentAnimatorStateInfo(0).fullPathHash);
+            Assert.True(DarkTonic.MasterAudio.MasterAudio.IsPlayingASourceInGroup("sfx_objects_ancient_machinery"));
+            Assert.True(GameObject.Find("Pulley").GetComponent<PulleyPlatform>().enabled);
+            Assert.Equal(string.Empty, Errors());
+        }
+        #endregion
+    }
+}
