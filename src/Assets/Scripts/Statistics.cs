@@ -98,7 +98,7 @@ public class Statistics : GameComponent
     	SetupCollectables();
         SetupSecretAreas();
 	
-	    m_iTotalPlayMinutes = SaveLoad.GetInt(mk_sTotalPlayMinutes);
+	    m_iTotalPlayMinutes = SaveLoad.GetInt(mk_sTotalPlayMinutes, 0);
 		
 		if (m_oFinalBoss != null)
 			m_oFinalBoss.OnDeadBoss += BossCompleted;
@@ -186,7 +186,7 @@ public class Statistics : GameComponent
     public void	Dead()
     {
 		float fDeathTotal = SaveLoad.GetFloat(mk_sSaveDataPrefix + AchievementType.DIE_MANY_TIMES.ToString()) + 1f;
-		float fDeathLocal = SaveLoad.GetFloat(mk_sDeathTimesLocal) + 1f;
+		float fDeathLocal = SaveLoad.GetFloat(mk_sDeathTimesLocal, 0f) + 1f;
 		
 		SaveLoad.SetFloat(mk_sSaveDataPrefix + AchievementType.DIE_MANY_TIMES.ToString(), fDeathTotal);
 		SaveLoad.SetFloat(mk_sDeathTimesLocal, fDeathLocal);
@@ -341,7 +341,7 @@ public class Statistics : GameComponent
     public static int GetPlayedTimeInSeconds()
     {
 		if (m_iTotalPlayMinutes == 0)
-			m_iTotalPlayMinutes = SaveLoad.GetInt(mk_sTotalPlayMinutes);
+			m_iTotalPlayMinutes = SaveLoad.GetInt(mk_sTotalPlayMinutes, 0);
 			
     	return (m_iTotalPlayMinutes * 60) + (int)m_fCurrentPlayTime;
     }

@@ -19,7 +19,7 @@ public class GUI_MapButtonEffect : GUI_PulseEffect
     // This function has been made to force the activation of the effect
     public void ActivateMapTutorial()
     {
-        if(m_imgEffect.gameObject.activeInHierarchy &&
+        if(gameObject.activeInHierarchy &&
             LantaRa.SaveLoad.GetInt(GUI_Map.MapSeenKey, 0) == 0)
         {
             m_imgEffect.gameObject.SetActive(true);

@@ -6,6 +6,8 @@ public class MapTutorialCollider : MonoBehaviour
     private GUI_MapButtonEffect m_scpMapTutorialEffect;
     [SerializeField]
     private GUI_MapButtonEffect m_scpAndroidTVMapTutorialEffect;
+    [SerializeField]
+    private LayerMask m_lmTrampLayer;
     private TriggeredByLayer m_oTriggeredByTramp;
 
     private void Awake()
@@ -22,6 +24,7 @@ public class MapTutorialCollider : MonoBehaviour
 
         if (m_oTriggeredByTramp != null)
         {
+            m_oTriggeredByTramp.SetLayer(m_lmTrampLayer);
             m_oTriggeredByTramp.OnTriggerLayerUpdate += TriggerTramp;
         }
     }
