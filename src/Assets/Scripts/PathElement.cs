@@ -118,7 +118,7 @@ public class PathElement : MonoBehaviour
     /// </summary>
     public void Execute(float fEntrySpeed, bool bForward)
     {
-        if (m_bExecuting || SaveLoad.GetInt(m_ksFinalPuzzle) == 0 && m_fCurrentRatio == 1.0f)
+        if (m_bExecuting || SaveLoad.GetInt(m_ksFinalPuzzle, 0) == 0 && m_fCurrentRatio == 1.0f)
         {
             return;
         }

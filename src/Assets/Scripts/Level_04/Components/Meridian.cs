@@ -151,6 +151,7 @@ public class Meridian : BaseComponent
 
             // Confirm Delay
             m_oAscensionTimer.Start( m_fConfirmDelayTime, MeridianConfirm );
+            m_bActive = false;
             m_oSunRay.DiscardRay();
             m_oSunRay.enabled = false;
             InputSystem.DeactivateInput();

@@ -1,0 +1,284 @@
+using Example;
+using LantaRa;
+using PRIRALIX;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The puzzles, each played in its own level: lit by the sun's ray, walked into, balanced, reset from the HUD.
+    /// </summary>
+    public class PuzzlesTests : GameTest
+    {
+        #region Helpers
+        private Keeper m_oKeeper;
+
+        public PuzzlesTests()
+        {
+            LevelPuzzles.Register();
+            Host.ScreenSize(1280, 720);
+        }
+
+        /// <summary>
+        /// Loads a puzzle's level (mask caught, virtual-stick controls, no first-play cinematic) and plays until the
+        /// Tramp stands at its spawn point.
+        /// </summary>
+        private void Play(string sScene)
+        {
+            SaveLoad.SetInt("FirstPlayCinematic", 1);
+            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
+            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)TouchInputType.VIRTUAL_STICK);
+            Host.LoadScene(sScene);
+            Host.Step(120);
+            m_oKeeper = Object.FindObjectOfType<Keeper>();
+        }
+
+        /// <summary>
+        /// Puts the sun (a child of the camera) above a point of the ground, its ray going straight down.
+        /// </summary>
+        private static void MoveSunTo(float fX)
+        {
+            Transform oSun = Object.FindObjectOfType<Sun>().transform;
+            oSun.position = new Vector3(fX, 10.0f, -0.1f);
+            oSun.rotation = Quaternion.identity;
+        }
+
+        /// <summary>
+        /// Moves the sun above a point and shoots its ray, as pressing the sun's target does.
+        /// </summary>
+        private static void ShineSunOn(float fX)
+        {
+            MoveSunTo(fX);
+            Object.FindObjectOfType<Sun>().CurrentTargetPressed();
+        }
+
+        private static void Type(params string[] asLines)
+        {
+            foreach (string sLine in asLines)
+            {
+                Assert.Null(Example.Program.Command(sLine));
+            }
+        }
+
+        private static string Screen(Vector3 v3World)
+        {
+            Vector3 v3 = Camera.main.WorldToScreenPoint(v3World);
+            return ((int)v3.x) + " " + ((int)v3.y);
+        }
+        #endregion
+
+        [Fact]
+        public void TheSunRayOnTheCrystalsSwitchesTheGlyphsUntilAllAreOnAndTheGateOpens()
+        {
+            Play(LevelPuzzles.Glyphs);
+            Glyph oFirst = GameObject.Find("Glyph0").GetComponent<Glyph>();
+            Glyph oSecond = GameObject.Find("Glyph1").GetComponent<Glyph>();
+            Gate oGate = Object.FindObjectOfType<Gate>();
+
+            ShineSunOn(-3.0f);
+            Host.Step(10);
+            Assert.True(oFirst.Active);
+            Assert.False(oSecond.Active);
+
+            MoveSunTo(3.0f);
+            Host.Step(10);
+            Assert.False(oFirst.Active);
+            Assert.True(oSecond.Active);
+            Assert.False(oGate.GateOpen);
+
+            MoveSunTo(-3.0f);
+            Host.Step(10);
+            Assert.True(oFirst.Active && oSecond.Active);
+            Assert.True(oGate.GateOpen);
+            Assert.True(oGate.Animation.IsPlaying("GlyphGate_Open"));
+            Host.StepSeconds(0.3f);
+            Assert.False(Object.FindObjectOfType<SunRay>().IsObjectHitBySun(GameObject.Find("CristalA")));
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheCrystalBallInAWrongSpotGoesBackToItsStartAndFallsAgainASecondLater()
+        {
+            ToolScenes.Register();
+            Play(ToolScenes.CristalPuzzle);
+            Rigidbody oBall = GameObject.Find("CristalBall").GetComponent<Rigidbody>();
+
+            oBall.position = new Vector3(45.0f, 1.0f, 0.0f);
+            Host.Step(2);
+            Assert.Equal(new Vector3(40.0f, 5.0f, 0.0f), oBall.position);
+            Assert.True(oBall.isKinematic);
+            Host.StepSeconds(1.1f);
+
+            Assert.False(oBall.isKinematic);
+            Assert.False(GameObject.Find("Pulley").GetComponent<PulleyPlatform>().enabled);
+            Assert.Equal(Animator.StringToHash("Base.Level4_machine_idle"), GameObject.Find("Machine").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).fullPathHash);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void FallenColumnsBreakTheWallThenTheLitMouthShowsItsPlatformsInTurnAndTheGemGlows()
+        {
+            Play(LevelPuzzles.BigMouth);
+            Rigidbody oWall = GameObject.Find("BackWall").GetComponent<Rigidbody>();
+            BoxCollider oPlatform = GameObject.Find("Platform0").GetComponent<BoxCollider>();
+            Animator oGem = GameObject.Find("TeethGemFX").GetComponent<Animator>();
+            ShineSunOn(4.0f);
+            Host.StepSeconds(1.5f);
+            Assert.False(oPlatform.enabled);
+
+            GameObject.Find("ColumnPiece0").transform.position = new Vector3(-2.0f, 1.0f, 0.0f);
+            Host.Step(2);
+            Assert.True(oWall.isKinematic);
+            GameObject.Find("ColumnPiece1").transform.position = new Vector3(-1.0f, 1.0f, 0.0f);
+            Host.Step(2);
+            Assert.False(oWall.isKinematic);
+            Assert.True(oWall.velocity.z > 0.0f);
+
+            Host.StepSeconds(1.2f);
+            Assert.True(oGem.GetCurrentAnimatorStateInfo(0).IsName("Loop"));
+            Assert.False(oPlatform.enabled);
+            Host.StepSeconds(0.5f);
+            Assert.True(oPlatform.enabled);
+            Assert.True(oPlatform.GetComponent<MeshRenderer>().enabled);
+            Assert.False(GameObject.Find("Platform1").GetComponent<BoxCollider>().enabled);
+            Host.StepSeconds(1.0f);
+            Assert.True(GameObject.Find("Platform1").GetComponent<BoxCollider>().enabled);
+            Host.StepSeconds(4.0f);
+            Assert.False(oPlatform.enabled);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void AStoneOnTheEmptyPlateTurnsTheScaleAndOnceItStaysLevelTheGateOpens()
+        {
+            Play(LevelPuzzles.Justice);
+            Transform oBeam = GameObject.Find("Balance").transform;
+            Rigidbody oBody = oBeam.GetComponent<Rigidbody>();
+            Animation oGate = GameObject.Find("JusticeGate").GetComponent<Animation>();
+            bool bCinematic = false;
+            GameObject.Find("JusticeCinematic").GetComponent<Cinematic>().OnCinematicStarted += () => bCinematic = true;
+            Host.StepSeconds(4.0f);
+            Assert.True(oBody.angularVelocity.z > 0.0f);
+            Assert.False(oGate.isPlaying);
+
+            oBody.angularVelocity = Vector3.zero;
+            GameObject.Find("Stone1").transform.position = new Vector3(9.0f, 3.5f, 0.0f);
+            Host.Step(30);
+            Assert.True(oBody.angularVelocity.z < 0.0f);
+
+            oBeam.rotation = Quaternion.identity;
+            Host.StepSeconds(2.5f);
+            Assert.False(oGate.isPlaying);
+            Host.StepSeconds(1.0f);
+            Assert.True(oGate.isPlaying);
+            Assert.True(bCinematic);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void ThePyramidTopLitForASecondStartsItsCinematicButAShorterLightStartsOver()
+        {
+            Play(LevelPuzzles.PiramidTop);
+            PiramidTop oTop = Object.FindObjectOfType<PiramidTop>();
+            Animator oAnimator = oTop.GetComponent<Animator>();
+            bool bCinematic = false;
+            GameObject.Find("PiramidCinematic").GetComponent<Cinematic>().OnCinematicStarted += () => bCinematic = true;
+            ShineSunOn(4.0f);
+            Host.StepSeconds(0.6f);
+            Assert.True(oAnimator.GetCurrentAnimatorStateInfo(0).IsName("Lighting"));
+
+            MoveSunTo(0.0f);
+            Host.Step(2);
+            Assert.False(oTop.IsHit);
+            Assert.True(oAnimator.GetCurrentAnimatorStateInfo(0).IsName("Human"));
+            MoveSunTo(4.0f);
+            Host.StepSeconds(0.6f);
+            Assert.False(bCinematic);
+            Host.StepSeconds(0.5f);
+
+            Assert.True(bCinematic);
+            Assert.True(DarkTonic.MasterAudio.MasterAudio.IsPlayingASourceInGroup("sfx_objects_sunActivated"));
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheMeridianWithItsRunesInSunAndShadowStartsTheAscensionToLevel05()
+        {
+            Play(LevelPuzzles.Meridian);
+            GameObject oLight = GameObject.Find("Meridian").transform.Find("MeridianLight").gameObject;
+            Type("key RightArrow down", "frames 70", "key RightArrow up", "frames 30");
+            Assert.InRange(m_oKeeper.TrampTransform.position.x, 4.0f, 8.0f);
+            Assert.True(oLight.activeSelf);
+
+            Type("key Tab down", "frames 1", "key Tab up", "frames 60");
+            Assert.True(m_oKeeper.MaskManager.IsInGodState);
+            ShineSunOn(6.0f);
+            Host.Step(3);
+            Assert.Equal(MeridianRune.RuneStatus.SUN, GameObject.Find("Rune0").GetComponent<MeridianRune>().Status);
+            Assert.Equal(MeridianRune.RuneStatus.SHADOW, GameObject.Find("Rune1").GetComponent<MeridianRune>().Status);
+            Assert.False(m_oKeeper.InputSystem.IsInputActive);
+            Host.StepSeconds(2.2f);
+            Assert.False(m_oKeeper.MaskManager.IsInGodState);
+            Host.StepSeconds(4.0f);
+            Assert.Equal("CharAscension", m_oKeeper.TrampController.CurrentState);
+
+            Host.StepSeconds(8.0f);
+            Assert.Equal(LevelPuzzles.PuzzleCore, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal("SpawnPoint", SaveLoad.GetString("LastSpawnPointOnLevel_" + LevelPuzzles.PuzzleCore, string.Empty));
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheLitCoreFlowsThroughTheTurnedValveIntoTheLastPipesThenTheStoryAndTheAscensionToTheBossArea()
+        {
+            Play(LevelPuzzles.PuzzleCore);
+            PuzzleCore oCore = Object.FindObjectOfType<PuzzleCore>();
+            PathElement oSecond = GameObject.Find("Pipe1").GetComponent<PathElement>();
+            Type("key Tab down", "frames 1", "key Tab up", "frames 60");
+            ShineSunOn(-4.0f);
+            Host.StepSeconds(3.0f);
+            Assert.True(GameObject.Find("Pipe0").GetComponent<PathElement>().IsFinished);
+            Assert.False(oSecond.Executing);
+
+            Type("tap " + Screen(GameObject.Find("Valve").transform.position), "frames 40");
+            Assert.True(oSecond.Executing);
+            MoveSunTo(8.0f);
+            Host.StepSeconds(1.2f);
+            Assert.Equal(2.0f, oSecond.SpeedChangeFactor);
+            Host.StepSeconds(1.5f);
+            Assert.True(oCore.IsPuzzleSolved);
+            Assert.True(GameObject.Find("Target3").GetComponent<FinalPuzzleTarget>().IsActive);
+            Assert.False(m_oKeeper.InputSystem.IsInputActive);
+
+            Host.StepSeconds(5.5f);
+            Assert.False(m_oKeeper.MaskManager.IsInGodState);
+            Host.StepSeconds(25.0f);
+            Assert.Equal(1, SaveLoad.GetInt("FinalPuzzle", 0));
+            Assert.Equal((int)WayPoint.eWayPointDirection.RIGHT, SaveLoad.GetInt("SolvedWayPoint_Valve", -1));
+            Assert.Equal(new Vector3(-15.0f, 0.0f, 0.0f), m_oKeeper.TrampTransform.position);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void InAPuzzleAreaTheGodMenuResetsThePuzzleAndPutsTheTrampBackAtItsStart()
+        {
+            Play(LevelPuzzles.PuzzleReset);
+            GameObject oGodGUI = GameObject.Find("IngameMenu").transform.Find("GodGUI").gameObject;
+            Glyph oGlyph = GameObject.Find("Glyph1").GetComponent<Glyph>();
+            Type("key RightArrow down", "frames 120", "key RightArrow up", "frames 30");
+            Assert.True(m_oKeeper.TrampTransform.position.x > 6.0f);
+            Type("key Tab down", "frames 1", "key Tab up", "frames 60");
+            Assert.True(oGodGUI.activeSelf);
+            ShineSunOn(3.0f);
+            Host.Step(5);
+            Assert.True(oGlyph.Active);
+
+            GameObject.Find("PuzzleResetButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Host.Step();
+            Assert.False(oGlyph.Active);
+            Assert.Equal(4.0f, m_oKeeper.TrampTransform.position.x, 3);
+            Assert.Equal(string.Empty, Errors());
+        }
+    }
+}
