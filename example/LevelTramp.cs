@@ -87,6 +87,7 @@ namespace Example
             Transform oHead = SceneKit.Obj("Head", oHips).transform;
             oHead.localPosition = new Vector3(0.0f, 0.8f, 0.0f);
             GameObject oMask = SceneKit.Obj("Mask", oHead, typeof(Animation), typeof(MeshFilter), typeof(MeshRenderer));
+            oMask.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
             GameObject oRightHand = SceneKit.Obj("RightHand", oHips);
             GameObject oLeftHand = SceneKit.Obj("LeftHand", oHips);
             GameObject oGrabObject = SceneKit.Obj("GrabCollider", oRoot, typeof(BoxCollider));
@@ -105,6 +106,7 @@ namespace Example
             {
                 Host.Set(oKeeper, "m_oTrampController", oController);
                 Host.Set(oKeeper, "m_oTrampTransform", oRoot);
+                Host.Set(oKeeper.GetComponentInChildren<GrabsManager>(), "m_oCharTransform", oRoot);
                 Host.Set(oKeeper.GPManager, "m_oMaskMeshFilter", oMask.GetComponent<MeshFilter>());
             }
 
@@ -123,7 +125,7 @@ namespace Example
                 { "m_oTargetTransform", oRoot }, { "m_oCharTransform", oRoot }, { "m_oTransform", oRoot }, { "m_oTragetTransform", oRoot },
                 { "m_oRotationCenter", SceneKit.Obj("RotationCenter", oRoot) },
                 { "m_oCollider", oCapsule }, { "m_oCharCollider", oCapsule }, { "m_oCapsuleCollider", oCapsule },
-                { "m_oGrabCollider", oGrabCollider }, { "m_oCharGrabCollider", oGrabCollider },
+                { "m_oGrabCollider", oGrabCollider }, { "m_oCharGrabCollider", oGrabCollider }, { "m_oGrabColliderForClimbPosition", oGrabCollider },
                 { "m_oTrampCapsuleCollider", oCapsuleObject.transform }, { "m_oTrampHeap", oHips }, { "m_oHeapTransform", oHips },
                 { "m_oCharMesh", oMesh }, { "m_oHead", oHead.gameObject }, { "m_oMask", oMask }, { "m_oRightHand", oRightHand }, { "m_oLeftHand", oLeftHand },
                 { "m_aoTrampColliders", new[] { oCapsuleObject } },
@@ -142,7 +144,7 @@ namespace Example
 
             // Tuning of the prefab.
             Tune(oTramp.GetComponent<CharGravity>(), "m_fGravity", -50.0f);
-            Tune(oTramp.GetComponent<CharFloating>(), "m_fNormalGravity", -50.0f);
+            Tune(oTramp.GetComponent<CharFloating>(), "m_fNormalGravity", -50.0f, "m_fFloatDensity", 20.0f);
             Tune(oTramp.GetComponent<CharMoveOnAxe>(), "m_fMinSpeed", 1.0f, "m_fMaxSpeed", 6.0f, "m_fAcceleration", 30.0f, "m_fDeceleration", 30.0f);
             Tune(oTramp.GetComponent<CharCollision>(), "m_iUpCollisionIterations", 3);
             Tune(oController, "m_fMinPropImpactToDie", 50.0f, "m_fMinEnemyRockImpactToDie", 50.0f);
@@ -265,8 +267,8 @@ namespace Example
             Add(oGraph, "Grab", 1.0f, true, "CharGrab");
             Add(oGraph, "HangLanding", 0.3f, false, "CharGrabLanding");
             Add(oGraph, "Hang", 1.0f, true, "CharGrab");
-            Add(oGraph, "ClimbUp", 1.0f, false, "CharAnimationCorrection?animCorrection:" + ClimbUpCorrection);
-            Add(oGraph, "HangClimbUp", 1.0f, false, "CharAnimationCorrection?animCorrection:" + HangClimbUpCorrection);
+            Add(oGraph, "ClimbUp", 1.0f, false, "CharAnimationMove");
+            Add(oGraph, "HangClimbUp", 1.0f, false, "CharAnimationMove");
             // Ladders
             Add(oGraph, "StairsInDown", 0.5f, false, "CharAnimationCorrection?animCorrection:" + LadderDownCorrection);
             Add(oGraph, "StairsInUpLeft", 1.0f, false, "CharAnimationCorrection?animCorrection:" + LadderUpCorrection);
@@ -296,6 +298,11 @@ namespace Example
             Add(oGraph, "FinalWin", 3.0f, false, "CharFinalWin");
             Add(oGraph, "WalkThroughFinalDoor", 1.0f, true, "CharWalkThroughFinalDoor");
             oGraph.DefaultState = "Boot";
+            // The climbs carry the Tramp up onto the ledge in its hips (the states put it where the hips end).
+            foreach (string sClimb in new[] { "ClimbUp", "HangClimbUp", "SwimClimb" })
+            {
+                oGraph.AddBoneMotion(sClimb, "Hips", new Vector3(0.0f, 2.0f, 1.5f));
+            }
 
             oGraph.AddAnyStateTransition("Dead", false, AnimatorGraph.Trigger("Die"));
             oGraph.AddAnyStateTransition("Respawn", false, AnimatorGraph.Trigger("Respawn"));

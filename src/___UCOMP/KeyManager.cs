@@ -30,7 +30,7 @@ public class KeyManager : BaseComponent
             m_hashKeyRequested.Add(m_aoKeys[i], false);
         }
 
-        m_iTotalKeyOwned = SaveLoad.GetInt(SceneManager.GetActiveScene().name + sk_sTotalKeyOwnedSave);
+        m_iTotalKeyOwned = SaveLoad.GetInt(SceneManager.GetActiveScene().name + sk_sTotalKeyOwnedSave, 0);
 
         m_oIngameMenu = FindObjectOfType<GUI_IngameMenu>();
         if (m_oIngameMenu != null)

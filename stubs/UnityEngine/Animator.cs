@@ -1,7 +1,7 @@
 // Stand-in of the Unity engine for the game's scripts: the Animator (Mecanim), its state info and the
 // StateMachineBehaviours. The host declares each graph in code (AnimatorGraph: states with a length and their
 // behaviours, transitions on triggers, bools, ints and floats, exit times, any-state transitions, animation
-// events) and gives it to an Animator as its runtimeAnimatorController. Each Animator gets its own copies of the
+// events, a bone a clip moves) and gives it to an Animator as its runtimeAnimatorController. Each Animator gets its own copies of the
 // behaviours, plays the graph over time on one layer with instant transitions, calls OnStateEnter (of the new
 // state, then OnStateExit of the old one, as Unity does), OnStateUpdate, and sends the events by SendMessage.
 using System;
@@ -214,6 +214,8 @@ namespace UnityEngine
             public int m_iShortNameHash;
             public float m_fLength;
             public AnimationClip m_oClip;
+            public string m_sBone;
+            public Vector3 m_v3BoneOffset;
             public readonly List<StateMachineBehaviour> m_aoBehaviours = new List<StateMachineBehaviour>();
             public readonly List<Transition> m_aoTransitions = new List<Transition>();
         }
@@ -317,6 +319,22 @@ namespace UnityEngine
         public AnimatorGraph AddAnyStateTransition(string sTo, bool bCanTransitionToSelf, params Condition[] aoConditions)
         {
             m_aoAnyStateTransitions.Add(MakeTransition(sTo, -1.0f, bCanTransitionToSelf, aoConditions));
+            return this;
+        }
+
+        /// <summary>
+        /// A move the state's clip carries in a bone (a child transform by path, as the hips of a climb): the bone
+        /// goes from its pose by a local offset over the clip, and is back in its pose in the next state.
+        /// </summary>
+        public AnimatorGraph AddBoneMotion(string sState, string sBone, Vector3 v3Offset)
+        {
+            State oState = FindState(sState);
+            if (oState == null)
+            {
+                throw new ArgumentException("AnimatorGraph has no state named " + sState);
+            }
+            oState.m_sBone = sBone;
+            oState.m_v3BoneOffset = v3Offset;
             return this;
         }
 
@@ -495,6 +513,8 @@ namespace UnityEngine
             public bool m_bFresh;
             public AnimatorGraph.State m_oPending;
             public float m_fPendingTime;
+            public Transform m_oBone;
+            public Vector3 m_v3BonePose;
         }
         #endregion
 
@@ -886,6 +906,7 @@ namespace UnityEngine
             bool bFresh = oPlayback.m_bFresh;
             oPlayback.m_fNormalizedTime = fTo;
             oPlayback.m_bFresh = false;
+            MoveBone(oState, fTo);
             if (oState.m_oClip != null && fDelta > 0.0f)
             {
                 oState.m_oClip.SendEvents(gameObject, fFrom * oState.m_fLength, fTo * oState.m_fLength, bFresh, oState.m_oClip.wrapMode == WrapMode.Loop);
@@ -951,6 +972,33 @@ namespace UnityEngine
                     Call(() => oBehaviour.OnStateExit(this, oPreviousInfo, 0));
                 }
             }
+            if (oPlayback.m_oBone != null)
+            {
+                oPlayback.m_oBone.localPosition = oPlayback.m_v3BonePose;
+                oPlayback.m_oBone = null;
+            }
+        }
+
+        /// <summary>
+        /// Poses the bone that the state's clip moves, at the clip's time.
+        /// </summary>
+        private void MoveBone(AnimatorGraph.State oState, float fNormalizedTime)
+        {
+            Playback oPlayback = m_oPlayback;
+            if (oState.m_sBone == null)
+            {
+                return;
+            }
+            if (oPlayback.m_oBone == null)
+            {
+                oPlayback.m_oBone = transform.Find(oState.m_sBone);
+                if (oPlayback.m_oBone == null)
+                {
+                    return;
+                }
+                oPlayback.m_v3BonePose = oPlayback.m_oBone.localPosition;
+            }
+            oPlayback.m_oBone.localPosition = oPlayback.m_v3BonePose + oState.m_v3BoneOffset * Mathf.Clamp01(fNormalizedTime);
         }
 
         private AnimatorGraph.Transition FindTransition(List<AnimatorGraph.Transition> aoTransitions, AnimatorGraph.State oState, float fFrom, float fTo)

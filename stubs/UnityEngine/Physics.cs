@@ -383,8 +383,18 @@ namespace UnityEngine
             {
                 bool bTrigger = aoCurrent[oNew.Key];
                 bool bWas = aoPrevious.TryGetValue(oNew.Key, out bool bOldTrigger) && bOldTrigger == bTrigger;
+                // Unity sends no collision stay while the pair's bodies sleep.
+                if (bWas && !bTrigger && !Awake(oNew.Key.m_oA.attachedRigidbody) && !Awake(oNew.Key.m_oB.attachedRigidbody))
+                {
+                    continue;
+                }
                 Send(oNew.Key, bTrigger, bWas ? "Stay" : "Enter", oNew.Value);
             }
+        }
+
+        private static bool Awake(Rigidbody oBody)
+        {
+            return oBody != null && !oBody.m_bIsKinematic && !oBody.m_bSleeping;
         }
 
         private static Bounds Overlap(Bounds oA, Bounds oB)

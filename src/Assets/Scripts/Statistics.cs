@@ -487,25 +487,25 @@ public class Statistics : GameComponent
         m_oSecretAreaUnlocked = new Hashtable();
 
 		string sSecretAreaName = mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_02a] + "_SecretArea_1";
-		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName));
+		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName, 0));
 
 		sSecretAreaName = mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_03] + "_SecretArea_1";
-		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName));
+		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName, 0));
 
 		sSecretAreaName = mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_03] + "_SecretArea_2";
-		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName));
+		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName, 0));
 
 		sSecretAreaName = mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_04] + "_SecretArea_1";
-		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName));
+		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName, 0));
 
 		sSecretAreaName = mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_04] + "_SecretArea_2";
-		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName));
+		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName, 0));
 
 		sSecretAreaName = mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_04] + "_SecretArea_3";
-		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName));
+		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName, 0));
 
 		sSecretAreaName = mk_asLevelsName[(int)GameManager.GameLevel.LEVEL_05] + "_SecretArea_1";
-		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName));
+		m_oSecretAreaUnlocked.Add(sSecretAreaName, SaveLoad.GetInt(sSecretAreaName, 0));
 	}
 
 	private void SetupCollectables()

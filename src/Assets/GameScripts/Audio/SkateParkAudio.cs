@@ -99,6 +99,7 @@ public class SkateParkAudio : GameComponent
             ComputeFadeOut();
         }
 
+        m_oSoundResult.ActingVariation.AdjustVolume(m_fCurrentVolume);
         m_vLastPosition = m_oSkate.position;
     }
  

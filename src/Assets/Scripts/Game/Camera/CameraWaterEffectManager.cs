@@ -28,6 +28,7 @@ public class CameraWaterEffectManager : MonoBehaviour
         //we only activates the effect with the first one
         if (m_iActiveWaterPlane == 1 && m_oWaterEffect != null)
         {
+            m_oWaterEffect.EnableEffect();
             if(OnWaterEffectEnabled != null)
             {
                 OnWaterEffectEnabled();
@@ -50,6 +51,7 @@ public class CameraWaterEffectManager : MonoBehaviour
         //we only deactivate the effect when the last one gets closed
         if (m_iActiveWaterPlane == 0 && m_oWaterEffect != null )
         {
+            m_oWaterEffect.DisableEffect();
             if (OnWaterEffectDisabled != null)
             {
                 OnWaterEffectDisabled();

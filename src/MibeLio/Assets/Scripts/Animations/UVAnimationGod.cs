@@ -9,6 +9,7 @@ public class UVAnimationGod : UVAnimation {
 	private Renderer m_oRenderer;
 
 	override protected void Start () {
+        base.Start();
         m_oRenderer = GetComponent<Renderer>();
 	}
 	

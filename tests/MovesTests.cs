@@ -1,0 +1,357 @@
+using System.Collections.Generic;
+using Example;
+using LantaRa;
+using PRIRALIX;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The Tramp's moves in a level, driven by the keys (virtual stick controls): walking, grabs, ladders, swimming,
+    /// death and respawn.
+    /// </summary>
+    public class MovesTests : GameTest
+    {
+        #region Helpers
+        private Keeper m_oKeeper;
+
+        public MovesTests()
+        {
+            LevelMoves.Register();
+        }
+
+        /// <summary>
+        /// Loads a scene of the moves with the virtual stick controls and plays until the Tramp stands at its spawn point.
+        /// </summary>
+        private void Play(string sScene)
+        {
+            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)TouchInputType.VIRTUAL_STICK);
+            Host.LoadScene(sScene);
+            Host.Step(200);
+            m_oKeeper = Object.FindObjectOfType<Keeper>();
+        }
+
+        private static void Key(string sKey, bool bDown)
+        {
+            Assert.Null(Example.Program.Command("key " + sKey + (bDown ? " down" : " up")));
+        }
+
+        private static void Press(string sKey)
+        {
+            Key(sKey, true);
+            Host.Step();
+            Key(sKey, false);
+        }
+
+        /// <summary>
+        /// Plays frames one by one; answers the Tramp's states in the order they came.
+        /// </summary>
+        private string[] States(int iFrames)
+        {
+            List<string> asStates = new List<string>();
+            for (int i = 0; i < iFrames; ++i)
+            {
+                Host.Step();
+                if (asStates.Count == 0 || asStates[asStates.Count - 1] != State)
+                {
+                    asStates.Add(State);
+                }
+            }
+            return asStates.ToArray();
+        }
+
+        private string State
+        {
+            get { return m_oKeeper.TrampController.CurrentState; }
+        }
+
+        private Vector3 Position
+        {
+            get { return m_oKeeper.TrampTransform.position; }
+        }
+
+        private CharRotation.eRotationState Rotation
+        {
+            get { return m_oKeeper.TrampController.CurrentRotation; }
+        }
+
+        private static T Find<T>(string sName) where T : Component
+        {
+            return GameObject.Find(sName).GetComponent<T>();
+        }
+        #endregion
+
+        #region Walking
+        [Fact]
+        public void TheTrampWalksIntoTheWallBouncesBackThenTurnsAndDropsOffTheEdge()
+        {
+            Play(LevelMoves.WalkScene);
+
+            Key("LeftArrow", true);
+            Assert.Equal(new[] { "CharWalk", "CharBounce" }, States(100));
+            Key("LeftArrow", false);
+            Assert.Equal(new[] { "CharBounce", "CharIdle" }, States(60));
+            Assert.Equal(CharRotation.eRotationState.LEFT, Rotation);
+            Assert.Equal(-9.2f, Position.x, 1);
+
+            Key("RightArrow", true);
+            Assert.Equal(new[] { "CharWalk", "CharDrop", "CharWalk" }, States(360));
+            Assert.Equal(CharRotation.eRotationState.RIGHT, Rotation);
+            Assert.Equal(-3.0f, Position.y, 3);
+
+            Key("RightArrow", false);
+            Host.Step(10);
+            float fStop = Position.x;
+            Assert.Equal(new[] { "CharIdle" }, States(60));
+            Assert.Equal(fStop, Position.x);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheTrampStandingStillTurnsToFaceTheCamera()
+        {
+            Play(LevelMoves.WalkScene);
+            Key("RightArrow", true);
+            Host.Step(60);
+            Key("RightArrow", false);
+            Host.Step(5);
+            Assert.Equal(CharRotation.eRotationState.RIGHT, Rotation);
+
+            Host.Step(60);
+
+            Assert.Equal("CharIdle", State);
+            Assert.Equal(CharRotation.eRotationState.CAMERA, Rotation);
+        }
+        #endregion
+
+        #region Grabs
+        [Fact]
+        public void TheTrampJumpsToTheLedgeHangsDropsAndThenClimbsUpOntoIt()
+        {
+            Play(LevelMoves.GrabScene);
+            GrabbableManager oGrabbables = Object.FindObjectOfType<GrabbableManager>();
+            Vector3 v3Grab = m_oKeeper.TrampTransform.Find("GrabCollider").position;
+            Assert.Null(oGrabbables.GetNearestGrabbable(v3Grab));
+            Key("RightArrow", true);
+            Host.Step(60);
+            Key("RightArrow", false);
+
+            Press("Space");
+            Assert.Equal(new[] { "CharJump", "CharGrabLanding", "CharGrab" }, States(60));
+            Assert.Equal(new Vector3(5.2f, 1.0f, 0.0f), Position);
+            Host.Step(60);
+            Assert.Same(Find<GFTerrain>("Ledge"), oGrabbables.GetNearestGrabbable(m_oKeeper.TrampTransform.Find("GrabCollider").position));
+
+            Key("DownArrow", true);
+            Assert.Equal(new[] { "CharDrop", "CharIdle" }, States(60));
+            Key("DownArrow", false);
+            Assert.Equal(0.0f, Position.y, 3);
+
+            Key("RightArrow", true);
+            Host.Step(20);
+            Press("Space");
+            Assert.Equal(new[] { "CharJump", "CharGrabLanding", "CharGrab", "CharAnimationMove", "CharIdle", "CharWalk" }, States(150));
+            Assert.Equal(3.0f, Position.y, 3);
+            Assert.True(Position.x > 6.5f);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void JumpingAwayFromTheLedgeLetsItGo()
+        {
+            Play(LevelMoves.GrabScene);
+            Key("RightArrow", true);
+            Host.Step(60);
+            Key("RightArrow", false);
+            Press("Space");
+            Host.Step(60);
+
+            Key("LeftArrow", true);
+            Host.Step(2);
+            Press("Space");
+
+            Assert.Equal(new[] { "CharJump", "CharWalk" }, States(90));
+            Assert.True(Position.x < 4.0f);
+            Assert.Equal(0.0f, Position.y, 3);
+        }
+        #endregion
+
+        #region Ladders
+        /// <summary>
+        /// Walks the Tramp to the foot of the ladder and climbs it to the top (the stick held up).
+        /// </summary>
+        private void ClimbToTheTop()
+        {
+            Play(LevelMoves.LadderScene);
+            Key("RightArrow", true);
+            Host.Step(90);
+            Key("RightArrow", false);
+            Host.Step(10);
+            Key("UpArrow", true);
+            Assert.Equal(new[] { "CharAnimationCorrection", "CharStairsIdle", "CharStairsClimb", "CharStairsIdle" }, States(200));
+            Key("UpArrow", false);
+        }
+
+        [Fact]
+        public void TheTrampClimbsTheLadderAndLeavesItAtTheTop()
+        {
+            ClimbToTheTop();
+            Assert.Equal(7.0f, Position.x, 3);
+            Assert.Equal(6.0f, Position.y, 3);
+            Assert.Same(Find<Ladder>("Ladder"), m_oKeeper.TrampController.CurrentLadder);
+
+            Key("RightArrow", true);
+            Assert.Equal(new[] { "CharAnimationCorrection", "CharIdle", "CharWalk" }, States(70));
+            Key("RightArrow", false);
+
+            Assert.True(Position.x > 9.0f);
+            Assert.Equal(6.0f, Position.y, 3);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheTrampWalkingOntoTheLadderFromAboveClimbsDownAndLeavesItAtTheBottom()
+        {
+            ClimbToTheTop();
+            Key("RightArrow", true);
+            Host.Step(80);
+            Key("RightArrow", false);
+            Host.Step(20);
+
+            Key("LeftArrow", true);
+            Assert.Equal(new[] { "CharWalk", "CharAnimationCorrection" }, States(90));
+            Key("LeftArrow", false);
+            Key("DownArrow", true);
+            Assert.Equal(new[] { "CharAnimationCorrection", "CharStairsIdle", "CharStairsClimb", "CharAnimationMove", "CharIdle" }, States(300));
+
+            Assert.Equal(7.0f, Position.x, 3);
+            Assert.Equal(0.0f, Position.y, 3);
+        }
+
+        [Fact]
+        public void TheTrampJumpsOffTheLadderAndFallsToTheGround()
+        {
+            ClimbToTheTop();
+
+            Key("LeftArrow", true);
+            Press("Space");
+
+            Assert.Equal(new[] { "CharJump", "CharWalk" }, States(120));
+            Assert.Equal(0.0f, Position.y, 3);
+            Assert.True(Position.x < 6.0f);
+        }
+        #endregion
+
+        #region Water
+        [Fact]
+        public void TheTrampSwimsInThePoolThenClimbsOutWithItsSwimTimeCounted()
+        {
+            Play(LevelMoves.SwimScene);
+
+            Key("RightArrow", true);
+            Assert.Equal(new[] { "CharWalk", "CharSwimIdle", "CharSwim" }, States(150));
+            Key("RightArrow", false);
+            Host.Step(480);
+            Assert.Equal("CharSwimIdle", State);
+            Assert.InRange(Position.y, -2.5f, -1.0f);
+            Assert.True(m_oKeeper.TrampController.IsInWater);
+
+            Key("RightArrow", true);
+            Assert.Equal(new[] { "CharSwim", "CharAnimationCorrection", "CharIdle", "CharWalk" }, States(150));
+            Key("RightArrow", false);
+            Assert.Equal(0.0f, Position.y, 3);
+            Assert.True(Position.x > 20.0f);
+            Assert.InRange(SaveLoad.GetFloat("Save_" + AchievementType.SWIM_FOR_TIME), 8.0f, 12.0f);
+            Assert.Equal(string.Empty, Errors());
+        }
+        #endregion
+
+        #region Death and respawn
+        [Fact]
+        public void TheSpikesKillTheTrampWhichRespawnsAtTheLastSpawnPointWithTheRocksPutBack()
+        {
+            Play(LevelMoves.DeathScene);
+            int iDeaths = 0;
+            m_oKeeper.TrampController.OnDead += () => ++iDeaths;
+            Rigidbody oRock = Find<Rigidbody>("Rock_01");
+            Key("RightArrow", true);
+            Host.Step(50);
+            Key("RightArrow", false);
+            Assert.False(oRock.isKinematic);
+
+            Key("LeftArrow", true);
+            Assert.Equal(new[] { "CharWalk", "CharDead" }, States(150));
+            Key("LeftArrow", false);
+            Assert.Equal(1, iDeaths);
+            Assert.Equal(new[] { "CharDead", "CharBoot", "CharRespawn", "CharIdle" }, States(240));
+
+            Assert.Equal(Vector3.zero, Position);
+            Assert.False(m_oKeeper.TrampController.IsDead);
+            Assert.True(oRock.isKinematic);
+            Assert.Equal(1.0f, SaveLoad.GetFloat("Save_" + AchievementType.DIE_MANY_TIMES));
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void AFallFromTheCliffKillsTheTrampAndTheRocksStayDownOnceTheirSpawnPointFired()
+        {
+            Play(LevelMoves.DeathScene);
+            BasedOnSpawnPoint oBased = Find<BasedOnSpawnPoint>("FallingRocks");
+            int iFired = 0;
+            oBased.OnSpawnPoint += () => ++iFired;
+            Assert.False(oBased.IsSpawnPointFired);
+
+            Key("RightArrow", true);
+            Assert.Equal(new[] { "CharWalk", "CharDrop", "CharDead" }, States(300));
+            Key("RightArrow", false);
+            Assert.True(oBased.IsSpawnPointFired);
+            Assert.Equal(1, iFired);
+            Host.Step(240);
+
+            Assert.Equal("CharIdle", State);
+            Assert.Equal(new Vector3(10.0f, 0.0f, 0.0f), Position);
+            Assert.False(Find<Rigidbody>("Rock_01").isKinematic);
+        }
+
+        [Fact]
+        public void ARockAnEnemyShootsKillsTheTrampItHits()
+        {
+            Play(LevelMoves.DeathScene);
+            Key("LeftArrow", true);
+            Host.Step(30);
+            Key("LeftArrow", false);
+            Host.Step(10);
+            RockBullet oRock = Find<RockBullet>("EnemyRock");
+            oRock.ShootRock(null, m_oKeeper.TrampController.HeapPosition, 20.0f, true, true, false, true, true, new[] { LevelScene.TrampLayer }, null);
+
+            Press("Space");
+
+            Assert.Equal(new[] { "CharJump", "CharDead" }, States(30));
+            Assert.False(oRock.GetComponent<Renderer>().enabled);
+        }
+
+        [Fact]
+        public void ThePulleysKillObjectKillsTheTrampAndStopsThePulleyUntilTheRespawn()
+        {
+            Play(LevelMoves.PulleyScene);
+            Transform oCrate = GameObject.Find("PulleyCrate").transform;
+            Key("RightArrow", true);
+            Assert.Equal(new[] { "CharWalk", "CharDead" }, States(60));
+            Key("RightArrow", false);
+            Vector3 v3Stopped = oCrate.position;
+            Host.Step(60);
+            Assert.Equal(v3Stopped, oCrate.position);
+
+            while (State != "CharBoot")
+            {
+                Host.Step();
+            }
+
+            Assert.Equal(12.0f, oCrate.position.x, 0);
+            Host.Step(30);
+            Assert.True(oCrate.position.x < 11.5f);
+        }
+        #endregion
+    }
+}

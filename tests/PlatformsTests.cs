@@ -1,0 +1,349 @@
+using System;
+using DarkTonic.MasterAudio;
+using Example;
+using LantaRa;
+using PRIRALIX;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The platforms, each played in a level of LevelPlatforms: ridden, stood on until they fall, shown, swung by the
+    /// earth's rotation, set moving by the sun, felled.
+    /// </summary>
+    public class PlatformsTests : GameTest
+    {
+        #region Helpers
+        private Keeper m_oKeeper;
+
+        public PlatformsTests()
+        {
+            LevelPlatforms.Register();
+            Host.ScreenSize(1280, 720);
+        }
+
+        /// <summary>
+        /// Plays a level with the powers owned, until the Tramp stands at the spawn point (touch controls).
+        /// </summary>
+        private void Play(string sScene, params EPower[] aePowers)
+        {
+            foreach (EPower ePower in aePowers)
+            {
+                SaveLoad.SetInt(Savenames.GodPowerPrefix + ePower, 1);
+            }
+            SaveLoad.SetInt("FirstPlayCinematic", 1);
+            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
+            Host.LoadScene(sScene);
+            Host.Step(120);
+            m_oKeeper = UnityEngine.Object.FindObjectOfType<Keeper>();
+        }
+
+        private static void Type(params string[] asLines)
+        {
+            foreach (string sLine in asLines)
+            {
+                Assert.Null(Example.Program.Command(sLine));
+            }
+        }
+
+        private static string At(Vector3 v3Screen)
+        {
+            return ((int)v3Screen.x) + " " + ((int)v3Screen.y);
+        }
+
+        private static string Screen(Vector3 v3World)
+        {
+            return At(Camera.main.WorldToScreenPoint(v3World));
+        }
+
+        /// <summary>
+        /// Taps the ground at a point: the Tramp walks there.
+        /// </summary>
+        private static void WalkTo(float fX, float fY, int iFrames)
+        {
+            Type("tap " + Screen(new Vector3(fX, fY, 0.0f)), "frames " + iFrames);
+        }
+
+        /// <summary>
+        /// Steps frames until a condition holds (at most iMax frames).
+        /// </summary>
+        private static void StepUntil(Func<bool> oCondition, int iMax)
+        {
+            for (int i = 0; i < iMax && !oCondition(); ++i)
+            {
+                Host.Step();
+            }
+            Assert.True(oCondition());
+        }
+
+        /// <summary>
+        /// Presses and releases the Tramp: God mode on (a tap on it: off).
+        /// </summary>
+        private void PressTramp()
+        {
+            string sTramp = Screen(Tramp.position + Vector3.up);
+            Type("touch 0 " + sTramp + " down", "frames 2", "touch 0 " + sTramp + " up", "frames 90");
+        }
+
+        private static float Signed(float fAngle)
+        {
+            return fAngle > 180.0f ? fAngle - 360.0f : fAngle;
+        }
+
+        private static Transform Find(string sName)
+        {
+            return GameObject.Find(sName).transform;
+        }
+
+        private Transform Tramp
+        {
+            get { return m_oKeeper.TrampTransform; }
+        }
+
+        private string State
+        {
+            get { return m_oKeeper.TrampController.CurrentState; }
+        }
+        #endregion
+
+        #region Carrying
+        [Fact]
+        public void TheLiftTheTrampStepsOnCarriesItAndTheCrateOnItUpAndIsBackDownOnRespawn()
+        {
+            Play(LevelPlatforms.Ride);
+            Transform oLift = Find("Lift");
+            Transform oCrate = Find("Crate");
+
+            WalkTo(5.0f, 0.0f, 150);
+            Assert.Equal("CharIdle", State);
+            Assert.Equal(4.95f, oLift.position.y, 3);
+            Assert.Same(oLift, Tramp.parent);
+            Assert.Equal(4.95f, Tramp.position.y, 2);
+            Assert.Same(oLift, oCrate.parent);
+            Assert.Equal(5.4f, oCrate.position.y, 3);
+
+            WalkTo(12.0f, 5.0f, 30);
+            StepUntil(() => m_oKeeper.TrampController.IsDead, 300);
+            StepUntil(() => State == "CharIdle", 300);
+            Assert.Equal(Vector3.zero, Tramp.position);
+            Assert.Null(Tramp.parent);
+            Assert.Equal(-0.05f, oLift.position.y, 3);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void AFlyingPlatformSinksUnderARockLandingOnItAndRisesAgainOnceTheRockIsGone()
+        {
+            Play(LevelPlatforms.Ride);
+            Transform oPlatform = Find("FlyingPlatform");
+            Transform oRock = Find("Rock");
+            Assert.Equal(3.0f, oPlatform.position.y, 3);
+
+            // A rock touching it from below doesn't weigh on it.
+            oRock.position = oPlatform.position + new Vector3(0.0f, -0.7f, 0.0f);
+            Type("frames 30");
+            Assert.Null(oRock.parent);
+            Assert.Equal(3.0f, oPlatform.position.y, 3);
+            oRock.position = new Vector3(-9.0f, 6.0f, 0.0f);
+            Type("frames 2");
+
+            oRock.position = oPlatform.position + new Vector3(0.0f, 0.45f, 0.0f);
+            Type("frames 150");
+            Assert.Same(oPlatform, oRock.parent);
+            Assert.Equal(1.0f, oPlatform.position.y, 3);
+            Assert.Equal(1.45f, oRock.position.y, 3);
+
+            oRock.position = new Vector3(-9.0f, 6.0f, 0.0f);
+            Type("frames 150");
+            Assert.Null(oRock.parent);
+            Assert.Equal(3.0f, oPlatform.position.y, 3);
+        }
+        #endregion
+
+        #region Standing on them until they go
+        [Fact]
+        public void TheFallingPlatformLowersTheTrampOntoTheCrumblingOneWhichBreaksUnderItAndBothAreBackOnRespawn()
+        {
+            Play(LevelPlatforms.Fall);
+            Transform oFalling = Find("FallingPlatform");
+            Transform oPiece = Find("Piece0");
+            Rigidbody oBody = oPiece.GetComponent<Rigidbody>();
+
+            WalkTo(4.5f, 0.0f, 60);
+            Assert.Equal(-0.05f, oFalling.position.y, 3);
+            Type("frames 90");
+            Assert.Equal(-2.05f, oFalling.position.y, 3);
+            Assert.Equal(-2.05f, Tramp.position.y, 2);
+            Assert.Equal("CharIdle", State);
+
+            WalkTo(7.5f, -2.0f, 30);
+            Assert.Null(Tramp.parent);
+            Type("frames 180");
+            Assert.False(oBody.isKinematic);
+            Assert.True(Find("Dust").GetComponent<ParticleSystem>().isPlaying);
+            Assert.True(oPiece.gameObject.activeSelf);
+            Assert.Equal(-2.1f, Tramp.position.y, 2);
+            oPiece.position += Vector3.down;
+
+            StepUntil(() => m_oKeeper.TrampController.IsDead, 300);
+            Assert.False(oPiece.gameObject.activeSelf);
+            StepUntil(() => State == "CharIdle", 300);
+            Assert.Equal(Vector3.zero, Tramp.position);
+            Assert.Equal(-0.05f, oFalling.position.y, 3);
+            Assert.True(oPiece.gameObject.activeSelf);
+            Assert.True(oBody.isKinematic);
+            Assert.Equal(-2.1f, oPiece.position.y, 3);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void AnAppearingPlatformShownHoldsTheTrampUntilItFadesAway()
+        {
+            Play(LevelPlatforms.Fall);
+            AppearingPlatform oPlatform = UnityEngine.Object.FindObjectOfType<AppearingPlatform>();
+            Renderer oRenderer = oPlatform.GetComponent<Renderer>();
+            Assert.False(oRenderer.enabled);
+            Assert.False(oPlatform.GetComponent<Collider>().enabled);
+
+            oPlatform.Show();
+            Type("frames 30");
+            Assert.Equal(0.5f, oRenderer.material.color.a, 1);
+            WalkTo(-5.5f, 0.0f, 90);
+            Assert.Equal(1.0f, oRenderer.material.color.a, 3);
+            Assert.Equal("CharIdle", State);
+            Assert.InRange(Tramp.position.x, -7.0f, -4.0f);
+            Assert.Equal(-0.05f, Tramp.position.y, 2);
+
+            Type("frames 150");
+            Assert.False(oPlatform.GetComponent<Collider>().enabled);
+            Assert.False(oRenderer.enabled);
+            Assert.Equal(0.0f, oRenderer.material.color.a, 3);
+            Assert.True(Tramp.position.y < -1.0f);
+        }
+        #endregion
+
+        #region Moved by the powers
+        [Fact]
+        public void InGodModeTheSwingFollowsTheEarthRotationAndBackInHumanModeSwingsToRest()
+        {
+            Play(LevelPlatforms.Swing, EPower.EARTHROTATE);
+            Transform oArm = Find("SwingArmBase");
+            Transform oPlatform = Find("SwingPlatform");
+            PressTramp();
+            Assert.Equal("CharGod", State);
+
+            // Two fingers turning 1 degree a frame.
+            Type("touch 0 400 360 down", "touch 1 880 360 down", "frames 2");
+            for (int i = 1; i <= 40; ++i)
+            {
+                Vector3 v3Half = Quaternion.Euler(0.0f, 0.0f, i) * new Vector3(240.0f, 0.0f, 0.0f);
+                Type("touch 0 " + At(new Vector3(640.0f, 360.0f, 0.0f) - v3Half) + " down", "touch 1 " + At(new Vector3(640.0f, 360.0f, 0.0f) + v3Half) + " down", "frames 1");
+            }
+            Type("touch 0 400 360 up", "touch 1 880 360 up", "frames 2");
+            Assert.Equal(-30.0f, Signed(oArm.eulerAngles.z), 2);
+            Assert.Equal(Find("SwingArmJoint").position, oPlatform.position);
+            Assert.True(oPlatform.position.x < 3.0f);
+
+            PressTramp();
+            Assert.Equal("CharIdle", State);
+            float fOtherSide = 0.0f;
+            for (int i = 0; i < 120; ++i)
+            {
+                Host.Step();
+                fOtherSide = Mathf.Max(fOtherSide, Signed(oArm.eulerAngles.z));
+            }
+            Assert.InRange(fOtherSide, 10.0f, 29.0f);
+            Type("frames 240");
+            Assert.Equal(0.0f, oArm.eulerAngles.z, 3);
+            Assert.Equal(new Vector3(5.0f, 3.0f, 0.0f), oPlatform.position);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheSunRayHeldOnASunPlatformSetsItMovingOnceBackInHumanModeAndTheMoonStopsIt()
+        {
+            Play(LevelPlatforms.SunLift, EPower.CELESTIAL);
+            Transform oLift = Find("SunLift");
+            Sun oSun = UnityEngine.Object.FindObjectOfType<Sun>();
+            PressTramp();
+
+            // The sun dragged above the platform, a second finger shoots its ray for a second.
+            Vector3 v3Sun = Camera.main.WorldToScreenPoint(oSun.transform.position);
+            Vector3 v3Above = new Vector3(Camera.main.WorldToScreenPoint(oLift.position).x, v3Sun.y, 0.0f);
+            Type("touch 0 " + At(v3Sun) + " down", "frames 2");
+            for (int i = 1; i <= 10; ++i)
+            {
+                Type("touch 0 " + At(Vector3.Lerp(v3Sun, v3Above, i / 10.0f)) + " down", "frames 1");
+            }
+            Type("touch 1 " + At(v3Above + Vector3.down * 150.0f) + " down", "frames 70");
+            Assert.True(UnityEngine.Object.FindObjectOfType<SunRay>().IsObjectHitBySun(oLift.gameObject));
+            Assert.Equal(3.0f, oLift.position.y, 3);
+            Type("touch 1 " + At(v3Above + Vector3.down * 150.0f) + " up", "touch 0 " + At(v3Above) + " up", "frames 2");
+
+            PressTramp();
+            float fY = oLift.position.y;
+            Type("frames 20");
+            Assert.NotEqual(fY, oLift.position.y);
+
+            // Back in God mode, the sun flicked away: the moon shows.
+            PressTramp();
+            Vector3 v3From = Camera.main.WorldToScreenPoint(oSun.transform.position);
+            for (int i = 0; i <= 5; ++i)
+            {
+                Type("touch 0 " + At(v3From + Vector3.right * 60.0f * i) + " down", "frames 1");
+            }
+            Type("touch 0 " + At(v3From + Vector3.right * 300.0f) + " up", "frames 150");
+            Assert.True(UnityEngine.Object.FindObjectOfType<Moon>().IsVisible);
+            PressTramp();
+            fY = oLift.position.y;
+            Type("frames 60");
+            Assert.Equal(fY, oLift.position.y);
+            Assert.Equal(string.Empty, Errors());
+        }
+        #endregion
+
+        #region Felled
+        [Fact]
+        public void TheTrampFellsTheColumnIntoTheCatapultWhichKillsTheRockAndTheRespawnSetsTheColumnBack()
+        {
+            Play(LevelPlatforms.ColumnFall);
+            Transform oColumn = Find("Column");
+            GameObject oSupport = GameObject.Find("ColumnSupport");
+            Animator oCatapult = Find("Catapult").GetComponent<Animator>();
+            FSMRockController oRock = UnityEngine.Object.FindObjectOfType<FSMRockController>();
+
+            WalkTo(2.0f, 0.0f, 20);
+            Assert.True(oSupport.GetComponent<Animation>().isPlaying);
+            Assert.True(oColumn.GetComponentInChildren<ParticleSystem>().isPlaying);
+            Assert.True(MasterAudio.IsPlayingASourceInGroup("sfx_column_crack"));
+            Type("frames 40");
+            Assert.False(oSupport.activeSelf);
+
+            // Physics lets it fall fast, bounce once and rest in the catapult.
+            for (int i = 0; i < 12; ++i)
+            {
+                oColumn.position += Vector3.down * 0.75f;
+                Host.Step();
+            }
+            Assert.False(MasterAudio.IsPlayingASourceInGroup("sfx_rock_fall_big"));
+            oColumn.position += Vector3.up * 0.2f;
+            Host.Step();
+            Assert.True(MasterAudio.IsPlayingASourceInGroup("sfx_rock_fall_big"));
+            Assert.True(oCatapult.GetCurrentAnimatorStateInfo(0).IsName("Launch"));
+            Type("frames 70");
+            Assert.Equal("EnemyDead", oRock.CurrentState);
+
+            WalkTo(6.0f, 0.0f, 0);
+            StepUntil(() => m_oKeeper.TrampController.IsDead, 300);
+            Host.Step();
+            Assert.True(oColumn.GetComponent<Rigidbody>().isKinematic);
+            StepUntil(() => State == "CharIdle", 300);
+            Assert.True(oSupport.activeSelf);
+            Assert.Equal(new Vector3(8.0f, 3.0f, 0.0f), oColumn.position);
+            Assert.False(oColumn.GetComponent<Rigidbody>().isKinematic);
+            Assert.True(oCatapult.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
+        }
+        #endregion
+    }
+}

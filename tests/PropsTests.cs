@@ -1,0 +1,354 @@
+using System.Collections.Generic;
+using DarkTonic.MasterAudio;
+using Example;
+using LantaRa;
+using PRIRALIX;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Trigger areas and physics props, played in the levels of LevelProps: relays of trigger and collision messages,
+    /// triggers the Tramp walks through, props that fall and are put back on respawn, areas that change input reading.
+    /// </summary>
+    public class PropsTests : GameTest
+    {
+        #region Helpers
+        private Keeper m_oKeeper;
+
+        public PropsTests()
+        {
+            Host.ScreenSize(1280, 720);
+            LevelProps.Register();
+        }
+
+        private void Play(string sScene, TouchInputType eInput = TouchInputType.VIRTUAL_STICK)
+        {
+            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)eInput);
+            SaveLoad.SetInt("FirstPlayCinematic", 1);
+            Host.LoadScene(sScene);
+            Host.Step(200);
+            m_oKeeper = Object.FindObjectOfType<Keeper>();
+        }
+
+        private static void Type(params string[] asLines)
+        {
+            foreach (string sLine in asLines)
+            {
+                Assert.Null(Example.Program.Command(sLine));
+            }
+        }
+
+        private static void StepUntil(System.Func<bool> oCondition, int iMax)
+        {
+            for (int i = 0; i < iMax && !oCondition(); ++i)
+            {
+                Host.Step();
+            }
+            Assert.True(oCondition());
+        }
+
+        /// <summary>
+        /// Holds a key until the Tramp has passed a point (to the right or left), then lets it go.
+        /// </summary>
+        private void WalkPast(float fX)
+        {
+            bool bRight = fX > X;
+            Type("key " + (bRight ? "RightArrow" : "LeftArrow") + " down");
+            StepUntil(() => bRight ? X > fX : X < fX, 400);
+            Type("key " + (bRight ? "RightArrow" : "LeftArrow") + " up");
+        }
+
+        /// <summary>
+        /// Walks right into the spikes at 28 and plays until the Tramp stands again at its last spawn point.
+        /// </summary>
+        private void DieAndRespawn()
+        {
+            Type("key RightArrow down");
+            StepUntil(() => m_oKeeper.TrampController.IsDead, 400);
+            Type("key RightArrow up");
+            StepUntil(() => m_oKeeper.TrampController.CurrentState == "CharIdle", 300);
+        }
+
+        private float X
+        {
+            get { return m_oKeeper.TrampTransform.position.x; }
+        }
+
+        private static T Find<T>(string sName) where T : Component
+        {
+            return GameObject.Find(sName).GetComponent<T>();
+        }
+
+        private static void Move(string sName, Vector3 v3Position)
+        {
+            GameObject.Find(sName).transform.position = v3Position;
+            Host.Step(2);
+        }
+        #endregion
+
+        #region Relays
+        [Fact]
+        public void TheTrampRelaysRaiseEnterAndExitForTheTrampAndTheTagRelayForItsTagOnly()
+        {
+            Play(LevelProps.PropsScene);
+            GameObject oArea = GameObject.Find("RelayArea");
+            TriggeredByLayer oLayer = oArea.AddComponent<TriggeredByLayer>();
+            TriggeredByTag oTag = oArea.AddComponent<TriggeredByTag>();
+            TriggeredByTrampWithStay oTramp = oArea.AddComponent<TriggeredByTrampWithStay>();
+            oLayer.SetLayer(1 << LevelScene.TrampLayer);
+            oTag.SetTag("Rock");
+            List<string> asEvents = new List<string>();
+            int iStays = 0;
+            oLayer.OnTriggerLayerEnter += o => asEvents.Add("layer+" + o.name);
+            oLayer.OnTriggerLayerExit += o => asEvents.Add("layer-" + o.name);
+            oTag.OnTriggerTagEnter += o => asEvents.Add("tag+" + o.name);
+            oTag.OnTriggerTagExit += o => asEvents.Add("tag-" + o.name);
+            oTramp.OnTriggerTrampEnter += () => asEvents.Add("tramp+");
+            oTramp.OnTriggerTrampExit += () => asEvents.Add("tramp-");
+            oTramp.OnTriggerTrampUpdate += () => ++iStays;
+
+            Move("RockA", new Vector3(3.0f, 1.0f, 0.0f));
+            Move("RockA", new Vector3(-5.0f, 8.0f, 0.0f));
+            Assert.Equal(new[] { "tag+RockA", "tag-RockA" }, asEvents);
+
+            asEvents.Clear();
+            WalkPast(4.5f);
+            Host.Step(5);
+            Assert.Contains("layer+Capsule", asEvents);
+            Assert.Contains("layer-Capsule", asEvents);
+            Assert.Single(asEvents.FindAll(s => s == "tramp+"));
+            Assert.Single(asEvents.FindAll(s => s == "tramp-"));
+            Assert.True(asEvents.IndexOf("tramp+") < asEvents.IndexOf("tramp-"));
+            Assert.True(iStays > 1);
+            Assert.DoesNotContain(asEvents, s => s.StartsWith("tag"));
+            Assert.Equal(asEvents.FindAll(s => s.StartsWith("layer+")).Count, asEvents.FindAll(s => s.StartsWith("layer-")).Count);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void ARockFallingIntoTheCrateRaisesItsSpeedAndPlaysTheShatterSoundButADontKillRockDoesNot()
+        {
+            Play(LevelProps.PropsScene);
+            TriggeredWithStay oStay = GameObject.Find("Crate").AddComponent<TriggeredWithStay>();
+            Host.Set(oStay, "m_lmTriggeredWithLayer", (LayerMask)(1 << LevelProps.RockLayer));
+            List<Vector3> av3Speeds = new List<Vector3>();
+            int iStays = 0;
+            Find<TriggeredWith>("Crate").OnTriggeredWith += (v3Speed, v3Position, iLayer) =>
+            {
+                av3Speeds.Add(v3Speed);
+                Assert.Equal(LevelProps.RockLayer, iLayer);
+            };
+            oStay.OnTriggeredWith += (v3Speed, v3Position, iLayer) => ++iStays;
+
+            Move("RockB", new Vector3(-5.0f, 0.5f, 0.0f));
+            Assert.Empty(av3Speeds);
+            Assert.Equal(0, iStays);
+            Assert.False(MasterAudio.IsPlayingASourceInGroup("sfx_ambience_rockShatter"));
+
+            Find<Rigidbody>("RockA").velocity = new Vector3(0.0f, -5.0f, 0.0f);
+            Move("RockA", new Vector3(-5.0f, 0.8f, 0.0f));
+            Host.Step(3);
+            Assert.Equal(new[] { new Vector3(0.0f, -5.0f, 0.0f) }, av3Speeds);
+            Assert.True(iStays > 2);
+            Assert.True(MasterAudio.IsPlayingASourceInGroup("sfx_ambience_rockShatter"));
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void ThePlateRaisesCollisionsWithTheRockItWatchesOnlyAndCollidedWithIgnoresADontKillRock()
+        {
+            Play(LevelProps.PropsScene);
+            GameObject oPlate = GameObject.Find("Plate");
+            CollidedWithColliders oColliders = oPlate.GetComponent<CollidedWithColliders>();
+            CollidedWith oWith = oPlate.AddComponent<CollidedWith>();
+            Host.Set(oWith, "m_lmCollidedWithLayer", (LayerMask)(1 << LevelProps.RockLayer));
+            List<string> asEvents = new List<string>();
+            oColliders.OnCollidedWithCollidersEnter += () => asEvents.Add("enter");
+            oColliders.OnCollidedWithCollidersExit += () => asEvents.Add("exit");
+            oWith.OnCollidedWith += (oBody, iLayer) => asEvents.Add("with " + oBody.name + " " + iLayer);
+
+            Move("RockB", new Vector3(-8.0f, 0.8f, 0.0f));
+            Move("RockB", new Vector3(-8.0f, 8.0f, 0.0f));
+            Assert.Empty(asEvents);
+
+            Move("RockA", new Vector3(-8.0f, 0.8f, 0.0f));
+            Move("RockA", new Vector3(-5.0f, 8.0f, 0.0f));
+            Assert.Equal(new[] { "enter", "with RockA " + LevelProps.RockLayer, "exit" }, asEvents.ToArray());
+            Assert.Equal(string.Empty, Errors());
+        }
+        #endregion
+
+        #region Triggers
+        [Fact]
+        public void WalkingThroughPlaysTheDoorAndFadesTheHintInOnceSavedAtTheNextSpawnPointSoItIsShownAtOnceNextTime()
+        {
+            Play(LevelProps.PropsScene);
+            Animation oDoor = Find<Animation>("Door");
+            Text oHint = Find<Text>("Hint");
+            Assert.False(oDoor.isPlaying);
+            Assert.Equal(0.0f, oHint.color.a);
+
+            WalkPast(7.0f);
+            Assert.True(oDoor.isPlaying);
+            Host.Step(40);
+            Assert.Equal(1.0f, oHint.color.a);
+            Assert.Equal(1, SaveLoad.GetInt(LevelProps.HintSave));
+
+            WalkPast(23.0f);
+            ForgetSave();
+            Play(LevelProps.PropsScene);
+            Assert.Equal(1.0f, Find<Text>("Hint").color.a);
+            Assert.False(Find<Animation>("Door").isPlaying);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheDustFXPlaysOnTheTrampInsideItsAreaStopsWhenItLeavesAndOnceLeftToTheRightNeverAgain()
+        {
+            Play(LevelProps.PropsScene);
+            ParticleSystem oDust = Find<ParticleSystem>("Dust");
+            WalkPast(8.9f);
+            Host.Step(2);
+            Assert.True(oDust.isPlaying);
+            Assert.Same(m_oKeeper.TrampTransform, oDust.transform.parent);
+            Assert.Equal(new Vector3(0.0f, 0.5f, 0.0f), oDust.transform.localPosition);
+
+            WalkPast(10.5f);
+            Host.Step(2);
+            Assert.False(oDust.isPlaying);
+            WalkPast(8.9f);
+            Host.Step(2);
+            Assert.False(oDust.isPlaying);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheHighViewShowsOnceTheTrampJumpsAboveItsHeight()
+        {
+            Play(LevelProps.PropsScene);
+            GameObject oView = Host.Get<GameObject[]>(Find<ObjectsActivationOnHeight>("HeightProbe"), "m_aoObjects")[0];
+            Host.Step(30);
+            Assert.False(oView.activeSelf);
+
+            Type("key Space down", "frames 1", "key Space up");
+            StepUntil(() => oView.activeSelf, 60);
+            Assert.True(m_oKeeper.TrampTransform.position.y >= 0.5f);
+            Assert.Equal(string.Empty, Errors());
+        }
+        #endregion
+
+        #region Props
+        [Fact]
+        public void PropsFallWhenReleasedAndArePutBackWhenTheTrampRespawns()
+        {
+            Play(LevelProps.PropsScene);
+            Rigidbody oLoose = Find<Rigidbody>("LooseRock");
+            Assert.True(oLoose.isKinematic);
+            Assert.False(Find<Rigidbody>("Boulder").isKinematic);
+            Assert.False(Find<Rigidbody>("GravityCrate").isKinematic);
+            Assert.False(Find<Rigidbody>("NormalModeRock").isKinematic);
+
+            WalkPast(12.0f);
+            Assert.False(oLoose.isKinematic);
+            foreach (string sName in new[] { "LooseRock", "Boulder", "GravityCrate", "NormalModeRock" })
+            {
+                Move(sName, new Vector3(GameObject.Find(sName).transform.position.x, 0.5f, 3.0f));
+            }
+            WalkPast(23.0f);
+            Move("GravityCrate", new Vector3(15.0f, -3.0f, 3.0f));
+            Move("NormalModeRock", new Vector3(19.0f, -3.0f, 3.0f));
+
+            DieAndRespawn();
+            Assert.Equal(22.0f, X, 3);
+            Assert.Equal(new Vector3(11.0f, 6.0f, 0.0f), oLoose.transform.position);
+            Assert.Equal(new Vector3(13.0f, 3.0f, 0.0f), GameObject.Find("Boulder").transform.position);
+            Assert.Equal(new Vector3(15.0f, 0.5f, 3.0f), GameObject.Find("GravityCrate").transform.position);
+            Assert.Equal(new Vector3(19.0f, 0.5f, 3.0f), GameObject.Find("NormalModeRock").transform.position);
+            Assert.False(Find<Rigidbody>("Boulder").isKinematic);
+            Assert.False(Find<Rigidbody>("GravityCrate").isKinematic);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheGravityStoneFallsWhileSeenAndTurnsKinematicOnceUnseenAndAsleep()
+        {
+            Play(LevelProps.PropsScene);
+            Rigidbody oStone = Find<Rigidbody>("GravityStone");
+            Assert.False(oStone.isKinematic);
+
+            oStone.velocity = new Vector3(0.0f, -3.0f, 0.0f);
+            oStone.GetComponent<Renderer>().enabled = false;
+            Host.Step(5);
+            Assert.False(oStone.isKinematic);
+
+            oStone.velocity = Vector3.zero;
+            Host.Step(5);
+            Assert.True(oStone.isKinematic);
+            oStone.GetComponent<Renderer>().enabled = true;
+            Host.Step(2);
+            Assert.False(oStone.isKinematic);
+        }
+
+        [Fact]
+        public void ABrokenHingeIsRestoredWithItsPlankWhenTheTrampRespawns()
+        {
+            Play(LevelProps.PropsScene);
+            GameObject oPlank = GameObject.Find("Plank");
+            Object.Destroy(oPlank.GetComponent<HingeJoint>());
+            Move("Plank", new Vector3(26.0f, -2.0f, 2.0f));
+            Assert.Null(oPlank.GetComponent<HingeJoint>());
+
+            DieAndRespawn();
+            HingeJoint oHinge = oPlank.GetComponent<HingeJoint>();
+            Assert.NotNull(oHinge);
+            Assert.Same(Find<Rigidbody>("Post"), oHinge.connectedBody);
+            Assert.Equal(new Vector3(-0.5f, 0.0f, 0.0f), oHinge.anchor);
+            Assert.Equal(50.0f, oHinge.breakForce);
+            Assert.Equal(new Vector3(26.0f, 3.0f, 0.0f), oPlank.transform.position);
+            Assert.Equal(string.Empty, Errors());
+        }
+        #endregion
+
+        #region Input
+        private static string Screen(Vector3 v3World)
+        {
+            Vector3 v3Screen = Camera.main.WorldToScreenPoint(v3World);
+            return (int)v3Screen.x + " " + (int)v3Screen.y;
+        }
+
+        [Fact]
+        public void InsideThePointOffsetAreaATapOnTheGroundIsReadHigherSoTheTrampJumpsAndOutsideItWalks()
+        {
+            Play(LevelProps.InputScene, TouchInputType.GESTURE);
+            Type("tap " + Screen(new Vector3(3.0f, 0.2f, 0.0f)), "frames 3");
+            Assert.Equal("CharJump", m_oKeeper.TrampController.CurrentState);
+            StepUntil(() => m_oKeeper.TrampController.CurrentState == "CharIdle", 200);
+            Assert.True(X > 2.0f);
+
+            Type("tap " + Screen(new Vector3(X + 3.0f, 0.2f, 0.0f)), "frames 3");
+            Assert.Equal("CharWalk", m_oKeeper.TrampController.CurrentState);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheRayZAreaMovesTheSunRaysPlaneWhileTheTrampIsInside()
+        {
+            Play(LevelProps.InputScene);
+            SunRay oRay = Object.FindObjectOfType<SunRay>();
+            Assert.Equal(0.0f, Host.Get<Plane>(oRay, "m_oRayPositionPlane").distance);
+            WalkPast(5.8f);
+            Host.Step(2);
+            Plane oPlane = Host.Get<Plane>(oRay, "m_oRayPositionPlane");
+            Assert.Equal(3.0f, Mathf.Abs(oPlane.distance), 3);
+            Assert.Equal(Vector3.back, oPlane.normal);
+
+            WalkPast(8.0f);
+            Host.Step(2);
+            Assert.Equal(0.0f, Host.Get<Plane>(oRay, "m_oRayPositionPlane").distance, 3);
+        }
+        #endregion
+    }
+}
