@@ -104,6 +104,7 @@ namespace Example
                 typeof(ColorMultLerp), typeof(EnemyRockAnimationEventsNew), typeof(FSMRockController));
             oRock.transform.position = v3Position;
             Dictionary<string, object> dicLinks = Enemy(oRock, RockGraph(), Path(oContainer, v3Position, 2.0f));
+            ((GameObject)dicLinks["m_oCharMesh"]).GetComponent<Renderer>().sharedMaterial.SetColor("_MultColor", Color.white);
             Add(dicLinks, "m_oTriggByLayer", Box("DieTrigger", oRock.transform, 0, true, new Vector3(0.0f, 0.8f, 0.0f), new Vector3(1.5f, 0.5f, 1.5f)).gameObject.AddComponent<TriggeredWith>(),
                 "m_oTriggByTramp", Box("AggroArea", oRock.transform, 0, true, Vector3.zero, new Vector3(4.0f, 6.0f, 12.0f)).gameObject.AddComponent<TriggeredByTrampWithStay>(),
                 "m_oCollider", Box("Collider", oRock.transform, 0, false, Vector3.zero, Vector3.one * 1.5f),

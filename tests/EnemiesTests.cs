@@ -257,9 +257,9 @@ namespace Tests
             Assert.False(GameObject.Find("Shadow/KillCollider").GetComponent<Collider>().enabled);
 
             TapTramp();
-            Assert.True(Until(() => State(oShadow) == "Turn"));
-            Shine(oShadow.transform.position);
-            Assert.True(Until(() => State(oShadow) == "Dead", 2.0f));
+            Shine(new Vector3(9.0f, 1.0f, 0.0f));
+            Assert.True(Until(() => State(oShadow) == "Dead", 6.0f));
+            Assert.Equal(9.0f, oShadow.transform.position.x, 0);
             Assert.True(oShadow.IsDead);
             Frames(1);
             Assert.True(oAnimator.GetCurrentAnimatorStateInfo(0).IsName("Dead"));

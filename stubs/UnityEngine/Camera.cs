@@ -69,11 +69,6 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.3f;
 
         /// <summary>
-        /// Distance of the far plane (kept).
-        /// </summary>
-        public float farClipPlane { get; set; } = 1000.0f;
-
-        /// <summary>
         /// Width over height: from the pixel rectangle unless set.
         /// </summary>
         public float aspect
@@ -123,22 +118,6 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Width of pixelRect.
-        /// </summary>
-        public int pixelWidth
-        {
-            get { return (int)pixelRect.width; }
-        }
-
-        /// <summary>
-        /// Height of pixelRect.
-        /// </summary>
-        public int pixelHeight
-        {
-            get { return (int)pixelRect.height; }
-        }
-
-        /// <summary>
         /// Texture drawn into instead of the screen (its size replaces the screen's).
         /// </summary>
         public RenderTexture targetTexture { get; set; }
@@ -147,16 +126,6 @@ namespace UnityEngine
         /// Depth textures to make (kept).
         /// </summary>
         public DepthTextureMode depthTextureMode { get; set; }
-
-        /// <summary>
-        /// Layers drawn (kept).
-        /// </summary>
-        public int cullingMask { get; set; } = -1;
-
-        /// <summary>
-        /// Clear color (kept).
-        /// </summary>
-        public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0.0f);
 
         private float TargetWidth
         {

@@ -117,16 +117,6 @@ namespace UnityEngine.Events
             m_aoListeners.Add(oCall);
         }
 
-        public void RemoveListener(UnityAction oCall)
-        {
-            m_aoListeners.Remove(oCall);
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_aoListeners.Clear();
-        }
-
         public void Invoke()
         {
             foreach (UnityAction oCall in m_aoListeners.ToArray())

@@ -81,11 +81,6 @@ namespace UnityEngine
         public int layer { get; set; }
 
         /// <summary>
-        /// Static flag, kept only.
-        /// </summary>
-        public bool isStatic { get; set; }
-
-        /// <summary>
         /// Scene the object belongs to.
         /// </summary>
         public Scene scene
@@ -297,11 +292,6 @@ namespace UnityEngine
         {
             GameObject[] aoFound = FindGameObjectsWithTag(sTag);
             return aoFound.Length > 0 ? aoFound[0] : null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string sTag)
-        {
-            return FindWithTag(sTag);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string sTag)
@@ -516,10 +506,6 @@ namespace UnityEngine
 
         internal readonly List<Engine.PendingInvoke> m_aoInvokes = new List<Engine.PendingInvoke>();
 
-        /// <summary>
-        /// Kept only (the inspector's flag).
-        /// </summary>
-        public bool useGUILayout { get; set; } = true;
         #endregion
 
         #region Coroutines
@@ -568,14 +554,6 @@ namespace UnityEngine
         public void Invoke(string sMethodName, float fTime)
         {
             Engine.Invoke(this, sMethodName, fTime, -1.0f);
-        }
-
-        /// <summary>
-        /// Calls the named method after fTime seconds, then every fRepeatRate seconds.
-        /// </summary>
-        public void InvokeRepeating(string sMethodName, float fTime, float fRepeatRate)
-        {
-            Engine.Invoke(this, sMethodName, fTime, fRepeatRate);
         }
 
         public void CancelInvoke()

@@ -231,11 +231,6 @@ namespace UnityEngine
             Input.SetKey(Input.KeyName(KeyCode.Mouse0 + iButton), bDown);
         }
 
-        public static void MouseMove(Vector2 v2Position)
-        {
-            Input.SetMousePosition(v2Position);
-        }
-
         /// <summary>
         /// Puts a finger down or moves it (bDown), or lifts it.
         /// </summary>

@@ -90,21 +90,6 @@ namespace UnityEngine
             get { return s_asHeld.Count > 0; }
         }
 
-        public static bool anyKeyDown
-        {
-            get
-            {
-                foreach (string sKey in s_asHeld)
-                {
-                    if (!s_asHeldBefore.Contains(sKey))
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-        }
-
         public static int touchCount
         {
             get { return s_aoTouches.Count; }
@@ -115,12 +100,6 @@ namespace UnityEngine
             get { return s_aoTouches.ToArray(); }
         }
 
-        public static bool touchSupported
-        {
-            get { return true; }
-        }
-
-        public static bool multiTouchEnabled { get; set; } = true;
         #endregion
 
         #region Public functions
@@ -177,26 +156,6 @@ namespace UnityEngine
         public static float GetAxis(string sAxisName)
         {
             return s_afAxes.TryGetValue(sAxisName, out float fValue) ? fValue : 0.0f;
-        }
-
-        public static float GetAxisRaw(string sAxisName)
-        {
-            return GetAxis(sAxisName);
-        }
-
-        public static bool GetButton(string sButtonName)
-        {
-            return GetKey(sButtonName);
-        }
-
-        public static bool GetButtonDown(string sButtonName)
-        {
-            return GetKeyDown(sButtonName);
-        }
-
-        public static bool GetButtonUp(string sButtonName)
-        {
-            return GetKeyUp(sButtonName);
         }
 
         public static Touch GetTouch(int iIndex)

@@ -125,41 +125,6 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Transforms a point, with the projective divide.
-        /// </summary>
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            float fX = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            float fY = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            float fZ = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            float fW = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            fW = 1f / fW;
-            return new Vector3(fX * fW, fY * fW, fZ * fW);
-        }
-
-        /// <summary>
-        /// Transforms a point by the affine part only (faster, no projection).
-        /// </summary>
-        public Vector3 MultiplyPoint3x4(Vector3 point)
-        {
-            return new Vector3(
-                m00 * point.x + m01 * point.y + m02 * point.z + m03,
-                m10 * point.x + m11 * point.y + m12 * point.z + m13,
-                m20 * point.x + m21 * point.y + m22 * point.z + m23);
-        }
-
-        /// <summary>
-        /// Transforms a direction (no translation).
-        /// </summary>
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            return new Vector3(
-                m00 * vector.x + m01 * vector.y + m02 * vector.z,
-                m10 * vector.x + m11 * vector.y + m12 * vector.z,
-                m20 * vector.x + m21 * vector.y + m22 * vector.z);
-        }
-
-        /// <summary>
         /// Matrix product: rhs applied first, then lhs.
         /// </summary>
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)

@@ -44,11 +44,6 @@ namespace UnityEngine.SceneManagement
             get { return m_sName ?? string.Empty; }
         }
 
-        public int buildIndex
-        {
-            get { return m_iBuildIndex; }
-        }
-
         public bool isLoaded
         {
             get
@@ -108,34 +103,9 @@ namespace UnityEngine.SceneManagement
         /// </summary>
         public static event UnityAction<Scene> sceneUnloaded;
 
-        public static int sceneCount
-        {
-            get { return Engine.LoadedScenes.Count; }
-        }
-
-        public static int sceneCountInBuildSettings
-        {
-            get { return Engine.s_aoScenes.Count; }
-        }
-
         public static Scene GetActiveScene()
         {
             return Engine.ActiveScene;
-        }
-
-        public static bool SetActiveScene(Scene oScene)
-        {
-            if (!oScene.isLoaded)
-            {
-                return false;
-            }
-            Engine.ActiveScene = oScene;
-            return true;
-        }
-
-        public static Scene GetSceneAt(int iIndex)
-        {
-            return Engine.LoadedScenes[iIndex];
         }
 
         public static Scene GetSceneByName(string sName)
@@ -167,27 +137,6 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int iSceneBuildIndex, LoadSceneMode eMode = LoadSceneMode.Single)
         {
             return Engine.RequestLoad(Find(null, iSceneBuildIndex), eMode);
-        }
-
-        /// <summary>
-        /// Unloads a loaded scene and destroys its objects.
-        /// </summary>
-        public static AsyncOperation UnloadSceneAsync(string sSceneName)
-        {
-            AsyncOperation oOperation = new AsyncOperation();
-            Scene oScene = GetSceneByName(sSceneName);
-            if (oScene.IsValid())
-            {
-                foreach (GameObject oRoot in oScene.GetRootGameObjects())
-                {
-                    Object.DestroyImmediate(oRoot);
-                }
-                Engine.LoadedScenes.Remove(oScene);
-                RaiseUnloaded(oScene);
-            }
-            oOperation.progress = 1.0f;
-            oOperation.m_bDone = true;
-            return oOperation;
         }
 
         private static Engine.SceneEntry Find(string sName, int iIndex)

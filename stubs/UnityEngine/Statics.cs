@@ -58,11 +58,6 @@ namespace UnityEngine
             get { return s_fUnscaledTime; }
         }
 
-        public static float fixedTime
-        {
-            get { return s_fFixedTime; }
-        }
-
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
         public static float timeScale { get; set; } = 1.0f;
@@ -197,17 +192,6 @@ namespace UnityEngine
         public static void SetInt(string sKey, int iValue)
         {
             Values[sKey] = iValue.ToString();
-            Save();
-        }
-
-        public static bool HasKey(string sKey)
-        {
-            return Values.ContainsKey(sKey);
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
             Save();
         }
 
@@ -350,11 +334,6 @@ namespace UnityEngine
         public static int height { get; internal set; } = 720;
 
         public static bool fullScreen { get; set; }
-
-        public static Resolution currentResolution
-        {
-            get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
-        }
 
         public static Resolution[] resolutions
         {

@@ -135,10 +135,6 @@ namespace UnityEngine
             }
         }
 
-        public Matrix4x4 worldToLocalMatrix
-        {
-            get { return localToWorldMatrix.inverse; }
-        }
         #endregion
 
         #region Hierarchy
@@ -188,29 +184,6 @@ namespace UnityEngine
             return m_aoChildren[iIndex];
         }
 
-        public int GetSiblingIndex()
-        {
-            return m_oParent == null ? 0 : m_oParent.m_aoChildren.IndexOf(this);
-        }
-
-        public void SetAsLastSibling()
-        {
-            if (m_oParent != null)
-            {
-                m_oParent.m_aoChildren.Remove(this);
-                m_oParent.m_aoChildren.Add(this);
-            }
-        }
-
-        public void SetAsFirstSibling()
-        {
-            if (m_oParent != null)
-            {
-                m_oParent.m_aoChildren.Remove(this);
-                m_oParent.m_aoChildren.Insert(0, this);
-            }
-        }
-
         public bool IsChildOf(Transform oParent)
         {
             for (Transform oCurrent = this; oCurrent != null; oCurrent = oCurrent.m_oParent)
@@ -249,19 +222,6 @@ namespace UnityEngine
             return oCurrent;
         }
 
-        public Transform FindChild(string sName)
-        {
-            return Find(sName);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform oChild in m_aoChildren.ToArray())
-            {
-                oChild.SetParent(null, true);
-            }
-        }
-
         public IEnumerator GetEnumerator()
         {
             return m_aoChildren.ToArray().GetEnumerator();
@@ -298,20 +258,6 @@ namespace UnityEngine
             return rotation * v3Direction;
         }
 
-        public Vector3 InverseTransformDirection(Vector3 v3Direction)
-        {
-            return Quaternion.Inverse(rotation) * v3Direction;
-        }
-
-        public Vector3 TransformVector(Vector3 v3Vector)
-        {
-            return TransformPoint(v3Vector) - TransformPoint(Vector3.zero);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 v3Vector)
-        {
-            return InverseTransformPoint(v3Vector) - InverseTransformPoint(Vector3.zero);
-        }
         #endregion
 
         #region Movement
@@ -356,13 +302,6 @@ namespace UnityEngine
             {
                 rotation = Quaternion.AngleAxis(fAngle, v3Axis) * rotation;
             }
-        }
-
-        public void RotateAround(Vector3 v3Point, Vector3 v3Axis, float fAngle)
-        {
-            Quaternion qDelta = Quaternion.AngleAxis(fAngle, v3Axis);
-            position = v3Point + qDelta * (position - v3Point);
-            rotation = qDelta * rotation;
         }
 
         /// <summary>

@@ -783,7 +783,7 @@ public class EnemyShadow : BaseCharacter
 			{
 				if(m_oMovement.Move.IsMoving)
 				{
-					m_oMovement.Move.StopMove();
+					m_oMovement.Move.StopMove(false);
 				}
 				
 				GoToState(m_csFSM_Dead);
