@@ -19,6 +19,7 @@ namespace Example
         public const string CameraLevel = "Level_Camera";
         public const string AudioLevel = "Level_Audio";
         public const string Effects = "Level_Effects";
+        public const string CinematicTurn = "Level_CinematicTurn";
 
         /// <summary>
         /// Registers the scenes (build indexes from 80) and the story voices' bus.
@@ -31,6 +32,7 @@ namespace Example
             Host.RegisterScene(CameraLevel, 83, BuildCamera);
             Host.RegisterScene(AudioLevel, 84, BuildAudio);
             Host.RegisterScene(Effects, 85, BuildEffects);
+            Host.RegisterScene(CinematicTurn, 86, BuildCinematicTurn);
             for (int i = 1; i < (int)StoryChapterName.COUNT; ++i)
             {
                 Host.AssignAudioBus("vo_story_" + i + "EN", "VO");
@@ -151,6 +153,27 @@ namespace Example
                     Action<CameraCustomTargetAction>(oActions, false, "m_oCameraManager", oCamera, "m_oPoint", oCameraPoint, "m_fTransitionTime", 0.5f)
                 });
                 Tune(oCinematic, "m_oKeeper", LevelScene.CurrentKeeper, "m_oCinematicSequence", oSequence, "m_bExecuteOnce", true, "m_sSaveName", "CinematicArea_Seen");
+            });
+        }
+
+        /// <summary>
+        /// A cinematic area at x = 5: the Tramp walks to the point at x = 9, then turns its back to the camera,
+        /// then turns so again (already facing that way).
+        /// </summary>
+        private static void BuildCinematicTurn()
+        {
+            LevelScene.Level(() =>
+            {
+                Base();
+                CinematicTriggerArea oCinematic = OnTheWay<CinematicTriggerArea>("CinematicArea", 5.0f);
+                CinematicSequence oSequence = LevelScene.LinkLater(SceneKit.Obj("Sequence", oCinematic.transform, typeof(CinematicSequence)).GetComponent<CinematicSequence>());
+                Host.Set(oSequence, "m_aoCinematicActions", new BaseCinematicAction[]
+                {
+                    Action<MoveToPointCinematicAction>(oSequence.transform, false, "m_oPoint", Point("WalkPoint", V(9.0f, 0.0f, 3.0f))),
+                    Action<RotateCinematicAction>(oSequence.transform, false, "m_eRotation", BaseRotation.eRotationState.BACK),
+                    Action<RotateCinematicAction>(oSequence.transform, false, "m_eRotation", BaseRotation.eRotationState.BACK)
+                });
+                Tune(oCinematic, "m_oKeeper", LevelScene.CurrentKeeper, "m_oCinematicSequence", oSequence);
             });
         }
         #endregion

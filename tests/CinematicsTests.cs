@@ -103,6 +103,32 @@ namespace Tests
         }
 
         [Fact]
+        public void ACinematicWalksTheTrampToItsPointThenTurnsItEvenWhenItFacesThatWayThenGivesTheInputBack()
+        {
+            Play(LevelCinematics.CinematicTurn);
+            int iFinished = 0;
+            UnityEngine.Object.FindObjectOfType<CinematicSequence>().OnCinematicSequenceFinished += () => ++iFinished;
+            WalkRightUntil(() => !m_oKeeper.InputSystem.IsInputActive);
+
+            List<string> asSteps = new List<string>();
+            for (int i = 0; i < 300 && iFinished == 0; ++i)
+            {
+                Host.Step();
+                string sStep = m_oKeeper.TrampController.CurrentState + " " + m_oKeeper.TrampController.CurrentRotation;
+                if (asSteps.Count == 0 || asSteps[asSteps.Count - 1] != sStep)
+                {
+                    asSteps.Add(sStep);
+                }
+            }
+            Assert.Equal(new[] { "CharWalk RIGHT", "CharIdle RIGHT", "CharIdle BACK" }, asSteps);
+            Assert.InRange(Tramp.x, 8.4f, 9.0f);
+            Assert.True(m_oKeeper.InputSystem.IsInputActive);
+            Host.StepSeconds(1.0f);
+            Assert.Equal(1, iFinished);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
         public void ACinematicAreaToRunOnceIsSavedAndLetsTheTrampPassOnTheNextPlay()
         {
             Play(LevelCinematics.Cinematics);

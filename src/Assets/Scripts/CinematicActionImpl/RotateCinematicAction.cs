@@ -1,7 +1,11 @@
 using UnityEngine;
 
+using PRIRALIX;
+
 public class RotateCinematicAction : BaseCinematicAction
 {
+	private const float mk_fRotationTime = 0.1f;
+	
 	[SerializeField]
 	private BaseRotation.eRotationState m_eRotation = BaseRotation.eRotationState.NONE;
 	[SerializeField]
@@ -17,10 +21,16 @@ public class RotateCinematicAction : BaseCinematicAction
 				return;
 			}
 		}
+		CharRotation.eRotationState eRotation = m_oCustomTarget != null ? CharRotation.eRotationState.CUSTOM
+			: (CharRotation.eRotationState)System.Enum.Parse(typeof(CharRotation.eRotationState), m_eRotation.ToString());
+		CharRotation oRotation = m_oTrampController.GetComponent<CharRotation>();
+		oRotation.OnRotationFinished += RotationFinished;
+		oRotation.RotateTo(eRotation, mk_fRotationTime, true, m_oCustomTarget);
 	}
 	
 	private void RotationFinished()
 	{
+		m_oTrampController.GetComponent<CharRotation>().OnRotationFinished -= RotationFinished;
 		CinematicActionFinished();
 	}
 }

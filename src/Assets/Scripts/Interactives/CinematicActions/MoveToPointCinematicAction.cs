@@ -6,9 +6,12 @@ public class MoveToPointCinematicAction : BaseCinematicAction {
 	protected override void CinematicActionStarted(){
 		Vector3 v3Point = m_oPoint.transform.position;
 		v3Point.z = 0;
+		m_oTrampController.GetComponent<PRIRALIX.CharMoveOnAxe>().OnFinishMoving += MoveToPointFinished;
+		m_oTrampController.GoToPoint(v3Point);
 	}
 	
 	private void MoveToPointFinished(){
-		CinematicActionFinished();
+		m_oTrampController.GetComponent<PRIRALIX.CharMoveOnAxe>().OnFinishMoving -= MoveToPointFinished;
+		StartCoroutine(CinematicActionFinishedNextFrame());
 	}
 }
