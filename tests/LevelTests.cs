@@ -339,7 +339,7 @@ namespace Tests
             Press("DownArrow");
             Press("Return");
             Assert.True(GameObject.Find("AdvicePanel").activeInHierarchy);
-            Press("RightArrow");
+            Press("LeftArrow");
             Press("Return");
             Assert.True(bStopped);
             Type("frames 60");

@@ -83,7 +83,9 @@ namespace Tests
         {
             Host.LoadScene(Scenes.Boot);
             Host.Step();
+            // Play, then Return answers the sign-in advice the first save brings (its only button, Yes, is selected).
             foreach (string sLine in new[] { "frames 60", "key Return down", "frames 1", "key Return up", "frames 30",
+                "key Return down", "frames 1", "key Return up", "frames 1",
                 "key DownArrow down", "frames 1", "key DownArrow up", "frames 1", "key Return down", "frames 1", "key Return up" })
             {
                 Assert.Null(Program.Command(sLine));
@@ -214,6 +216,28 @@ namespace Tests
             Menu.Press("return");
             Assert.True(Menu.Shown("Options"));
             Assert.False(Menu.Shown("Components"));
+        }
+
+        [Fact]
+        public void KeysAloneAnswerTheQuitQuestionFromItsNoFirst()
+        {
+            Menu.Open();
+
+            Menu.Press("escape");
+            Assert.Equal("No", Menu.Selected());
+            Menu.Press("return");
+            Assert.Null(Menu.Advice());
+            Assert.False(Host.QuitRequested);
+            Assert.Equal("Play", Menu.Selected());
+
+            Host.StepSeconds(0.5f);
+            Menu.Press("escape");
+            Assert.Equal("Quit the game?", Menu.Advice());
+            Menu.Press("left");
+            Assert.Equal("Yes", Menu.Selected());
+            Menu.Press("return");
+
+            Assert.True(Host.QuitRequested);
         }
     }
 }

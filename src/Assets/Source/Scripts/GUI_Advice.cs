@@ -21,6 +21,8 @@ public class GUI_Advice : MonoBehaviour
 	private GameObject m_oBTN_Yes = null;
 	[SerializeField]
 	private GameObject m_oBTN_No = null;
+	[SerializeField]
+	private JoystickNavigation m_oJoystickNavigation = null;
 
 #endregion // Serialize Fields
 
@@ -102,6 +104,8 @@ public class GUI_Advice : MonoBehaviour
 		m_oBTN_No.SetActive(bNoBtn);
 
 		m_oAdviceAnimator.PlayIn();
+		// The safe answer (No, as the back button gives) is selected first; Yes when it is the only button.
+		m_oJoystickNavigation.SetMenuFirstSelectedObject((bNoBtn ? m_oBTN_No : m_oBTN_Yes).GetComponent<GUI_ButtonNavigation>(), bNoBtn ? m_v3NoFirstSelectable : m_v3YesFirstSelectable, true);
 
 		m_bShowAdvice = true;
 	}
