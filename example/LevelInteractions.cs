@@ -22,7 +22,7 @@ namespace Example
         /// <summary>
         /// Levels the statistics know (collectables, secret areas).
         /// </summary>
-        public const string Collectables = "Level_05";
+        public const string Collectables = "Level_03";
         public const string Areas = "Level_04";
 
         /// <summary>

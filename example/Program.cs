@@ -1,7 +1,9 @@
 // The start: a console program that plays the Unity player's part for the game. It registers the scenes, loads the
 // boot scene and runs the frame loop, reading typed lines that stand for the player's devices:
 //   key <KeyCode|name> down|up     press or release a key or a pad button ("joystick button 0")
-//   axis <name> <value>            set an axis
+//   axis <name> <value>            set an axis ("joystick 1 analog 0")
+//   pad attach|detach              plug or unplug the gamepad
+//   load <scene>                   open a scene, as the editor plays an open scene
 //   tap <x> <y>                    touch the screen at a point for one frame
 //   touch <id> <x> <y> down|up     put a finger down (or move it) or lift it
 //   click <x> <y>                  click the mouse at a point for one frame
@@ -9,6 +11,7 @@
 //   focus on|off                   the window gains or loses focus
 //   frames <n>                     run n frames (1/60 s each), then print the scene and the Tramp
 //   quit                           stop
+// Started with --development, the player is a development build (Debug.isDebugBuild: the debug log overlay shows).
 using System;
 using UnityEngine;
 
@@ -22,6 +25,7 @@ namespace Example
         public static int Main(string[] asArguments)
         {
             Scenes.Register();
+            Host.DevelopmentBuild(Array.IndexOf(asArguments, "--development") >= 0);
             Host.LoadScene(Scenes.Boot);
             Host.Step();
             string sLine;
@@ -67,7 +71,21 @@ namespace Example
                         }
                         return null;
                     case "axis":
-                        Host.Axis(asWords[1], Number(asWords[2]));
+                        Host.Axis(string.Join(" ", asWords, 1, asWords.Length - 2), Number(asWords[asWords.Length - 1]));
+                        return null;
+                    case "pad":
+                        if (asWords[1] == "attach")
+                        {
+                            Host.AttachPad();
+                        }
+                        else
+                        {
+                            Host.DetachPad();
+                        }
+                        return null;
+                    case "load":
+                        Host.LoadScene(asWords[1]);
+                        Host.Step();
                         return null;
                     case "tap":
                         Host.Touch(0, Point(asWords, 1), true);
@@ -99,6 +117,10 @@ namespace Example
             catch (Exception oException) when (oException is FormatException || oException is IndexOutOfRangeException)
             {
                 return "bad line: " + sLine;
+            }
+            catch (ArgumentException oException) when (asWords[0] == "load")
+            {
+                return oException.Message;
             }
             return "unknown command: " + asWords[0];
         }

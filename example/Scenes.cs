@@ -16,7 +16,7 @@ namespace Example
         public const string FirstLevel = "Level_01";
 
         /// <summary>
-        /// Registers the scenes of the build and the asset bundles' manifest.
+        /// Registers the scenes of the build (the levels of every job included) and the asset bundles' manifest.
         /// </summary>
         public static void Register()
         {
@@ -25,6 +25,17 @@ namespace Example
             Host.RegisterScene(MainMenu, 1, MainMenuScene.Build);
             Host.RegisterScene(FirstLevel, 2, LevelScene.Build);
             Host.RegisterScene(LevelScene.NextLevel, 3, LevelScene.Build);
+            ToolScenes.Register();
+            LevelMoves.Register();
+            LevelInteractions.Register();
+            LevelPowers.Register();
+            LevelPuzzles.Register();
+            LevelPlatforms.Register();
+            LevelEnemies.Register();
+            LevelCinematics.Register();
+            LevelHud.Register();
+            LevelHazards.Register();
+            LevelProps.Register();
         }
 
         /// <summary>
