@@ -56,14 +56,17 @@ namespace Example
 
         /// <summary>
         /// The level's ground from -10 to 30 with the first spawn point at 0, an AudioManager with its mixer and the
-        /// camera's audio listener.
+        /// camera's audio listener (or none, when the level has its own).
         /// </summary>
-        private static BoxCollider Base()
+        private static BoxCollider Base(bool bCameraListener = true)
         {
             BoxCollider oGround = LevelScene.Ground("Ground", V(-10.0f, 0.0f), V(30.0f, 0.0f));
             LevelScene.SpawnPoint("SpawnPoint", Vector3.zero, true, null);
             ToolScenes.AudioManager(null);
-            UnityEngine.Camera.main.gameObject.AddComponent<AudioListener>();
+            if (bCameraListener)
+            {
+                UnityEngine.Camera.main.gameObject.AddComponent<AudioListener>();
+            }
             return oGround;
         }
 
@@ -120,13 +123,16 @@ namespace Example
         #region Cinematics
         /// <summary>
         /// A cinematic area at x = 5 (run once, saved): a bridge shown with the camera on a point, a text and a sound;
-        /// a rock moved up; a marker placed; the Tramp teleported to 10, jumping, sent to 13; the camera back.
+        /// a rock moved up; a marker placed; the Tramp teleported to 10, jumping, sent to 13; the camera back. The audio
+        /// listener follows the Tramp (found by name) 2 above and 10 before it, and the camera during the cinematic.
         /// </summary>
         private static void BuildCinematics()
         {
             LevelScene.Level(() =>
             {
-                Base();
+                Base(false);
+                ListenerOffset oListener = Point("AudioListener", Vector3.zero, typeof(AudioListener), typeof(ListenerOffset)).GetComponent<ListenerOffset>();
+                Tune(oListener, "m_sTargetName", "Tramp", "m_vOffset", V(0.0f, 2.0f, -10.0f));
                 GameObject oBridge = Point("Bridge", V(14.0f, 0.0f));
                 oBridge.SetActive(false);
                 Transform oRock = Point("Rock", V(16.0f, 0.0f)).transform;
@@ -136,6 +142,7 @@ namespace Example
                 CinematicSequence oSequence = LevelScene.LinkLater(SceneKit.Obj("Sequence", oCinematic.transform, typeof(CinematicSequence)).GetComponent<CinematicSequence>());
                 Transform oActions = oSequence.transform;
                 Camera_Manager oCamera = UnityEngine.Object.FindObjectOfType<Camera_Manager>();
+                Host.Set(oSequence, "m_oListenerOffset", oListener);
                 Host.Set(oSequence, "m_aoCinematicActions", new BaseCinematicAction[]
                 {
                     Action<ActivateObjectsCinematicAction>(oActions, false, "m_aoObjectsToActivate", new[] { oBridge }),

@@ -58,7 +58,8 @@ namespace Example
         /// A pool between walls at x = 4-5 and 15-16 (their tops at 1) on a bottom at -0.5, its water (GFWater) 0.5 deep
         /// with the surface at 0, spilling over the walls it tilts above (a particle system each side; none below -0.45). A plane at the
         /// rim (WaterDisabledPlane) lets rain fill the water up to it; the under-water plane (WaterPlaneLogic) hides with
-        /// the water; the camera has the water effect and its manager, and a rock under water (UnderWaterElement).
+        /// the water; the camera has the water effect and its manager, and a rock under water (UnderWaterElement). In God
+        /// mode the earth rotation tilts the pool (20 degrees at most) and two clouds above it rain on the rim.
         /// </summary>
         private static void BuildWater()
         {
@@ -100,9 +101,31 @@ namespace Example
                 WaterDisabledPlane oDisabled = LevelScene.Keep(oRim.GetComponent<WaterDisabledPlane>());
                 Host.Set(oDisabled, "m_oWater", oGFWater);
                 Host.Set(oDisabled, "m_fRainIncrementPerSecond", 1.0f);
+                oRim.layer = LevelPowers.RainLayer;
+                RainClouds(new Vector3(2.0f, 6.0f, -1.0f), new Vector3(10.0f, 6.0f, 0.0f));
+                Host.Set(LevelScene.CurrentKeeper.GPManager.EarthRotatePower, "m_fMaxRotation", 20.0f);
 
                 SceneKit.Obj("UnderWaterRock", null, typeof(UnderWaterElement)).layer = LevelScene.GroundLayer;
             });
+        }
+
+        /// <summary>
+        /// The rain power's clouds: a small one and a wide one (8 wide) in their group's area; dragged in God mode
+        /// within 4 of each other they rain on what is on the rain layer below.
+        /// </summary>
+        private static void RainClouds(Vector3 v3Small, Vector3 v3Wide)
+        {
+            RainPower oRain = LevelScene.CurrentKeeper.GPManager.RainPower;
+            Host.Set(oRain, "m_iCloudLayer", (LayerMask)(1 << LevelPowers.CloudLayer));
+            Host.Set(oRain, "m_fMinDistanceForEffect", 4.0f);
+            Host.Set(oRain, "m_iNumCloudForRain", 2);
+            Host.Set(oRain, "m_iNumCloudForStorm", 3);
+            Host.Set(oRain, "m_iNumCloudForThunderStorm", 4);
+            Host.Set(oRain, "m_fResetPosCloudTime", 1.0f);
+            GameObject oGroup = Box("Clouds", null, (v3Small + v3Wide) * 0.5f, new Vector3(30.0f, 6.0f, 6.0f), true, typeof(CloudGroup));
+            Host.Set(oGroup.GetComponent<CloudGroup>(), "m_oStats", LevelScene.CurrentKeeper.GetComponentInChildren<Statistics>());
+            Host.Set(oGroup.GetComponent<CloudGroup>(), "m_aoClouds", new[] { LevelPowers.Cloud("SmallCloud", oGroup.transform, v3Small, 3.0f),
+                LevelPowers.Cloud("WideCloud", oGroup.transform, v3Wide, 8.0f) });
         }
         #endregion
 

@@ -101,14 +101,14 @@ namespace Example
 
         #region Portals
         /// <summary>
-        /// The moon, moon portals at x = 5 and 25 leading to each other at the new moon, a boulder at x = 12, and a portal
-        /// at x = -6 to the next level's second spawn point.
+        /// The sky with the sun and the moon (the celestial power), moon portals at x = 5 and 25 leading to each other at
+        /// the new moon, a boulder at x = 12, and a portal at x = -6 to the next level's second spawn point.
         /// </summary>
         private static void BuildPortals()
         {
             Flat(() =>
             {
-                Moon oMoon = Moon(new Vector3(0.0f, 8.0f, 10.0f));
+                Moon oMoon = Host.Get<Moon>(LevelPowers.Celestial(new Vector3(-8.0f, 8.0f, 30.0f)), "m_oMoon");
                 Portal oFirst = Portal("Portal_A", new Vector3(5.0f, 0.0f, 0.0f), oMoon);
                 Portal oSecond = Portal("Portal_B", new Vector3(25.0f, 0.0f, 0.0f), oMoon);
                 Host.Set(oFirst, "m_oNewMoonPortal", oSecond);
@@ -120,19 +120,6 @@ namespace Example
                 Set(oManager, "m_aoLevelPortals", new[] { oFirst, oSecond, oLevel },
                     "m_aoPortalColliders", new Collider[] { oFirst.GetComponent<Collider>(), oSecond.GetComponent<Collider>(), oLevel.GetComponent<Collider>() });
             });
-        }
-
-        /// <summary>
-        /// The moon: collider, renderer, effects (SunMoonManager hides and shows it).
-        /// </summary>
-        public static Moon Moon(Vector3 v3Position)
-        {
-            Moon oMoon = Keeper(Make<Moon>("Moon", v3Position, typeof(SphereCollider), typeof(MeshRenderer)));
-            GameObject oObject = Drawn(oMoon.gameObject);
-            Host.Set(oMoon, "m_oMoonSFX", SceneKit.Obj("MoonSFX", oObject.transform));
-            ParticleSystem oGodFX = Particles("GodMoonSFX", oObject.transform);
-            Set(oMoon, "m_oGodMoonSFX", oGodFX, "m_oGodMoonSFX_SmallScreen", oGodFX);
-            return oMoon;
         }
 
         /// <summary>
@@ -225,7 +212,8 @@ namespace Example
 
         /// <summary>
         /// Gates: at x = 14 one open when both switches are on (a plate at x = 5, a switch at x = 9 lit from above), at
-        /// x = 18 one open while the moon shows, at x = 22 one the Tramp walks into, at x = -5 one the sun's ray breaks.
+        /// x = 18 one open while the moon shows, at x = 22 one the Tramp walks into, at x = -5 one the sun's ray breaks
+        /// (the sun and the moon of the sky, the celestial power's).
         /// </summary>
         private static void BuildGates()
         {
@@ -239,13 +227,12 @@ namespace Example
                 LightSwitch oLightSwitch = Set(Keeper(Make<LightSwitch>("LightSwitch", new Vector3(9.0f, 0.05f, -0.3f))), "m_lLight", oLight);
                 Host.Set(Gate(Make<GateSwitch>("GateSwitch", new Vector3(14.0f, 0.0f, 0.0f))), "m_aoSwitch", new Switch[] { oProximity, oLightSwitch });
 
-                Moon(new Vector3(0.0f, 8.0f, 10.0f));
+                LevelPowers.Celestial(new Vector3(-8.0f, 8.0f, 30.0f));
                 Gate(Make<MoonGate>("MoonGate", new Vector3(18.0f, 0.0f, 0.0f)));
 
                 GameObject oLayerGate = TriggerBox("GateLayer", new Vector3(22.0f, 2.0f, 0.0f), new Vector3(2.0f, 4.0f, 4.0f), typeof(GateLayer));
                 Host.Set(Gate(oLayerGate.GetComponent<GateLayer>()), "m_lmTriggerLayer", (LayerMask)(1 << LevelScene.TrampLayer));
 
-                LevelPuzzles.Sun(new Vector3(-5.0f, 10.0f, 0.0f));
                 GameObject oSunGate = Make<SunGate>("SunGate", new Vector3(-5.0f, 2.0f, 0.0f), typeof(BoxCollider), typeof(MeshRenderer), typeof(Animator)).gameObject;
                 oSunGate.layer = LevelPuzzles.PuzzleLayer;
                 oSunGate.GetComponent<BoxCollider>().size = new Vector3(1.0f, 4.0f, 1.0f);

@@ -163,7 +163,7 @@ namespace Example
 
         /// <summary>
         /// The sky, a moon gate (-4), a moon trap (-6), a platform (-9) rising under the waxing moon, and two portals
-        /// (4 and 10) linked under the waxing moon.
+        /// (4 and 10) linked under the waxing moon, listed in the level's PortalsManager.
         /// </summary>
         private static void SunMoonContent()
         {
@@ -189,6 +189,8 @@ namespace Example
             Portal oTo = MoonPortal("PortalB", V(10.0f, 0.0f, 0.0f), oMoon);
             Set(oFrom, "m_oWaxingMoonPortal", oTo);
             Set(oTo, "m_oWaxingMoonPortal", oFrom);
+            Set(Object.FindObjectOfType<PortalsManager>(), "m_aoLevelPortals", new[] { oFrom, oTo },
+                "m_aoPortalColliders", new Collider[] { oFrom.GetComponent<Collider>(), oTo.GetComponent<Collider>() });
         }
 
         /// <summary>
@@ -211,7 +213,8 @@ namespace Example
 
         /// <summary>
         /// The level's celestial power with the sun and its ray, the moon (children of the camera at a local position),
-        /// the sun/moon manager and the sky; the GPowerManager holds the power.
+        /// the sun/moon manager and the sky; the GPowerManager holds the power. In God mode the sun is selected (its
+        /// marker) with the keys, the pad or the pointer, among the other God-mode selectables.
         /// </summary>
         public static CelestialPower Celestial(Vector3 v3SkyPosition)
         {
@@ -230,6 +233,10 @@ namespace Example
                 "m_oRayGraphic", oGraphic, "m_lmRayCollisionLayerMask", Mask(SunRayLayer),
                 "m_oBaseRayParticle", Particles("RayBase", oRay.transform), "m_oEndRayParticle", Particles("RayEnd", oRay.transform));
             Set(oSun, "m_oSunRay", oRay);
+            MeshRenderer oMarker = Add<MeshRenderer>("SunMarker", oSun.transform);
+            oMarker.sharedMaterial = Mat("SunMarker");
+            Set(Keep(oSun.gameObject.AddComponent<SunSelectable>()), "m_oSelectionRenderer", oMarker, "m_oSun", oSun,
+                "m_lmRayCollisionLayerMask", Mask(LevelScene.GroundLayer));
 
             Moon oMoon = Keep(SkyBody<Moon>("Moon", MoonLayer, v3SkyPosition));
             Set(oMoon, "m_iMoonLayer", Mask(MoonLayer), "m_oMoonSFX", Obj("MoonSFX", oMoon.transform),
@@ -323,7 +330,7 @@ namespace Example
         /// <summary>
         /// A cloud of a width on the cloud layer, raining on the rain layer.
         /// </summary>
-        private static Cloud Cloud(string sName, Transform oGroup, Vector3 v3Position, float fWidth)
+        public static Cloud Cloud(string sName, Transform oGroup, Vector3 v3Position, float fWidth)
         {
             GameObject oObject = Obj(sName, oGroup, typeof(BoxCollider), typeof(MeshRenderer), typeof(Cloud));
             Place(oObject, CloudLayer, v3Position, V(fWidth, 1.5f, 1.0f));

@@ -1,7 +1,8 @@
 // The puzzles' scenes, each a level built by LevelScene.Level with one puzzle as a level file would hold it: the
 // glyphs, the big mouth with its teeth gem and platforms, the meridian sun clock, the justice scale, the pipes of the
 // puzzle core (in Level_05, where the ascension ends), the pyramid top, and the glyphs again in a puzzle-reset area.
-// The sun's ray (Sun and SunRay, the ray going down from the sun) is what lights the sun-reactive elements.
+// The sun's ray (the celestial power's Sun and SunRay, the ray going down from the sun the player drags in God mode) is
+// what lights the sun-reactive elements.
 using System;
 using LantaRa;
 using PRIRALIX;
@@ -27,12 +28,12 @@ namespace Example
         /// <summary>
         /// Layer of the elements the sun's ray hits and of the pipe puzzle's valve.
         /// </summary>
-        public const int PuzzleLayer = 12;
+        public const int PuzzleLayer = LevelPowers.SunRayLayer;
 
         /// <summary>
         /// Layer of the big mouth's column pieces.
         /// </summary>
-        public const int ColumnLayer = 13;
+        public const int ColumnLayer = 21;
 
         /// <summary>
         /// Registers the puzzles' scenes (build indexes from 50).
@@ -292,30 +293,14 @@ namespace Example
         }
 
         /// <summary>
-        /// The floor and the sun above x = 0; returns the sun's ray.
+        /// The floor and the sky with the sun and the moon (LevelPowers.Celestial): the player drags the sun in God
+        /// mode and shines its ray down on the puzzle layer; returns the sun's ray.
         /// </summary>
         private static SunRay Floor(out Sun oSun)
         {
             Floor();
-            oSun = Sun(new Vector3(0.0f, 10.0f, 0.0f));
+            oSun = Host.Get<Sun>(LevelPowers.Celestial(new Vector3(-8.0f, 8.0f, 30.0f)), "m_oSun");
             return Host.Get<SunRay>(oSun, "m_oSunRay");
-        }
-
-        /// <summary>
-        /// The sun at a position (z = -0.1, near the ray's plane) with its ray going straight down onto the puzzle
-        /// layer.
-        /// </summary>
-        public static Sun Sun(Vector3 v3Position)
-        {
-            Sun oSun = SceneKit.Obj("Sun", null, typeof(Sun)).GetComponent<Sun>();
-            oSun.transform.position = new Vector3(v3Position.x, v3Position.y, -0.1f);
-            SunRay oRay = SceneKit.Obj("SunRay", null, typeof(SunRay)).GetComponent<SunRay>();
-            Set(oSun, "m_oSunRay", oRay, "m_fMaxRotation", 60.0f);
-            Set(oRay, "m_oSun", oSun, "m_oSunRayReferencePoint", oSun.transform, "m_oRayGraphic", Rendered("RayGraphic", oRay.transform),
-                "m_lmRayCollisionLayerMask", (LayerMask)(1 << PuzzleLayer));
-            SceneKit.Wire(oSun, 0);
-            SceneKit.Wire(oRay, 0);
-            return oSun;
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 // Scenes of the game's tools and services, made in code as Unity would load them: the audio (AudioManager, the
 // options' sound switches, a GUI button), the asset-bundle caching screen, the debug tools, the input test scene, the
-// Android licence check, and a level holding the crystal puzzle (its snap tween). Only what the game's code looks up
-// is there.
+// Android licence check, a level holding the crystal puzzle (its snap tween), and object sequences. Only what the
+// game's code looks up is there.
 using LantaRa;
 using LantaRa.InputSystem;
 using UnityEngine;
@@ -20,6 +20,7 @@ namespace Example
         public const string InputTest = "Tool_InputTest";
         public const string Licence = "Tool_Licence";
         public const string CristalPuzzle = "Tool_CristalPuzzle";
+        public const string Sequences = "Tool_Sequences";
 
         /// <summary>
         /// Registers the tool scenes.
@@ -32,6 +33,7 @@ namespace Example
             Host.RegisterScene(Debug, 13, BuildDebug);
             Host.RegisterScene(InputTest, 14, BuildInputTest);
             Host.RegisterScene(CristalPuzzle, 15, BuildCristalPuzzle);
+            Host.RegisterScene(Sequences, 16, BuildSequences);
             Host.RegisterAssetBundle(ABUtils.LevelsBundle + "/" + Scenes.FirstLevel.ToLower(), Scenes.FirstLevel);
             Host.RegisterAssetBundle("environment" + ABUtils.HighQualitySuffix);
             Host.RegisterAssetBundle("environment" + ABUtils.LowQualitySuffix);
@@ -157,12 +159,15 @@ namespace Example
         #region Crystal puzzle
         /// <summary>
         /// A level holding the crystal puzzle of the machine: the crystal ball, its right spot and a wrong one, the
-        /// snap point the ball moves to, the machine's activation animator and the pulley the machine starts.
+        /// snap point the ball moves to, the machine's activation animator and the pulley the machine starts; ground
+        /// from x = 30 to 60 and the spawn point at 35.
         /// </summary>
         private static void BuildCristalPuzzle()
         {
             LevelScene.Level(() =>
             {
+                LevelScene.Ground("Ground", new Vector3(30.0f, 0.0f, 0.0f), new Vector3(60.0f, 0.0f, 0.0f));
+                LevelScene.SpawnPoint("SpawnPoint", new Vector3(35.0f, 0.0f, 0.0f), true, null);
                 CristalPuzzle oPuzzle = SceneKit.Obj("CristalPuzzle", null, typeof(CristalPuzzle)).GetComponent<CristalPuzzle>();
                 GameObject oBall = SceneKit.Obj("CristalBall", oPuzzle.transform, typeof(SphereCollider), typeof(Rigidbody));
                 oBall.transform.position = new Vector3(40.0f, 5.0f, 0.0f);
@@ -203,6 +208,30 @@ namespace Example
             oSpot.GetComponent<BoxCollider>().isTrigger = true;
             Host.Set(oSpot.GetComponent<CristalSpot>(), "m_oCristalBall", oBall);
             return oSpot.GetComponent<CristalSpot>();
+        }
+        #endregion
+
+        #region Object sequences
+        /// <summary>
+        /// Sequences that show objects and play their animation (the door hidden until played): a whole one, one with an
+        /// element missing and one whose animated statue has no Animator, both told when the scene loads.
+        /// </summary>
+        private static void BuildSequences()
+        {
+            SceneKit.NewScene();
+            GameObject oDoor = SceneKit.Obj("Door", null);
+            Sequence("Good", new[] { oDoor }, new GameObject[0]);
+            Sequence("Missing", new[] { oDoor, null }, new GameObject[0]);
+            Sequence("NoAnimator", new[] { oDoor }, new[] { SceneKit.Obj("Statue", null) });
+        }
+
+        private static void Sequence(string sName, GameObject[] aoObjects, GameObject[] aoAnimated)
+        {
+            ActivateAndPlayObjFXAnim oSequence = SceneKit.Obj(sName, null, typeof(ActivateAndPlayObjFXAnim)).GetComponent<ActivateAndPlayObjFXAnim>();
+            Host.Set(oSequence, "m_oGeneralAnimClipToPlay", Host.Clip("Open", 1.0f, WrapMode.Once));
+            Host.Set(oSequence, "m_aoObj", aoObjects);
+            Host.Set(oSequence, "m_aoObjWithAnim", aoAnimated);
+            Host.Set(oSequence, "m_bDeactivateAllOnAwake", true);
         }
         #endregion
 

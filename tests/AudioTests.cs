@@ -1,5 +1,7 @@
 using DarkTonic.MasterAudio;
 using Example;
+using LantaRa;
+using PRIRALIX;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -163,29 +165,31 @@ namespace Tests
         }
 
         [Fact]
-        public void TheListenerFollowsTheTrampFoundByNameWithItsOffsetAndKeepsItsDepthWhileOnAnotherTarget()
+        public void TheListenerFollowsTheTrampFoundByNameWithItsOffsetAndTheCameraDuringACinematicKeepingItsDepth()
         {
-            Host.LoadScene(ToolScenes.Audio);
-            ListenerOffset oListener = GameObject.Find("Main Camera").AddComponent<ListenerOffset>();
-            Host.Set(oListener, "m_sTargetName", "Tramp");
-            Host.Set(oListener, "m_vOffset", new Vector3(0.0f, 2.0f, -10.0f));
-            Host.Step();
+            LevelCinematics.Register();
+            SaveLoad.SetInt("FirstPlayCinematic", 1);
+            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)TouchInputType.VIRTUAL_STICK);
+            Host.LoadScene(LevelCinematics.Cinematics);
+            Host.Step(120);
+            Transform oListener = Object.FindObjectOfType<ListenerOffset>().transform;
+            Transform oTramp = GameObject.Find("Tramp").transform;
+            Transform oCamera = Camera.main.transform;
+            Vector3 v3Offset = new Vector3(0.0f, 2.0f, -10.0f);
+            Assert.Equal(oTramp.position + v3Offset, oListener.position);
 
-            Transform oTramp = new GameObject("Tramp").transform;
-            oTramp.position = new Vector3(5.0f, 1.0f, 3.0f);
-            Host.Step(2);
-            Assert.Equal(new Vector3(5.0f, 3.0f, -7.0f), oListener.transform.position);
+            Host.Key(KeyCode.RightArrow, true);
+            for (int i = 0; i < 300 && GameObject.Find("Bridge") == null; ++i)
+            {
+                Host.Step();
+            }
+            Host.Key(KeyCode.RightArrow, false);
+            Host.StepSeconds(0.6f);
+            Assert.Equal(new Vector3(oCamera.position.x, oCamera.position.y + 2.0f, oTramp.position.z - 10.0f), oListener.position);
 
-            Transform oBoss = new GameObject("Boss").transform;
-            oBoss.position = new Vector3(20.0f, 4.0f, 50.0f);
-            oListener.SetTarget(oBoss);
-            Host.Step();
-            Assert.Equal(new Vector3(20.0f, 6.0f, -7.0f), oListener.transform.position);
-
-            oListener.RestoreTarget();
-            oTramp.position = new Vector3(6.0f, 1.0f, 3.0f);
-            Host.Step();
-            Assert.Equal(new Vector3(6.0f, 3.0f, -7.0f), oListener.transform.position);
+            Host.StepSeconds(8.0f);
+            Assert.True(oTramp.position.x > 12.0f);
+            Assert.Equal(oTramp.position + v3Offset, oListener.position);
         }
     }
 }

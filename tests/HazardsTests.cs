@@ -56,6 +56,9 @@ namespace Tests
         [Fact]
         public void TheTiltedPoolSpillsUntilEmptyWhichEndsTheUnderWaterEffectAndRainFillsItBackUpToTheRim()
         {
+            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
+            SaveLoad.SetInt(Savenames.GodPowerPrefix + EPower.EARTHROTATE, 1);
+            SaveLoad.SetInt(Savenames.GodPowerPrefix + EPower.RAIN, 1);
             Play(LevelHazards.WaterScene);
             Transform oPool = GameObject.Find("Pool").transform;
             GameObject oRock = GameObject.Find("UnderWaterRock");
@@ -63,13 +66,19 @@ namespace Tests
             Assert.Equal(26, oRock.layer);
             Assert.True(oEffect.enabled);
 
-            m_oKeeper.GPManager.NewEarthRotation(5.0f);
-            Host.Step(10);
+            // Two fingers turning clockwise in God mode tilt the world, a little, then quickly up to its 20 degrees.
+            Mask();
+            Type("touch 0 640 360 down", "touch 1 840 360 down", "frames 2");
+            Turn(-2.0f);
+            Assert.InRange(oPool.eulerAngles.z, 1.0f, 5.0f);
+            Type("frames 10");
             Assert.Equal(0.0f, oPool.position.y, 3);
             Assert.Equal(0, Host.EmittedParticles(Find<ParticleSystem>("SpillRight")));
-
-            m_oKeeper.GPManager.NewEarthRotation(20.0f);
-            Host.Step(10);
+            for (int i = 3; i <= 6; ++i)
+            {
+                Turn(-2.0f * i);
+            }
+            Type("touch 0 640 360 up", "touch 1 840 360 up", "frames 10");
             Assert.Equal(20.0f, oPool.eulerAngles.z, 3);
             Assert.Equal(0.01f, oPool.localScale.y, 3);
             Assert.Equal(250, Host.EmittedParticles(Find<ParticleSystem>("SpillRight")));
@@ -79,18 +88,45 @@ namespace Tests
             Assert.Equal(LevelScene.GroundLayer, oRock.layer);
             Assert.False(oEffect.enabled);
 
-            m_oKeeper.GPManager.NewEarthRotation(0.0f);
-            WaterDisabledPlane oRim = Find<WaterDisabledPlane>("PoolRim");
-            for (int i = 0; i < 120; ++i)
-            {
-                oRim.CloudRainCollision(CloudState.RAIN);
-                Host.Step();
-            }
+            // Back to the Tramp the world stands straight; in God mode again the small cloud dragged to the wide one rains.
+            Mask();
+            Mask();
+            Vector3 v3Small = Camera.main.WorldToScreenPoint(GameObject.Find("SmallCloud").transform.position);
+            Vector3 v3Near = Camera.main.WorldToScreenPoint(new Vector3(7.0f, 6.0f, -1.0f));
+            Type("touch 0 " + (int)v3Small.x + " " + (int)v3Small.y + " down", "frames 2", "touch 0 " + (int)v3Near.x + " " + (int)v3Near.y + " down", "frames 120");
             Assert.InRange(oPool.position.y, 0.0f, 0.02f);
             Assert.True(Find<GFWater>("Water").IsActive);
             Assert.Equal(26, oRock.layer);
             Assert.True(oEffect.enabled);
             Assert.Equal(string.Empty, Errors());
+        }
+
+        /// <summary>
+        /// The mask's key, into God mode or back.
+        /// </summary>
+        private static void Mask()
+        {
+            Key("Tab", true);
+            Host.Step();
+            Key("Tab", false);
+            Host.Step(90);
+        }
+
+        private static void Type(params string[] asLines)
+        {
+            foreach (string sLine in asLines)
+            {
+                Assert.Null(Example.Program.Command(sLine));
+            }
+        }
+
+        /// <summary>
+        /// The second finger put at an angle (degrees) around the first one, at (640, 360).
+        /// </summary>
+        private static void Turn(float fDegrees)
+        {
+            Vector3 v3 = new Vector3(640.0f, 360.0f, 0.0f) + Quaternion.Euler(0.0f, 0.0f, fDegrees) * Vector3.right * 200.0f;
+            Type("touch 1 " + (int)v3.x + " " + (int)v3.y + " down", "frames 1");
         }
         #endregion
 

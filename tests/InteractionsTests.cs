@@ -31,6 +31,8 @@ namespace Tests
         private void Play(string sScene, TouchInputType eControls = TouchInputType.VIRTUAL_STICK)
         {
             SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)eControls);
+            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
+            SaveLoad.SetInt(Savenames.GodPowerPrefix + EPower.CELESTIAL, 1);
             SaveLoad.SetInt("FirstPlayCinematic", 1);
             Host.LoadScene(sScene);
             Host.Step(120);
@@ -43,6 +45,11 @@ namespace Tests
             {
                 Assert.Null(Example.Program.Command(sLine));
             }
+        }
+
+        private static string At(Vector3 v3Screen)
+        {
+            return (int)v3Screen.x + " " + (int)v3Screen.y;
         }
 
         private string State
@@ -125,13 +132,24 @@ namespace Tests
 
         #region Portals
         /// <summary>
-        /// The moon as SunMoonManager shows it after the sun: hidden at the start, then shown.
+        /// The mask's key, into God mode or back.
         /// </summary>
-        private static Moon ShowMoon()
+        private static void Mask()
         {
+            Type("key Tab down", "frames 1", "key Tab up", "frames 60");
+        }
+
+        /// <summary>
+        /// In God mode the moon brought in place of the sun (R) at its new phase, then whatever keys, then back.
+        /// </summary>
+        private static Moon ShowMoon(params string[] asThen)
+        {
+            Mask();
+            Type("key R down", "frames 1", "key R up", "frames 125");
             Moon oMoon = Find<Moon>("Moon");
-            oMoon.Hide(false);
-            oMoon.Show();
+            Assert.True(oMoon.IsVisible);
+            Type(asThen);
+            Mask();
             return oMoon;
         }
 
@@ -175,9 +193,7 @@ namespace Tests
             Assert.Equal("CharIdle", State);
             Assert.True(Position.x > 6.0f);
 
-            Moon oMoon = ShowMoon();
-            oMoon.MoonPhaseChange();
-            Type("frames 60");
+            Moon oMoon = ShowMoon("key F down", "frames 1", "key F up", "frames 60");
             Assert.Equal(Moon.eMoonPhase.WAXING, oMoon.CurrentPhase);
             Type("key LeftArrow down", "key UpArrow down", "frames 90", "key LeftArrow up", "key UpArrow up", "frames 30");
             Assert.Equal("CharIdle", State);
@@ -209,12 +225,15 @@ namespace Tests
             Assert.False(oAnimation.isPlaying);
             Assert.False(oBoulder.GetComponent<Rigidbody>().isKinematic);
 
-            ShowMoon();
-            Type("frames 2");
+            Mask();
+            Type("key R down", "frames 1", "key R up", "frames 125");
             Assert.True(oAnimation.IsPlaying("PortalBoulder01"));
             Assert.True(oBoulder.GetComponent<Rigidbody>().isKinematic);
 
-            Type("frames 120");
+            for (int i = 0; i < 70 && oBoulder.GetComponent<Rigidbody>().isKinematic; ++i)
+            {
+                Type("frames 1");
+            }
             Assert.False(oBoulder.GetComponent<Rigidbody>().isKinematic);
         }
         #endregion
@@ -299,11 +318,12 @@ namespace Tests
             Play(LevelInteractions.Gates);
             MoonGate oGate = Find<MoonGate>("MoonGate");
 
-            Moon oMoon = ShowMoon();
+            Mask();
+            Type("key R down", "frames 1", "key R up", "frames 125");
             Assert.True(oGate.GateOpen);
             Assert.True(oGate.Animation.IsPlaying("MoonGate_Open"));
 
-            oMoon.Hide(true);
+            Type("key R down", "frames 1", "key R up", "frames 2");
             Assert.False(oGate.GateOpen);
         }
 
@@ -324,8 +344,11 @@ namespace Tests
             Play(LevelInteractions.Gates);
             SunGate oGate = Find<SunGate>("SunGate");
 
-            UnityEngine.Object.FindObjectOfType<Sun>().CurrentTargetPressed();
-            Type("frames 30");
+            Mask();
+            Vector3 v3Sun = Camera.main.WorldToScreenPoint(Find<Sun>("Sun").transform.position);
+            Vector3 v3Above = new Vector3(Camera.main.WorldToScreenPoint(oGate.transform.position).x, v3Sun.y, 0.0f);
+            Type("touch 0 " + At(v3Sun) + " down", "frames 2", "touch 0 " + At(v3Above) + " down", "frames 2",
+                "touch 1 " + At(v3Above + Vector3.down * 150.0f) + " down", "frames 30");
             Assert.True(oGate.GetComponent<Renderer>().enabled);
 
             Type("frames 40");

@@ -152,8 +152,8 @@ namespace Tests
             Type("touch 0 " + sTramp + " down", "frames 2", "touch 0 " + sTramp + " up", "frames 2", "key Tab down", "frames 1", "key Tab up", "frames 60");
             Assert.False(m_oKeeper.MaskManager.IsInGodState);
 
+            Play(LevelPowers.MaskLevel);
             NewMaskInput oMaskInput = UnityEngine.Object.FindObjectOfType<NewMaskInput>();
-            oMaskInput.ActivateMaskInput();
             Type("touch 0 " + sTramp + " down", "frames 2");
             Assert.True(oMaskInput.IsInTransitionToGodState);
             Type("touch 0 " + sAway + " down", "frames 2", "touch 0 " + sAway + " up", "frames 60");
@@ -355,6 +355,53 @@ namespace Tests
             Type("key F down", "frames 1", "key F up", "frames 60");
             Assert.Equal(Moon.eMoonPhase.NEW, oMoon.CurrentPhase);
             Assert.False(oPortal.CanBeUsed());
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void BackFromGodModeTheTrampWalksIntoThePortalTheWaxingMoonOpenedAndComesOutAtItsPair()
+        {
+            Play(LevelPowers.SunMoonLevel, EPower.CELESTIAL);
+            GodMode();
+            Moon oMoon = UnityEngine.Object.FindObjectOfType<Moon>();
+            Type("key R down", "frames 1", "key R up", "frames 150", "tap " + At(ScreenPoint(oMoon.transform.position)), "frames 40");
+            Assert.Equal(Moon.eMoonPhase.WAXING, oMoon.CurrentPhase);
+            Type("tap " + Screen(m_oKeeper.TrampTransform.position + Vector3.up), "frames 90");
+
+            Type("tap " + Screen(new Vector3(4.0f, 1.0f, 0.0f)), "frames 60");
+            Assert.Equal("TrampPortal", m_oKeeper.TrampController.CurrentState);
+            Type("frames 120");
+            Assert.Equal(new Vector3(10.0f, 0.0f, 0.0f), m_oKeeper.TrampTransform.position);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void InGodModeTheKeysSelectTheSunThenTheTargetBesideItWhichTheRayShinesOnWhileReturnIsHeld()
+        {
+            Play(LevelPowers.SunLevel, EPower.CELESTIAL);
+            Renderer oSunMarker = GameObject.Find("SunMarker").GetComponent<Renderer>();
+            Transform oTarget = GameObject.Find("Marker").transform;
+            SunRay oRay = UnityEngine.Object.FindObjectOfType<SunRay>();
+            GameObject oGate = GameObject.Find("SunGate");
+            Assert.False(oSunMarker.enabled);
+
+            Type("key Tab down", "frames 1", "key Tab up", "frames 90", "key Return down", "frames 1", "key Return up", "frames 2");
+            Assert.True(oSunMarker.enabled);
+            Assert.Equal(0.75f, oSunMarker.material.mainTextureOffset.x);
+
+            Type("key RightArrow down", "frames 1", "key RightArrow up", "frames 2");
+            Assert.Equal(0.0f, oSunMarker.material.mainTextureOffset.x);
+            Assert.Equal(1.25f, oTarget.localScale.x, 3);
+            Type("key Return down", "frames 10");
+            Assert.True(oRay.IsObjectHitBySun(oGate));
+
+            Type("key Return up", "key LeftArrow down", "frames 1", "key LeftArrow up", "frames 2");
+            Assert.Equal(0.75f, oSunMarker.material.mainTextureOffset.x);
+            Assert.Equal(1.0f, oTarget.localScale.x, 3);
+            Assert.False(oRay.IsObjectHitBySun(oGate));
+
+            Type("key Tab down", "frames 1", "key Tab up", "frames 90");
+            Assert.False(oSunMarker.enabled);
             Assert.Equal(string.Empty, Errors());
         }
 

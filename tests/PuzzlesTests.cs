@@ -21,13 +21,14 @@ namespace Tests
         }
 
         /// <summary>
-        /// Loads a puzzle's level (mask caught, virtual-stick controls, no first-play cinematic) and plays until the
-        /// Tramp stands at its spawn point.
+        /// Loads a puzzle's level (mask and celestial power caught, virtual-stick controls, no first-play cinematic) and
+        /// plays until the Tramp stands at its spawn point.
         /// </summary>
         private void Play(string sScene)
         {
             SaveLoad.SetInt("FirstPlayCinematic", 1);
             SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
+            SaveLoad.SetInt(Savenames.GodPowerPrefix + EPower.CELESTIAL, 1);
             SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)TouchInputType.VIRTUAL_STICK);
             Host.LoadScene(sScene);
             Host.Step(120);
@@ -35,22 +36,54 @@ namespace Tests
         }
 
         /// <summary>
-        /// Puts the sun (a child of the camera) above a point of the ground, its ray going straight down.
+        /// The mask's key: into God mode, where the sun is dragged.
         /// </summary>
-        private static void MoveSunTo(float fX)
+        private static void GodMode()
         {
-            Transform oSun = Object.FindObjectOfType<Sun>().transform;
-            oSun.position = new Vector3(fX, 10.0f, -0.1f);
-            oSun.rotation = Quaternion.identity;
+            Type("key Tab down", "frames 1", "key Tab up", "frames 60");
         }
 
         /// <summary>
-        /// Moves the sun above a point and shoots its ray, as pressing the sun's target does.
+        /// Puts a finger on the sun, drags it until it stands above a point of the ground and puts a second finger
+        /// down below it, which shoots its ray straight down; both fingers stay down.
         /// </summary>
         private static void ShineSunOn(float fX)
         {
-            MoveSunTo(fX);
-            Object.FindObjectOfType<Sun>().CurrentTargetPressed();
+            Type("touch 0 " + Screen(Object.FindObjectOfType<Sun>().transform.position) + " down", "frames 2");
+            DragSunTo(fX, false);
+            Type("touch 1 " + Screen(Object.FindObjectOfType<Sun>().transform.position, -150) + " down", "frames 2");
+        }
+
+        /// <summary>
+        /// Drags the shining sun with both fingers until its ray stands above another point.
+        /// </summary>
+        private static void MoveSunTo(float fX)
+        {
+            DragSunTo(fX, true);
+        }
+
+        /// <summary>
+        /// Moves the finger on the sun (and the second one 150 pixels below it, while shining) in ten frames to above a
+        /// point of the ground.
+        /// </summary>
+        private static void DragSunTo(float fX, bool bShining)
+        {
+            Vector3 v3From = Camera.main.WorldToScreenPoint(Object.FindObjectOfType<Sun>().transform.position);
+            Vector3 v3To = new Vector3(Camera.main.WorldToScreenPoint(new Vector3(fX, 0.0f, 0.0f)).x, v3From.y, 0.0f);
+            for (int i = 1; i <= 10; ++i)
+            {
+                Vector3 v3 = Vector3.Lerp(v3From, v3To, i / 10.0f);
+                Type("touch 0 " + (int)v3.x + " " + (int)v3.y + " down", bShining ? "touch 1 " + (int)v3.x + " " + (int)(v3.y - 150) + " down" : "", "frames 1");
+            }
+        }
+
+        /// <summary>
+        /// Lifts both fingers from the sun.
+        /// </summary>
+        private static void LetSunGo()
+        {
+            Vector3 v3Sun = Object.FindObjectOfType<Sun>().transform.position;
+            Type("touch 1 " + Screen(v3Sun, -150) + " up", "touch 0 " + Screen(v3Sun) + " up", "frames 2");
         }
 
         private static void Type(params string[] asLines)
@@ -61,10 +94,10 @@ namespace Tests
             }
         }
 
-        private static string Screen(Vector3 v3World)
+        private static string Screen(Vector3 v3World, int iUp = 0)
         {
             Vector3 v3 = Camera.main.WorldToScreenPoint(v3World);
-            return ((int)v3.x) + " " + ((int)v3.y);
+            return ((int)v3.x) + " " + ((int)v3.y + iUp);
         }
         #endregion
 
@@ -75,6 +108,7 @@ namespace Tests
             Glyph oFirst = GameObject.Find("Glyph0").GetComponent<Glyph>();
             Glyph oSecond = GameObject.Find("Glyph1").GetComponent<Glyph>();
             Gate oGate = Object.FindObjectOfType<Gate>();
+            GodMode();
 
             ShineSunOn(-3.0f);
             Host.Step(10);
@@ -123,6 +157,7 @@ namespace Tests
             Rigidbody oWall = GameObject.Find("BackWall").GetComponent<Rigidbody>();
             BoxCollider oPlatform = GameObject.Find("Platform0").GetComponent<BoxCollider>();
             Animator oGem = GameObject.Find("TeethGemFX").GetComponent<Animator>();
+            GodMode();
             ShineSunOn(4.0f);
             Host.StepSeconds(1.5f);
             Assert.False(oPlatform.enabled);
@@ -184,6 +219,7 @@ namespace Tests
             Animator oAnimator = oTop.GetComponent<Animator>();
             bool bCinematic = false;
             GameObject.Find("PiramidCinematic").GetComponent<Cinematic>().OnCinematicStarted += () => bCinematic = true;
+            GodMode();
             ShineSunOn(4.0f);
             Host.StepSeconds(0.6f);
             Assert.True(oAnimator.GetCurrentAnimatorStateInfo(0).IsName("Lighting"));
@@ -211,7 +247,7 @@ namespace Tests
             Assert.InRange(m_oKeeper.TrampTransform.position.x, 4.0f, 8.0f);
             Assert.True(oLight.activeSelf);
 
-            Type("key Tab down", "frames 1", "key Tab up", "frames 60");
+            GodMode();
             Assert.True(m_oKeeper.MaskManager.IsInGodState);
             ShineSunOn(6.0f);
             Host.Step(3);
@@ -235,15 +271,16 @@ namespace Tests
             Play(LevelPuzzles.PuzzleCore);
             PuzzleCore oCore = Object.FindObjectOfType<PuzzleCore>();
             PathElement oSecond = GameObject.Find("Pipe1").GetComponent<PathElement>();
-            Type("key Tab down", "frames 1", "key Tab up", "frames 60");
+            GodMode();
             ShineSunOn(-4.0f);
             Host.StepSeconds(3.0f);
             Assert.True(GameObject.Find("Pipe0").GetComponent<PathElement>().IsFinished);
             Assert.False(oSecond.Executing);
 
+            LetSunGo();
             Type("tap " + Screen(GameObject.Find("Valve").transform.position), "frames 40");
             Assert.True(oSecond.Executing);
-            MoveSunTo(8.0f);
+            ShineSunOn(8.0f);
             Host.StepSeconds(1.2f);
             Assert.Equal(2.0f, oSecond.SpeedChangeFactor);
             Host.StepSeconds(1.5f);
@@ -268,7 +305,7 @@ namespace Tests
             Glyph oGlyph = GameObject.Find("Glyph1").GetComponent<Glyph>();
             Type("key RightArrow down", "frames 120", "key RightArrow up", "frames 30");
             Assert.True(m_oKeeper.TrampTransform.position.x > 6.0f);
-            Type("key Tab down", "frames 1", "key Tab up", "frames 60");
+            GodMode();
             Assert.True(oGodGUI.activeSelf);
             ShineSunOn(3.0f);
             Host.Step(5);

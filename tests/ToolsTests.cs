@@ -181,27 +181,11 @@ namespace Tests
         [Fact]
         public void ASequenceWithAMissingObjectOrAnAnimatedObjectWithoutAnimatorSaysWhichAndDoesNothing()
         {
-            GameObject oDoor = null;
-            Host.Build(() =>
-            {
-                oDoor = new GameObject("Door");
-                Sequence("Good", new[] { oDoor }, new GameObject[0]);
-                Sequence("Missing", new[] { oDoor, null }, new GameObject[0]);
-                Sequence("NoAnimator", new[] { oDoor }, new[] { new GameObject("Statue") });
-            });
+            Host.LoadScene(ToolScenes.Sequences);
 
             Assert.Equal("[Error] Missing - Object array with 2 has element 1 null!!!\n"
                 + "[Error] NoAnimator - Object array with 1 has element 0 with no Animator component!!!", Errors());
-            Assert.False(oDoor.activeSelf);
-        }
-
-        private static void Sequence(string sName, GameObject[] aoObjects, GameObject[] aoAnimated)
-        {
-            ActivateAndPlayObjFXAnim oSequence = new GameObject(sName).AddComponent<ActivateAndPlayObjFXAnim>();
-            Host.Set(oSequence, "m_oGeneralAnimClipToPlay", Host.Clip("Open", 1.0f, WrapMode.Once));
-            Host.Set(oSequence, "m_aoObj", aoObjects);
-            Host.Set(oSequence, "m_aoObjWithAnim", aoAnimated);
-            Host.Set(oSequence, "m_bDeactivateAllOnAwake", true);
+            Assert.False(Host.Get<GameObject[]>(GameObject.Find("Good").GetComponent<ActivateAndPlayObjFXAnim>(), "m_aoObj")[0].activeSelf);
         }
 
         private static void Press(KeyCode eKey)
