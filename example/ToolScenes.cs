@@ -1,7 +1,7 @@
 // Scenes of the game's tools and services, made in code as Unity would load them: the audio (AudioManager, the
 // options' sound switches, a GUI button), the asset-bundle caching screen, the debug tools, the input test scene, the
-// Android licence check, a level holding the crystal puzzle (its snap tween), and object sequences. Only what the
-// game's code looks up is there.
+// Android licence check, and a level holding the crystal puzzle (its snap tween). Only what the game's code looks up
+// is there.
 using LantaRa;
 using LantaRa.InputSystem;
 using UnityEngine;
