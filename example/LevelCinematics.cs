@@ -55,6 +55,15 @@ namespace Example
         }
 
         /// <summary>
+        /// Puts a UI element at a place of its canvas, 50 high.
+        /// </summary>
+        private static void Place(GameObject oElement, float fX, float fY, float fWidth)
+        {
+            oElement.transform.localPosition = new Vector3(fX, fY, 0.0f);
+            ((RectTransform)oElement.transform).sizeDelta = new Vector2(fWidth, 50.0f);
+        }
+
+        /// <summary>
         /// The level's ground from -10 to 30 with the first spawn point at 0, an AudioManager with its mixer and the
         /// camera's audio listener.
         /// </summary>
@@ -205,7 +214,8 @@ namespace Example
             SceneKit.Obj("Main Camera", null, typeof(UnityEngine.Camera), typeof(AudioListener)).tag = "MainCamera";
             ToolScenes.AudioManager(null);
             Transform oCanvas = SceneKit.Obj("Canvas", null, typeof(Canvas)).transform;
-            SceneKit.Share(SceneKit.Obj("JoystickNavigation", null, typeof(JoystickNavigation)).GetComponent<JoystickNavigation>());
+            SceneKit.Obj("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem), typeof(LantaRa.InputSystem.PlatformPointerInputModule));
+            JoystickNavigation oNavigation = SceneKit.Share(SceneKit.Obj("JoystickNavigation", null, typeof(JoystickNavigation)).GetComponent<JoystickNavigation>());
             GUI_Options oOptions = SceneKit.Wire(SceneKit.Obj("Options", oCanvas, typeof(GUI_Options)).GetComponent<GUI_Options>(), 2);
             GUI_StoryMenu oMenu = SceneKit.Obj("StoryMenu", oCanvas, typeof(GUI_StoryMenu)).GetComponent<GUI_StoryMenu>();
             int iChapters = (int)StoryChapterName.COUNT;
@@ -214,16 +224,24 @@ namespace Example
             string[] asVoices = new string[iChapters - 1];
             for (int i = 0; i < iChapters; ++i)
             {
+                // A column of buttons on the left, each chapter with its close button on the right.
                 aoButtons[i] = SceneKit.Obj("StoryButton_" + i, oCanvas, typeof(Image), typeof(Button), typeof(GUI_ButtonNavigation)).GetComponent<Button>();
+                Place(aoButtons[i].gameObject, -400.0f, 280.0f - 70.0f * i, 200.0f);
                 int iChapter = i - 1;
                 if (iChapter >= 0)
                 {
                     aoChapters[iChapter] = SceneKit.Obj("Chapter_" + iChapter, oCanvas);
                     asVoices[iChapter] = "vo_story_" + i;
                     aoButtons[i].onClick.AddListener(() => oMenu.ShowChapter(iChapter));
+                    Tune(aoButtons[i - 1].GetComponent<GUI_ButtonNavigation>(), "m_oNextButtonDown", aoButtons[i].GetComponent<GUI_ButtonNavigation>());
+                    Tune(aoButtons[i].GetComponent<GUI_ButtonNavigation>(), "m_oNextButtonUp", aoButtons[i - 1].GetComponent<GUI_ButtonNavigation>());
+                    GameObject oClose = SceneKit.Obj("ChapterClose", aoChapters[iChapter].transform, typeof(Image), typeof(Button));
+                    Place(oClose, 400.0f, 280.0f, 100.0f);
+                    oClose.GetComponent<Button>().onClick.AddListener(oMenu.CloseChapter);
                 }
             }
             aoButtons[0].onClick.AddListener(oMenu.PlayIntro);
+            Tune(oNavigation, "m_oFirstSelectedButton", aoButtons[0].GetComponent<GUI_ButtonNavigation>(), "m_aoMenus", new[] { oCanvas.gameObject });
             Tune(oMenu, "m_oStoryMenu", SceneKit.Obj("StoryMenuPanel", oCanvas), "m_oStoryPopUp", SceneKit.Obj("StoryPopUp", oCanvas), "m_aoStoryButtons", aoButtons,
                 "m_aoStoryChapters", aoChapters, "m_asStoryVO", asVoices, "m_oGUIOption", oOptions, "m_oChapterFirstSelectable", aoButtons[1].GetComponent<GUI_ButtonNavigation>(),
                 "m_tStoryCounter", SceneKit.Obj("Counter", SceneKit.Obj("CounterBadge", oCanvas).transform, typeof(Text)).GetComponent<Text>());

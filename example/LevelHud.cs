@@ -52,9 +52,9 @@ namespace Example
 
         #region Map
         /// <summary>
-        /// The map button (in the human GUI, with its pulse), and the map in the map GUI: the Tramp's marker, the
-        /// level's collectables gauge, a button per spawn point (this level's three and one of Level_01), the pad's
-        /// navigator and the close button.
+        /// The map button (in the human GUI's top right, with its pulse), and the map in the map GUI: the Tramp's marker,
+        /// the level's collectables gauge, a button per spawn point (this level's three, at their places on the map, and
+        /// one of Level_01), the pad's navigator and the close button.
         /// </summary>
         private static GUI_MapButtonEffect Map(GUI_IngameMenu oIngame)
         {
@@ -62,13 +62,13 @@ namespace Example
             GUI_Animator oMapGUI = Host.Get<GUI_Animator>(oIngame, "m_oMapGUI");
             Host.Set(oIngame, "m_oMapCanvas", oMapGUI.gameObject);
 
-            GameObject oMapButton = Button("MapButton", oHuman.transform, oIngame.MapbuttonPressed);
+            GameObject oMapButton = Button("MapButton", oHuman.transform, 580.0f, 300.0f, oIngame.MapbuttonPressed);
             oMapButton.SetActive(false);
             GUI_MapButtonEffect oPulse = oMapButton.AddComponent<GUI_MapButtonEffect>();
             Host.Set(oPulse, "m_imgEffect", SceneKit.Obj("MapButtonPulse", oMapButton.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>());
             Host.Set(oPulse, "m_fPulseTime", 1.0f);
             oMapButton.SetActive(true);
-            Button("CloseMapButton", oMapGUI.transform, oIngame.CloseMapPressed);
+            Button("CloseMapButton", oMapGUI.transform, 580.0f, 300.0f, oIngame.CloseMapPressed);
 
             GameObject oMap = SceneKit.Obj("Map", oMapGUI.transform, typeof(RectTransform), typeof(GUI_Map), typeof(MapSpawnPointManager), typeof(MapNavigator));
             RectTransform oTrampMarker = SceneKit.Obj("TrampMarker", oMap.transform, typeof(RectTransform)).GetComponent<RectTransform>();
@@ -88,14 +88,15 @@ namespace Example
             Host.Set(oGUIMap, "m_oTrampMap", oTrampMarker.gameObject);
             Host.Set(oGUIMap, "ma_kLevels", new[] { oLevel });
 
-            foreach (string[] asPoint in new[]
+            foreach (object[] aoPoint in new[]
             {
-                new[] { Level, "SpawnPoint" }, new[] { Level, "SpawnPoint_02" }, new[] { Level, "SpawnPoint_03" }, new[] { Scenes.FirstLevel, "SpawnPoint_02" }
+                new object[] { Level, "SpawnPoint", 100.0f, 0.0f }, new object[] { Level, "SpawnPoint_02", 300.0f, 0.0f }, new object[] { Level, "SpawnPoint_03", 450.0f, 0.0f },
+                new object[] { Scenes.FirstLevel, "SpawnPoint_02", 300.0f, -150.0f }
             })
             {
-                GameObject oButton = Button(asPoint[1], oMap.transform, null);
+                GameObject oButton = Button((string)aoPoint[1], oMap.transform, (float)aoPoint[2], (float)aoPoint[3], null);
                 MapSpawnPoint oPoint = oButton.AddComponent<MapSpawnPoint>();
-                Host.Set(oPoint, "m_sLevel", asPoint[0]);
+                Host.Set(oPoint, "m_sLevel", aoPoint[0]);
                 oButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => oIngame.MapTeleportPressed(oPoint));
             }
             Host.Set(oIngame, "m_oMapSpawnPointManager", LevelScene.Keep(oMap.GetComponent<MapSpawnPointManager>()));
@@ -135,7 +136,7 @@ namespace Example
         {
             PuzzleResetManager oManager = SceneKit.Obj("PuzzleResetManager", null, typeof(PuzzleResetManager)).GetComponent<PuzzleResetManager>();
             Host.Set(oIngame, "m_oPuzzleManager", oManager);
-            Button("ResetPuzzleButton", Host.Get<GUI_Animator>(oIngame, "m_oGodGUI").transform, oIngame.PuzzleResetPressed);
+            Button("ResetPuzzleButton", Host.Get<GUI_Animator>(oIngame, "m_oGodGUI").transform, -580.0f, 300.0f, oIngame.PuzzleResetPressed);
 
             GameObject oPuzzle = SceneKit.Obj("Puzzle", null, typeof(BoxCollider));
             oPuzzle.transform.position = v3Area;
@@ -151,9 +152,14 @@ namespace Example
         }
         #endregion
 
-        private static GameObject Button(string sName, Transform oParent, UnityEngine.Events.UnityAction oClick)
+        /// <summary>
+        /// A button at a place of its parent's rectangle.
+        /// </summary>
+        private static GameObject Button(string sName, Transform oParent, float fX, float fY, UnityEngine.Events.UnityAction oClick)
         {
             GameObject oButton = SceneKit.Obj(sName, oParent, typeof(RectTransform), typeof(Image), typeof(UnityEngine.UI.Button));
+            oButton.transform.localPosition = new Vector3(fX, fY, 0.0f);
+            ((RectTransform)oButton.transform).sizeDelta = new Vector2(80.0f, 80.0f);
             if (oClick != null)
             {
                 oButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(oClick);

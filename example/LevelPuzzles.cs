@@ -277,6 +277,8 @@ namespace Example
             Host.Set(oMenu, "m_oPuzzleManager", SceneKit.Obj("PuzzleResetManager", null, typeof(PuzzleResetManager)));
             Transform oGodGUI = Host.Get<GUI_Animator>(oMenu, "m_oGodGUI").transform;
             GameObject oButton = SceneKit.Obj("PuzzleResetButton", oGodGUI, typeof(RectTransform), typeof(Image), typeof(Button));
+            oButton.transform.localPosition = new Vector3(-580.0f, 300.0f, 0.0f);
+            ((RectTransform)oButton.transform).sizeDelta = new Vector2(80.0f, 80.0f);
             oButton.GetComponent<Button>().onClick.AddListener(oMenu.PuzzleResetPressed);
         }
         #endregion

@@ -325,8 +325,8 @@ namespace Example
         }
 
         /// <summary>
-        /// The HUD: the in-game menu (the human GUI with its pause button, the pause menu with its back and main-menu
-        /// buttons, the god GUI, the map), the advice panel, the virtual stick, the black bands, the Loading screen
+        /// The HUD: the in-game menu (the human GUI with its pause button in the top left, the pause menu with its back
+        /// and main-menu buttons, the god GUI, the map), the advice panel (the menus the pad and keys fall back on), the virtual stick, the black bands, the Loading screen
         /// with its level loader, and the back button (Escape clicks the first active of: advice "no", back from
         /// pause, pause).
         /// </summary>
@@ -343,6 +343,8 @@ namespace Example
             oAdvicePanel.AddComponent<Animation>();
             GameObject oYes = Button("Yes", oAdvicePanel.transform, () => oAdvice.CloseAdvice(true));
             GameObject oNo = Button("No", oAdvicePanel.transform, () => oAdvice.CloseAdvice(false));
+            oYes.transform.localPosition = new Vector3(-50.0f, -150.0f, 0.0f);
+            oNo.transform.localPosition = new Vector3(50.0f, -150.0f, 0.0f);
             Host.Set(oYes.GetComponent<GUI_ButtonNavigation>(), "m_oNextButtonRight", oNo.GetComponent<GUI_ButtonNavigation>());
             Host.Set(oNo.GetComponent<GUI_ButtonNavigation>(), "m_oNextButtonLeft", oYes.GetComponent<GUI_ButtonNavigation>());
             Host.Set(oAdvice, "m_oAdvice", oAdvicePanel);
@@ -365,6 +367,7 @@ namespace Example
             Host.Set(oIngame, "m_oMapGUI", oMap);
 
             GameObject oPause = Button("PauseButton", oHuman.transform, oIngame.GoToPausePressed);
+            oPause.transform.localPosition = new Vector3(-580.0f, 300.0f, 0.0f);
             GameObject oBack = Button("BackButton", oPauseMenu.transform, oIngame.BackfromPausePressed);
             GameObject oToMenu = Button("MainMenuButton", oPauseMenu.transform, oIngame.BackToMenuPressed);
             oBack.transform.localPosition = new Vector3(0.0f, 50.0f, 0.0f);
@@ -373,7 +376,7 @@ namespace Example
             Host.Set(oToMenu.GetComponent<GUI_ButtonNavigation>(), "m_oNextButtonRight", oYes.GetComponent<GUI_ButtonNavigation>());
             Host.Set(oBack.GetComponent<GUI_ButtonNavigation>(), "m_oNextButtonDown", oToMenu.GetComponent<GUI_ButtonNavigation>());
             Host.Set(oIngame, "m_oFirstPauseMenuButton", oBack.GetComponent<GUI_ButtonNavigation>());
-            Host.Set(s_oKeeper.JoystickNavigation, "m_oFirstSelectedButton", oPause.GetComponent<GUI_ButtonNavigation>());
+            Host.Set(s_oKeeper.JoystickNavigation, "m_aoMenus", new[] { oPauseMenu.gameObject, oAdvicePanel });
 
             GameObject oStick = SceneKit.Obj("VirtualStick", oRoot, typeof(RectTransform), typeof(GUI_VirtualStick), typeof(PRIRALIXStickManager));
             GUI_VirtualStick oVirtualStick = Share(oStick.GetComponent<GUI_VirtualStick>());
@@ -437,6 +440,7 @@ namespace Example
         private static GameObject Button(string sName, Transform oParent, UnityEngine.Events.UnityAction oClick)
         {
             GameObject oButton = SceneKit.Obj(sName, oParent, typeof(RectTransform), typeof(Image), typeof(UnityEngine.UI.Button), typeof(GUI_ButtonNavigation));
+            ((RectTransform)oButton.transform).sizeDelta = new Vector2(80.0f, 80.0f);
             if (oClick != null)
             {
                 oButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(oClick);

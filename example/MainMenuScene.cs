@@ -20,7 +20,7 @@ namespace Example
         {
             SceneKit.NewScene();
             Transform oCanvas = SceneKit.Obj("Canvas", null, typeof(Canvas)).transform;
-            SceneKit.Obj("EventSystem", null, typeof(EventSystem));
+            SceneKit.Obj("EventSystem", null, typeof(EventSystem), typeof(LantaRa.InputSystem.PlatformPointerInputModule));
             SceneKit.Obj("AudioManager", null, typeof(AudioManager));
             LoadingScreen(oCanvas);
             JoystickNavigation oNavigation = SceneKit.Share(SceneKit.Obj("JoystickNavigation", null, typeof(JoystickNavigation)).GetComponent<JoystickNavigation>());
@@ -31,19 +31,25 @@ namespace Example
             GameObject oComponents = SceneKit.Obj("Components", oMenuObject.transform);
             GUI_Animator oOptionsPanel = Panel("Options", oMenuObject.transform, typeof(GUI_Options));
             GameObject oPlay = Button("Play", oComponents.transform, 0, 200, oMenu.PlayPressed, oMenu.Hide);
+            GameObject oExit = Button("Exit", oComponents.transform, 0, -100, oMenu.Exit);
+            GameObject oFacebook = Button("Facebook", oComponents.transform, -50, -200, oMenu.FacebookPressed);
+            GameObject oTwitter = Button("Twitter", oComponents.transform, 50, -200, oMenu.TwitterPressed);
+            GameObject oStoryMenu = SceneKit.Obj("StoryMenu", oMenuObject.transform);
+            GameObject oStory = Button("Story", oComponents.transform, 0, -270, oMenu.Hide, () => oStoryMenu.SetActive(true), oMenu.ShowStoryMenuPressed);
+            Column(oExit, oTwitter, oStory);
             Column(oPlay, Button("OptionsButton", oComponents.transform, 0, 100, oMenu.Hide, oOptionsPanel.PlayIn, oOptionsPanel.GetComponent<GUI_Options>().ShowOption),
-                Button("Achievements", oComponents.transform, 0, 0, oMenu.AchievementsPressed), Button("Exit", oComponents.transform, 0, -100, oMenu.Exit));
-            Row(Button("Facebook", oComponents.transform, -50, -200, oMenu.FacebookPressed), Button("Twitter", oComponents.transform, 50, -200, oMenu.TwitterPressed));
+                Button("Achievements", oComponents.transform, 0, 0, oMenu.AchievementsPressed), oExit, oFacebook, oStory);
+            Row(oFacebook, oTwitter);
 
             GUI_Animator oNewGame = Panel("NewGame", oMenuObject.transform);
             GameObject oContinue = Button("Continue", oNewGame.transform, 0, 100, oMenu.ContinuePressed);
             GameObject oNewGameBack = Button("Back", oNewGame.transform, 0, -100, oNewGame.PlayOut, oMenu.Show, oMenu.BackToMenu);
             Column(oContinue, Button("NewGameButton", oNewGame.transform, 0, 0, oMenu.NewGamePressed), oNewGameBack);
             GUI_Animator oInputChoice = Panel("InputChoice", oMenuObject.transform);
-            Column(Button("Keyboard", oInputChoice.transform, 0, 100, () => oMenu.OnInputTap(0)), Button("Joystick", oInputChoice.transform, 0, 0, () => oMenu.OnInputTap(1)),
+            GameObject oKeyboard = Button("Keyboard", oInputChoice.transform, 0, 100, () => oMenu.OnInputTap(0));
+            Column(oKeyboard, Button("Joystick", oInputChoice.transform, 0, 0, () => oMenu.OnInputTap(1)),
                 Button("VirtualStick", oInputChoice.transform, 0, -100, () => oMenu.OnInputTap(2)));
-            GameObject oStoryMenu = SceneKit.Obj("StoryMenu", oMenuObject.transform);
-            GameObject oStoryFirst = Button("StoryClose", oStoryMenu.transform, 0, 0, oMenu.StoryMenuClosed);
+            GameObject oStoryFirst = Button("StoryClose", oStoryMenu.transform, 0, 0, () => oStoryMenu.SetActive(false), oMenu.Show, oMenu.StoryMenuClosed);
             oStoryMenu.SetActive(false);
 
             GameObject oOptionsFirst;
@@ -54,12 +60,13 @@ namespace Example
             Host.Set(oMenu, "m_oNewGame", oNewGame.gameObject);
             Host.Set(oMenu, "m_oInputChoice", oInputChoice.gameObject);
             Host.Set(oMenu, "m_oMainMenuFirstSelectable", oPlay);
-            Host.Set(oMenu, "m_oNewGameFirstSelectable", oContinue);
+            Host.Set(oMenu, "m_oNewGameFirstSelectable", oKeyboard);
             Host.Set(oMenu, "m_oStoryMenuFirstSelectable", oStoryFirst);
             Host.Set(oMenu, "m_oOptionFirstSelectable", oOptionsFirst);
             Host.Set(oMenuObject.GetComponent<BackButtonManager>(), "m_bMainMenu", true);
             Host.Set(oMenuObject.GetComponent<BackButtonManager>(), "m_oButtonToTouch", new List<GameObject> { oOptionsBack, oNewGameBack });
             Host.Set(oNavigation, "m_oFirstSelectedButton", oPlay);
+            Host.Set(oNavigation, "m_aoMenus", new[] { oCanvas.gameObject });
             SceneKit.Wire(oMenu, 2);
         }
 
@@ -118,20 +125,24 @@ namespace Example
             GameObject oInputTouch = Button("InputTouch", oParent, -50, 50, typeof(GUI_InputButtonTransition), () => oOptions.OnInputTap(0));
             GameObject oInputVS = Button("InputVirtualStick", oParent, 50, 50, typeof(GUI_InputButtonTransition), () => oOptions.OnInputTap(2));
             GUI_Animator oLanguagePanel = Panel("LanguagePanel", oParent);
-            GameObject oLanguage = Button("Language", oParent, 0, -50, oLanguagePanel.PlayIn, oOptions.OpenLanguagePanel);
-            GameObject oEnglish = Button("EN", oLanguagePanel.transform, -50, 0, () => oOptions.OnLanguageSelect("EN"), oLanguagePanel.PlayOut);
-            Row(oEnglish, Button("FR", oLanguagePanel.transform, 50, 0, () => oOptions.OnLanguageSelect("FR"), oLanguagePanel.PlayOut));
+            GameObject oLanguage = Button("Language", oParent, -50, -50, oLanguagePanel.PlayIn, oOptions.OpenLanguagePanel);
+            GameObject oEnglish = Button("EN", oLanguagePanel.transform, -50, 0, () => oOptions.OnLanguageSelect("EN"), oLanguagePanel.PlayOut, oOptions.OnLanguageDiscard);
+            Row(oEnglish, Button("FR", oLanguagePanel.transform, 50, 0, () => oOptions.OnLanguageSelect("FR"), oLanguagePanel.PlayOut, oOptions.OnLanguageDiscard));
             oLanguagePanel.gameObject.SetActive(false);
             GameObject oCredits = SceneKit.Obj("Credits", oParent);
-            GameObject oCreditsClose = Button("CreditsClose", oCredits.transform, 0, 0, oOptions.CreditClosePressed);
+            GameObject oCreditsClose = Button("CreditsClose", oCredits.transform, 0, 0, () => oCredits.SetActive(false), oOptions.CreditClosePressed);
             oCredits.SetActive(false);
             GUI_GraphicSettings oGraphics = GraphicSettings(oParent, oSound, oNavigation);
             GameObject oBack = Button("OptionsBack", oParent, 50, -150, oPanel.PlayOut, oMenu.Show, oMenu.BackToMenu);
+            GameObject oGraphicsButton = Button("Graphics", oParent, -50, -150, oGraphics.Show);
+            GameObject oCloudSave = Button("CloudSave", oParent, 0, -230, oOptions.OnCloudSaveClick);
+            GameObject oCreditsButton = Button("CreditsButton", oParent, 50, -50, () => oCredits.SetActive(true), oOptions.ShowCreditPressed);
             Row(oSound, oMusic);
             Row(oInputTouch, oInputVS);
-            Row(Button("Graphics", oParent, -50, -150, oGraphics.Show), oBack);
-            Column(oSound, oInputTouch, oLanguage, oBack);
-            Column(oMusic, oInputVS);
+            Row(oLanguage, oCreditsButton);
+            Row(oGraphicsButton, oBack);
+            Column(oSound, oInputTouch, oLanguage, oGraphicsButton, oCloudSave);
+            Column(oMusic, oInputVS, oCreditsButton, oBack);
 
             Host.Set(oOptions, "m_oSoundImage", SceneKit.Obj("Off", oSound.transform));
             Host.Set(oOptions, "m_oMusicImage", SceneKit.Obj("Off", oMusic.transform));
@@ -144,6 +155,7 @@ namespace Example
             Host.Set(oOptions, "m_oOptionMenuFirstSelectable", oSound);
             Host.Set(oOptions, "m_oLanguageMenuFirstSelectable", oEnglish);
             Host.Set(oOptions, "m_oCreditsFirstSelectable", oCreditsClose);
+            Host.Set(oOptions, "m_oCloudSavesButton", oCloudSave);
             SceneKit.Wire(oOptions, 1);
             return oBack;
         }
@@ -155,18 +167,19 @@ namespace Example
         {
             GUI_GraphicSettings oGraphics = SceneKit.Obj("GraphicSettings", oParent, typeof(GUI_GraphicSettings)).GetComponent<GUI_GraphicSettings>();
             GUI_Animator oWindow = Panel("GraphicsWindow", oGraphics.transform);
-            GameObject oResolution = SceneKit.Obj("Resolution", oWindow.transform, typeof(Dropdown), typeof(GUI_DropdownNavigation));
-            oResolution.transform.localPosition = new Vector3(0, 150, 0);
-            GameObject oAntialiasing = SceneKit.Obj("Antialiasing", oWindow.transform, typeof(Dropdown));
+            oWindow.transform.localPosition = new Vector3(300, 0, 0);
+            GameObject oResolution = GraphicsDropdown("Resolution", oWindow.transform, 150, oNavigation);
+            GameObject oAntialiasing = GraphicsDropdown("Antialiasing", oWindow.transform, 100, oNavigation);
             oAntialiasing.GetComponent<Dropdown>().options = Options("8x", "4x", "2x", "Off");
-            GameObject oQuality = SceneKit.Obj("Quality", oWindow.transform, typeof(Dropdown));
+            GameObject oQuality = GraphicsDropdown("Quality", oWindow.transform, 50, oNavigation);
             oQuality.GetComponent<Dropdown>().options = Options("High", "Medium", "Low");
             GameObject oFullscreen = Button("Fullscreen", oWindow.transform, -50, -50, typeof(GUI_InputButtonTransition), () => oGraphics.SetFullscreenButtons(true));
             GameObject oWindowed = Button("Windowed", oWindow.transform, 50, -50, typeof(GUI_InputButtonTransition), () => oGraphics.SetFullscreenButtons(false));
+            GameObject oClose = Button("Close", oWindow.transform, 0, -150, oGraphics.Close);
             Row(oFullscreen, oWindowed);
-            Column(oResolution, oFullscreen, Button("Close", oWindow.transform, 0, -150, oGraphics.Close));
+            Column(oQuality, oWindowed, oClose);
+            Column(oResolution, oAntialiasing, oQuality, oFullscreen, oClose);
 
-            Host.Set(oResolution.GetComponent<GUI_DropdownNavigation>(), "m_oJoystickNavigation", oNavigation);
             Host.Set(oGraphics, "m_oResolutionDropdownNavigation", oResolution);
             Host.Set(oGraphics, "m_oResolutionDropdown", oResolution);
             Host.Set(oGraphics, "m_oAntialiasingDropdown", oAntialiasing);
@@ -179,6 +192,28 @@ namespace Example
             Host.Set(oGraphics, "m_oGraphicSettingsFirstSelectable", oResolution);
             Host.Set(oGraphics, "m_oOptionsFirstSelectable", oOptionsFirst);
             return SceneKit.Wire(oGraphics, 0);
+        }
+
+        /// <summary>
+        /// A dropdown at a height of the window, with its navigation, and its list's template on its right: an item
+        /// (a toggle with its navigation) under which the others go; a click on an item gives the navigation back to
+        /// the dropdown.
+        /// </summary>
+        private static GameObject GraphicsDropdown(string sName, Transform oWindow, float fY, JoystickNavigation oNavigation)
+        {
+            GameObject oDropdown = SceneKit.Obj(sName, oWindow, typeof(Image), typeof(Dropdown), typeof(GUI_DropdownNavigation));
+            oDropdown.transform.localPosition = new Vector3(0, fY, 0);
+            ((RectTransform)oDropdown.transform).sizeDelta = new Vector2(160.0f, 40.0f);
+            GUI_DropdownNavigation oDropdownNavigation = oDropdown.GetComponent<GUI_DropdownNavigation>();
+            Host.Set(oDropdownNavigation, "m_oJoystickNavigation", oNavigation);
+            GameObject oTemplate = SceneKit.Obj("Template", oDropdown.transform, typeof(RectTransform));
+            oTemplate.transform.localPosition = new Vector3(170, 0, 0);
+            GameObject oItem = SceneKit.Obj("Item", oTemplate.transform, typeof(Image), typeof(Toggle), typeof(GUI_DropdownItemNavigation));
+            ((RectTransform)oItem.transform).sizeDelta = new Vector2(140.0f, 30.0f);
+            oItem.GetComponent<Toggle>().onValueChanged.AddListener(bOn => oDropdownNavigation.CloseDropdown());
+            oTemplate.SetActive(false);
+            oDropdown.GetComponent<Dropdown>().template = (RectTransform)oTemplate.transform;
+            return oDropdown;
         }
 
         /// <summary>
@@ -204,8 +239,9 @@ namespace Example
 
         private static GameObject Button(string sName, Transform oParent, float fX, float fY, Type oButtonType, params UnityAction[] aoOnClick)
         {
-            GameObject oButton = SceneKit.Obj(sName, oParent, typeof(Button), typeof(GUI_ButtonNavigation), oButtonType);
+            GameObject oButton = SceneKit.Obj(sName, oParent, typeof(Image), typeof(Button), typeof(GUI_ButtonNavigation), oButtonType);
             oButton.transform.localPosition = new Vector3(fX, fY, 0.0f);
+            ((RectTransform)oButton.transform).sizeDelta = new Vector2(90.0f, 40.0f);
             Host.Set(oButton.GetComponent(oButtonType), "m_kButton", oButton.GetComponent<Button>());
             foreach (UnityAction oCall in aoOnClick)
             {

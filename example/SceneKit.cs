@@ -94,6 +94,11 @@ namespace Example
                     return null;
                 }
                 Component oComponent = Obj(sName, oParent).AddComponent(oConcrete);
+                if (oComponent is UnityEngine.UI.Graphic oGraphic)
+                {
+                    // A picture or text the scene would place; here it has no place, so the pointer passes it.
+                    oGraphic.raycastTarget = false;
+                }
                 if (iDepth > 0)
                 {
                     Wire(oComponent, iDepth - 1);

@@ -59,12 +59,20 @@ namespace Example
             SceneKit.Obj("Main Camera", null, typeof(Camera), typeof(AudioListener)).tag = "MainCamera";
             AudioManager(null);
             GameObject oCanvas = SceneKit.Obj("Canvas", null, typeof(Canvas));
-            GameObject oButton = SceneKit.Obj("Button", oCanvas.transform, typeof(Button), typeof(GUI_Button));
-            Host.Set(oButton.GetComponent<GUI_Button>(), "m_kButton", oButton.GetComponent<Button>());
-            SceneKit.Share(SceneKit.Obj("JoystickNavigation", null, typeof(JoystickNavigation)).GetComponent<JoystickNavigation>());
+            SceneKit.Obj("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem), typeof(PlatformPointerInputModule));
+            GUI_ButtonNavigation oButton = NavigationButton("Button", oCanvas.transform, 0.0f, 100.0f);
+            Host.Set(oButton.gameObject.AddComponent<GUI_Button>(), "m_kButton", oButton.GetComponent<Button>());
+            JoystickNavigation oNavigation = SceneKit.Share(SceneKit.Obj("JoystickNavigation", null, typeof(JoystickNavigation)).GetComponent<JoystickNavigation>());
             GUI_Options oOptions = SceneKit.Obj("Options", oCanvas.transform, typeof(GUI_Options)).GetComponent<GUI_Options>();
-            GUI_ButtonNavigation oSound = NavigationButton("SoundButton", oOptions.transform);
-            GUI_ButtonNavigation oMusic = NavigationButton("MusicButton", oOptions.transform);
+            GUI_ButtonNavigation oSound = NavigationButton("SoundButton", oOptions.transform, -100.0f, 0.0f);
+            GUI_ButtonNavigation oMusic = NavigationButton("MusicButton", oOptions.transform, 100.0f, 0.0f);
+            Host.Set(oButton, "m_oNextButtonDown", oSound);
+            Host.Set(oSound, "m_oNextButtonUp", oButton);
+            Host.Set(oSound, "m_oNextButtonRight", oMusic);
+            Host.Set(oMusic, "m_oNextButtonLeft", oSound);
+            Host.Set(oMusic, "m_oNextButtonUp", oButton);
+            Host.Set(oNavigation, "m_oFirstSelectedButton", oSound);
+            Host.Set(oNavigation, "m_aoMenus", new[] { oCanvas });
             oSound.GetComponent<Button>().onClick.AddListener(oOptions.OnSoundClick);
             oMusic.GetComponent<Button>().onClick.AddListener(oOptions.OnMusicClick);
             Host.Set(oOptions, "m_oOptionMenuFirstSelectable", oSound);
@@ -104,9 +112,9 @@ namespace Example
         {
             SceneKit.NewScene();
             GameObject oCanvas = SceneKit.Obj("DebugCanvas", null, typeof(Canvas));
+            SceneKit.Obj("EventSystem", null, typeof(UnityEngine.EventSystems.EventSystem), typeof(PlatformPointerInputModule));
             DebugGUI oDebug = SceneKit.Obj("DebugGUI", null, typeof(DebugGUI)).GetComponent<DebugGUI>();
-            GUI_ButtonNavigation oButton = NavigationButton("DebugButton", oCanvas.transform);
-            oButton.gameObject.AddComponent<Image>();
+            GUI_ButtonNavigation oButton = NavigationButton("DebugButton", oCanvas.transform, 500.0f, 300.0f);
             oButton.GetComponent<Button>().onClick.AddListener(oDebug.ShowOrHideDebugText);
             Host.Set(oDebug, "m_oCanvas", oCanvas);
             Host.Set(oDebug, "m_oDebugButton", oButton.gameObject);
@@ -220,11 +228,14 @@ namespace Example
         #endregion
 
         /// <summary>
-        /// A button that the joystick navigation can select.
+        /// A button at a place of its canvas that the joystick navigation can select.
         /// </summary>
-        public static GUI_ButtonNavigation NavigationButton(string sName, Transform oParent)
+        public static GUI_ButtonNavigation NavigationButton(string sName, Transform oParent, float fX, float fY)
         {
-            return SceneKit.Obj(sName, oParent, typeof(Button), typeof(GUI_ButtonNavigation)).GetComponent<GUI_ButtonNavigation>();
+            GameObject oButton = SceneKit.Obj(sName, oParent, typeof(Image), typeof(Button), typeof(GUI_ButtonNavigation));
+            oButton.transform.localPosition = new Vector3(fX, fY, 0.0f);
+            ((RectTransform)oButton.transform).sizeDelta = new Vector2(160.0f, 50.0f);
+            return oButton.GetComponent<GUI_ButtonNavigation>();
         }
     }
 }

@@ -1,7 +1,6 @@
 using DarkTonic.MasterAudio;
 using Example;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -18,7 +17,7 @@ namespace Tests
 
         private static void Click(string sButton)
         {
-            GameObject.Find(sButton).GetComponent<Button>().onClick.Invoke();
+            Menu.Click(sButton);
         }
 
         [Fact]
@@ -63,6 +62,21 @@ namespace Tests
             Click("SoundButton");
             Click("Button");
             Assert.False(Host.IsAudioGroupMuted(mk_sClick));
+        }
+
+        [Fact]
+        public void TheKeysReachTheSoundSwitchFirstAndTheButtonAbove()
+        {
+            Host.LoadScene(ToolScenes.Audio);
+            Host.Step();
+
+            Menu.Press("return");
+            Menu.Press("up");
+            Menu.Press("return");
+
+            Assert.Equal("Button", Menu.Selected());
+            Assert.False(AudioManager.SoundOn);
+            Assert.True(Host.IsAudioGroupMuted(mk_sClick));
         }
 
         [Fact]

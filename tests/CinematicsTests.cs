@@ -214,20 +214,37 @@ namespace Tests
             Assert.False(Find("StoryButton_2").GetComponent<Button>().interactable);
             Assert.Equal("2", Find("Counter").GetComponent<Text>().text);
 
-            Find("StoryButton_1").GetComponent<Button>().onClick.Invoke();
+            Menu.Click("StoryButton_1");
             Assert.True(Find("Chapter_0").activeInHierarchy);
             Assert.True(MasterAudio.IsPlayingASourceInGroup("vo_story_1EN"));
             Assert.Equal("1", Find("Counter").GetComponent<Text>().text);
-            UnityEngine.Object.FindObjectOfType<GUI_StoryMenu>().CloseChapter();
+            Menu.Click("ChapterClose");
             Assert.Null(Find("Chapter_0"));
             Assert.False(MasterAudio.IsPlayingASourceInGroup("vo_story_1EN"));
-            Find("StoryButton_1").GetComponent<Button>().onClick.Invoke();
+            Menu.Click("StoryButton_1");
             Assert.Equal("1", Find("Counter").GetComponent<Text>().text);
 
-            Find("StoryButton_0").GetComponent<Button>().onClick.Invoke();
+            Menu.Click("StoryButton_0");
             Assert.Contains(Host.Log, s => s.Contains("PlayFullScreenMovie") && s.Contains(GameManager.Intro));
             Assert.Null(Find("CounterBadge"));
             Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheKeysGoThroughTheStoryMenusOpenChapters()
+        {
+            SaveLoad.SetInt(StoryChapterName.MEMORY_INTRO.ToString(), 1);
+            SaveLoad.SetInt(StoryChapterName.MEMORY_1.ToString(), 1);
+            Host.LoadScene(LevelCinematics.StoryMenu);
+            Host.Step();
+            Assert.Equal("StoryButton_0", Menu.Selected());
+
+            Menu.Press("down");
+            Menu.Press("down");
+            Menu.Press("return");
+
+            Assert.Equal("StoryButton_1", Menu.Selected());
+            Assert.True(Find("Chapter_0").activeInHierarchy);
         }
         #endregion
 

@@ -59,16 +59,15 @@ namespace Tests
             Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
             SaveLoad.SetString(Savenames.LatestPlayedLevel, "Level_03");
             SaveLoad.Save(false);
-            GameObject.Find("OptionsButton").GetComponent<Button>().onClick.Invoke();
+            Menu.Click("OptionsButton");
             Host.Step(30);
 
-            Object.FindObjectOfType<GUI_Options>().OnCloudSaveClick();
-            Host.Step();
+            Menu.Click("CloudSave");
 
             GUI_Advice oAdvice = Object.FindObjectOfType<GUI_Advice>();
             Assert.True(Host.Get<GameObject>(oAdvice, "m_oAdvice").activeInHierarchy);
             Assert.StartsWith("Google Play", Host.Get<Text>(oAdvice, "m_txtContent").text);
-            GameObject.Find("Yes").GetComponent<Button>().onClick.Invoke();
+            Menu.Click("Yes");
             Host.Step(30);
             Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
             ForgetSave();

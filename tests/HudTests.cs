@@ -4,7 +4,6 @@ using Example;
 using LantaRa;
 using PRIRALIX;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -47,17 +46,16 @@ namespace Tests
         }
 
         /// <summary>
-        /// Clicks a button as the event system does, then runs a frame.
+        /// Taps a button (the phone player's finger), then runs a frame.
         /// </summary>
-        private static void Click(GameObject oButton)
+        private static void Tap(GameObject oButton)
         {
-            ExecuteEvents.Execute(oButton, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            Host.Step();
+            Menu.PointAt("tap", oButton);
         }
 
-        private static void Click(string sButton)
+        private static void Tap(string sButton)
         {
-            Click(GameObject.Find(sButton));
+            Tap(GameObject.Find(sButton));
         }
 
         private static GameObject MapPoint(string sLevel, string sSpawnPoint)
@@ -93,7 +91,7 @@ namespace Tests
             Hold(KeyCode.RightArrow, 240);
             Assert.Equal("SpawnPoint_02", m_oKeeper.RespawnManager.LastSpawnPointFired.name);
 
-            Click("MapButton");
+            Tap("MapButton");
             Assert.Equal("Pause", GameState);
             Assert.True(Shown("MapTutorial"));
             Assert.Equal(1, SaveLoad.GetInt(GUI_Map.MapSeenKey, 0));
@@ -103,9 +101,9 @@ namespace Tests
             Assert.False(MapPoint(LevelHud.Level, "SpawnPoint_03").GetComponent<Button>().interactable);
             Assert.False(MapPoint(Scenes.FirstLevel, "SpawnPoint_02").GetComponent<Button>().interactable);
 
-            Click(MapPoint(LevelHud.Level, "SpawnPoint"));
+            Tap(MapPoint(LevelHud.Level, "SpawnPoint"));
             Assert.True(Shown("AdvicePanel"));
-            Click("Yes");
+            Tap("Yes");
             Host.Step(120);
 
             Assert.Equal("Play", GameState);
@@ -122,20 +120,20 @@ namespace Tests
             Play();
             Hold(KeyCode.RightArrow, 60);
             Vector3 v3Before = Position;
-            Click("MapButton");
+            Tap("MapButton");
 
-            Click(MapPoint(LevelHud.Level, "SpawnPoint_03"));
+            Tap(MapPoint(LevelHud.Level, "SpawnPoint_03"));
             Assert.False(Shown("AdvicePanel"));
-            Click(MapPoint(LevelHud.Level, "SpawnPoint"));
-            Click("No");
+            Tap(MapPoint(LevelHud.Level, "SpawnPoint"));
+            Tap("No");
             Host.Step(60);
             Assert.Equal(v3Before, Position);
             Assert.Equal("Pause", GameState);
 
-            Click("CloseMapButton");
+            Tap("CloseMapButton");
             Assert.Equal("Play", GameState);
             Assert.True(Shown("MapButton"));
-            Click("MapButton");
+            Tap("MapButton");
             Assert.False(Shown("MapTutorial"));
         }
 
@@ -145,9 +143,9 @@ namespace Tests
             SaveLoad.SetInt(Scenes.FirstLevel + "SpawnPoint_02", (int)MapSpawnPointStatus.DONE);
             Play();
 
-            Click("MapButton");
-            Click(MapPoint(Scenes.FirstLevel, "SpawnPoint_02"));
-            Click("Yes");
+            Tap("MapButton");
+            Tap(MapPoint(Scenes.FirstLevel, "SpawnPoint_02"));
+            Tap("Yes");
             Host.Step(200);
 
             Assert.Equal(Scenes.FirstLevel, SceneManager.GetActiveScene().name);
@@ -160,7 +158,7 @@ namespace Tests
         {
             Play();
             Host.AttachPad();
-            Click("MapButton");
+            Tap("MapButton");
             RectTransform oMap = GameObject.Find("Map").GetComponent<RectTransform>();
             Assert.Equal(new Vector2(-100.0f, 0.0f), oMap.anchoredPosition);
 
@@ -181,8 +179,8 @@ namespace Tests
             Assert.Equal(1, SaveLoad.GetInt(GUI_Map.MapUnlockedKey, 0));
             Assert.True(oPulse.activeSelf);
 
-            Click("MapButton");
-            Click("CloseMapButton");
+            Tap("MapButton");
+            Tap("CloseMapButton");
             Assert.False(oPulse.activeSelf);
         }
         #endregion
@@ -202,7 +200,7 @@ namespace Tests
             Hold(KeyCode.Tab, 90);
             Assert.True(Shown("ResetPuzzleButton"));
             Assert.False(Shown("MapButton"));
-            Click("ResetPuzzleButton");
+            Tap("ResetPuzzleButton");
             Host.Step(30);
 
             Assert.Equal(new Vector3(-8.0f, 0.0f, 0.0f), Position);

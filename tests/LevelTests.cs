@@ -270,6 +270,43 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHudsButtonsPauseResumeAndLeaveByTapsAndClicksWithoutMovingTheTramp()
+        {
+            Play();
+
+            Menu.Tap("PauseButton");
+            Assert.Equal("Pause", GameState);
+            Assert.Equal("CharIdle", State);
+            Menu.Tap("BackButton");
+            Assert.Equal("Play", GameState);
+            Menu.Click("PauseButton");
+            Assert.Equal("Pause", GameState);
+            Assert.Equal("CharIdle", State);
+            Type("frames 60");
+            Assert.Equal(Vector3.zero, Position);
+            Menu.Click("MainMenuButton");
+            Menu.Click("Yes");
+            Type("frames 60");
+
+            Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void AfterTheStickMovedThePadsJumpButtonJumpsAndReturnDoesNotPause()
+        {
+            Play((int)TouchInputType.VIRTUAL_STICK);
+            Type("pad attach", "axis joystick 1 analog 0 1", "frames 5", "axis joystick 1 analog 0 0", "frames 30");
+
+            Press("joystick button 0");
+            Assert.Equal("CharJump", State);
+            Type("frames 60");
+            Press("Return");
+
+            Assert.Equal("Play", GameState);
+            Assert.Null(Menu.Selected());
+        }
+
+        [Fact]
         public void LosingTheFocusPausesTheGameUntilItComesBack()
         {
             Play();

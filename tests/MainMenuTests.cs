@@ -23,11 +23,35 @@ namespace Tests
         }
 
         /// <summary>
-        /// Clicks an active button as the event system does, then runs a frame.
+        /// Clicks the middle of an active button (the start's "click x y"), then runs a frame (the button released).
         /// </summary>
         public static void Click(string sButton)
         {
-            Assert.True(ExecuteEvents.Execute(GameObject.Find(sButton), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler), sButton);
+            PointAt("click", GameObject.Find(sButton));
+        }
+
+        /// <summary>
+        /// Taps the middle of an active button (the start's "tap x y"), then runs a frame.
+        /// </summary>
+        public static void Tap(string sButton)
+        {
+            PointAt("tap", GameObject.Find(sButton));
+        }
+
+        /// <summary>
+        /// Clicks or taps ("click" or "tap") the middle of an active UI element, then runs a frame.
+        /// </summary>
+        public static void PointAt(string sHow, GameObject oElement)
+        {
+            Assert.True(oElement != null && oElement.activeInHierarchy, sHow);
+            Transform oCanvas = null;
+            for (Transform oParent = oElement.transform; oParent != null; oParent = oParent.parent)
+            {
+                oCanvas = oParent.GetComponent<Canvas>() != null ? oParent : oCanvas;
+            }
+            // The canvas covers the screen, its middle at the screen's.
+            Vector3 v3Place = oCanvas.InverseTransformPoint(oElement.transform.position);
+            Assert.Null(Program.Command(sHow + " " + Mathf.RoundToInt(v3Place.x + Screen.width * 0.5f) + " " + Mathf.RoundToInt(v3Place.y + Screen.height * 0.5f)));
             Host.Step();
         }
 
@@ -39,6 +63,18 @@ namespace Tests
             Host.Key(sKey, true);
             Host.Step();
             Host.Key(sKey, false);
+            Host.Step();
+        }
+
+        /// <summary>
+        /// Pushes the pad's stick a way (up, down, left or right) and lets it go, a frame each.
+        /// </summary>
+        public static void Stick(string sWay)
+        {
+            string sAxis = "axis joystick 1 analog " + (sWay == "up" || sWay == "down" ? "1 " : "0 ");
+            Assert.Null(Program.Command(sAxis + (sWay == "up" || sWay == "right" ? "1" : "-1")));
+            Host.Step();
+            Assert.Null(Program.Command(sAxis + "0"));
             Host.Step();
         }
 
@@ -124,10 +160,10 @@ namespace Tests
             SaveGame("Level_02");
             Menu.Open();
 
-            Menu.Click("Play");
+            Menu.Tap("Play");
             Assert.True(Menu.Shown("NewGame"));
             Assert.False(Menu.Shown("InputChoice"));
-            Menu.Click("Continue");
+            Menu.Tap("Continue");
             Host.Step(60);
 
             Assert.Equal("Level_02", SceneManager.GetActiveScene().name);
@@ -158,6 +194,54 @@ namespace Tests
             Assert.Equal(Scenes.FirstLevel, SceneManager.GetActiveScene().name);
             ForgetSave();
             Assert.Equal(0, SaveLoad.GetInt(Savenames.GodPowerPrefix + EPower.RAIN, 0));
+        }
+
+        [Fact]
+        public void KeysLeadFromNewGameAndItsYesToTheControlsChoice()
+        {
+            SaveGame("Level_02");
+            Menu.Open();
+
+            Menu.Press("return");
+            Assert.True(Menu.Shown("NewGame"));
+            Menu.Press("down");
+            Menu.Press("down");
+            Assert.Equal("NewGameButton", Menu.Selected());
+            Menu.Press("return");
+            Menu.Press("left");
+            Menu.Press("return");
+            Assert.Equal("Keyboard", Menu.Selected());
+            Menu.Press("down");
+            Menu.Press("return");
+            Host.Step(60);
+
+            Assert.Equal(Scenes.FirstLevel, SceneManager.GetActiveScene().name);
+            Assert.Equal(1, SaveLoad.GetInt(PRIRALIX.TrampPlayerInput.TouchInputTypeKey, -1));
+        }
+
+        [Fact]
+        public void ThePadReachesTheStoryMenuAndTheSocialLinksBelowTheColumn()
+        {
+            Assert.Null(Program.Command("pad attach"));
+            Menu.Open();
+
+            foreach (string sWay in new[] { "down", "down", "down", "down", "right", "down" })
+            {
+                Menu.Stick(sWay);
+            }
+            Assert.Equal("Story", Menu.Selected());
+            Menu.Press("joystick button 0");
+            Assert.Equal("StoryClose", Menu.Selected());
+            Menu.Press("joystick button 0");
+            Assert.False(Menu.Shown("StoryMenu"));
+            Assert.Equal("Play", Menu.Selected());
+            foreach (string sWay in new[] { "down", "down", "down", "down", "right", "left" })
+            {
+                Menu.Stick(sWay);
+            }
+            Menu.Press("joystick button 0");
+
+            Assert.Equal(new[] { "https://www.facebook.com/examplegamepage" }, Host.OpenedUrls);
         }
 
         [Fact]

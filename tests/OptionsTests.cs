@@ -11,14 +11,12 @@ namespace Tests
 {
     public class OptionsTests : GameTest, IDisposable
     {
-        public OptionsTests()
-        {
-            SetLanguageAsAtStart(LanguageCode.EN);
-        }
-
         void IDisposable.Dispose()
         {
-            SetLanguageAsAtStart(LanguageCode.EN);
+            // The tests after play in English: the boot scene takes the language of the save, as at a start.
+            SaveLoad.SetString("Language", LanguageCode.EN.ToString());
+            Host.LoadScene(Scenes.Boot);
+            Host.Step();
             Dispose();
         }
 
@@ -35,6 +33,17 @@ namespace Tests
             Menu.Open();
             Menu.Click("OptionsButton");
             return Object.FindObjectOfType<GUI_Options>();
+        }
+
+        /// <summary>
+        /// Opens a dropdown of the graphics window by a click, then clicks the item of an option in its list.
+        /// </summary>
+        private static void Choose(string sDropdown, int iOption)
+        {
+            Menu.Click(sDropdown);
+            Transform oList = GameObject.Find(sDropdown).transform.Find("Dropdown List");
+            Menu.PointAt("click", oList.GetComponentsInChildren<Toggle>()[iOption].gameObject);
+            Assert.Null(GameObject.Find(sDropdown).transform.Find("Dropdown List"));
         }
 
         private static GUI_Flag[] Flags(GUI_Options oOptions)
@@ -94,7 +103,7 @@ namespace Tests
             Assert.False(Menu.Shown("LanguagePanel"));
 
             Menu.Click("Graphics");
-            GameObject.Find("Resolution").GetComponent<Dropdown>().value = 2;
+            Choose("Resolution", 2);
             Menu.Click("Close");
             Assert.Equal("Le jeu doit redémarrer pour utiliser cette résolution. Quitter maintenant ?", Menu.Advice());
             Menu.Click("Yes");
@@ -111,8 +120,8 @@ namespace Tests
             OpenOptions();
 
             Menu.Click("Graphics");
-            GameObject.Find("Quality").GetComponent<Dropdown>().value = 2;
-            GameObject.Find("Antialiasing").GetComponent<Dropdown>().value = 1;
+            Choose("Quality", 2);
+            Choose("Antialiasing", 1);
             Menu.Click("Windowed");
             Menu.Click("Close");
 
@@ -139,7 +148,7 @@ namespace Tests
             Menu.Click("OptionsBack");
             Menu.Click("OptionsButton");
             Menu.Click("Graphics");
-            GameObject.Find("Quality").GetComponent<Dropdown>().value = 1;
+            Choose("Quality", 1);
             Menu.Click("Close");
 
             ForgetSave();
@@ -164,14 +173,73 @@ namespace Tests
         }
 
         [Fact]
+        public void KeysChooseALanguageWhoseTextsShowAndOpenAndCloseTheCredits()
+        {
+            OpenOptions();
+
+            foreach (string sKey in new[] { "down", "down", "return", "right", "return" })
+            {
+                Menu.Press(sKey);
+            }
+            Assert.Equal(LanguageCode.FR, LocalizationManager.CurrentLanguage);
+            Assert.Equal("Sound", Menu.Selected());
+            foreach (string sKey in new[] { "down", "down", "right", "return" })
+            {
+                Menu.Press(sKey);
+            }
+            Assert.Equal("CreditsClose", Menu.Selected());
+            Menu.Press("return");
+            Assert.False(Menu.Shown("Credits"));
+            Assert.Equal("Sound", Menu.Selected());
+            Menu.Press("escape");
+            Host.StepSeconds(0.5f);
+            Menu.Press("escape");
+
+            Assert.Equal("Quitter le jeu ?", Menu.Advice());
+        }
+
+        [Fact]
+        public void ThePadChangesEachGraphicSettingInTheWindowAndItsListsThenAppliesThem()
+        {
+            Assert.Null(Example.Program.Command("pad attach"));
+            OpenOptions();
+            Menu.Stick("down");
+            Menu.Stick("down");
+            Menu.Stick("down");
+            Menu.Press("joystick button 0");
+            Assert.Equal("Resolution", Menu.Selected());
+
+            // Each list opens on its first item; the stick goes down to the option chosen.
+            foreach (int iOption in new[] { 0, 1, 2 })
+            {
+                Menu.Press("joystick button 0");
+                for (int i = 0; i < iOption; i++)
+                {
+                    Menu.Stick("down");
+                }
+                Menu.Press("joystick button 0");
+                Menu.Stick("down");
+            }
+            Menu.Stick("right");
+            Menu.Press("joystick button 0");
+            Menu.Stick("down");
+            Assert.Equal("Close", Menu.Selected());
+            Menu.Press("joystick button 0");
+
+            Assert.False(Menu.Shown("GraphicsWindow"));
+            Assert.Equal(4, QualitySettings.antiAliasing);
+            Assert.False(Screen.fullScreen);
+            Assert.Equal("Sound", Menu.Selected());
+            ForgetSave();
+            Assert.Equal(LantaRa.QualityLevel.LOW, Quality.QualityLevel);
+            Assert.Equal(0, SaveLoad.GetInt("Fullscreen", 1));
+        }
+
+        [Fact]
         public void PadMovesTheHighlightThroughTheOptionsItsButtonActivatesAndTheBackKeyCloses()
         {
             OpenOptions();
 
-            Host.Axis("joystick 1 analog 1", -1.0f);
-            Host.Step();
-            Host.Axis("joystick 1 analog 1", 0.0f);
-            Host.Step();
             Assert.Equal("Sound", Menu.Selected());
             Host.Axis("joystick 1 analog 0", 1.0f);
             Host.Step();

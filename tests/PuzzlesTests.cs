@@ -274,8 +274,7 @@ namespace Tests
             Host.Step(5);
             Assert.True(oGlyph.Active);
 
-            GameObject.Find("PuzzleResetButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Host.Step();
+            Menu.PointAt("tap", GameObject.Find("PuzzleResetButton"));
             Assert.False(oGlyph.Active);
             Assert.Equal(4.0f, m_oKeeper.TrampTransform.position.x, 3);
             Assert.Equal(string.Empty, Errors());

@@ -75,8 +75,7 @@ namespace Tests
             Debug.Log("Checkpoint reached");
             Press(KeyCode.X);
             Assert.True(Object.FindObjectOfType<DebugGUI>().IsActive);
-            GameObject.Find("DebugButton").GetComponent<Button>().onClick.Invoke();
-            Host.Step();
+            Menu.Click("DebugButton");
 
             Assert.Contains("\nCheckpoint reached", GameObject.Find("DebugText").GetComponent<Text>().text);
             Assert.Equal("Debug On", GameObject.Find("Label").GetComponent<Text>().text);

@@ -5,7 +5,7 @@ namespace LantaRa.InputSystem
 {
     /// <summary>
     /// Reads the mouse buttons bound in the commands (Mouse0 to Mouse6): each is a point whose id is the button
-    /// number (0 left, 1 right, 2 middle) and whose position is the mouse's.
+    /// number (0 left, 1 right, 2 middle) and whose position is the mouse's; a press that went to the UI is left to it.
     /// </summary>
     public class MouseInputController : BaseInputController
     {
@@ -61,7 +61,7 @@ namespace LantaRa.InputSystem
                 int iButton = m_aiButtons[i];
                 bool bDown = Input.GetMouseButtonDown(iButton);
                 bool bUp = Input.GetMouseButtonUp(iButton);
-                if (bDown || bUp || Input.GetMouseButton(iButton))
+                if ((bDown || bUp || Input.GetMouseButton(iButton)) && !PlatformPointerInputModule.IsPressOnUI(iButton, true))
                 {
                     m_abUsedButton[iButton] = true;
                     m_aoPointExtraData[iButton].Update(bUp, bDown, Input.mousePosition, iButton, m_oCommands.GetCommandsMapped(KeyCode.Mouse0 + iButton));

@@ -7,7 +7,9 @@ namespace LantaRa.InputSystem
     /// <summary>
     /// The screen pointers of the platform, on the UI's event system: the fingers on the screen (by finger id)
     /// and the mouse (by button: 0 left, 1 right, 2 middle), as PointerEventData the game reads between the
-    /// input events (drags, positions of held pointers). The InputManager updates it each frame.
+    /// input events (drags, positions of held pointers). Each frame (once, from its own Update or the InputManager's)
+    /// it sends the UI element under a pointer its press and release, and a click when released over it, as Unity's
+    /// pointer input module does; a press that went to the UI is left to it by the game's controllers.
     /// </summary>
     [RequireComponent(typeof(EventSystem))]
     public class PlatformPointerInputModule : MonoBehaviour
@@ -29,6 +31,7 @@ namespace LantaRa.InputSystem
         private bool m_bMouseUsed;
         private Vector3 m_v3LastMousePosition;
         private int m_iLastUpdateFrame = -1;
+        private readonly List<RaycastResult> m_aoRaycastResults = new List<RaycastResult>();
 
         /// <summary>
         /// How many fingers are followed at once.
@@ -54,7 +57,32 @@ namespace LantaRa.InputSystem
         }
         #endregion
 
+        #region Unity functions
+        private void Update()
+        {
+            UpdatePointers();
+        }
+        #endregion
+
         #region Public functions
+        /// <summary>
+        /// Whether the press of a finger (by its id), or of a mouse button (by its number), went to a UI element:
+        /// from the frame it starts to the one it ends.
+        /// </summary>
+        public bool IsPressOnUI(int iID, bool bMouse)
+        {
+            PointerEventData oData = null;
+            if (!bMouse)
+            {
+                m_dicTouchPointers.TryGetValue(iID, out oData);
+            }
+            else if (m_bMouseUsed && iID >= 0 && iID < mk_iMouseButtonCount)
+            {
+                oData = m_aoMousePointers[iID];
+            }
+            return oData != null && oData.pointerPress != null;
+        }
+
         /// <summary>
         /// The data of a finger on the screen by its id, or else of the mouse button of that number once the mouse
         /// is in use. False when there is none.
@@ -113,6 +141,7 @@ namespace LantaRa.InputSystem
                     oData.pressPosition = oTouch.position;
                     oData.position = oTouch.position;
                     m_dicTouchPointers[oTouch.fingerId] = oData;
+                    Press(oData);
                 }
 
                 oData.delta = oTouch.position - oData.position;
@@ -122,6 +151,7 @@ namespace LantaRa.InputSystem
                 if (oTouch.phase == TouchPhase.Ended || oTouch.phase == TouchPhase.Canceled)
                 {
                     m_aiEndedTouches.Add(oTouch.fingerId);
+                    Release(oData);
                 }
             }
         }
@@ -164,9 +194,47 @@ namespace LantaRa.InputSystem
                 if (Input.GetMouseButtonDown(i))
                 {
                     oData.pressPosition = v3MousePosition;
+                    Press(oData);
+                }
+                if (Input.GetMouseButtonUp(i))
+                {
+                    Release(oData);
                 }
             }
             m_v3LastMousePosition = v3MousePosition;
+        }
+
+        /// <summary>
+        /// Sends the press to the UI element under the pointer (to the first of it and its parents that takes a
+        /// press, else that takes a click).
+        /// </summary>
+        private void Press(PointerEventData oData)
+        {
+            oData.rawPointerPress = ElementUnder(oData);
+            oData.pointerPress = ExecuteEvents.ExecuteHierarchy(oData.rawPointerPress, oData, ExecuteEvents.pointerDownHandler)
+                ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(oData.rawPointerPress);
+        }
+
+        /// <summary>
+        /// Sends the release to what took the press, and a click when the pointer is still over it.
+        /// </summary>
+        private void Release(PointerEventData oData)
+        {
+            if (oData.pointerPress == null)
+            {
+                return;
+            }
+            ExecuteEvents.Execute(oData.pointerPress, oData, ExecuteEvents.pointerUpHandler);
+            if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(ElementUnder(oData)) == oData.pointerPress)
+            {
+                ExecuteEvents.Execute(oData.pointerPress, oData, ExecuteEvents.pointerClickHandler);
+            }
+        }
+
+        private GameObject ElementUnder(PointerEventData oData)
+        {
+            PlatformEventSystem.RaycastAll(oData, m_aoRaycastResults);
+            return m_aoRaycastResults.Count > 0 ? m_aoRaycastResults[0].gameObject : null;
         }
         #endregion
     }

@@ -4,7 +4,8 @@ namespace LantaRa.InputSystem
 {
     /// <summary>
     /// Reads the fingers on the screen: each finger is a point (its id is the finger id, up to
-    /// PlatformPointerInputModule.PointerCount) giving the commands bound to the primary pointer (Mouse0).
+    /// PlatformPointerInputModule.PointerCount) giving the commands bound to the primary pointer (Mouse0), but for a
+    /// finger whose press went to the UI.
     /// </summary>
     public class TouchInputController : BaseInputController
     {
@@ -56,7 +57,7 @@ namespace LantaRa.InputSystem
             {
                 Touch oTouch = Input.GetTouch(i);
                 int iID = oTouch.fingerId;
-                if (iID < 0 || iID >= m_aoPointExtraData.Length)
+                if (iID < 0 || iID >= m_aoPointExtraData.Length || PlatformPointerInputModule.IsPressOnUI(iID, false))
                 {
                     continue;
                 }

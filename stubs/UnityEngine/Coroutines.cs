@@ -125,4 +125,26 @@ namespace UnityEngine.Events
             }
         }
     }
+
+    /// <summary>
+    /// A list of listeners of one argument invoked together.
+    /// </summary>
+    public abstract class UnityEvent<T0>
+    {
+        // Not readonly: a copy of the event (made by Instantiate) gets the listeners.
+        private List<UnityAction<T0>> m_aoListeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> oCall)
+        {
+            m_aoListeners.Add(oCall);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> oCall in m_aoListeners.ToArray())
+            {
+                oCall(arg0);
+            }
+        }
+    }
 }

@@ -1,6 +1,8 @@
 // Stand-in of the Unity engine for the game's scripts: UnityEngine.EventSystems (UIBehaviour, EventSystem, the event
-// data, ExecuteEvents and the click handler). Plain: no input module raycasts the UI; the event system keeps the
-// selected object, and ExecuteEvents sends an event to the handlers of a GameObject as Unity does.
+// data, ExecuteEvents and the pointer handlers). The event system keeps the selected object and answers which UI
+// element is under a screen point (the part of Unity's GraphicRaycaster, for every canvas: the RectTransform
+// rectangles of the active graphics, the canvas covering the screen, topmost first); ExecuteEvents sends an event to
+// the handlers of a GameObject as Unity does. The scene's input module sends the pointer events.
 using System;
 using System.Collections.Generic;
 
@@ -93,7 +95,65 @@ namespace UnityEngine.EventSystems
         {
             m_oCurrentSelected = selected;
         }
+
+        /// <summary>
+        /// The UI elements under the pointer's position, topmost first: the active and enabled raycast targets whose
+        /// RectTransform rectangle holds the point, on canvases that cover the screen (drawn in hierarchy order).
+        /// </summary>
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            int iDepth = 0;
+            foreach (Canvas oCanvas in FindObjectsOfType<Canvas>())
+            {
+                Transform oParent = oCanvas.transform.parent;
+                if (oCanvas.enabled && (oParent == null || oParent.GetComponentInParent<Canvas>() == null))
+                {
+                    Vector2 v2Point = eventData.position - new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+                    Raycast(oCanvas.transform, oCanvas.transform.TransformPoint(v2Point), ref iDepth, raycastResults);
+                }
+            }
+            raycastResults.Sort((oA, oB) => oB.depth.CompareTo(oA.depth));
+        }
         #endregion
+
+        #region Private functions
+        private static void Raycast(Transform oNode, Vector3 v3Point, ref int iDepth, List<RaycastResult> aoResults)
+        {
+            iDepth++;
+            foreach (Component oComponent in oNode.gameObject.m_aoComponents)
+            {
+                if (oComponent is UI.Graphic oGraphic && oGraphic.isActiveAndEnabled && oGraphic.raycastTarget
+                    && oGraphic.rectTransform.rect.Contains(oGraphic.transform.InverseTransformPoint(v3Point)))
+                {
+                    aoResults.Add(new RaycastResult { gameObject = oGraphic.gameObject, depth = iDepth });
+                }
+            }
+            foreach (Transform oChild in oNode.m_aoChildren)
+            {
+                if (oChild.gameObject.activeSelf)
+                {
+                    Raycast(oChild, v3Point, ref iDepth, aoResults);
+                }
+            }
+        }
+        #endregion
+    }
+
+    /// <summary>
+    /// A UI element found under a screen point.
+    /// </summary>
+    public struct RaycastResult
+    {
+        /// <summary>
+        /// Drawing order of the element (higher is drawn over lower).
+        /// </summary>
+        public int depth;
+
+        /// <summary>
+        /// The object of the element.
+        /// </summary>
+        public GameObject gameObject { get; set; }
     }
 
     /// <summary>
@@ -156,6 +216,16 @@ namespace UnityEngine.EventSystems
         /// Number of clicks in a row.
         /// </summary>
         public int clickCount { get; set; }
+
+        /// <summary>
+        /// The object that received the press (its down or click handler), or null.
+        /// </summary>
+        public GameObject pointerPress { get; set; }
+
+        /// <summary>
+        /// The UI element the press landed on, or null.
+        /// </summary>
+        public GameObject rawPointerPress { get; set; }
         #endregion
 
         #region Constructors
@@ -170,6 +240,22 @@ namespace UnityEngine.EventSystems
     /// </summary>
     public interface IEventSystemHandler
     {
+    }
+
+    /// <summary>
+    /// Receives pointer presses.
+    /// </summary>
+    public interface IPointerDownHandler : IEventSystemHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+
+    /// <summary>
+    /// Receives pointer releases.
+    /// </summary>
+    public interface IPointerUpHandler : IEventSystemHandler
+    {
+        void OnPointerUp(PointerEventData eventData);
     }
 
     /// <summary>
@@ -194,6 +280,8 @@ namespace UnityEngine.EventSystems
 
         #region Attributes, properties
         private static readonly EventFunction<IPointerClickHandler> s_oPointerClickHandler = ExecutePointerClick;
+        private static readonly EventFunction<IPointerDownHandler> s_oPointerDownHandler = (oHandler, oData) => oHandler.OnPointerDown(ValidatePointer(oData));
+        private static readonly EventFunction<IPointerUpHandler> s_oPointerUpHandler = (oHandler, oData) => oHandler.OnPointerUp(ValidatePointer(oData));
 
         /// <summary>
         /// Sends OnPointerClick.
@@ -201,6 +289,22 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerClickHandler> pointerClickHandler
         {
             get { return s_oPointerClickHandler; }
+        }
+
+        /// <summary>
+        /// Sends OnPointerDown.
+        /// </summary>
+        public static EventFunction<IPointerDownHandler> pointerDownHandler
+        {
+            get { return s_oPointerDownHandler; }
+        }
+
+        /// <summary>
+        /// Sends OnPointerUp.
+        /// </summary>
+        public static EventFunction<IPointerUpHandler> pointerUpHandler
+        {
+            get { return s_oPointerUpHandler; }
         }
         #endregion
 
@@ -241,17 +345,51 @@ namespace UnityEngine.EventSystems
             }
             return aoHandlers.Count > 0;
         }
+
+        /// <summary>
+        /// Sends the event to the first object from the root up (the object itself, then its parents) that handles
+        /// it; answers that object, or null.
+        /// </summary>
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            GameObject oHandler = GetEventHandler<T>(root);
+            Execute(oHandler, eventData, callbackFunction);
+            return oHandler;
+        }
+
+        /// <summary>
+        /// The first object from the root up (the object itself, then its parents) with an enabled handler of T, or null.
+        /// </summary>
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (Transform oCurrent = root != null ? root.transform : null; oCurrent != null; oCurrent = oCurrent.parent)
+            {
+                foreach (Component oComponent in oCurrent.gameObject.m_aoComponents)
+                {
+                    if (oComponent is T && !oComponent.m_bDestroyed && (!(oComponent is Behaviour oBehaviour) || oBehaviour.isActiveAndEnabled))
+                    {
+                        return oCurrent.gameObject;
+                    }
+                }
+            }
+            return null;
+        }
         #endregion
 
         #region Private functions
         private static void ExecutePointerClick(IPointerClickHandler oHandler, BaseEventData oEventData)
+        {
+            oHandler.OnPointerClick(ValidatePointer(oEventData));
+        }
+
+        private static PointerEventData ValidatePointer(BaseEventData oEventData)
         {
             PointerEventData oPointerData = oEventData as PointerEventData;
             if (oPointerData == null)
             {
                 throw new ArgumentException("Invalid type: " + (oEventData == null ? "null" : oEventData.GetType().Name) + " passed to event expecting PointerEventData");
             }
-            oHandler.OnPointerClick(oPointerData);
+            return oPointerData;
         }
         #endregion
     }

@@ -53,6 +53,12 @@ namespace UnityEngine
             set { m_fHeight = value; }
         }
 
+        /// <summary>True when the point's x and y are within the rectangle (its right and top edges excluded).</summary>
+        public bool Contains(Vector3 point)
+        {
+            return point.x >= m_fX && point.x < m_fX + m_fWidth && point.y >= m_fY && point.y < m_fY + m_fHeight;
+        }
+
         /// <summary>True when both rectangles have the same values.</summary>
         public static bool operator ==(Rect lhs, Rect rhs)
         {

@@ -1,7 +1,8 @@
 // Stand-in of the Unity engine for the game's scripts: the UI (RectTransform, and UnityEngine.UI's Graphic, Image,
 // Text, Selectable, Button, Toggle, Scrollbar, Dropdown, Navigation). Plain: nothing is drawn; the components keep
 // their state and answer from it. A RectTransform's anchoredPosition and rect are computed from its local position,
-// anchors, pivot and sizeDelta; a Button invokes onClick when it is clicked (or when the host invokes onClick).
+// anchors, pivot and sizeDelta; a Button invokes onClick when it is clicked, a Toggle switches, and a Dropdown shows
+// its list (a copy of its template with an item per option) whose clicked item chooses the option and hides it.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -126,6 +127,16 @@ namespace UnityEngine.UI
     {
         #region Attributes, properties
         internal Color m_oColor = Color.white;
+        internal bool m_bRaycastTarget = true;
+
+        /// <summary>
+        /// Whether the element is found under the pointer (true by default).
+        /// </summary>
+        public virtual bool raycastTarget
+        {
+            get { return m_bRaycastTarget; }
+            set { m_bRaycastTarget = value; }
+        }
 
         /// <summary>
         /// Color of the element (white by default).
@@ -375,20 +386,60 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// An on/off control.
+    /// An on/off control: a click switches it.
     /// </summary>
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
+        #region Structs and enumerations
+        /// <summary>
+        /// Event of a switch, with the new state.
+        /// </summary>
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+        #endregion
+
         #region Attributes, properties
         internal bool m_bIsOn;
+        // Not readonly: a copy made by Instantiate keeps the listeners the scene gave the original (a dropdown's item).
+        private ToggleEvent m_oOnValueChanged = new ToggleEvent();
 
         /// <summary>
-        /// Whether the toggle is on.
+        /// Whether the toggle is on; a change invokes onValueChanged.
         /// </summary>
         public bool isOn
         {
             get { return m_bIsOn; }
-            set { m_bIsOn = value; }
+            set
+            {
+                if (m_bIsOn != value)
+                {
+                    m_bIsOn = value;
+                    m_oOnValueChanged.Invoke(value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Invoked when the toggle switches.
+        /// </summary>
+        public ToggleEvent onValueChanged
+        {
+            get { return m_oOnValueChanged; }
+        }
+        #endregion
+
+        #region Functions
+        /// <summary>
+        /// A left click on an active, enabled and interactable toggle switches it.
+        /// </summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && isActiveAndEnabled && IsInteractable())
+            {
+                isOn = !isOn;
+            }
         }
         #endregion
     }
@@ -404,7 +455,7 @@ namespace UnityEngine.UI
     /// A list of options of which one is chosen.
     /// </summary>
     [RequireComponent(typeof(RectTransform))]
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         #region Structs and enumerations
         /// <summary>
@@ -439,6 +490,17 @@ namespace UnityEngine.UI
         #region Attributes, properties
         internal List<OptionData> m_aoOptions = new List<OptionData>();
         internal int m_iValue;
+        internal RectTransform m_oTemplate;
+        private GameObject m_oList;
+
+        /// <summary>
+        /// The list shown when the dropdown opens (an inactive child holding an item: a Toggle).
+        /// </summary>
+        public RectTransform template
+        {
+            get { return m_oTemplate; }
+            set { m_oTemplate = value; }
+        }
 
         /// <summary>
         /// The options of the list.
@@ -463,6 +525,71 @@ namespace UnityEngine.UI
                 }
                 m_iValue = Mathf.Clamp(value, 0, m_aoOptions.Count - 1);
             }
+        }
+        #endregion
+
+        #region Functions
+        /// <summary>
+        /// A left click shows the list.
+        /// </summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left)
+            {
+                Show();
+            }
+        }
+
+        /// <summary>
+        /// Shows the list on an active, interactable dropdown: a copy of the template beside it, with a copy of the
+        /// template's item for each option, one under the other, linked up and down; the chosen one is on.
+        /// </summary>
+        public void Show()
+        {
+            if (!isActiveAndEnabled || !IsInteractable() || m_oTemplate == null || m_oList != null)
+            {
+                return;
+            }
+            m_oList = (GameObject)Instantiate(m_oTemplate.gameObject, m_oTemplate.parent);
+            m_oList.name = "Dropdown List";
+            Toggle oTemplateItem = m_oList.GetComponentInChildren<Toggle>(true);
+            oTemplateItem.gameObject.SetActive(false);
+            Toggle oPrevious = null;
+            for (int i = 0; i < m_aoOptions.Count; i++)
+            {
+                Toggle oItem = (Toggle)Instantiate(oTemplateItem, oTemplateItem.transform.parent);
+                oItem.name = "Item " + i + ": " + m_aoOptions[i].text;
+                oItem.transform.localPosition = oTemplateItem.transform.localPosition + Vector3.down * i * ((RectTransform)oItem.transform).rect.height;
+                oItem.m_bIsOn = (i == m_iValue);
+                int iIndex = i;
+                oItem.onValueChanged.AddListener(bOn => OnSelectItem(iIndex));
+                if (oPrevious != null)
+                {
+                    oPrevious.m_oNavigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = oPrevious.m_oNavigation.selectOnUp, selectOnDown = oItem };
+                    oItem.m_oNavigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = oPrevious };
+                }
+                oItem.gameObject.SetActive(true);
+                oPrevious = oItem;
+            }
+            m_oList.SetActive(true);
+        }
+
+        /// <summary>
+        /// Hides the list.
+        /// </summary>
+        public void Hide()
+        {
+            if (m_oList != null)
+            {
+                Destroy(m_oList);
+                m_oList = null;
+            }
+        }
+
+        private void OnSelectItem(int iIndex)
+        {
+            value = iIndex;
+            Hide();
         }
         #endregion
     }

@@ -131,6 +131,7 @@ public class GUI_GraphicSettings : MonoBehaviour
 		
 		m_oGUI_GraphicSettings.PlayIn();
 		SetFullscreenButtons(m_bActualFullscreen);
+		m_oJoystickNavigation.SetMenuFirstSelectedObject(m_oGraphicSettingsFirstSelectable, m_v3GraphicSettingsFirstSelectable, true);
 	}
 
 	private void CreateResolutionOptions()

@@ -54,6 +54,12 @@ public class JoystickNavigation : MonoBehaviour
 
     [SerializeField, Header("Menu")]
     private GUI_ButtonNavigation m_oFirstSelectedButton = null;
+    /// <summary>
+    /// The menus, the pause and the advice: while one is shown, a direction with no button selected selects its
+    /// topmost button.
+    /// </summary>
+    [SerializeField]
+    private GameObject[] m_aoMenus = null;
     [SerializeField]
     private Transform m_oCursor = null;
 
@@ -69,7 +75,6 @@ public class JoystickNavigation : MonoBehaviour
     // Menu navigation.
     private GUI_ButtonNavigation m_oCurrentButton = null;
     private bool m_bCursorActive = false;
-    private Transform m_oLostMenuRoot = null;
 
     // Selectables navigation (IGOSelectable or IngameUISelectable).
     private List<BaseComponent> m_aoSelectables = new List<BaseComponent>();
@@ -147,11 +152,10 @@ public class JoystickNavigation : MonoBehaviour
         if (m_oCurrentButton != null && !IsUsable(m_oCurrentButton))
         {
             // Its menu went out.
-            m_oLostMenuRoot = m_oCurrentButton.transform.root;
             ClearMenu();
         }
 
-        if (m_oCurrentButton == null && bMove && m_oLostMenuRoot != null && FindFirstSelectable() == null)
+        if (m_oCurrentButton == null && bMove && FindFirstSelectable() == null)
         {
             SelectTopmostButton();
         }
@@ -195,7 +199,6 @@ public class JoystickNavigation : MonoBehaviour
         ReleaseSelected();
         DeselectSelectable();
 
-        m_oLostMenuRoot = null;
         m_oCurrentButton = oButton;
         if (m_oCursor != null)
         {
@@ -223,7 +226,6 @@ public class JoystickNavigation : MonoBehaviour
     /// </summary>
     public void DeactivateDebugGUI()
     {
-        m_oLostMenuRoot = null;
         ClearMenu();
     }
 
@@ -439,27 +441,26 @@ public class JoystickNavigation : MonoBehaviour
     }
 
     /// <summary>
-    /// The selected button went out with its menu and no other was given: a direction selects the topmost usable
-    /// button of the same interface (the menu shown in its place).
+    /// No button is selected (none was given, or it went out with its menu): while a menu, the pause or an advice is
+    /// shown, a direction selects its topmost usable button.
     /// </summary>
     private void SelectTopmostButton()
     {
-        GUI_ButtonNavigation oButton = FindTopmostButton(m_oLostMenuRoot);
+        GUI_ButtonNavigation oButton = FindTopmostButton();
         if (oButton != null)
         {
-            m_oLostMenuRoot = null;
             m_bCursorActive = true;
             SelectButton(oButton);
         }
     }
 
-    private GUI_ButtonNavigation FindTopmostButton(Transform oRoot)
+    private GUI_ButtonNavigation FindTopmostButton()
     {
         GUI_ButtonNavigation oBest = null;
         GUI_ButtonNavigation[] aoButtons = FindObjectsOfType<GUI_ButtonNavigation>();
         for (int i = 0; i < aoButtons.Length; i++)
         {
-            if (aoButtons[i].transform.root != oRoot || !IsUsable(aoButtons[i]))
+            if (!IsUsable(aoButtons[i]) || !System.Array.Exists(m_aoMenus, oMenu => oMenu != null && oMenu.activeInHierarchy && aoButtons[i].transform.IsChildOf(oMenu.transform)))
             {
                 continue;
             }

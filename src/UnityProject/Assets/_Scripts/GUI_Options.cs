@@ -274,21 +274,25 @@ public class GUI_Options : MonoBehaviour
     // Unity editor
 	public void OpenLanguagePanel()
 	{
+		m_oJoystickNavigation.SetMenuFirstSelectedObject(m_oLanguageMenuFirstSelectable, m_v3LanguageMenuFirstSelectable, true);
 	}
 
     // Unity editor
     public void OnLanguageDiscard()
     {
+        m_oJoystickNavigation.SetMenuFirstSelectedObject(m_oOptionMenuFirstSelectable, m_v3OptionMenuFirstSelectable, true);
     }
 
     // Unity editor
     public void ShowCreditPressed()
     {
+        m_oJoystickNavigation.SetMenuFirstSelectedObject(m_oCreditsFirstSelectable, m_v3CreditsFirstSelectable, true);
 	}
 
     // Unity editor
     public void CreditClosePressed()
     {
+        m_oJoystickNavigation.SetMenuFirstSelectedObject(m_oOptionMenuFirstSelectable, m_v3OptionMenuFirstSelectable, true);
     }
     #endregion
 
@@ -319,5 +323,6 @@ public class GUI_Options : MonoBehaviour
 
     public void ShowOption()
     {
+        m_oJoystickNavigation.SetMenuFirstSelectedObject(m_oOptionMenuFirstSelectable, m_v3OptionMenuFirstSelectable, true);
     }
 }

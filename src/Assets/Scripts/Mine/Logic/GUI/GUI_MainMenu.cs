@@ -277,6 +277,7 @@ public class GUI_MainMenu : MonoBehaviour
         // On regarde si l'on doit afficher le bouton continue ou non
         if (SaveLoad.GetInt(mk_sSaveGameAvailable, 0) == 0)
         {
+            m_oJoystickNavigation.SetMenuFirstSelectedObject(m_oNewGameFirstSelectable, m_v3NewGameFirstSelectable, true);
             DeleteSaves();
             // S'il y a pas de savegames de disponibles : on lance une nouvelle partie
             m_scpInputChoiceAnimator.PlayIn();
@@ -415,6 +416,7 @@ public class GUI_MainMenu : MonoBehaviour
 
     public void ShowStoryMenuPressed()
     {
+        m_oJoystickNavigation.SetMenuFirstSelectedObject(m_oStoryMenuFirstSelectable, m_v3StoryMenuFirstSelectable, true);
     }
 
     /// <summary>
@@ -442,6 +444,7 @@ public class GUI_MainMenu : MonoBehaviour
     /// </summary>
     public void StoryMenuClosed()
     {
+        m_oJoystickNavigation.SetMenuFirstSelectedObject(m_oMainMenuFirstSelectable, m_v3MainMenuFirstSelectable, true);
     }
 
     // Recoit yes ou non
@@ -462,6 +465,7 @@ public class GUI_MainMenu : MonoBehaviour
             }
             
             DeleteSaves();
+            m_oJoystickNavigation.SetMenuFirstSelectedObject(m_oNewGameFirstSelectable, m_v3NewGameFirstSelectable, true);
         }
     }
 
