@@ -311,7 +311,7 @@ namespace Tests
             Host.Step(5);
             Assert.True(oGlyph.Active);
 
-            Menu.PointAt("tap", GameObject.Find("PuzzleResetButton"));
+            Menu.PointAt("click", GameObject.Find("PuzzleResetButton"));
             Assert.False(oGlyph.Active);
             Assert.Equal(4.0f, m_oKeeper.TrampTransform.position.x, 3);
             Assert.Equal(string.Empty, Errors());
