@@ -34,7 +34,7 @@ namespace Example
         public static void Register()
         {
             Host.RegisterScene(RockScene, 70, () => Level(() => Rock(new Vector3(8.0f, 1.0f, 0.0f))));
-            Host.RegisterScene(CrystalScene, 71, () => Level(() => Crystal(new Vector3(9.0f, 0.0f, 0.0f))));
+            Host.RegisterScene(CrystalScene, 71, () => Level(() => { Crystal(new Vector3(9.0f, 0.0f, 0.0f)); LooseProp(new Vector3(6.5f, 6.0f, 0.0f), -1.5f); }));
             Host.RegisterScene(ShadowScene, 72, () => Level(() => { Sky(); Shadow(new Vector3(6.0f, 1.0f, 0.0f), new Vector3(12.0f, 1.0f, 0.0f)); }));
             Host.RegisterScene(FinalBossScene, 73, () => Level(() => { Sky(); Ending(FinalBoss(new Vector3(12.0f, 5.0f, 2.0f))); }));
         }
@@ -112,7 +112,7 @@ namespace Example
                 "m_oHitTrigger", Box("HitTrigger", oRock.transform, 0, true, Vector3.zero, Vector3.one * 1.2f),
                 "m_oPlatformGrab", Obj("PlatformGrab", oRock.transform), "m_fxMain", Fx("FXMain", oRock.transform), "m_FXRockBullet", Fx("FXRockBullet", oRock.transform),
                 "m_oRock", new[] { Bullet("RockBullet_0", oRock.transform, new Vector3(0.0f, 1.2f, 0.5f)), Bullet("RockBullet_1", oRock.transform, new Vector3(0.0f, 1.2f, -0.5f)) },
-                "m_fMaxShotDistance", 5.0f, "m_fDelayTimeBetweenHits", 1.0f, "m_fForce", 100.0f);
+                "m_fMaxShotDistance", 5.0f, "m_fDelayTimeBetweenHits", 1.0f, "m_fForce", 200.0f);
             States(oRock, dicLinks, typeof(EnemyRockStateBoot), typeof(EnemyRockStateIdle), typeof(EnemyRockStateClosed), typeof(EnemyRockStateInsideAggroArea),
                 typeof(EnemyRockStateWalk), typeof(EnemyRockStateHit), typeof(EnemyStateTurn), typeof(EnemyStateDead));
             Set(oRock.GetComponent<EnemyRockStateIdle>(), "m_fDelayTime", 3.0f, "mk_sGoToNextState", "ClosedFromIdle");
@@ -121,7 +121,8 @@ namespace Example
         }
 
         /// <summary>
-        /// A rock bullet: a body at rest on the rock, hidden, with its trail particles as first child.
+        /// A rock bullet: a body at rest on the rock, hidden, flying straight once shot (no gravity), with its trail
+        /// particles as first child.
         /// </summary>
         private static RockBullet Bullet(string sName, Transform oParent, Vector3 v3Place)
         {
@@ -132,6 +133,7 @@ namespace Example
             oBullet.GetComponent<SphereCollider>().radius = 0.3f;
             oBullet.GetComponent<Rigidbody>().mass = 10.0f;
             oBullet.GetComponent<Rigidbody>().isKinematic = true;
+            oBullet.GetComponent<Rigidbody>().useGravity = false;
             return oBullet.GetComponent<RockBullet>();
         }
 
@@ -177,6 +179,18 @@ namespace Example
             States(oCrystal, dicLinks, typeof(EnemyStateBoot), typeof(EnemyStateDelay), typeof(EnemyStateWalk), typeof(EnemyStateTurn), typeof(EnemyStateHit),
                 typeof(EnemyStateDead), typeof(EnemyStateEmpty));
             return oCrystal.GetComponent<FSMEnemyController>();
+        }
+
+        /// <summary>
+        /// A prop held at a position (above the end of the crystal's path where it turns), let fall when the Tramp walks
+        /// into the area at fX.
+        /// </summary>
+        private static void LooseProp(Vector3 v3Position, float fX)
+        {
+            BoxCollider oProp = Box("LooseProp", null, PropLayer, false, Vector3.zero, Vector3.one);
+            oProp.transform.position = v3Position;
+            ActivateRigidBodyTrigger oRelease = LevelScene.Keep(Area("PropTrigger", fX, typeof(ActivateRigidBodyTrigger)).GetComponent<ActivateRigidBodyTrigger>());
+            Set(oRelease, "m_lmTrampLayer", Mask(LevelScene.TrampLayer), "m_aoRigidbodies", new[] { oProp.gameObject.AddComponent<Rigidbody>() });
         }
 
         /// <summary>
@@ -321,6 +335,7 @@ namespace Example
         {
             GameObject oShield = Obj(sName, oParent, typeof(MeshCollider));
             oShield.layer = IgnoreBoulderLayer;
+            oShield.GetComponent<MeshCollider>().isTrigger = true;
             Host.MeshBounds(oShield.GetComponent<MeshCollider>(), Vector3.zero, v3Size);
             return oShield;
         }

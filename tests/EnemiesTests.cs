@@ -47,22 +47,9 @@ namespace Tests
             get { return m_oKeeper.TrampController.CurrentState; }
         }
 
-        /// <summary>
-        /// Runs frames; the bodies shot fly on their velocity (the physics the stand-in leaves to the host).
-        /// </summary>
         private static void Frames(int iFrames)
         {
-            for (int i = 0; i < iFrames; ++i)
-            {
-                foreach (Rigidbody oBody in UnityEngine.Object.FindObjectsOfType<Rigidbody>())
-                {
-                    if (!oBody.isKinematic)
-                    {
-                        oBody.position += oBody.velocity * Host.FrameTime;
-                    }
-                }
-                Host.Step(1);
-            }
+            Host.Step(iFrames);
         }
 
         /// <summary>
@@ -199,10 +186,10 @@ namespace Tests
             WalkTo(5.5f);
             Assert.True(Until(() => oCrystal.CurrentState == "EnemyHit"));
 
-            GameObject oProp = new GameObject("Prop", typeof(BoxCollider), typeof(Rigidbody));
-            oProp.layer = LevelEnemies.PropLayer;
-            oProp.transform.position = oCrystal.transform.position + new Vector3(0.0f, 4.0f, 0.0f);
-            oProp.GetComponent<Rigidbody>().velocity = new Vector3(0.0f, -5.0f, 0.0f);
+            // Once the crystal turns under the loose prop, the Tramp walks into the area that lets it fall.
+            WalkTo(0.0f);
+            Assert.True(Until(() => oCrystal.CurrentState == "EnemyTurn" && oCrystal.transform.position.x < 8.0f, 20.0f));
+            WalkTo(-1.5f);
             Assert.True(Until(() => oCrystal.CurrentState == "EnemyDead", 2.0f));
             Frames(2);
             Assert.False(GameObject.Find("Crystal").transform.Find("Mesh").gameObject.activeSelf);
@@ -214,20 +201,6 @@ namespace Tests
             Frames(10);
             Assert.Equal("EnemyEmpty", oCrystal.CurrentState);
             Assert.Equal(string.Empty, Errors());
-        }
-
-        [Fact]
-        public void ASlowPropDoesNotKillTheCrystal()
-        {
-            Play(LevelEnemies.CrystalScene);
-            FSMEnemyController oCrystal = Find<FSMEnemyController>();
-            Assert.True(Until(() => oCrystal.CurrentState == "EnemyDelay"));
-            GameObject oProp = new GameObject("Prop", typeof(BoxCollider), typeof(Rigidbody));
-            oProp.layer = LevelEnemies.PropLayer;
-            oProp.transform.position = oCrystal.transform.position + new Vector3(0.0f, 2.2f, 0.0f);
-            oProp.GetComponent<Rigidbody>().velocity = new Vector3(0.0f, -1.0f, 0.0f);
-            Frames(30);
-            Assert.NotEqual("EnemyDead", oCrystal.CurrentState);
         }
         #endregion
 

@@ -1,6 +1,6 @@
 // Stand-in of the Unity engine for the game's scripts: the physics components. Colliders (box, sphere, capsule,
-// mesh by its bounds) answer their world shape for real (bounds, ray hits); Rigidbody and the joints only keep
-// their values: there is no simulation of bodies, forces or joints.
+// mesh by its bounds) answer their world shape for real (bounds, ray hits); a Rigidbody is moved each physics step
+// (Physics.Step) by its velocity, gravity and angular velocity; the joints only keep their values (no joint solving).
 using System;
 
 namespace UnityEngine
@@ -11,11 +11,13 @@ namespace UnityEngine
     public enum ForceMode
     {
         Force = 0,
-        Impulse = 1
+        Acceleration = 5,
+        Impulse = 1,
+        VelocityChange = 2
     }
 
     /// <summary>
-    /// Axes a Rigidbody may not move or turn on (kept only).
+    /// Axes a Rigidbody may not move or turn on (Unity's bits: position X 2, Y 4, Z 8; rotation X 16, Y 32, Z 64).
     /// </summary>
     [Flags]
     public enum RigidbodyConstraints
@@ -476,7 +478,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A rigid body: keeps its values (no simulation). Forces change the kept velocity by what one step would give.
+    /// A rigid body: each physics step moves a non-kinematic one (Physics.Step). Forces change the velocity by what one step would give.
     /// </summary>
     public class Rigidbody : Component
     {
@@ -503,6 +505,11 @@ namespace UnityEngine
         internal bool m_bSleeping;
 
         internal bool m_bWoken;
+
+        /// <summary>
+        /// Velocity of the last step before a contact stopped it (what the collision messages report).
+        /// </summary>
+        internal Vector3 m_v3ContactVelocity = Vector3.zero;
 
         static Rigidbody()
         {
@@ -545,7 +552,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Kept only.
+        /// Whether each step adds Physics.gravity to the velocity.
         /// </summary>
         public bool useGravity
         {
@@ -563,7 +570,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Kept only.
+        /// Linear drag: each step takes drag * dt of the velocity away.
         /// </summary>
         public float drag
         {
@@ -572,7 +579,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Kept only.
+        /// Axes the steps do not move or turn the body on.
         /// </summary>
         public RigidbodyConstraints constraints
         {
@@ -630,7 +637,7 @@ namespace UnityEngine
 
         #region Forces
         /// <summary>
-        /// Changes the kept velocity as one step of the force would (an impulse at once); ignored when kinematic.
+        /// Changes the velocity as one step of the force would (an impulse at once); ignored when kinematic.
         /// </summary>
         public void AddForce(Vector3 v3Force, ForceMode eMode = ForceMode.Force)
         {
@@ -649,7 +656,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Changes the kept angular velocity as one step of the torque would (inertia taken as the mass); ignored when kinematic.
+        /// Changes the angular velocity as one step of the torque would (inertia taken as the mass); ignored when kinematic.
         /// </summary>
         public void AddTorque(Vector3 v3Torque, ForceMode eMode = ForceMode.Force)
         {
@@ -678,7 +685,17 @@ namespace UnityEngine
         private Vector3 VelocityChange(Vector3 v3Amount, ForceMode eMode)
         {
             float fMass = m_fMass > 0.0f ? m_fMass : 1.0f;
-            return eMode == ForceMode.Impulse ? v3Amount / fMass : v3Amount * (Time.fixedDeltaTime / fMass);
+            switch (eMode)
+            {
+                case ForceMode.Impulse:
+                    return v3Amount / fMass;
+                case ForceMode.VelocityChange:
+                    return v3Amount;
+                case ForceMode.Acceleration:
+                    return v3Amount * Time.fixedDeltaTime;
+                default:
+                    return v3Amount * (Time.fixedDeltaTime / fMass);
+            }
         }
         #endregion
     }

@@ -1,7 +1,9 @@
 // Stand-in of the Unity engine for the game's scripts: Physics queries and messages, computed for real.
 // Raycast, RaycastAll and Linecast test the world shapes of the enabled colliders on active objects, with layer
-// masks (triggers are hit, as by Unity's default). Once per fixed step, pairs of colliders whose world bounds
-// overlap get OnTriggerEnter/Stay/Exit or OnCollisionEnter/Stay/Exit, for the pairs Unity would send them to.
+// masks (triggers are hit, as by Unity's default). Once per fixed step, each non-kinematic Rigidbody moves by its
+// velocity (gravity added when useGravity, drag taken off) and turns by its angular velocity, stopping against the
+// non-trigger colliders of other objects (by their bounds); then pairs of colliders whose world bounds overlap get
+// OnTriggerEnter/Stay/Exit or OnCollisionEnter/Stay/Exit, for the pairs Unity would send them to.
 // Also LayerMask, RaycastHit, Collision and ContactPoint.
 using System;
 using System.Collections.Generic;
@@ -216,7 +218,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Gravity (kept; nothing falls by it).
+        /// Gravity, added each step to the velocity of the bodies that use it.
         /// </summary>
         public static Vector3 gravity
         {
@@ -318,15 +320,10 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One physics step: bodies may fall asleep, then trigger and collision messages for the overlapping pairs.
+        /// One physics step: bodies move, may fall asleep, then trigger and collision messages for the overlapping pairs.
         /// </summary>
         internal static void Step()
         {
-            foreach (Object oBody in Engine.FindObjects(typeof(Rigidbody)))
-            {
-                ((Rigidbody)oBody).StepSleep();
-            }
-
             List<Collider> aoColliders = new List<Collider>();
             List<Bounds> aoBounds = new List<Bounds>();
             List<Rigidbody> aoBodies = new List<Rigidbody>();
@@ -339,6 +336,12 @@ namespace UnityEngine
                     aoBounds.Add(oCollider.WorldBounds());
                     aoBodies.Add(oCollider.attachedRigidbody);
                 }
+            }
+
+            foreach (Object oBody in Engine.FindObjects(typeof(Rigidbody)))
+            {
+                Move((Rigidbody)oBody, Time.fixedDeltaTime, aoColliders, aoBounds, aoBodies);
+                ((Rigidbody)oBody).StepSleep();
             }
 
             Dictionary<ColliderPair, bool> aoCurrent = new Dictionary<ColliderPair, bool>();
@@ -390,6 +393,108 @@ namespace UnityEngine
                 }
                 Send(oNew.Key, bTrigger, bWas ? "Stay" : "Enter", oNew.Value);
             }
+        }
+
+        /// <summary>
+        /// Moves a non-kinematic body one step, axis by axis: it stops against a non-trigger collider of another
+        /// object that it would enter (the velocity along that axis dropped), then turns by its angular velocity.
+        /// </summary>
+        private static void Move(Rigidbody oBody, float fDeltaTime, List<Collider> aoColliders, List<Bounds> aoBounds, List<Rigidbody> aoBodies)
+        {
+            oBody.m_v3ContactVelocity = oBody.m_v3Velocity;
+            if (oBody.m_bIsKinematic || oBody.m_bDestroyed || !oBody.gameObject.activeInHierarchy)
+            {
+                return;
+            }
+            int iFrozen = (int)oBody.m_eConstraints;
+            Vector3 v3Velocity = oBody.m_v3Velocity + (oBody.m_bUseGravity ? s_v3Gravity * fDeltaTime : Vector3.zero);
+            v3Velocity *= Mathf.Clamp01(1.0f - oBody.m_fDrag * fDeltaTime);
+            oBody.m_v3ContactVelocity = v3Velocity;
+            Vector3 v3Moved = Vector3.zero;
+            for (int iAxis = 0; iAxis < 3; ++iAxis)
+            {
+                if ((iFrozen & (2 << iAxis)) != 0)
+                {
+                    v3Velocity -= OnAxis(iAxis, Axis(v3Velocity, iAxis));
+                }
+                float fMove = Axis(v3Velocity, iAxis) * fDeltaTime;
+                for (int i = 0; i < aoColliders.Count && fMove != 0.0f; ++i)
+                {
+                    if (!ReferenceEquals(aoBodies[i], oBody) || aoColliders[i].m_bIsTrigger)
+                    {
+                        continue;
+                    }
+                    for (int j = 0; j < aoColliders.Count; ++j)
+                    {
+                        if (ReferenceEquals(aoBodies[j], oBody) || aoColliders[j].m_bIsTrigger || Penetrates(aoBounds[i], aoBounds[j]))
+                        {
+                            continue;
+                        }
+                        Bounds oMoved = aoBounds[i];
+                        oMoved.center += OnAxis(iAxis, fMove);
+                        if (Penetrates(oMoved, aoBounds[j]))
+                        {
+                            fMove = fMove > 0.0f ? Math.Max(0.0f, Axis(aoBounds[j].min, iAxis) - Axis(aoBounds[i].max, iAxis)) : Math.Min(0.0f, Axis(aoBounds[j].max, iAxis) - Axis(aoBounds[i].min, iAxis));
+                            v3Velocity -= OnAxis(iAxis, Axis(v3Velocity, iAxis));
+                        }
+                    }
+                }
+                v3Moved += OnAxis(iAxis, fMove);
+                for (int i = 0; i < aoColliders.Count; ++i)
+                {
+                    if (ReferenceEquals(aoBodies[i], oBody))
+                    {
+                        Bounds oShifted = aoBounds[i];
+                        oShifted.center += OnAxis(iAxis, fMove);
+                        aoBounds[i] = oShifted;
+                    }
+                }
+            }
+            oBody.m_v3Velocity = v3Velocity;
+            if (v3Moved != Vector3.zero)
+            {
+                oBody.transform.position += v3Moved;
+            }
+            Vector3 v3Turn = oBody.m_v3AngularVelocity;
+            for (int iAxis = 0; iAxis < 3; ++iAxis)
+            {
+                if ((iFrozen & (16 << iAxis)) != 0)
+                {
+                    v3Turn -= OnAxis(iAxis, Axis(v3Turn, iAxis));
+                }
+            }
+            if (v3Turn != Vector3.zero)
+            {
+                oBody.transform.rotation = Quaternion.AngleAxis(v3Turn.magnitude * fDeltaTime * Mathf.Rad2Deg, v3Turn.normalized) * oBody.transform.rotation;
+                for (int i = 0; i < aoColliders.Count; ++i)
+                {
+                    if (ReferenceEquals(aoBodies[i], oBody))
+                    {
+                        aoBounds[i] = aoColliders[i].WorldBounds();
+                    }
+                }
+            }
+        }
+
+        private static float Axis(Vector3 v3Value, int iAxis)
+        {
+            return iAxis == 0 ? v3Value.x : (iAxis == 1 ? v3Value.y : v3Value.z);
+        }
+
+        private static Vector3 OnAxis(int iAxis, float fValue)
+        {
+            return new Vector3(iAxis == 0 ? fValue : 0.0f, iAxis == 1 ? fValue : 0.0f, iAxis == 2 ? fValue : 0.0f);
+        }
+
+        /// <summary>
+        /// Whether two boxes overlap by more than a touch.
+        /// </summary>
+        private static bool Penetrates(Bounds oA, Bounds oB)
+        {
+            const float fSkin = 1e-4f;
+            return oA.min.x < oB.max.x - fSkin && oA.max.x > oB.min.x + fSkin
+                && oA.min.y < oB.max.y - fSkin && oA.max.y > oB.min.y + fSkin
+                && oA.min.z < oB.max.z - fSkin && oA.max.z > oB.min.z + fSkin;
         }
 
         private static bool Awake(Rigidbody oBody)
@@ -466,8 +571,8 @@ namespace UnityEngine
             Collision oCollision = new Collision();
             oCollision.m_oCollider = oOther;
             oCollision.m_oRigidbody = oOther.attachedRigidbody;
-            Vector3 v3Own = oSelfBody != null ? oSelfBody.m_v3Velocity : Vector3.zero;
-            Vector3 v3Theirs = oCollision.m_oRigidbody != null ? oCollision.m_oRigidbody.m_v3Velocity : Vector3.zero;
+            Vector3 v3Own = oSelfBody != null ? oSelfBody.m_v3ContactVelocity : Vector3.zero;
+            Vector3 v3Theirs = oCollision.m_oRigidbody != null ? oCollision.m_oRigidbody.m_v3ContactVelocity : Vector3.zero;
             oCollision.m_v3RelativeVelocity = v3Theirs - v3Own;
             if (oOverlap.HasValue)
             {
