@@ -225,8 +225,8 @@ namespace Example
 
         /// <summary>
         /// Ground from -10 to 20 and, down a cliff 11 high, from 20 to 40; spikes (a kill object) at -6, the first
-        /// spawn point at 0, at 5 a trigger that drops rocks until the second spawn point (at 10) has fired, and an
-        /// enemy's rock at -3, 3.5 high. The Tramp's impacts with the enemies' rocks count.
+        /// spawn point at 0, at 5 a trigger that drops rocks until the second spawn point (at 10) has fired, and a rock
+        /// enemy at -8, 1 high, that shoots its rocks at the Tramp. The Tramp's impacts with the enemies' rocks count.
         /// </summary>
         private static void BuildDeath()
         {
@@ -238,7 +238,7 @@ namespace Example
                 LevelScene.SpawnPoint("SpawnPoint", Vector3.zero, true, oSecond);
                 KillObject<KillObject>("Spikes", new Vector3(-6.0f, 0.5f, 0.0f));
                 FallingRocks(new Vector3(5.0f, 0.0f, 0.0f), oSecond);
-                EnemyRock(new Vector3(-3.0f, 3.5f, 0.0f));
+                LevelEnemies.Rock(new Vector3(-8.0f, 1.0f, 0.0f));
                 Host.Set(LevelScene.CurrentKeeper.TrampController.GetComponent<CollidedWith>(), "m_lmCollidedWithLayer", (LayerMask)(1 << EnemyRockLayer));
             });
         }
@@ -300,18 +300,6 @@ namespace Example
             Host.Set(oEnabler, "m_oBasedOnSpawnPoint", oBased);
             Host.Set(oEnabler, "m_aoRigidbody", new[] { Rock("Rock_01", v3Position + new Vector3(-0.5f, 8.0f, 0.0f)), Rock("Rock_02", v3Position + new Vector3(0.5f, 9.0f, 0.0f)) });
             return oEnabler;
-        }
-
-        /// <summary>
-        /// A rock an enemy shoots (a RockBullet on the enemies' rock layer), held where it waits to be shot.
-        /// </summary>
-        public static RockBullet EnemyRock(Vector3 v3Position)
-        {
-            Rigidbody oRock = Rock("EnemyRock", v3Position);
-            oRock.gameObject.layer = EnemyRockLayer;
-            oRock.isKinematic = true;
-            oRock.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-            return oRock.gameObject.AddComponent<RockBullet>();
         }
 
         private static Rigidbody Rock(string sName, Vector3 v3Position)

@@ -314,21 +314,39 @@ namespace Tests
             Assert.False(Find<Rigidbody>("Rock_01").isKinematic);
         }
 
+        /// <summary>
+        /// Plays until no rock of the rock enemy flies, then until it shoots one; answers the rock shot.
+        /// </summary>
+        private static RockBullet NextShot()
+        {
+            RockBullet[] aoRocks = GameObject.Find("EnemyRock").GetComponentsInChildren<RockBullet>();
+            for (int i = 0; i < 300 && System.Array.Exists(aoRocks, o => o.IsShot); ++i)
+            {
+                Host.Step();
+            }
+            for (int i = 0; i < 600 && !System.Array.Exists(aoRocks, o => o.IsShot); ++i)
+            {
+                Host.Step();
+            }
+            return System.Array.Find(aoRocks, o => o.IsShot);
+        }
+
         [Fact]
-        public void ARockAnEnemyShootsKillsTheTrampItHits()
+        public void TheRockEnemyShootsTheTrampDeadUnlessItJumpsOverTheRock()
         {
             Play(LevelMoves.DeathScene);
             Key("LeftArrow", true);
-            Host.Step(30);
+            Host.Step(36);
             Key("LeftArrow", false);
-            Host.Step(10);
-            RockBullet oRock = Find<RockBullet>("EnemyRock");
-            oRock.ShootRock(null, m_oKeeper.TrampController.HeapPosition, 20.0f, true, true, false, true, true, new[] { LevelScene.TrampLayer }, null);
 
+            RockBullet oRock = NextShot();
             Press("Space");
+            Assert.Equal(new[] { "CharJump", "CharIdle" }, States(90));
 
-            Assert.Equal(new[] { "CharJump", "CharDead" }, States(30));
+            oRock = NextShot();
+            Assert.Equal(new[] { "CharIdle", "CharDead" }, States(30));
             Assert.False(oRock.GetComponent<Renderer>().enabled);
+            Assert.Equal(string.Empty, Errors());
         }
 
         [Fact]
