@@ -41,7 +41,8 @@ namespace Example
         /// <summary>
         /// Ground from x = -10 to 3 and the spawn point at 0, then a pit; a lift (x 3 to 7, its top just under the
         /// ground's) that rises 5 once the Tramp steps on it, with a crate on it at x = 6.5; a flying platform at
-        /// (-6, 2) rising 1 while empty and sinking to 1 under a rock (the rock waits at (-9, 6)).
+        /// (-6, 2) rising 1 while empty and sinking to 1 under a rock (the rock, held at (-6, 6), falls once the Tramp
+        /// walks into the area at x = -3); the earth's rotation limited to 30 degrees.
         /// </summary>
         public static void BuildRide()
         {
@@ -58,7 +59,7 @@ namespace Example
                 Host.Set(oPulley, "m_bStartOnPlayerOn", true);
                 Host.Set(oPulley, "m_lmCharacterLayer", (LayerMask)(1 << LevelScene.TrampLayer));
                 Keep(oLift.GetComponent<MovingPlatform>());
-                Prop("Crate", new Vector3(6.5f, 0.4f, 0.0f), typeof(ParentingToPlatform));
+                Prop("Crate", new Vector3(6.5f, 0.45f, 0.0f), typeof(ParentingToPlatform));
 
                 GameObject oFlying = Block("FlyingPlatform", new Vector3(-6.0f, 2.0f, 0.0f), 2.0f, typeof(MeshRenderer), typeof(FlyingPlatform));
                 FlyingPlatform oFlyingPlatform = Keep(oFlying.GetComponent<FlyingPlatform>());
@@ -66,7 +67,13 @@ namespace Example
                 Host.Set(oFlyingPlatform, "m_fDownLimitOffset", -1.0f);
                 Host.Set(oFlyingPlatform, "m_fMoveDownSpeed", -1.0f);
                 Host.Set(oFlyingPlatform, "m_oRockLayer", (LayerMask)(1 << PropLayer));
-                Prop("Rock", new Vector3(-9.0f, 6.0f, 0.0f));
+                Host.Set(LevelScene.CurrentKeeper.GPManager.EarthRotatePower, "m_fMaxRotation", 30.0f);
+                GameObject oRelease = SceneKit.Obj("RockTrigger", null, typeof(BoxCollider), typeof(ActivateRigidBodyTrigger));
+                oRelease.transform.position = new Vector3(-3.0f, 1.0f, 0.0f);
+                oRelease.GetComponent<BoxCollider>().isTrigger = true;
+                oRelease.GetComponent<BoxCollider>().size = new Vector3(1.0f, 2.0f, 2.0f);
+                Host.Set(Keep(oRelease.GetComponent<ActivateRigidBodyTrigger>()), "m_lmTrampLayer", (LayerMask)(1 << LevelScene.TrampLayer));
+                Host.Set(oRelease.GetComponent<ActivateRigidBodyTrigger>(), "m_aoRigidbodies", new[] { Prop("Rock", new Vector3(-6.0f, 6.0f, 0.0f)).GetComponent<Rigidbody>() });
             });
         }
         #endregion
@@ -74,7 +81,8 @@ namespace Example
         #region Fall
         /// <summary>
         /// Ground from x = -4 to 3 and the spawn point at 0, with a pit on each side: on the left an appearing
-        /// platform (x -7 to -4) that a puzzle shows; on the right a falling platform (x 3 to 6) going down 2 a while
+        /// platform (x -7 to -4) that the big mouth at (-8, 4) shows once the sun's ray (LevelPowers.Celestial) lights it
+        /// for a second (its column already fell into its trigger); on the right a falling platform (x 3 to 6) going down 2 a while
         /// after the Tramp is on it, and beside its low place a crumbling platform of two pieces (x 6 to 9, top at -2.1).
         /// Platform tops stand a little under the ground they are walked onto from (the Tramp's forward rays at its
         /// feet would hit a block level with it).
@@ -91,6 +99,8 @@ namespace Example
                 AppearingPlatform oAppearingPlatform = Keep(oAppearing.GetComponent<AppearingPlatform>());
                 Host.Set(oAppearingPlatform, "m_oCollider", oAppearing.GetComponent<BoxCollider>());
                 Host.Set(oAppearingPlatform, "m_oRenderer", oAppearing.GetComponent<MeshRenderer>());
+                Host.Set(oAppearingPlatform, "m_fDurationTime", 4.0f);
+                Mouth(new Vector3(-8.0f, 4.0f, 0.0f), oAppearingPlatform);
 
                 GameObject oFalling = Block("FallingPlatform", new Vector3(4.5f, -0.05f, 0.0f), 3.0f, typeof(Rigidbody), typeof(FallingPlatform));
                 TriggerOn(oFalling.transform, 2.0f);
@@ -116,6 +126,38 @@ namespace Example
                 Host.Set(oCrumblingPlatform, "m_oFX_GP_DustBrokenPlatform", SceneKit.Obj("Dust", oCrumbling.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>());
                 Host.Set(oCrumblingPlatform, "m_fDelayBeforeHide", 0.5f);
             });
+        }
+
+        /// <summary>
+        /// A big mouth on the sun ray's layer showing a platform, with the celestial power's sun and ray, and the column
+        /// piece that lies fallen in its trigger.
+        /// </summary>
+        private static void Mouth(Vector3 v3Position, AppearingPlatform oPlatform)
+        {
+            Sun oSun = Host.Get<Sun>(LevelPowers.Celestial(new Vector3(-8.0f, 8.0f, 30.0f)), "m_oSun");
+            GameObject oMouth = SceneKit.Obj("BigMouth", null, typeof(BoxCollider), typeof(Animator), typeof(BigMouthPuzzle));
+            oMouth.layer = LevelPowers.SunRayLayer;
+            oMouth.transform.position = v3Position;
+            oMouth.GetComponent<Animator>().runtimeAnimatorController = new AnimatorGraph().AddState("Human", 1.0f, true).AddState("Charge", 1.0f, false)
+                .AddAnyStateTransition("Charge", false, AnimatorGraph.Trigger("Animate")).AddAnyStateTransition("Human", false, AnimatorGraph.Trigger("Reset"));
+            GameObject oTrigger = SceneKit.Obj("ColumnTrigger", null, typeof(BoxCollider));
+            oTrigger.transform.position = v3Position + Vector3.down * 3.0f;
+            oTrigger.GetComponent<BoxCollider>().isTrigger = true;
+            GameObject oColumn = SceneKit.Obj("ColumnPiece", null, typeof(BoxCollider), typeof(Rigidbody));
+            oColumn.transform.position = oTrigger.transform.position;
+            oColumn.layer = PropLayer;
+            oColumn.GetComponent<Rigidbody>().isKinematic = true;
+            Transform oRay = SceneKit.Obj("MouthRay", oMouth.transform, typeof(MeshRenderer)).transform;
+            oRay.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            BigMouthPuzzle oPuzzle = Keep(oMouth.GetComponent<BigMouthPuzzle>());
+            Host.Set(oPuzzle, "m_aoPlatforms", new[] { oPlatform });
+            Host.Set(oPuzzle, "m_afPlatformsDelay", new[] { 0.5f, 1.0f });
+            Host.Set(oPuzzle, "m_aoColumnForTriggerDestruction", new[] { oColumn });
+            Host.Set(oPuzzle, "m_lmColumnLayer", (LayerMask)(1 << PropLayer));
+            Host.Set(oPuzzle, "m_oSunRay", Host.Get<SunRay>(oSun, "m_oSunRay"));
+            Host.Set(oPuzzle, "m_oRayGraphic", oRay);
+            Host.Set(oPuzzle, "m_oEndRayParticle", SceneKit.Obj("MouthRayEnd", oMouth.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>());
+            Host.Set(oPuzzle, "m_oTriggerCollider", oTrigger.GetComponent<BoxCollider>());
         }
         #endregion
 
@@ -186,7 +228,7 @@ namespace Example
         /// <summary>
         /// Ground from x = -10 to 3 and the spawn point at 0, then a pit; at x = 1.5 the trigger that fells a column
         /// (6 high) standing at x = 8 on a cracking support (its crack plays 0.5 s, then the support goes); below, at (8, -6), a
-        /// catapult the column falls into, that throws it at a rock enemy at (14, -6).
+        /// catapult the column falls into (onto its base, top at -6.5), that throws it at a rock enemy at (14, -6).
         /// </summary>
         public static void BuildColumn()
         {
@@ -229,6 +271,7 @@ namespace Example
                     .AddState("Launch", 1.0f, false)
                     .AddAnyStateTransition("Launch", false, AnimatorGraph.Trigger("Launch"))
                     .AddAnyStateTransition("Idle", false, AnimatorGraph.Trigger("Reset"));
+                Block("CatapultBase", new Vector3(8.0f, -6.5f, 0.0f), 2.0f);
                 Catapult oThrow = Keep(oCatapult.GetComponent<Catapult>());
                 Host.Set(oThrow, "m_oPropCollider", oColumn.GetComponent<BoxCollider>());
                 Host.Set(oThrow, "m_oAnimator", oCatapult.GetComponent<Animator>());

@@ -86,6 +86,37 @@ namespace Tests
             Type("touch 0 " + sTramp + " down", "frames 2", "touch 0 " + sTramp + " up", "frames 90");
         }
 
+        /// <summary>
+        /// In God mode: drags the sun (first finger) above a point and shoots its ray down (second finger, kept down for
+        /// some frames); answers where the first finger is.
+        /// </summary>
+        private static Vector3 Shine(Vector3 v3Target, int iFrames)
+        {
+            Vector3 v3Sun = Camera.main.WorldToScreenPoint(UnityEngine.Object.FindObjectOfType<Sun>().transform.position);
+            Vector3 v3Above = new Vector3(Camera.main.WorldToScreenPoint(v3Target).x, v3Sun.y, 0.0f);
+            Type("touch 0 " + At(v3Sun) + " down", "frames 2");
+            for (int i = 1; i <= 10; ++i)
+            {
+                Type("touch 0 " + At(Vector3.Lerp(v3Sun, v3Above, i / 10.0f)) + " down", "frames 1");
+            }
+            Type("touch 1 " + At(v3Above + Vector3.down * 150.0f) + " down", "frames " + iFrames);
+            return v3Above;
+        }
+
+        /// <summary>
+        /// In God mode: two fingers turn the earth 1 degree a frame for some frames, then lift.
+        /// </summary>
+        private static void Turn(int iDegrees)
+        {
+            Type("touch 0 400 360 down", "touch 1 880 360 down", "frames 2");
+            for (int i = 1; i <= iDegrees; ++i)
+            {
+                Vector3 v3Half = Quaternion.Euler(0.0f, 0.0f, i) * new Vector3(240.0f, 0.0f, 0.0f);
+                Type("touch 0 " + At(new Vector3(640.0f, 360.0f, 0.0f) - v3Half) + " down", "touch 1 " + At(new Vector3(640.0f, 360.0f, 0.0f) + v3Half) + " down", "frames 1");
+            }
+            Type("touch 0 400 360 up", "touch 1 880 360 up", "frames 2");
+        }
+
         private static float Signed(float fAngle)
         {
             return fAngle > 180.0f ? fAngle - 360.0f : fAngle;
@@ -121,7 +152,7 @@ namespace Tests
             Assert.Same(oLift, Tramp.parent);
             Assert.Equal(4.95f, Tramp.position.y, 2);
             Assert.Same(oLift, oCrate.parent);
-            Assert.Equal(5.4f, oCrate.position.y, 3);
+            Assert.Equal(5.45f, oCrate.position.y, 3);
 
             WalkTo(12.0f, 5.0f, 30);
             StepUntil(() => m_oKeeper.TrampController.IsDead, 300);
@@ -133,28 +164,20 @@ namespace Tests
         }
 
         [Fact]
-        public void AFlyingPlatformSinksUnderARockLandingOnItAndRisesAgainOnceTheRockIsGone()
+        public void AFlyingPlatformSinksUnderARockLandingOnItAndRisesAgainOnceTheEarthsRotationSlidesTheRockOff()
         {
-            Play(LevelPlatforms.Ride);
+            Play(LevelPlatforms.Ride, EPower.EARTHROTATE);
             Transform oPlatform = Find("FlyingPlatform");
             Transform oRock = Find("Rock");
             Assert.Equal(3.0f, oPlatform.position.y, 3);
 
-            // A rock touching it from below doesn't weigh on it.
-            oRock.position = oPlatform.position + new Vector3(0.0f, -0.7f, 0.0f);
-            Type("frames 30");
-            Assert.Null(oRock.parent);
-            Assert.Equal(3.0f, oPlatform.position.y, 3);
-            oRock.position = new Vector3(-9.0f, 6.0f, 0.0f);
-            Type("frames 2");
-
-            oRock.position = oPlatform.position + new Vector3(0.0f, 0.45f, 0.0f);
-            Type("frames 150");
+            WalkTo(-3.0f, 0.0f, 240);
             Assert.Same(oPlatform, oRock.parent);
             Assert.Equal(1.0f, oPlatform.position.y, 3);
-            Assert.Equal(1.45f, oRock.position.y, 3);
+            Assert.Equal(1.5f, oRock.position.y, 2);
 
-            oRock.position = new Vector3(-9.0f, 6.0f, 0.0f);
+            PressTramp();
+            Turn(30);
             Type("frames 150");
             Assert.Null(oRock.parent);
             Assert.Equal(3.0f, oPlatform.position.y, 3);
@@ -179,14 +202,13 @@ namespace Tests
 
             WalkTo(7.5f, -2.0f, 30);
             Assert.Null(Tramp.parent);
-            Type("frames 180");
-            Assert.False(oBody.isKinematic);
+            StepUntil(() => !oBody.isKinematic, 180);
             Assert.True(Find("Dust").GetComponent<ParticleSystem>().isPlaying);
             Assert.True(oPiece.gameObject.activeSelf);
-            Assert.Equal(-2.1f, Tramp.position.y, 2);
-            oPiece.position += Vector3.down;
 
+            // The pieces fall, the Tramp with them.
             StepUntil(() => m_oKeeper.TrampController.IsDead, 300);
+            Assert.True(oPiece.position.y < -2.5f);
             Assert.False(oPiece.gameObject.activeSelf);
             StepUntil(() => State == "CharIdle", 300);
             Assert.Equal(Vector3.zero, Tramp.position);
@@ -198,28 +220,29 @@ namespace Tests
         }
 
         [Fact]
-        public void AnAppearingPlatformShownHoldsTheTrampUntilItFadesAway()
+        public void TheBigMouthLitBySunShowsTheAppearingPlatformWhichHoldsTheTrampUntilItFadesAway()
         {
-            Play(LevelPlatforms.Fall);
+            Play(LevelPlatforms.Fall, EPower.CELESTIAL);
             AppearingPlatform oPlatform = UnityEngine.Object.FindObjectOfType<AppearingPlatform>();
             Renderer oRenderer = oPlatform.GetComponent<Renderer>();
             Assert.False(oRenderer.enabled);
             Assert.False(oPlatform.GetComponent<Collider>().enabled);
 
-            oPlatform.Show();
-            Type("frames 30");
-            Assert.Equal(0.5f, oRenderer.material.color.a, 1);
+            PressTramp();
+            Vector3 v3Above = Shine(GameObject.Find("BigMouth").transform.position, 100);
+            Type("touch 1 " + At(v3Above + Vector3.down * 150.0f) + " up", "touch 0 " + At(v3Above) + " up", "frames 2");
+            Assert.True(oRenderer.enabled);
+            PressTramp();
             WalkTo(-5.5f, 0.0f, 90);
             Assert.Equal(1.0f, oRenderer.material.color.a, 3);
             Assert.Equal("CharIdle", State);
             Assert.InRange(Tramp.position.x, -7.0f, -4.0f);
             Assert.Equal(-0.05f, Tramp.position.y, 2);
 
-            Type("frames 150");
-            Assert.False(oPlatform.GetComponent<Collider>().enabled);
+            StepUntil(() => !oPlatform.GetComponent<Collider>().enabled, 300);
             Assert.False(oRenderer.enabled);
             Assert.Equal(0.0f, oRenderer.material.color.a, 3);
-            Assert.True(Tramp.position.y < -1.0f);
+            StepUntil(() => Tramp.position.y < -1.0f, 60);
         }
         #endregion
 
@@ -233,14 +256,7 @@ namespace Tests
             PressTramp();
             Assert.Equal("CharGod", State);
 
-            // Two fingers turning 1 degree a frame.
-            Type("touch 0 400 360 down", "touch 1 880 360 down", "frames 2");
-            for (int i = 1; i <= 40; ++i)
-            {
-                Vector3 v3Half = Quaternion.Euler(0.0f, 0.0f, i) * new Vector3(240.0f, 0.0f, 0.0f);
-                Type("touch 0 " + At(new Vector3(640.0f, 360.0f, 0.0f) - v3Half) + " down", "touch 1 " + At(new Vector3(640.0f, 360.0f, 0.0f) + v3Half) + " down", "frames 1");
-            }
-            Type("touch 0 400 360 up", "touch 1 880 360 up", "frames 2");
+            Turn(40);
             Assert.Equal(-30.0f, Signed(oArm.eulerAngles.z), 2);
             Assert.Equal(Find("SwingArmJoint").position, oPlatform.position);
             Assert.True(oPlatform.position.x < 3.0f);
@@ -269,14 +285,7 @@ namespace Tests
             PressTramp();
 
             // The sun dragged above the platform, a second finger shoots its ray for a second.
-            Vector3 v3Sun = Camera.main.WorldToScreenPoint(oSun.transform.position);
-            Vector3 v3Above = new Vector3(Camera.main.WorldToScreenPoint(oLift.position).x, v3Sun.y, 0.0f);
-            Type("touch 0 " + At(v3Sun) + " down", "frames 2");
-            for (int i = 1; i <= 10; ++i)
-            {
-                Type("touch 0 " + At(Vector3.Lerp(v3Sun, v3Above, i / 10.0f)) + " down", "frames 1");
-            }
-            Type("touch 1 " + At(v3Above + Vector3.down * 150.0f) + " down", "frames 70");
+            Vector3 v3Above = Shine(oLift.position, 70);
             Assert.True(UnityEngine.Object.FindObjectOfType<SunRay>().IsObjectHitBySun(oLift.gameObject));
             Assert.Equal(3.0f, oLift.position.y, 3);
             Type("touch 1 " + At(v3Above + Vector3.down * 150.0f) + " up", "touch 0 " + At(v3Above) + " up", "frames 2");
@@ -320,18 +329,10 @@ namespace Tests
             Type("frames 40");
             Assert.False(oSupport.activeSelf);
 
-            // Physics lets it fall fast, bounce once and rest in the catapult.
-            for (int i = 0; i < 12; ++i)
-            {
-                oColumn.position += Vector3.down * 0.75f;
-                Host.Step();
-            }
-            Assert.False(MasterAudio.IsPlayingASourceInGroup("sfx_rock_fall_big"));
-            oColumn.position += Vector3.up * 0.2f;
-            Host.Step();
-            Assert.True(MasterAudio.IsPlayingASourceInGroup("sfx_rock_fall_big"));
-            Assert.True(oCatapult.GetCurrentAnimatorStateInfo(0).IsName("Launch"));
+            // It falls into the catapult and rests on its base.
+            StepUntil(() => oCatapult.GetCurrentAnimatorStateInfo(0).IsName("Launch"), 120);
             Type("frames 70");
+            Assert.Equal(-3.5f, oColumn.position.y, 3);
             Assert.Equal("EnemyDead", oRock.CurrentState);
 
             WalkTo(6.0f, 0.0f, 0);

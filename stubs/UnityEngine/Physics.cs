@@ -202,6 +202,11 @@ namespace UnityEngine
         /// </summary>
         internal const int mk_iDefaultRaycastLayers = ~(1 << 2);
 
+        /// <summary>
+        /// Unity's default contact offset: colliders this near make contacts.
+        /// </summary>
+        private const float mk_fContactOffset = 0.01f;
+
         private static readonly Vector3 mk_v3DefaultGravity = new Vector3(0.0f, -9.81f, 0.0f);
 
         /// <summary>
@@ -358,7 +363,7 @@ namespace UnityEngine
                     }
                     bool bTrigger = aoColliders[i].m_bIsTrigger || aoColliders[j].m_bIsTrigger;
                     bool bDynamic = (oBodyA != null && !oBodyA.m_bIsKinematic) || (oBodyB != null && !oBodyB.m_bIsKinematic);
-                    if ((!bTrigger && !bDynamic) || !aoBounds[i].Intersects(aoBounds[j]))
+                    if ((!bTrigger && !bDynamic) || !(bTrigger ? aoBounds[i] : Grown(aoBounds[i])).Intersects(aoBounds[j]))
                     {
                         continue;
                     }
@@ -484,6 +489,14 @@ namespace UnityEngine
         private static Vector3 OnAxis(int iAxis, float fValue)
         {
             return new Vector3(iAxis == 0 ? fValue : 0.0f, iAxis == 1 ? fValue : 0.0f, iAxis == 2 ? fValue : 0.0f);
+        }
+
+        /// <summary>
+        /// A box grown by Unity's default contact offset: colliders that near count as touching.
+        /// </summary>
+        private static Bounds Grown(Bounds oBounds)
+        {
+            return new Bounds(oBounds.center, oBounds.size + Vector3.one * (2.0f * mk_fContactOffset));
         }
 
         /// <summary>
