@@ -74,12 +74,15 @@ namespace Example
         #region Props
         /// <summary>
         /// Ground from -10 to 40, the first spawn point at 0, the second at 22 and spikes at 28. Left of the start: a crate
-        /// (TriggeredWith, SoundTriggered) at -5 that rocks of the rock layer fall into, a plate (CollidedWithColliders
-        /// watching RockA) at -8, and RockA and RockB (a DontKill rock) high above. On the way right: an empty relay
-        /// area at 3, a door whose legacy animation plays (5), a hint text faded in once (7), an FX the Tramp carries
-        /// through (9), a loose rock released (ActivateRigidBodyTrigger, 11), a boulder (13), a crate with gravity (15),
-        /// a PRIRALIX stone with gravity (17), a rock with gravity in normal mode (19), and at 25 a plank hinged to a
-        /// post (HingeJointRestore). A probe on the Tramp shows "HighView" once it rises above 0.5.
+        /// (TriggeredWith, TriggeredWithStay, SoundTriggered; x -6 to -4) that rocks of the rock layer fall into, a plate
+        /// at its bottom (CollidedWithColliders watching RockA, CollidedWith), and RockA and RockB (a DontKill rock) high
+        /// above, let fall when the Tramp walks into the area at -2 (RigidbodyEnabler; put back on respawn). On the way
+        /// right: a door whose legacy animation plays (5), a hint text faded in once (7), an FX the Tramp carries
+        /// through (9), a loose rock (tagged Rock) released (ActivateRigidBodyTrigger, 11) into the relay area there
+        /// (by the Tramp's layer, by the Rock tag, by the Tramp), a boulder (13), a crate with gravity (15), a PRIRALIX
+        /// stone with gravity (17), a rock with gravity in normal mode (19), all falling to the ground, and at 25 a plank
+        /// hinged to a post (HingeJointRestore; kinematic, as joints are not solved). A probe on the Tramp shows
+        /// "HighView" once it rises above 0.5.
         /// </summary>
         private static void BuildProps()
         {
@@ -98,17 +101,22 @@ namespace Example
 
         private static void Relays()
         {
-            Area("RelayArea", 3.0f);
-            Rigidbody oRockA = Body("RockA", new Vector3(-5.0f, 8.0f, 0.0f), false);
-            Rigidbody oRockB = Body("RockB", new Vector3(-8.0f, 8.0f, 0.0f), false, typeof(DontKill));
+            Rigidbody oRockA = Body("RockA", new Vector3(-4.5f, 8.0f, 0.0f), false);
+            Rigidbody oRockB = Body("RockB", new Vector3(-5.5f, 6.0f, 0.0f), false, typeof(DontKill));
             oRockA.gameObject.layer = RockLayer;
             oRockA.gameObject.tag = "Rock";
             oRockB.gameObject.layer = RockLayer;
-            GameObject oCrate = Box("Crate", new Vector3(-5.0f, 0.5f, 0.0f), Vector3.one, true, typeof(TriggeredWith), typeof(SoundTriggered));
+            RigidbodyEnabler oRelease = LevelScene.Keep(Area("RockTrigger", -2.0f, typeof(RigidbodyEnabler)).GetComponent<RigidbodyEnabler>());
+            Host.Set(oRelease, "m_oTriggerCollider", oRelease.GetComponent<BoxCollider>());
+            Host.Set(oRelease, "m_lmLayerToTrigger", Tramp);
+            Host.Set(oRelease, "m_aoRigidbody", new[] { oRockA, oRockB });
+            GameObject oCrate = Box("Crate", new Vector3(-5.0f, 0.5f, 0.0f), new Vector3(2.0f, 1.0f, 1.0f), true, typeof(TriggeredWith), typeof(TriggeredWithStay), typeof(SoundTriggered));
             Host.Set(oCrate.GetComponent<TriggeredWith>(), "m_lmTriggeredWithLayer", (LayerMask)(1 << RockLayer));
+            Host.Set(oCrate.GetComponent<TriggeredWithStay>(), "m_lmTriggeredWithLayer", (LayerMask)(1 << RockLayer));
             Host.Set(oCrate.GetComponent<SoundTriggered>(), "m_oTriggeredWith", oCrate.GetComponent<TriggeredWith>());
-            GameObject oPlate = Box("Plate", new Vector3(-8.0f, 0.25f, 0.0f), new Vector3(1.0f, 0.5f, 1.0f), false, typeof(CollidedWithColliders));
+            GameObject oPlate = Box("Plate", new Vector3(-5.0f, 0.25f, 0.0f), new Vector3(2.0f, 0.5f, 1.0f), false, typeof(CollidedWithColliders), typeof(CollidedWith));
             Host.Set(oPlate.GetComponent<CollidedWithColliders>(), "m_aoCollider", new System.Collections.Generic.List<Collider> { oRockA.GetComponent<Collider>() });
+            Host.Set(oPlate.GetComponent<CollidedWith>(), "m_lmCollidedWithLayer", (LayerMask)(1 << RockLayer));
         }
 
         private static void Triggers()
@@ -144,8 +152,13 @@ namespace Example
         {
             ActivateRigidBodyTrigger oRelease = LevelScene.Keep(Area("LooseRockTrigger", 11.0f, typeof(ActivateRigidBodyTrigger)).GetComponent<ActivateRigidBodyTrigger>());
             Host.Set(oRelease, "m_lmTrampLayer", Tramp);
-            Host.Set(oRelease, "m_aoRigidbodies", new[] { Body("LooseRock", new Vector3(11.0f, 6.0f, 0.0f), false) });
+            Rigidbody oLoose = Body("LooseRock", new Vector3(11.0f, 6.0f, 0.0f), false);
+            oLoose.gameObject.tag = "Rock";
+            Host.Set(oRelease, "m_aoRigidbodies", new[] { oLoose });
             Host.Set(oRelease, "m_bReset", true);
+            GameObject oRelays = Area("RelayArea", 11.0f, typeof(TriggeredByLayer), typeof(TriggeredByTag), typeof(TriggeredByTrampWithStay));
+            Host.Set(oRelays.GetComponent<TriggeredByLayer>(), "m_lmMask", Tramp);
+            Host.Set(oRelays.GetComponent<TriggeredByTag>(), "m_sTag", "Rock");
 
             Host.Set(LevelScene.Keep(Body("Boulder", new Vector3(13.0f, 3.0f, 0.0f), true, typeof(Boulder)).GetComponent<Boulder>()), "m_bResetAtRespawn", true);
             LevelScene.Keep(Body("GravityCrate", new Vector3(15.0f, 3.0f, 0.0f), false, typeof(RigidbodyGravity)).GetComponent<RigidbodyGravity>());
@@ -157,6 +170,7 @@ namespace Example
             Rigidbody oPost = Body("Post", new Vector3(25.0f, 3.0f, 0.0f), false);
             oPost.isKinematic = true;
             Rigidbody oPlank = Body("Plank", new Vector3(26.0f, 3.0f, 0.0f), false, typeof(HingeJoint));
+            oPlank.isKinematic = true;
             HingeJoint oHinge = oPlank.GetComponent<HingeJoint>();
             oHinge.connectedBody = oPost;
             oHinge.anchor = new Vector3(-0.5f, 0.0f, 0.0f);

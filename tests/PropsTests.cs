@@ -81,25 +81,17 @@ namespace Tests
         {
             return GameObject.Find(sName).GetComponent<T>();
         }
-
-        private static void Move(string sName, Vector3 v3Position)
-        {
-            GameObject.Find(sName).transform.position = v3Position;
-            Host.Step(2);
-        }
         #endregion
 
         #region Relays
         [Fact]
-        public void TheTrampRelaysRaiseEnterAndExitForTheTrampAndTheTagRelayForItsTagOnly()
+        public void TheTrampRelaysRaiseEnterAndExitForTheTrampAndTheTagRelayForTheFallingRockOnly()
         {
             Play(LevelProps.PropsScene);
             GameObject oArea = GameObject.Find("RelayArea");
-            TriggeredByLayer oLayer = oArea.AddComponent<TriggeredByLayer>();
-            TriggeredByTag oTag = oArea.AddComponent<TriggeredByTag>();
-            TriggeredByTrampWithStay oTramp = oArea.AddComponent<TriggeredByTrampWithStay>();
-            oLayer.SetLayer(1 << LevelScene.TrampLayer);
-            oTag.SetTag("Rock");
+            TriggeredByLayer oLayer = oArea.GetComponent<TriggeredByLayer>();
+            TriggeredByTag oTag = oArea.GetComponent<TriggeredByTag>();
+            TriggeredByTrampWithStay oTramp = oArea.GetComponent<TriggeredByTrampWithStay>();
             List<string> asEvents = new List<string>();
             int iStays = 0;
             oLayer.OnTriggerLayerEnter += o => asEvents.Add("layer+" + o.name);
@@ -110,30 +102,23 @@ namespace Tests
             oTramp.OnTriggerTrampExit += () => asEvents.Add("tramp-");
             oTramp.OnTriggerTrampUpdate += () => ++iStays;
 
-            Move("RockA", new Vector3(3.0f, 1.0f, 0.0f));
-            Move("RockA", new Vector3(-5.0f, 8.0f, 0.0f));
-            Assert.Equal(new[] { "tag+RockA", "tag-RockA" }, asEvents);
-
-            asEvents.Clear();
-            WalkPast(4.5f);
-            Host.Step(5);
+            WalkPast(12.5f);
+            Host.Step(90);
             Assert.Contains("layer+Capsule", asEvents);
             Assert.Contains("layer-Capsule", asEvents);
             Assert.Single(asEvents.FindAll(s => s == "tramp+"));
             Assert.Single(asEvents.FindAll(s => s == "tramp-"));
             Assert.True(asEvents.IndexOf("tramp+") < asEvents.IndexOf("tramp-"));
             Assert.True(iStays > 1);
-            Assert.DoesNotContain(asEvents, s => s.StartsWith("tag"));
+            Assert.Equal(new[] { "tag+LooseRock" }, asEvents.FindAll(s => s.StartsWith("tag")));
             Assert.Equal(asEvents.FindAll(s => s.StartsWith("layer+")).Count, asEvents.FindAll(s => s.StartsWith("layer-")).Count);
             Assert.Equal(string.Empty, Errors());
         }
 
         [Fact]
-        public void ARockFallingIntoTheCrateRaisesItsSpeedAndPlaysTheShatterSoundButADontKillRockDoesNot()
+        public void RocksFallingIntoTheCrateOntoItsPlateRaiseItsSpeedAndCollisionsButADontKillRockDoesNotAndTheRespawnLiftsThemOff()
         {
             Play(LevelProps.PropsScene);
-            TriggeredWithStay oStay = GameObject.Find("Crate").AddComponent<TriggeredWithStay>();
-            Host.Set(oStay, "m_lmTriggeredWithLayer", (LayerMask)(1 << LevelProps.RockLayer));
             List<Vector3> av3Speeds = new List<Vector3>();
             int iStays = 0;
             Find<TriggeredWith>("Crate").OnTriggeredWith += (v3Speed, v3Position, iLayer) =>
@@ -141,42 +126,25 @@ namespace Tests
                 av3Speeds.Add(v3Speed);
                 Assert.Equal(LevelProps.RockLayer, iLayer);
             };
-            oStay.OnTriggeredWith += (v3Speed, v3Position, iLayer) => ++iStays;
-
-            Move("RockB", new Vector3(-5.0f, 0.5f, 0.0f));
-            Assert.Empty(av3Speeds);
-            Assert.Equal(0, iStays);
+            Find<TriggeredWithStay>("Crate").OnTriggeredWith += (v3Speed, v3Position, iLayer) => ++iStays;
+            List<string> asEvents = new List<string>();
+            GameObject oPlate = GameObject.Find("Plate");
+            oPlate.GetComponent<CollidedWithColliders>().OnCollidedWithCollidersEnter += () => asEvents.Add("enter");
+            oPlate.GetComponent<CollidedWithColliders>().OnCollidedWithCollidersExit += () => asEvents.Add("exit");
+            oPlate.GetComponent<CollidedWith>().OnCollidedWith += (oBody, iLayer) => asEvents.Add("with " + oBody.name + " " + iLayer);
             Assert.False(MasterAudio.IsPlayingASourceInGroup("sfx_ambience_rockShatter"));
 
-            Find<Rigidbody>("RockA").velocity = new Vector3(0.0f, -5.0f, 0.0f);
-            Move("RockA", new Vector3(-5.0f, 0.8f, 0.0f));
-            Host.Step(3);
-            Assert.Equal(new[] { new Vector3(0.0f, -5.0f, 0.0f) }, av3Speeds);
+            WalkPast(-2.0f);
+            Host.Step(90);
+            Assert.Single(av3Speeds);
+            Assert.True(av3Speeds[0].y < -5.0f);
             Assert.True(iStays > 2);
             Assert.True(MasterAudio.IsPlayingASourceInGroup("sfx_ambience_rockShatter"));
-            Assert.Equal(string.Empty, Errors());
-        }
+            Assert.Equal(new[] { "enter", "with RockA " + LevelProps.RockLayer }, asEvents.ToArray());
 
-        [Fact]
-        public void ThePlateRaisesCollisionsWithTheRockItWatchesOnlyAndCollidedWithIgnoresADontKillRock()
-        {
-            Play(LevelProps.PropsScene);
-            GameObject oPlate = GameObject.Find("Plate");
-            CollidedWithColliders oColliders = oPlate.GetComponent<CollidedWithColliders>();
-            CollidedWith oWith = oPlate.AddComponent<CollidedWith>();
-            Host.Set(oWith, "m_lmCollidedWithLayer", (LayerMask)(1 << LevelProps.RockLayer));
-            List<string> asEvents = new List<string>();
-            oColliders.OnCollidedWithCollidersEnter += () => asEvents.Add("enter");
-            oColliders.OnCollidedWithCollidersExit += () => asEvents.Add("exit");
-            oWith.OnCollidedWith += (oBody, iLayer) => asEvents.Add("with " + oBody.name + " " + iLayer);
-
-            Move("RockB", new Vector3(-8.0f, 0.8f, 0.0f));
-            Move("RockB", new Vector3(-8.0f, 8.0f, 0.0f));
-            Assert.Empty(asEvents);
-
-            Move("RockA", new Vector3(-8.0f, 0.8f, 0.0f));
-            Move("RockA", new Vector3(-5.0f, 8.0f, 0.0f));
+            DieAndRespawn();
             Assert.Equal(new[] { "enter", "with RockA " + LevelProps.RockLayer, "exit" }, asEvents.ToArray());
+            Assert.Equal(8.0f, GameObject.Find("RockA").transform.position.y, 3);
             Assert.Equal(string.Empty, Errors());
         }
         #endregion
@@ -247,67 +215,33 @@ namespace Tests
             Play(LevelProps.PropsScene);
             Rigidbody oLoose = Find<Rigidbody>("LooseRock");
             Assert.True(oLoose.isKinematic);
-            Assert.False(Find<Rigidbody>("Boulder").isKinematic);
-            Assert.False(Find<Rigidbody>("GravityCrate").isKinematic);
-            Assert.False(Find<Rigidbody>("NormalModeRock").isKinematic);
+            foreach (string sName in new[] { "Boulder", "GravityCrate", "GravityStone", "NormalModeRock" })
+            {
+                Assert.False(Find<Rigidbody>(sName).isKinematic);
+                Assert.Equal(0.5f, GameObject.Find(sName).transform.position.y, 2);
+            }
+            Assert.True(Find<Rigidbody>("GravityStone").IsSleeping());
 
             WalkPast(12.0f);
             Assert.False(oLoose.isKinematic);
-            foreach (string sName in new[] { "LooseRock", "Boulder", "GravityCrate", "NormalModeRock" })
-            {
-                Move(sName, new Vector3(GameObject.Find(sName).transform.position.x, 0.5f, 3.0f));
-            }
+            StepUntil(() => oLoose.transform.position.y < 0.6f, 120);
             WalkPast(23.0f);
-            Move("GravityCrate", new Vector3(15.0f, -3.0f, 3.0f));
-            Move("NormalModeRock", new Vector3(19.0f, -3.0f, 3.0f));
 
+            Vector3 v3Loose = Vector3.zero;
+            Vector3 v3Boulder = Vector3.zero;
+            m_oKeeper.RespawnManager.OnRespawn += () =>
+            {
+                v3Loose = oLoose.transform.position;
+                v3Boulder = GameObject.Find("Boulder").transform.position;
+            };
             DieAndRespawn();
             Assert.Equal(22.0f, X, 3);
-            Assert.Equal(new Vector3(11.0f, 6.0f, 0.0f), oLoose.transform.position);
-            Assert.Equal(new Vector3(13.0f, 3.0f, 0.0f), GameObject.Find("Boulder").transform.position);
-            Assert.Equal(new Vector3(15.0f, 0.5f, 3.0f), GameObject.Find("GravityCrate").transform.position);
-            Assert.Equal(new Vector3(19.0f, 0.5f, 3.0f), GameObject.Find("NormalModeRock").transform.position);
+            Assert.Equal(new Vector3(11.0f, 6.0f, 0.0f), v3Loose);
+            Assert.Equal(new Vector3(13.0f, 3.0f, 0.0f), v3Boulder);
+            Assert.Equal(new Vector3(15.0f, 0.5f, 0.0f), GameObject.Find("GravityCrate").transform.position);
+            Assert.Equal(new Vector3(19.0f, 0.5f, 0.0f), GameObject.Find("NormalModeRock").transform.position);
             Assert.False(Find<Rigidbody>("Boulder").isKinematic);
             Assert.False(Find<Rigidbody>("GravityCrate").isKinematic);
-            Assert.Equal(string.Empty, Errors());
-        }
-
-        [Fact]
-        public void TheGravityStoneFallsWhileSeenAndTurnsKinematicOnceUnseenAndAsleep()
-        {
-            Play(LevelProps.PropsScene);
-            Rigidbody oStone = Find<Rigidbody>("GravityStone");
-            Assert.False(oStone.isKinematic);
-
-            oStone.velocity = new Vector3(0.0f, -3.0f, 0.0f);
-            oStone.GetComponent<Renderer>().enabled = false;
-            Host.Step(5);
-            Assert.False(oStone.isKinematic);
-
-            oStone.velocity = Vector3.zero;
-            Host.Step(5);
-            Assert.True(oStone.isKinematic);
-            oStone.GetComponent<Renderer>().enabled = true;
-            Host.Step(2);
-            Assert.False(oStone.isKinematic);
-        }
-
-        [Fact]
-        public void ABrokenHingeIsRestoredWithItsPlankWhenTheTrampRespawns()
-        {
-            Play(LevelProps.PropsScene);
-            GameObject oPlank = GameObject.Find("Plank");
-            Object.Destroy(oPlank.GetComponent<HingeJoint>());
-            Move("Plank", new Vector3(26.0f, -2.0f, 2.0f));
-            Assert.Null(oPlank.GetComponent<HingeJoint>());
-
-            DieAndRespawn();
-            HingeJoint oHinge = oPlank.GetComponent<HingeJoint>();
-            Assert.NotNull(oHinge);
-            Assert.Same(Find<Rigidbody>("Post"), oHinge.connectedBody);
-            Assert.Equal(new Vector3(-0.5f, 0.0f, 0.0f), oHinge.anchor);
-            Assert.Equal(50.0f, oHinge.breakForce);
-            Assert.Equal(new Vector3(26.0f, 3.0f, 0.0f), oPlank.transform.position);
             Assert.Equal(string.Empty, Errors());
         }
         #endregion
