@@ -83,8 +83,9 @@ namespace Example
 
         #region Big mouth
         /// <summary>
-        /// The big mouth at x = 4 (its teeth gem on it): two column pieces above its trigger (x = -1.5), the back wall
-        /// they break, three platforms it shows in turn once lit by the sun.
+        /// The big mouth at x = 4 (its teeth gem on it): two column pieces (6 and 12 high) above its trigger (x = -1.5),
+        /// let fall when the Tramp walks into the area at x = 2, the back wall they break, three platforms it shows in
+        /// turn once lit by the sun.
         /// </summary>
         private static void BigMouthContent()
         {
@@ -103,9 +104,12 @@ namespace Example
             GameObject[] aoColumns = new GameObject[2];
             for (int i = 0; i < aoColumns.Length; ++i)
             {
-                aoColumns[i] = Box("ColumnPiece" + i, new Vector3(-2.0f + i, 12.0f, 0.0f), Vector3.one, false, typeof(Rigidbody));
+                aoColumns[i] = Box("ColumnPiece" + i, new Vector3(-2.0f + i, 6.0f + 6.0f * i, 0.0f), Vector3.one, false, typeof(Rigidbody));
                 aoColumns[i].layer = ColumnLayer;
             }
+            ActivateRigidBodyTrigger oRelease = LevelScene.Keep(Box("ColumnRelease", new Vector3(2.0f, 1.0f, 0.0f), new Vector3(1.0f, 2.0f, 2.0f), true, typeof(ActivateRigidBodyTrigger))
+                .GetComponent<ActivateRigidBodyTrigger>());
+            Set(oRelease, "m_lmTrampLayer", (LayerMask)(1 << LevelScene.TrampLayer), "m_aoRigidbodies", Array.ConvertAll(aoColumns, o => o.GetComponent<Rigidbody>()));
             GameObject oWall = Box("BackWall", new Vector3(4.0f, 3.0f, 3.0f), Vector3.one, false, typeof(Rigidbody));
             oWall.GetComponent<Rigidbody>().isKinematic = true;
             Set(oMouth.GetComponent<BigMouthPuzzle>(), "m_aoPlatforms", aoPlatforms, "m_afPlatformsDelay", new[] { 0.5f, 1.0f, 1.0f },
@@ -217,8 +221,9 @@ namespace Example
 
         #region Justice
         /// <summary>
-        /// The justice scale at x = 6: its beam (tilted 20 degrees) with a plate on each side (x = 3 and 9), one stone
-        /// on the left plate and one beside the right plate, and the gate the scale opens with its cinematic.
+        /// The justice scale at x = 6: its beam (tilted 20 degrees, turning about its place) with a plate on each side
+        /// (x = 3 and 9), one stone on the left plate and one held above the right plate, let fall when the Tramp walks
+        /// into the area at x = -2, and the gate the scale opens with its cinematic.
         /// </summary>
         private static void JusticeContent()
         {
@@ -228,16 +233,21 @@ namespace Example
             oBeam.transform.rotation = Quaternion.Euler(0.0f, 0.0f, 20.0f);
             Set(oBeam.GetComponent<BalanceElement>(), "m_oBlanaceRenderer", Rendered("BalanceMesh", oBeam.transform), "m_fMaxAngle", 30.0f);
             Set(oBeam.GetComponent<Level01_Balance>(), "m_oRigidbody", oBeam.GetComponent<Rigidbody>());
+            oBeam.GetComponent<Rigidbody>().useGravity = false;
             Collider[] aoStones = new Collider[2];
             for (int i = 0; i < aoStones.Length; ++i)
             {
-                aoStones[i] = Box("Stone" + i, new Vector3(i == 0 ? 3.0f : 12.0f, 3.5f, 0.0f), Vector3.one, false, typeof(Rigidbody)).GetComponent<BoxCollider>();
+                aoStones[i] = Box("Stone" + i, new Vector3(i == 0 ? 3.0f : 9.0f, i == 0 ? 3.6f : 7.0f, 0.0f), Vector3.one, false, typeof(Rigidbody)).GetComponent<BoxCollider>();
                 aoStones[i].GetComponent<Rigidbody>().mass = 2.0f;
             }
+            ActivateRigidBodyTrigger oRelease = LevelScene.Keep(Box("StoneTrigger", new Vector3(-2.0f, 1.0f, 0.0f), new Vector3(1.0f, 2.0f, 2.0f), true, typeof(ActivateRigidBodyTrigger))
+                .GetComponent<ActivateRigidBodyTrigger>());
+            Set(oRelease, "m_lmTrampLayer", (LayerMask)(1 << LevelScene.TrampLayer), "m_aoRigidbodies", new[] { aoStones[1].GetComponent<Rigidbody>() });
             foreach (bool bLeft in new[] { true, false })
             {
                 GameObject oPlate = Box(bLeft ? "LeftPlate" : "RightPlate", new Vector3(bLeft ? 3.0f : 9.0f, 3.0f, 0.0f), new Vector3(2.0f, 0.2f, 2.0f), false,
                     typeof(Rigidbody), typeof(BalancePlate));
+                oPlate.GetComponent<Rigidbody>().isKinematic = true;
                 Set(oPlate.GetComponent<BalancePlate>(), "m_oBalanceElement", oBeam.GetComponent<BalanceElement>(), "m_aoStoneColliders", aoStones, "m_bIsLeft", bLeft);
             }
             Animation oGate = SceneKit.Obj("JusticeGate", null, typeof(Animation)).GetComponent<Animation>();

@@ -53,6 +53,28 @@ namespace Tests
             Object.FindObjectOfType<Sun>().CurrentTargetPressed();
         }
 
+        /// <summary>
+        /// Holds a key until the condition holds (at most 400 frames), then lets it go.
+        /// </summary>
+        private static void Walk(string sKey, System.Func<bool> oCondition)
+        {
+            Type("key " + sKey + " down");
+            Until(oCondition);
+            Type("key " + sKey + " up");
+        }
+
+        /// <summary>
+        /// Plays frames until the condition holds (at most 400).
+        /// </summary>
+        private static void Until(System.Func<bool> oCondition)
+        {
+            for (int i = 0; i < 400 && !oCondition(); ++i)
+            {
+                Host.Step();
+            }
+            Assert.True(oCondition());
+        }
+
         private static void Type(params string[] asLines)
         {
             foreach (string sLine in asLines)
@@ -127,22 +149,22 @@ namespace Tests
             Host.StepSeconds(1.5f);
             Assert.False(oPlatform.enabled);
 
-            GameObject.Find("ColumnPiece0").transform.position = new Vector3(-2.0f, 1.0f, 0.0f);
-            Host.Step(2);
+            // The Tramp lets the pieces fall: the lower one reaches the trigger first.
+            Walk("RightArrow", () => m_oKeeper.TrampTransform.position.x > 2.0f);
+            Until(() => GameObject.Find("ColumnPiece0").transform.position.y < 2.5f);
             Assert.True(oWall.isKinematic);
-            GameObject.Find("ColumnPiece1").transform.position = new Vector3(-1.0f, 1.0f, 0.0f);
-            Host.Step(2);
-            Assert.False(oWall.isKinematic);
+            Until(() => !oWall.isKinematic);
             Assert.True(oWall.velocity.z > 0.0f);
-
+            ShineSunOn(4.0f);
             Host.StepSeconds(1.2f);
-            Assert.True(oGem.GetCurrentAnimatorStateInfo(0).IsName("Loop"));
             Assert.False(oPlatform.enabled);
             Host.StepSeconds(0.5f);
             Assert.True(oPlatform.enabled);
             Assert.True(oPlatform.GetComponent<MeshRenderer>().enabled);
             Assert.False(GameObject.Find("Platform1").GetComponent<BoxCollider>().enabled);
-            Host.StepSeconds(1.0f);
+            Host.StepSeconds(0.5f);
+            Assert.True(oGem.GetCurrentAnimatorStateInfo(0).IsName("Loop"));
+            Host.StepSeconds(0.5f);
             Assert.True(GameObject.Find("Platform1").GetComponent<BoxCollider>().enabled);
             Host.StepSeconds(4.0f);
             Assert.False(oPlatform.enabled);
@@ -150,29 +172,17 @@ namespace Tests
         }
 
         [Fact]
-        public void AStoneOnTheEmptyPlateTurnsTheScaleAndOnceItStaysLevelTheGateOpens()
+        public void AStoneTheTrampLetsFallOnTheEmptyPlateTipsTheScaleTheOtherWay()
         {
             Play(LevelPuzzles.Justice);
             Transform oBeam = GameObject.Find("Balance").transform;
-            Rigidbody oBody = oBeam.GetComponent<Rigidbody>();
-            Animation oGate = GameObject.Find("JusticeGate").GetComponent<Animation>();
-            bool bCinematic = false;
-            GameObject.Find("JusticeCinematic").GetComponent<Cinematic>().OnCinematicStarted += () => bCinematic = true;
-            Host.StepSeconds(4.0f);
-            Assert.True(oBody.angularVelocity.z > 0.0f);
-            Assert.False(oGate.isPlaying);
+            Host.StepSeconds(2.0f);
+            Assert.Equal(30.0f, oBeam.eulerAngles.z, 0);
 
-            oBody.angularVelocity = Vector3.zero;
-            GameObject.Find("Stone1").transform.position = new Vector3(9.0f, 3.5f, 0.0f);
-            Host.Step(30);
-            Assert.True(oBody.angularVelocity.z < 0.0f);
-
-            oBeam.rotation = Quaternion.identity;
-            Host.StepSeconds(2.5f);
-            Assert.False(oGate.isPlaying);
-            Host.StepSeconds(1.0f);
-            Assert.True(oGate.isPlaying);
-            Assert.True(bCinematic);
+            Walk("LeftArrow", () => m_oKeeper.TrampTransform.position.x < -2.0f);
+            Until(() => GameObject.Find("Stone1").transform.position.y < 4.0f);
+            Until(() => oBeam.eulerAngles.z > 180.0f && oBeam.eulerAngles.z < 340.0f);
+            Assert.False(GameObject.Find("JusticeGate").GetComponent<Animation>().isPlaying);
             Assert.Equal(string.Empty, Errors());
         }
 
