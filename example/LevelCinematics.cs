@@ -282,8 +282,9 @@ namespace Example
 
         /// <summary>
         /// Sand ground; footstep events on the Walk state and a Char-layer (19) collider on the Tramp; a waterfall area
-        /// at x = 6; a fade area at 10 for the forest ambience; a crate, pebble and boulder (z = 1.8); the skate park
-        /// from 20 (board at 24, wall at 26) with its stopper at 28.
+        /// at x = 6; a fade area at 10 for the forest ambience; a crate and a pebble held high (z = 1.8), let fall when
+        /// the Tramp walks into the area at 13, and a boulder that the earth's rotation (up to 30 degrees) slides; the skate park from 20 (board at 24, pushed when the Tramp
+        /// walks into the area at 22; wall at 26) with its stopper at 28.
         /// </summary>
         private static void BuildAudio()
         {
@@ -314,10 +315,16 @@ namespace Example
                     "m_eFX", SFXEnum.DUST_ROCK_HIT);
                 Tune(Body<CollisionSound>("Pebble", V(15.5f, 3.0f, 1.8f), Vector3.one), "m_sSoundToTrigger", "sfx_pebble_hit",
                     "m_cCollisionVolume", Line(0.0f, 100.0f, 1.0f), "m_cCollisionPitchValue", Line(0.0f, 100.0f, 2.0f));
+                Tune(LevelScene.Keep(OnTheWay<ActivateRigidBodyTrigger>("CrateTrigger", 13.0f)), "m_lmTrampLayer", (LayerMask)(1 << LevelScene.TrampLayer),
+                    "m_aoRigidbodies", new[] { GameObject.Find("Crate").GetComponent<Rigidbody>(), GameObject.Find("Pebble").GetComponent<Rigidbody>() });
+                Host.Set(oKeeper.GPManager.EarthRotatePower, "m_fMaxRotation", 30.0f);
                 Tune(Body<DragSoundAndFX>("Boulder", V(17.0f, 0.5f, 1.8f), Vector3.one), "m_oKeeper", oKeeper, "m_sSoundToTrigger", "sfx_boulder_drag",
                     "m_cCollisionVolume", Line(0.0f, 4.0f, 1.0f), "m_cCollisionPitchValue", Line(0.0f, 4.0f, 1.0f), "m_eFX", SFXEnum.BOULDER_DRAG);
 
-                CollidedWithColliders oBoard = Body<CollidedWithColliders>("SkateBoard", V(24.0f, 0.5f, 1.8f), V(1.5f, 0.3f, 0.5f));
+                CollidedWithColliders oBoard = Body<CollidedWithColliders>("SkateBoard", V(24.0f, 0.15f, 1.8f), V(1.5f, 0.3f, 0.5f));
+                oBoard.GetComponent<Rigidbody>().isKinematic = true;
+                Tune(LevelScene.Keep(OnTheWay<SkateImpulse>("SkateImpulse", 22.0f)), "m_oRigidBody", oBoard.GetComponent<Rigidbody>(),
+                    "m_vForceImpulse", V(100.0f, 0.0f), "m_fDrag", 0.5f);
                 Host.Set(oBoard, "m_aoCollider", new List<Collider> { Point("SkateWall", V(26.5f, 1.5f, 1.8f), typeof(BoxCollider)).GetComponent<BoxCollider>() });
                 GameObject.Find("SkateWall").GetComponent<BoxCollider>().size = V(1.0f, 3.0f, 0.5f);
                 ParticleSystem oSkateDust = SceneKit.Obj("SkateDust", oBoard.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();

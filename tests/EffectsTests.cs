@@ -41,6 +41,14 @@ namespace Tests
             Assert.True(oCondition());
         }
 
+        private static void Type(params string[] asLines)
+        {
+            foreach (string sLine in asLines)
+            {
+                Assert.Null(Example.Program.Command(sLine));
+            }
+        }
+
         private float TrampX
         {
             get { return m_oKeeper.TrampTransform.position.x; }
@@ -106,72 +114,82 @@ namespace Tests
         }
 
         [Fact]
-        public void ACrateHittingTheGroundSoundsAsLoudAsItsSpeedAndRaisesDustOnlyWhenHardAndABoulderSoundsWhileItDrags()
+        public void ACrateAndAPebbleTheTrampLetsFallSoundAsLoudAsTheirSpeedAndTheCrateRaisesDust()
         {
             Play(LevelCinematics.AudioLevel);
             Rigidbody oCrate = Find("Crate").GetComponent<Rigidbody>();
-            oCrate.velocity = new Vector3(0.0f, -2.0f, 0.0f);
-            oCrate.position = new Vector3(14.0f, 0.5f, 1.8f);
-            Host.Step(2);
-            Assert.True(Playing("sfx_crate_hit"));
-            Assert.Equal(0.04f, Source("sfx_crate_hit").volume, 3);
-            Assert.DoesNotContain(m_oKeeper.SFXManager.GetAllSFX(SFXEnum.DUST_ROCK_HIT), o => o.activeSelf);
+            Assert.False(Playing("sfx_crate_hit"));
 
-            Rigidbody oPebble = Find("Pebble").GetComponent<Rigidbody>();
-            oPebble.velocity = new Vector3(0.0f, -5.0f, 0.0f);
-            oPebble.position = new Vector3(15.5f, 0.5f, 1.8f);
-            oCrate.position = new Vector3(14.0f, 3.0f, 1.8f);
-            oCrate.velocity = new Vector3(0.0f, -5.0f, 0.0f);
-            Host.Step();
-            oCrate.position = new Vector3(14.0f, 0.5f, 1.8f);
-            Host.Step();
-            Assert.Equal(0.25f, Source("sfx_crate_hit").volume, 3);
-            Assert.Equal(0.25f, Source("sfx_pebble_hit").volume, 3);
-            Assert.Equal(0.5f, Source("sfx_pebble_hit").pitch, 3);
-            Assert.Contains(m_oKeeper.SFXManager.GetAllSFX(SFXEnum.DUST_ROCK_HIT), o => o.activeSelf && o.transform.position == oCrate.position);
-
-            Rigidbody oBoulder = Find("Boulder").GetComponent<Rigidbody>();
-            Host.Step(2);
-            Assert.False(Playing("sfx_boulder_drag"));
-            oBoulder.velocity = new Vector3(1.0f, 0.0f, 0.0f);
-            Host.Step(2);
-            Assert.True(Playing("sfx_boulder_drag"));
-            Assert.Equal(0.25f, Source("sfx_boulder_drag").volume, 3);
-            Assert.True(m_oKeeper.SFXManager.GetAllSFX(SFXEnum.BOULDER_DRAG)[0].GetComponent<ParticleSystem>().isPlaying);
-            oBoulder.velocity = Vector3.zero;
-            Host.Step(5);
-            Assert.False(Playing("sfx_boulder_drag"));
-            Assert.False(m_oKeeper.SFXManager.GetAllSFX(SFXEnum.BOULDER_DRAG)[0].GetComponent<ParticleSystem>().isPlaying);
+            WalkRightUntil(() => !oCrate.isKinematic);
+            for (int i = 0; i < 120 && !Playing("sfx_crate_hit"); ++i)
+            {
+                Host.Step();
+            }
+            Assert.Equal(0.5f, oCrate.position.y, 2);
+            Assert.InRange(Source("sfx_crate_hit").volume, 0.4f, 0.6f);
+            Host.Step(10);
+            Assert.Equal(Source("sfx_pebble_hit").volume * 2.0f, Source("sfx_pebble_hit").pitch, 3);
+            Assert.InRange(Source("sfx_pebble_hit").volume, 0.4f, 0.6f);
+            Assert.Contains(m_oKeeper.SFXManager.GetAllSFX(SFXEnum.DUST_ROCK_HIT), o => o.activeSelf && o.transform.position.x == oCrate.position.x);
             Assert.Equal(string.Empty, Errors());
         }
 
         [Fact]
-        public void TheSkateParkSoundFollowsTheBoardAsLoudAsItRollsOnTheGroundFromTheParkToTheStopper()
+        public void ABoulderTheEarthsRotationSlidesSoundsAndRaisesDustWhileItDragsUntilTheBoardStopsIt()
+        {
+            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
+            SaveLoad.SetInt(Savenames.GodPowerPrefix + EPower.EARTHROTATE, 1);
+            Play(LevelCinematics.AudioLevel);
+            Transform oBoulder = Find("Boulder").transform;
+            ParticleSystem oDust = m_oKeeper.SFXManager.GetAllSFX(SFXEnum.BOULDER_DRAG)[0].GetComponent<ParticleSystem>();
+            Vector3 v3Tramp = Camera.main.WorldToScreenPoint(m_oKeeper.TrampTransform.position + Vector3.up);
+            string sTramp = (int)v3Tramp.x + " " + (int)v3Tramp.y;
+            Type("touch 0 " + sTramp + " down", "frames 2", "touch 0 " + sTramp + " up", "frames 90");
+            Assert.False(Playing("sfx_boulder_drag"));
+            Assert.Equal("CharGod", m_oKeeper.TrampController.CurrentState);
+
+            // Two fingers turn the earth 20 degrees: gravity pulls the boulder along the ground.
+            Type("touch 0 400 360 down", "touch 1 880 360 down", "frames 2");
+            for (int i = 1; i <= 20; ++i)
+            {
+                Vector3 v3Half = Quaternion.Euler(0.0f, 0.0f, -i) * new Vector3(240.0f, 0.0f, 0.0f);
+                Type("touch 0 " + (int)(640.0f - v3Half.x) + " " + (int)(360.0f - v3Half.y) + " down", "touch 1 " + (int)(640.0f + v3Half.x) + " " + (int)(360.0f + v3Half.y) + " down", "frames 1");
+            }
+            Type("touch 0 400 360 up", "touch 1 880 360 up", "frames 10");
+            Assert.True(oBoulder.position.x > 17.0f);
+            Assert.True(Playing("sfx_boulder_drag"));
+            Assert.True(oDust.isPlaying);
+
+            for (int i = 0; i < 300 && Playing("sfx_boulder_drag"); ++i)
+            {
+                Host.Step();
+            }
+            Assert.Equal(22.75f, oBoulder.position.x, 2);
+            Assert.False(oDust.isPlaying);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheSkateParkSoundFollowsTheBoardTheTrampPushesAsLoudAsItRollsUntilItHitsTheWall()
         {
             Play(LevelCinematics.AudioLevel);
-            Transform oBoard = Find("SkateBoard").transform;
+            Rigidbody oBoard = Find("SkateBoard").GetComponent<Rigidbody>();
             WalkRightUntil(() => Playing("sfx_objects_skate_park"));
             Assert.True(TrampX > 19.0f);
-            Assert.True(Find("SkateDust").GetComponent<ParticleSystem>().isPlaying);
             Host.Step();
             Assert.Equal(0.0f, Source("sfx_objects_skate_park").volume);
 
-            for (int i = 0; i < 10; ++i)
+            WalkRightUntil(() => !oBoard.isKinematic);
+            Host.Step(10);
+            Assert.InRange(Source("sfx_objects_skate_park").volume, 0.2f, 0.6f);
+            Assert.Equal(oBoard.position, Source("sfx_objects_skate_park").transform.position);
+            Assert.True(Find("SkateDust").GetComponent<ParticleSystem>().isPlaying);
+            Assert.False(Playing("sfx_objects_rock_small_fall"));
+            for (int i = 0; i < 120 && !Playing("sfx_objects_rock_small_fall"); ++i)
             {
-                oBoard.position += new Vector3(0.05f, 0.0f, 0.0f);
                 Host.Step();
             }
-            Assert.Equal(0.75f, Source("sfx_objects_skate_park").volume, 2);
-            Assert.Equal(oBoard.position, Source("sfx_objects_skate_park").transform.position);
-            oBoard.position += new Vector3(0.0f, 3.0f, 0.0f);
-            Host.StepSeconds(0.5f);
-            Assert.InRange(Source("sfx_objects_skate_park").volume, 0.2f, 0.3f);
-            Assert.False(Find("SkateDust").GetComponent<ParticleSystem>().isPlaying);
-
-            oBoard.position = new Vector3(25.5f, 0.5f, 1.8f);
-            oBoard.GetComponent<Rigidbody>().velocity = new Vector3(6.0f, 0.0f, 0.0f);
-            Host.Step(2);
-            Assert.True(Playing("sfx_objects_rock_small_fall"));
+            Assert.Equal(25.25f, oBoard.position.x, 2);
 
             WalkRightUntil(() => !Playing("sfx_objects_skate_park"));
             Assert.True(TrampX > 27.0f);

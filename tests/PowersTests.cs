@@ -454,6 +454,8 @@ namespace Tests
             Assert.Equal(3.0f, oRift.position.y, 3);
             Assert.False(oBoulder.isKinematic);
             Assert.True(GameObject.Find("LedgeOnBoulder").activeInHierarchy);
+            Type("frames 30");
+            Assert.True(oBoulder.position.y < 5.0f);
             Assert.Equal(string.Empty, Errors());
         }
         #endregion
