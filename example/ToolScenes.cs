@@ -156,15 +156,20 @@ namespace Example
 
         #region Crystal puzzle
         /// <summary>
-        /// A level holding the crystal puzzle of the machine: the crystal ball, its right spot and a wrong one, the
-        /// snap point the ball moves to, the machine's activation animator and the pulley the machine starts.
+        /// A level holding the crystal puzzle of the machine on ground from x = 30 to 60, the spawn point at 55: the
+        /// crystal ball (falling from (40, 5) once seen) that the earth's rotation (up to 30 degrees) rolls into its
+        /// right spot (45) or a wrong one (35), the snap point the ball moves to, the machine's activation animator and
+        /// the pulley the machine starts.
         /// </summary>
         private static void BuildCristalPuzzle()
         {
             LevelScene.Level(() =>
             {
+                LevelScene.Ground("CristalGround", new Vector3(30.0f, 0.0f, 0.0f), new Vector3(60.0f, 0.0f, 0.0f));
+                LevelScene.SpawnPoint("SpawnPoint", new Vector3(55.0f, 0.0f, 0.0f), true, null);
+                Host.Set(LevelScene.CurrentKeeper.GPManager.EarthRotatePower, "m_fMaxRotation", 30.0f);
                 CristalPuzzle oPuzzle = SceneKit.Obj("CristalPuzzle", null, typeof(CristalPuzzle)).GetComponent<CristalPuzzle>();
-                GameObject oBall = SceneKit.Obj("CristalBall", oPuzzle.transform, typeof(SphereCollider), typeof(Rigidbody));
+                GameObject oBall = SceneKit.Obj("CristalBall", oPuzzle.transform, typeof(SphereCollider), typeof(Rigidbody), typeof(MeshRenderer));
                 oBall.transform.position = new Vector3(40.0f, 5.0f, 0.0f);
                 Transform oSnap = SceneKit.Obj("Snap", oPuzzle.transform).transform;
                 oSnap.position = new Vector3(50.0f, 3.0f, 0.0f);
@@ -183,8 +188,8 @@ namespace Example
 
                 Host.Set(oPuzzle, "m_oKeeper", LevelScene.CurrentKeeper);
                 Host.Set(oPuzzle, "m_oCristalBall", oBall);
-                Host.Set(oPuzzle, "m_oRightSpot", CristalSpot("RightSpot", oPuzzle.transform, new Vector3(50.0f, 1.0f, 0.0f), oBall));
-                Host.Set(oPuzzle, "m_aWrongSpots", new[] { CristalSpot("WrongSpot", oPuzzle.transform, new Vector3(45.0f, 1.0f, 0.0f), oBall) });
+                Host.Set(oPuzzle, "m_oRightSpot", CristalSpot("RightSpot", oPuzzle.transform, new Vector3(45.0f, 1.0f, 0.0f), oBall));
+                Host.Set(oPuzzle, "m_aWrongSpots", new[] { CristalSpot("WrongSpot", oPuzzle.transform, new Vector3(35.0f, 1.0f, 0.0f), oBall) });
                 Host.Set(oPuzzle, "m_oRightPuzzleSnap", oSnap);
                 Host.Set(oPuzzle, "m_vRightPuzleSnapSpeed", 2.0f);
                 Host.Set(oPuzzle, "m_oActivationAnim", oMachine);

@@ -119,22 +119,69 @@ namespace Tests
             Assert.Equal(string.Empty, Errors());
         }
 
-        [Fact]
-        public void TheCrystalBallInAWrongSpotGoesBackToItsStartAndFallsAgainASecondLater()
+        /// <summary>
+        /// Plays the crystal puzzle with the earth's rotation owned; the ball, once seen, has fallen to the ground.
+        /// </summary>
+        private Rigidbody PlayCristalPuzzle()
         {
             ToolScenes.Register();
+            SaveLoad.SetInt(Savenames.GodPowerPrefix + EPower.EARTHROTATE, 1);
             Play(ToolScenes.CristalPuzzle);
             Rigidbody oBall = GameObject.Find("CristalBall").GetComponent<Rigidbody>();
+            Assert.Equal(new Vector3(40.0f, 0.5f, 0.0f), oBall.position);
+            return oBall;
+        }
 
-            oBall.position = new Vector3(45.0f, 1.0f, 0.0f);
-            Host.Step(2);
+        /// <summary>
+        /// In God mode (a tap on the Tramp), two fingers turn the earth a degree a frame; gravity pulls to the left when
+        /// the degrees are positive, to the right when negative.
+        /// </summary>
+        private void TurnTheEarth(int iDegrees)
+        {
+            string sTramp = Screen(m_oKeeper.TrampTransform.position + Vector3.up);
+            Type("touch 0 " + sTramp + " down", "frames 2", "touch 0 " + sTramp + " up", "frames 90", "touch 0 400 360 down", "touch 1 880 360 down", "frames 2");
+            for (int i = 1; i <= Mathf.Abs(iDegrees); ++i)
+            {
+                Vector3 v3Half = Quaternion.Euler(0.0f, 0.0f, i * Mathf.Sign(iDegrees)) * new Vector3(240.0f, 0.0f, 0.0f);
+                Type("touch 0 " + (int)(640.0f - v3Half.x) + " " + (int)(360.0f - v3Half.y) + " down", "touch 1 " + (int)(640.0f + v3Half.x) + " " + (int)(360.0f + v3Half.y) + " down", "frames 1");
+            }
+            Type("touch 0 400 360 up", "touch 1 880 360 up", "frames 2");
+        }
+
+        [Fact]
+        public void TheCrystalBallRolledIntoAWrongSpotGoesBackToItsStartAndFallsAgainASecondLater()
+        {
+            Rigidbody oBall = PlayCristalPuzzle();
+
+            TurnTheEarth(20);
+            Until(() => oBall.isKinematic);
             Assert.Equal(new Vector3(40.0f, 5.0f, 0.0f), oBall.position);
-            Assert.True(oBall.isKinematic);
             Host.StepSeconds(1.1f);
 
             Assert.False(oBall.isKinematic);
             Assert.False(GameObject.Find("Pulley").GetComponent<PulleyPlatform>().enabled);
             Assert.Equal(Animator.StringToHash("Base.Level4_machine_idle"), GameObject.Find("Machine").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).fullPathHash);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheCrystalBallRolledIntoItsSpotIsTweenedToTheSnapThenTheMachineStarts()
+        {
+            Rigidbody oBall = PlayCristalPuzzle();
+            Animator oMachine = GameObject.Find("Machine").GetComponent<Animator>();
+
+            TurnTheEarth(-20);
+            Until(() => oBall.isKinematic);
+            Assert.True(oBall.position.x < 45.0f);
+            Host.StepSeconds(1.0f);
+            Assert.True(oBall.position.y > 0.6f && oBall.position.y < 3.0f);
+            Assert.False(DarkTonic.MasterAudio.MasterAudio.IsPlayingASourceInGroup("sfx_objects_ancient_machinery"));
+            Until(() => oBall.position == new Vector3(50.0f, 3.0f, 0.0f));
+            Assert.Equal(90.0f, oBall.rotation.eulerAngles.y, 2);
+            Host.Step();
+            Assert.Equal(Animator.StringToHash("Base.Level4_machine_activationanimator"), oMachine.GetCurrentAnimatorStateInfo(0).fullPathHash);
+            Assert.True(DarkTonic.MasterAudio.MasterAudio.IsPlayingASourceInGroup("sfx_objects_ancient_machinery"));
+            Assert.True(GameObject.Find("Pulley").GetComponent<PulleyPlatform>().enabled);
             Assert.Equal(string.Empty, Errors());
         }
 

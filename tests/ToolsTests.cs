@@ -234,32 +234,5 @@ namespace Tests
             Assert.Equal(new[] { "TestManager - HUMANSTATE", "TestManager - GODSTATE" }, Host.Log);
         }
         #endregion
-
-        #region Tween
-        [Fact]
-        public void TheCrystalInItsSpotIsTweenedToTheSnapOverItsTimeThenTheMachineStarts()
-        {
-            Host.LoadScene(ToolScenes.CristalPuzzle);
-            Host.Step(2);
-            Transform oBall = GameObject.Find("CristalBall").transform;
-            Animator oMachine = GameObject.Find("Machine").GetComponent<Animator>();
-            Host.ClearLog();
-
-            oBall.position = new Vector3(50.0f, 1.0f, 0.0f);
-            Host.Step();
-            Host.StepSeconds(0.5f);
-            Assert.InRange(oBall.position.y, 1.9f, 2.1f);
-            Assert.False(DarkTonic.MasterAudio.MasterAudio.IsPlayingASourceInGroup("sfx_objects_ancient_machinery"));
-            Host.StepSeconds(0.55f);
-
-            Assert.Equal(new Vector3(50.0f, 3.0f, 0.0f), oBall.position);
-            Assert.Equal(90.0f, oBall.rotation.eulerAngles.y, 2);
-            Host.Step();
-            Assert.Equal(Animator.StringToHash("Base.Level4_machine_activationanimator"), oMachine.GetCurrentAnimatorStateInfo(0).fullPathHash);
-            Assert.True(DarkTonic.MasterAudio.MasterAudio.IsPlayingASourceInGroup("sfx_objects_ancient_machinery"));
-            Assert.True(GameObject.Find("Pulley").GetComponent<PulleyPlatform>().enabled);
-            Assert.Equal(string.Empty, Errors());
-        }
-        #endregion
     }
 }
