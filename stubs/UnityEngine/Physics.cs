@@ -2,8 +2,9 @@
 // Raycast, RaycastAll and Linecast test the world shapes of the enabled colliders on active objects, with layer
 // masks (triggers are hit, as by Unity's default). Once per fixed step, each non-kinematic Rigidbody moves by its
 // velocity (gravity added when useGravity, drag taken off) and turns by its angular velocity, stopping against the
-// non-trigger colliders of other objects (by their bounds); then pairs of colliders whose world bounds overlap get
-// OnTriggerEnter/Stay/Exit or OnCollisionEnter/Stay/Exit, for the pairs Unity would send them to.
+// non-trigger colliders of other objects (by their bounds); then pairs of colliders whose world bounds overlap (for
+// collisions: come within Unity's contact offset) get OnTriggerEnter/Stay/Exit or OnCollisionEnter/Stay/Exit, for
+// the pairs Unity would send them to.
 // Also LayerMask, RaycastHit, Collision and ContactPoint.
 using System;
 using System.Collections.Generic;
