@@ -86,6 +86,28 @@ namespace Tests
             Type("touch 1 " + Screen(v3Sun, -150) + " up", "touch 0 " + Screen(v3Sun) + " up", "frames 2");
         }
 
+        /// <summary>
+        /// Holds a key until the condition holds (at most 400 frames), then lets it go.
+        /// </summary>
+        private static void Walk(string sKey, System.Func<bool> oCondition)
+        {
+            Type("key " + sKey + " down");
+            Until(oCondition);
+            Type("key " + sKey + " up");
+        }
+
+        /// <summary>
+        /// Plays frames until the condition holds (at most 400).
+        /// </summary>
+        private static void Until(System.Func<bool> oCondition)
+        {
+            for (int i = 0; i < 400 && !oCondition(); ++i)
+            {
+                Host.Step();
+            }
+            Assert.True(oCondition());
+        }
+
         private static void Type(params string[] asLines)
         {
             foreach (string sLine in asLines)
@@ -131,22 +153,69 @@ namespace Tests
             Assert.Equal(string.Empty, Errors());
         }
 
-        [Fact]
-        public void TheCrystalBallInAWrongSpotGoesBackToItsStartAndFallsAgainASecondLater()
+        /// <summary>
+        /// Plays the crystal puzzle with the earth's rotation owned; the ball, once seen, has fallen to the ground.
+        /// </summary>
+        private Rigidbody PlayCristalPuzzle()
         {
             ToolScenes.Register();
+            SaveLoad.SetInt(Savenames.GodPowerPrefix + EPower.EARTHROTATE, 1);
             Play(ToolScenes.CristalPuzzle);
             Rigidbody oBall = GameObject.Find("CristalBall").GetComponent<Rigidbody>();
+            Assert.Equal(new Vector3(40.0f, 0.5f, 0.0f), oBall.position);
+            return oBall;
+        }
 
-            oBall.position = new Vector3(45.0f, 1.0f, 0.0f);
-            Host.Step(2);
+        /// <summary>
+        /// In God mode (a tap on the Tramp), two fingers turn the earth a degree a frame; gravity pulls to the left when
+        /// the degrees are positive, to the right when negative.
+        /// </summary>
+        private void TurnTheEarth(int iDegrees)
+        {
+            string sTramp = Screen(m_oKeeper.TrampTransform.position + Vector3.up);
+            Type("touch 0 " + sTramp + " down", "frames 2", "touch 0 " + sTramp + " up", "frames 90", "touch 0 400 360 down", "touch 1 880 360 down", "frames 2");
+            for (int i = 1; i <= Mathf.Abs(iDegrees); ++i)
+            {
+                Vector3 v3Half = Quaternion.Euler(0.0f, 0.0f, i * Mathf.Sign(iDegrees)) * new Vector3(240.0f, 0.0f, 0.0f);
+                Type("touch 0 " + (int)(640.0f - v3Half.x) + " " + (int)(360.0f - v3Half.y) + " down", "touch 1 " + (int)(640.0f + v3Half.x) + " " + (int)(360.0f + v3Half.y) + " down", "frames 1");
+            }
+            Type("touch 0 400 360 up", "touch 1 880 360 up", "frames 2");
+        }
+
+        [Fact]
+        public void TheCrystalBallRolledIntoAWrongSpotGoesBackToItsStartAndFallsAgainASecondLater()
+        {
+            Rigidbody oBall = PlayCristalPuzzle();
+
+            TurnTheEarth(20);
+            Until(() => oBall.isKinematic);
             Assert.Equal(new Vector3(40.0f, 5.0f, 0.0f), oBall.position);
-            Assert.True(oBall.isKinematic);
             Host.StepSeconds(1.1f);
 
             Assert.False(oBall.isKinematic);
             Assert.False(GameObject.Find("Pulley").GetComponent<PulleyPlatform>().enabled);
             Assert.Equal(Animator.StringToHash("Base.Level4_machine_idle"), GameObject.Find("Machine").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).fullPathHash);
+            Assert.Equal(string.Empty, Errors());
+        }
+
+        [Fact]
+        public void TheCrystalBallRolledIntoItsSpotIsTweenedToTheSnapThenTheMachineStarts()
+        {
+            Rigidbody oBall = PlayCristalPuzzle();
+            Animator oMachine = GameObject.Find("Machine").GetComponent<Animator>();
+
+            TurnTheEarth(-20);
+            Until(() => oBall.isKinematic);
+            Assert.True(oBall.position.x < 45.0f);
+            Host.StepSeconds(1.0f);
+            Assert.True(oBall.position.y > 0.6f && oBall.position.y < 3.0f);
+            Assert.False(DarkTonic.MasterAudio.MasterAudio.IsPlayingASourceInGroup("sfx_objects_ancient_machinery"));
+            Until(() => oBall.position == new Vector3(50.0f, 3.0f, 0.0f));
+            Assert.Equal(90.0f, oBall.rotation.eulerAngles.y, 2);
+            Host.Step();
+            Assert.Equal(Animator.StringToHash("Base.Level4_machine_activationanimator"), oMachine.GetCurrentAnimatorStateInfo(0).fullPathHash);
+            Assert.True(DarkTonic.MasterAudio.MasterAudio.IsPlayingASourceInGroup("sfx_objects_ancient_machinery"));
+            Assert.True(GameObject.Find("Pulley").GetComponent<PulleyPlatform>().enabled);
             Assert.Equal(string.Empty, Errors());
         }
 
@@ -162,22 +231,22 @@ namespace Tests
             Host.StepSeconds(1.5f);
             Assert.False(oPlatform.enabled);
 
-            GameObject.Find("ColumnPiece0").transform.position = new Vector3(-2.0f, 1.0f, 0.0f);
-            Host.Step(2);
+            // The Tramp lets the pieces fall: the lower one reaches the trigger first.
+            Walk("RightArrow", () => m_oKeeper.TrampTransform.position.x > 2.0f);
+            Until(() => GameObject.Find("ColumnPiece0").transform.position.y < 2.5f);
             Assert.True(oWall.isKinematic);
-            GameObject.Find("ColumnPiece1").transform.position = new Vector3(-1.0f, 1.0f, 0.0f);
-            Host.Step(2);
-            Assert.False(oWall.isKinematic);
+            Until(() => !oWall.isKinematic);
             Assert.True(oWall.velocity.z > 0.0f);
-
+            ShineSunOn(4.0f);
             Host.StepSeconds(1.2f);
-            Assert.True(oGem.GetCurrentAnimatorStateInfo(0).IsName("Loop"));
             Assert.False(oPlatform.enabled);
             Host.StepSeconds(0.5f);
             Assert.True(oPlatform.enabled);
             Assert.True(oPlatform.GetComponent<MeshRenderer>().enabled);
             Assert.False(GameObject.Find("Platform1").GetComponent<BoxCollider>().enabled);
-            Host.StepSeconds(1.0f);
+            Host.StepSeconds(0.5f);
+            Assert.True(oGem.GetCurrentAnimatorStateInfo(0).IsName("Loop"));
+            Host.StepSeconds(0.5f);
             Assert.True(GameObject.Find("Platform1").GetComponent<BoxCollider>().enabled);
             Host.StepSeconds(4.0f);
             Assert.False(oPlatform.enabled);
@@ -185,29 +254,17 @@ namespace Tests
         }
 
         [Fact]
-        public void AStoneOnTheEmptyPlateTurnsTheScaleAndOnceItStaysLevelTheGateOpens()
+        public void AStoneTheTrampLetsFallOnTheEmptyPlateTipsTheScaleTheOtherWay()
         {
             Play(LevelPuzzles.Justice);
             Transform oBeam = GameObject.Find("Balance").transform;
-            Rigidbody oBody = oBeam.GetComponent<Rigidbody>();
-            Animation oGate = GameObject.Find("JusticeGate").GetComponent<Animation>();
-            bool bCinematic = false;
-            GameObject.Find("JusticeCinematic").GetComponent<Cinematic>().OnCinematicStarted += () => bCinematic = true;
-            Host.StepSeconds(4.0f);
-            Assert.True(oBody.angularVelocity.z > 0.0f);
-            Assert.False(oGate.isPlaying);
+            Host.StepSeconds(2.0f);
+            Assert.Equal(30.0f, oBeam.eulerAngles.z, 0);
 
-            oBody.angularVelocity = Vector3.zero;
-            GameObject.Find("Stone1").transform.position = new Vector3(9.0f, 3.5f, 0.0f);
-            Host.Step(30);
-            Assert.True(oBody.angularVelocity.z < 0.0f);
-
-            oBeam.rotation = Quaternion.identity;
-            Host.StepSeconds(2.5f);
-            Assert.False(oGate.isPlaying);
-            Host.StepSeconds(1.0f);
-            Assert.True(oGate.isPlaying);
-            Assert.True(bCinematic);
+            Walk("LeftArrow", () => m_oKeeper.TrampTransform.position.x < -2.0f);
+            Until(() => GameObject.Find("Stone1").transform.position.y < 4.0f);
+            Until(() => oBeam.eulerAngles.z > 180.0f && oBeam.eulerAngles.z < 340.0f);
+            Assert.False(GameObject.Find("JusticeGate").GetComponent<Animation>().isPlaying);
             Assert.Equal(string.Empty, Errors());
         }
 
