@@ -81,7 +81,8 @@ namespace Example
         /// through (9), a loose rock (tagged Rock) released (ActivateRigidBodyTrigger, 11) into the relay area there
         /// (by the Tramp's layer, by the Rock tag, by the Tramp), a boulder (13), a crate with gravity (15), a PRIRALIX
         /// stone with gravity (17), a rock with gravity in normal mode (19), all falling to the ground, and at 25 a plank
-        /// hinged to a post (HingeJointRestore; kinematic, as joints are not solved). A probe on the Tramp shows
+        /// hinged to a post (HingeJointRestore) that a rock breaks off, let fall when the Tramp walks into the area at
+        /// 24. A probe on the Tramp shows
         /// "HighView" once it rises above 0.5.
         /// </summary>
         private static void BuildProps()
@@ -170,7 +171,9 @@ namespace Example
             Rigidbody oPost = Body("Post", new Vector3(25.0f, 3.0f, 0.0f), false);
             oPost.isKinematic = true;
             Rigidbody oPlank = Body("Plank", new Vector3(26.0f, 3.0f, 0.0f), false, typeof(HingeJoint));
-            oPlank.isKinematic = true;
+            ActivateRigidBodyTrigger oDrop = LevelScene.Keep(Area("PlankRockTrigger", 24.0f, typeof(ActivateRigidBodyTrigger)).GetComponent<ActivateRigidBodyTrigger>());
+            Host.Set(oDrop, "m_lmTrampLayer", Tramp);
+            Host.Set(oDrop, "m_aoRigidbodies", new[] { Body("PlankRock", new Vector3(26.0f, 8.0f, 0.0f), false) });
             HingeJoint oHinge = oPlank.GetComponent<HingeJoint>();
             oHinge.connectedBody = oPost;
             oHinge.anchor = new Vector3(-0.5f, 0.0f, 0.0f);

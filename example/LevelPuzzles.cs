@@ -222,7 +222,7 @@ namespace Example
 
         #region Justice
         /// <summary>
-        /// The justice scale at x = 6: its beam (tilted 20 degrees, turning about its place) with a plate on each side
+        /// The justice scale at x = 6: its beam (tilted 20 degrees, turning about its place, its swing damped) with a plate on each side
         /// (x = 3 and 9), one stone on the left plate and one held above the right plate, let fall when the Tramp walks
         /// into the area at x = -2, and the gate the scale opens with its cinematic.
         /// </summary>
@@ -235,6 +235,7 @@ namespace Example
             Set(oBeam.GetComponent<BalanceElement>(), "m_oBlanaceRenderer", Rendered("BalanceMesh", oBeam.transform), "m_fMaxAngle", 30.0f);
             Set(oBeam.GetComponent<Level01_Balance>(), "m_oRigidbody", oBeam.GetComponent<Rigidbody>());
             oBeam.GetComponent<Rigidbody>().useGravity = false;
+            oBeam.GetComponent<Rigidbody>().angularDrag = 1.0f;
             Collider[] aoStones = new Collider[2];
             for (int i = 0; i < aoStones.Length; ++i)
             {

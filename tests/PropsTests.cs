@@ -210,7 +210,7 @@ namespace Tests
 
         #region Props
         [Fact]
-        public void PropsFallWhenReleasedAndArePutBackWhenTheTrampRespawns()
+        public void PropsFallWhenReleasedAndArePutBackWhenTheTrampRespawnsWithTheHingeARockBroke()
         {
             Play(LevelProps.PropsScene);
             Rigidbody oLoose = Find<Rigidbody>("LooseRock");
@@ -226,6 +226,10 @@ namespace Tests
             Assert.False(oLoose.isKinematic);
             StepUntil(() => oLoose.transform.position.y < 0.6f, 120);
             WalkPast(23.0f);
+            // The rock let fall at 24 breaks the plank off its post.
+            GameObject oPlank = GameObject.Find("Plank");
+            WalkPast(24.5f);
+            StepUntil(() => oPlank.GetComponent<HingeJoint>() == null && oPlank.transform.position.y < 1.0f, 120);
 
             Vector3 v3Loose = Vector3.zero;
             Vector3 v3Boulder = Vector3.zero;
@@ -242,6 +246,11 @@ namespace Tests
             Assert.Equal(new Vector3(19.0f, 0.5f, 0.0f), GameObject.Find("NormalModeRock").transform.position);
             Assert.False(Find<Rigidbody>("Boulder").isKinematic);
             Assert.False(Find<Rigidbody>("GravityCrate").isKinematic);
+            HingeJoint oHinge = oPlank.GetComponent<HingeJoint>();
+            Assert.Same(Find<Rigidbody>("Post"), oHinge.connectedBody);
+            Assert.Equal(new Vector3(-0.5f, 0.0f, 0.0f), oHinge.anchor);
+            Assert.Equal(50.0f, oHinge.breakForce);
+            Assert.Equal(new Vector3(26.0f, 3.0f, 0.0f), oPlank.transform.position);
             Assert.Equal(string.Empty, Errors());
         }
         #endregion

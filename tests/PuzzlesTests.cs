@@ -231,12 +231,15 @@ namespace Tests
             Host.StepSeconds(1.5f);
             Assert.False(oPlatform.enabled);
 
-            // The Tramp lets the pieces fall: the lower one reaches the trigger first.
+            // Back in human mode, the Tramp lets the pieces fall: the lower one reaches the trigger first.
+            LetSunGo();
+            GodMode();
             Walk("RightArrow", () => m_oKeeper.TrampTransform.position.x > 2.0f);
             Until(() => GameObject.Find("ColumnPiece0").transform.position.y < 2.5f);
             Assert.True(oWall.isKinematic);
             Until(() => !oWall.isKinematic);
             Assert.True(oWall.velocity.z > 0.0f);
+            GodMode();
             ShineSunOn(4.0f);
             Host.StepSeconds(1.2f);
             Assert.False(oPlatform.enabled);
@@ -254,17 +257,21 @@ namespace Tests
         }
 
         [Fact]
-        public void AStoneTheTrampLetsFallOnTheEmptyPlateTipsTheScaleTheOtherWay()
+        public void AStoneTheTrampLetsFallOnTheEmptyPlateTipsTheScaleAndOnceItStaysLevelTheGateOpens()
         {
             Play(LevelPuzzles.Justice);
             Transform oBeam = GameObject.Find("Balance").transform;
+            Animation oGate = GameObject.Find("JusticeGate").GetComponent<Animation>();
             Host.StepSeconds(2.0f);
             Assert.Equal(30.0f, oBeam.eulerAngles.z, 0);
 
             Walk("LeftArrow", () => m_oKeeper.TrampTransform.position.x < -2.0f);
             Until(() => GameObject.Find("Stone1").transform.position.y < 4.0f);
-            Until(() => oBeam.eulerAngles.z > 180.0f && oBeam.eulerAngles.z < 340.0f);
-            Assert.False(GameObject.Find("JusticeGate").GetComponent<Animation>().isPlaying);
+            Until(() => oBeam.eulerAngles.z > 180.0f);
+            Assert.False(oGate.isPlaying);
+            Host.StepSeconds(5.0f);
+            Until(() => oGate.isPlaying);
+            Assert.True(oBeam.eulerAngles.z < 2.0f || oBeam.eulerAngles.z > 358.0f);
             Assert.Equal(string.Empty, Errors());
         }
 

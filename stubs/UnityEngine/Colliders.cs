@@ -500,6 +500,8 @@ namespace UnityEngine
 
         internal float m_fDrag;
 
+        internal float m_fAngularDrag = 0.05f;
+
         internal RigidbodyConstraints m_eConstraints = RigidbodyConstraints.None;
 
         internal bool m_bSleeping;
@@ -576,6 +578,15 @@ namespace UnityEngine
         {
             get { return m_fDrag; }
             set { m_fDrag = value; }
+        }
+
+        /// <summary>
+        /// Angular drag (Unity's default 0.05): each step takes angularDrag * dt of the angular velocity away.
+        /// </summary>
+        public float angularDrag
+        {
+            get { return m_fAngularDrag; }
+            set { m_fAngularDrag = value; }
         }
 
         /// <summary>
@@ -701,7 +712,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Base of the joints: kept values only (no simulation, joints never break).
+    /// Base of the joints: kept values; the physics step holds the body in place and breaks the joint on a hard hit.
     /// </summary>
     [RequireComponent(typeof(Rigidbody))]
     public class Joint : Component
@@ -742,7 +753,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Force that would break the joint (kept; infinite by default).
+        /// Force that breaks the joint (infinite by default).
         /// </summary>
         public float breakForce
         {

@@ -1,11 +1,12 @@
 // Stand-in of the Unity engine for the game's scripts: Physics queries and messages, computed for real.
 // Raycast, RaycastAll and Linecast test the world shapes of the enabled colliders on active objects, with layer
 // masks (triggers are hit, as by Unity's default). Once per fixed step, each non-kinematic Rigidbody moves by its
-// velocity (gravity added when useGravity, drag taken off) and turns by its angular velocity, stopping against the
+// velocity (gravity added when useGravity, drag taken off) and turns by its angular velocity (angular drag taken off), stopping against the
 // non-trigger colliders of other objects (by their bounds); then pairs of colliders whose world bounds overlap (for
 // collisions: come within Unity's contact offset) get OnTriggerEnter/Stay/Exit or OnCollisionEnter/Stay/Exit, for
 // the pairs Unity would send them to.
-// Also LayerMask, RaycastHit, Collision and ContactPoint.
+// A body on a joint is held in place; a body hitting it with an impulse over the step above the joint's break force
+// breaks (destroys) the joint. Also LayerMask, RaycastHit, Collision and ContactPoint.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -408,7 +409,8 @@ namespace UnityEngine
         private static void Move(Rigidbody oBody, float fDeltaTime, List<Collider> aoColliders, List<Bounds> aoBounds, List<Rigidbody> aoBodies)
         {
             oBody.m_v3ContactVelocity = oBody.m_v3Velocity;
-            if (oBody.m_bIsKinematic || oBody.m_bDestroyed || !oBody.gameObject.activeInHierarchy)
+            // A body on a joint stays where the joint holds it (joints are not solved; they only break).
+            if (oBody.m_bIsKinematic || oBody.m_bDestroyed || !oBody.gameObject.activeInHierarchy || oBody.GetComponent<Joint>() != null)
             {
                 return;
             }
@@ -461,6 +463,7 @@ namespace UnityEngine
             {
                 oBody.transform.position += v3Moved;
             }
+            oBody.m_v3AngularVelocity *= Mathf.Clamp01(1.0f - oBody.m_fAngularDrag * fDeltaTime);
             Vector3 v3Turn = oBody.m_v3AngularVelocity;
             for (int iAxis = 0; iAxis < 3; ++iAxis)
             {
@@ -565,7 +568,15 @@ namespace UnityEngine
             object oValue = oOther;
             if (!bTrigger)
             {
-                oValue = MakeCollision(oSelf, oBody, oOther, oOverlap);
+                Collision oCollision = MakeCollision(oSelf, oBody, oOther, oOverlap);
+                oValue = oCollision;
+                // A body hitting a jointed one breaks the joint when its impulse over the step passes the break force.
+                Joint oJoint = oBody != null ? oBody.GetComponent<Joint>() : null;
+                if (sPhase == "Enter" && oJoint != null && oCollision.m_oRigidbody != null
+                    && oCollision.m_oRigidbody.m_fMass * oCollision.m_v3RelativeVelocity.magnitude / Time.fixedDeltaTime > oJoint.m_fBreakForce)
+                {
+                    Object.Destroy(oJoint);
+                }
             }
             string sMessage = (bTrigger ? "OnTrigger" : "OnCollision") + sPhase;
             foreach (GameObject oReceiver in aoReceivers)
