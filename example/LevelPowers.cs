@@ -384,11 +384,13 @@ namespace Example
         #region Rifts
         /// <summary>
         /// A rift at (-4, 3) sliding up to 8 to the right (turning a mill that moves a platform), a fixed rift of its
-        /// group at (4.5, 3), and at (2.5, 3) a crack whose boulder breaks off when the rift pushes in.
+        /// group at (4.5, 3), and at (2.5, 3) a crack whose boulder breaks off when the rift pushes in; the rift power's
+        /// unlock at x = 5.
         /// </summary>
         private static void RiftContent()
         {
             Floor();
+            PowerUnlock<BasePowerUnlock>("RiftUnlock", EPower.RIFT);
             Set(LevelScene.CurrentKeeper.GPManager.RiftPower, "m_iRiftLayer", Mask(RiftLayer));
             Rift oRift = Rift("Rift", V(-4.0f, 3.0f, 0.0f), new Vector2(8.0f, 0.0f), 2.0f);
             Set(Add<RiftGroup>("RiftGroup", null), "m_aoRiftToCheck",
@@ -431,11 +433,12 @@ namespace Example
         #region Earth rotation
         /// <summary>
         /// The earth rotation (30 degrees at most), an obelisk kept upright, a flag taking half the tilt, a windmill
-        /// turning only out of God mode.
+        /// turning only out of God mode; the power's unlock at x = 5.
         /// </summary>
         private static void EarthContent()
         {
             Floor();
+            PowerUnlock<BasePowerUnlock>("EarthRotateUnlock", EPower.EARTHROTATE);
             Keeper oKeeper = LevelScene.CurrentKeeper;
             Set(oKeeper.GPManager.EarthRotatePower, "m_fMaxRotation", 30.0f, "m_vCameraShakeForce", V(0.1f, 0.1f, 0.0f));
             Set(Keep(Add<IgnoreEarthQuakeRotation>("Obelisk", null)), "m_fRotationRatio", 1.0f);
