@@ -45,15 +45,6 @@ namespace Example
             return new Vector3(fX, fY, fZ);
         }
 
-        private static T Tune<T>(T oTarget, params object[] aoFieldsAndValues)
-        {
-            for (int i = 0; i < aoFieldsAndValues.Length; i += 2)
-            {
-                Host.Set(oTarget, (string)aoFieldsAndValues[i], aoFieldsAndValues[i + 1]);
-            }
-            return oTarget;
-        }
-
         /// <summary>
         /// Puts a UI element at a place of its canvas, 50 high.
         /// </summary>
@@ -112,14 +103,14 @@ namespace Example
         public static FadeTextTrigger FadeText(string sName, Transform oParent, float fTime)
         {
             GameObject oObject = SceneKit.Obj(sName, oParent, typeof(RectTransform), typeof(Text), typeof(FadeTextTrigger));
-            return Tune(oObject.GetComponent<FadeTextTrigger>(), "m_oKeeper", LevelScene.CurrentKeeper, "m_aoTextToFade", new[] { oObject.GetComponent<Text>() },
+            return SceneKit.Set(oObject.GetComponent<FadeTextTrigger>(), "m_oKeeper", LevelScene.CurrentKeeper, "m_aoTextToFade", new[] { oObject.GetComponent<Text>() },
                 "m_fFadeTime", fTime, "m_bResetAtBegin", true);
         }
 
         private static T Action<T>(Transform oParent, bool bWithPrevious, params object[] aoFieldsAndValues) where T : BaseCinematicAction
         {
-            T oAction = Tune(SceneKit.Obj(typeof(T).Name, oParent, typeof(T)).GetComponent<T>(), aoFieldsAndValues);
-            return LevelScene.LinkLater(Tune(oAction, "m_bStartWithPrevious", bWithPrevious));
+            T oAction = SceneKit.Set(SceneKit.Obj(typeof(T).Name, oParent, typeof(T)).GetComponent<T>(), aoFieldsAndValues);
+            return LevelScene.LinkLater(SceneKit.Set(oAction, "m_bStartWithPrevious", bWithPrevious));
         }
 
         private static AnimationCurve Line(float fFrom, float fTo, float fValueAtTo)
@@ -141,7 +132,7 @@ namespace Example
             {
                 Base(false);
                 ListenerOffset oListener = Point("AudioListener", Vector3.zero, typeof(AudioListener), typeof(ListenerOffset)).GetComponent<ListenerOffset>();
-                Tune(oListener, "m_sTargetName", "Tramp", "m_vOffset", V(0.0f, 2.0f, -10.0f));
+                SceneKit.Set(oListener, "m_sTargetName", "Tramp", "m_vOffset", V(0.0f, 2.0f, -10.0f));
                 GameObject oBridge = Point("Bridge", V(14.0f, 0.0f));
                 oBridge.SetActive(false);
                 Transform oRock = Point("Rock", V(16.0f, 0.0f)).transform;
@@ -168,7 +159,7 @@ namespace Example
                     Action<CharGoToCommandCinematicAction>(oActions, false, "m_fDelayTime", 1.5f, "m_vPointToReach", V(13.0f, 0.0f)),
                     Action<CameraCustomTargetAction>(oActions, false, "m_oCameraManager", oCamera, "m_oPoint", oCameraPoint, "m_fTransitionTime", 0.5f)
                 });
-                Tune(oCinematic, "m_oKeeper", LevelScene.CurrentKeeper, "m_oCinematicSequence", oSequence, "m_bExecuteOnce", true, "m_sSaveName", "CinematicArea_Seen");
+                SceneKit.Set(oCinematic, "m_oKeeper", LevelScene.CurrentKeeper, "m_oCinematicSequence", oSequence, "m_bExecuteOnce", true, "m_sSaveName", "CinematicArea_Seen");
             });
         }
 
@@ -189,7 +180,7 @@ namespace Example
                     Action<RotateCinematicAction>(oSequence.transform, false, "m_eRotation", BaseRotation.eRotationState.BACK),
                     Action<RotateCinematicAction>(oSequence.transform, false, "m_eRotation", BaseRotation.eRotationState.BACK)
                 });
-                Tune(oCinematic, "m_oKeeper", LevelScene.CurrentKeeper, "m_oCinematicSequence", oSequence);
+                SceneKit.Set(oCinematic, "m_oKeeper", LevelScene.CurrentKeeper, "m_oCinematicSequence", oSequence);
             });
         }
         #endregion
@@ -204,8 +195,8 @@ namespace Example
             {
                 Base();
                 Transform oCanvas = SceneKit.Obj("StoryCanvas", null, typeof(Canvas)).transform;
-                FadeTextTrigger oOut = Tune(FadeText("StoryTextOut", oCanvas, 1.0f), "m_bFadeIn", false);
-                Tune(LevelScene.LinkLater(OnTheWay<StoryEvent>("Memory_1", 5.0f)), "m_oKeeper", LevelScene.CurrentKeeper, "m_eName", StoryChapterName.MEMORY_1,
+                FadeTextTrigger oOut = SceneKit.Set(FadeText("StoryTextOut", oCanvas, 1.0f), "m_bFadeIn", false);
+                SceneKit.Set(LevelScene.LinkLater(OnTheWay<StoryEvent>("Memory_1", 5.0f)), "m_oKeeper", LevelScene.CurrentKeeper, "m_eName", StoryChapterName.MEMORY_1,
                     "m_aoTextsFaderIn", new[] { FadeText("StoryText1", oCanvas, 2.0f), FadeText("StoryText2", oCanvas, 4.0f) }, "m_aoTextsFaderOut", new[] { oOut },
                     "m_sStoryVO", "vo_story_1", "m_fTapToSkipTime", 1.0f, "m_acFogActivation", Line(0.0f, 1.0f, 1.0f), "m_acFogDeactivation", Line(0.0f, 1.0f, 1.0f));
             });
@@ -240,16 +231,16 @@ namespace Example
                     aoChapters[iChapter] = SceneKit.Obj("Chapter_" + iChapter, oCanvas);
                     asVoices[iChapter] = "vo_story_" + i;
                     aoButtons[i].onClick.AddListener(() => oMenu.ShowChapter(iChapter));
-                    Tune(aoButtons[i - 1].GetComponent<GUI_ButtonNavigation>(), "m_oNextButtonDown", aoButtons[i].GetComponent<GUI_ButtonNavigation>());
-                    Tune(aoButtons[i].GetComponent<GUI_ButtonNavigation>(), "m_oNextButtonUp", aoButtons[i - 1].GetComponent<GUI_ButtonNavigation>());
+                    SceneKit.Set(aoButtons[i - 1].GetComponent<GUI_ButtonNavigation>(), "m_oNextButtonDown", aoButtons[i].GetComponent<GUI_ButtonNavigation>());
+                    SceneKit.Set(aoButtons[i].GetComponent<GUI_ButtonNavigation>(), "m_oNextButtonUp", aoButtons[i - 1].GetComponent<GUI_ButtonNavigation>());
                     GameObject oClose = SceneKit.Obj("ChapterClose", aoChapters[iChapter].transform, typeof(Image), typeof(Button));
                     Place(oClose, 400.0f, 280.0f, 100.0f);
                     oClose.GetComponent<Button>().onClick.AddListener(oMenu.CloseChapter);
                 }
             }
             aoButtons[0].onClick.AddListener(oMenu.PlayIntro);
-            Tune(oNavigation, "m_oFirstSelectedButton", aoButtons[0].GetComponent<GUI_ButtonNavigation>(), "m_aoMenus", new[] { oCanvas.gameObject });
-            Tune(oMenu, "m_oStoryMenu", SceneKit.Obj("StoryMenuPanel", oCanvas), "m_oStoryPopUp", SceneKit.Obj("StoryPopUp", oCanvas), "m_aoStoryButtons", aoButtons,
+            SceneKit.Set(oNavigation, "m_oFirstSelectedButton", aoButtons[0].GetComponent<GUI_ButtonNavigation>(), "m_aoMenus", new[] { oCanvas.gameObject });
+            SceneKit.Set(oMenu, "m_oStoryMenu", SceneKit.Obj("StoryMenuPanel", oCanvas), "m_oStoryPopUp", SceneKit.Obj("StoryPopUp", oCanvas), "m_aoStoryButtons", aoButtons,
                 "m_aoStoryChapters", aoChapters, "m_asStoryVO", asVoices, "m_oGUIOption", oOptions, "m_oChapterFirstSelectable", aoButtons[1].GetComponent<GUI_ButtonNavigation>(),
                 "m_tStoryCounter", SceneKit.Obj("Counter", SceneKit.Obj("CounterBadge", oCanvas).transform, typeof(Text)).GetComponent<Text>());
         }
@@ -269,10 +260,10 @@ namespace Example
                 oCamera.AddComponent<SphereCollider>().radius = 0.5f;
                 oCamera.AddComponent<Rigidbody>().isKinematic = true;
                 Host.Set(oCamera.GetComponent<CameraBehaviour_Skate>(), "m_vDefaultOffset", V(0.0f, 2.0f, -15.0f));
-                Tune(Area("OffsetArea", V(10.0f, 3.0f, -20.0f), V(10.0f, 20.0f, 40.0f), typeof(CameraProperties)).GetComponent<CameraProperties>(),
+                SceneKit.Set(Area("OffsetArea", V(10.0f, 3.0f, -20.0f), V(10.0f, 20.0f, 40.0f), typeof(CameraProperties)).GetComponent<CameraProperties>(),
                     "m_bOverrideHumanOffset", true, "m_vHumanPositionOffset", V(0.0f, 6.0f, -30.0f), "m_bOverrideGodPosition", true,
                     "m_vGodModeForcedPosition", V(8.0f, 10.0f, -40.0f));
-                Tune(Area("SkateArea", V(22.0f, 3.0f, -20.0f), V(4.0f, 20.0f, 40.0f), typeof(CameraProperties)).GetComponent<CameraProperties>(),
+                SceneKit.Set(Area("SkateArea", V(22.0f, 3.0f, -20.0f), V(4.0f, 20.0f, 40.0f), typeof(CameraProperties)).GetComponent<CameraProperties>(),
                     "m_eCamera", CameraBehaviours.Skate, "m_oSkate", Point("Skate", V(24.0f, 0.5f), typeof(Rigidbody)).GetComponent<Rigidbody>());
                 Host.Set(OnTheWay<CameraShakeZone>("ShakeZone", 12.0f), "m_bAllowCameraShake", false);
             });
@@ -287,7 +278,7 @@ namespace Example
         {
             GameObject oObject = SceneKit.Obj("SFX_" + eType, LevelScene.CurrentKeeper.SFXManager.transform, typeof(ParticleSystem), typeof(SFXData));
             oObject.tag = "SFX";
-            Tune(oObject.GetComponent<SFXData>(), "m_eEmitterType", eType, "m_iEmitterCount", iCount);
+            SceneKit.Set(oObject.GetComponent<SFXData>(), "m_eEmitterType", eType, "m_iEmitterCount", iCount);
             oObject.GetComponent<ParticleSystem>().loop = bLoop;
         }
 
@@ -322,7 +313,7 @@ namespace Example
                 oCharTrigger.layer = 19;
                 oCharTrigger.GetComponent<BoxCollider>().isTrigger = true;
                 oCharTrigger.GetComponent<BoxCollider>().center = V(0.0f, 1.0f);
-                Tune(LevelScene.Keep(oTramp.gameObject.AddComponent<AudioAndFXAnimationEvents>()), "m_oLeftFoot", SceneKit.Obj("LeftFoot", oTramp),
+                SceneKit.Set(LevelScene.Keep(oTramp.gameObject.AddComponent<AudioAndFXAnimationEvents>()), "m_oLeftFoot", SceneKit.Obj("LeftFoot", oTramp),
                     "m_oRightFoot", SceneKit.Obj("RightFoot", oTramp), "m_lmCollisionMask", (LayerMask)(1 << LevelScene.GroundLayer),
                     "m_sChar_fs_sand_Sound", "sfx_char_fs_sand", "m_sChar_fs_rock_Sound", "sfx_char_fs_rock");
                 ((AnimatorGraph)oTramp.GetComponent<Animator>().runtimeAnimatorController).AddEvent("Walk", 0.25f, "PlayLeftFootstep").AddEvent("Walk", 0.75f, "PlayRightFootstep");
@@ -330,33 +321,33 @@ namespace Example
                 Pool(SFXEnum.DUST_ROCK_HIT, 2, false);
                 Pool(SFXEnum.BOULDER_DRAG, 1, true);
 
-                Tune(OnTheWay<PlaySoundArea>("WaterfallArea", 6.0f), "m_oKeeper", oKeeper, "m_sSpundToPlay", "amb_waterfall");
-                Tune(OnTheWay<FadeSoundGroupArea>("ForestArea", 10.0f), "m_oKeeper", oKeeper, "m_sSpundToPlay", "amb_forest", "m_bFadeInOutOnTrigger", true);
-                Tune(Point("ForestSound", Vector3.zero, typeof(AutoPlaySound)).GetComponent<AutoPlaySound>(), "m_oKeeper", oKeeper, "m_sSound", "amb_forest",
+                SceneKit.Set(OnTheWay<PlaySoundArea>("WaterfallArea", 6.0f), "m_oKeeper", oKeeper, "m_sSpundToPlay", "amb_waterfall");
+                SceneKit.Set(OnTheWay<FadeSoundGroupArea>("ForestArea", 10.0f), "m_oKeeper", oKeeper, "m_sSpundToPlay", "amb_forest", "m_bFadeInOutOnTrigger", true);
+                SceneKit.Set(Point("ForestSound", Vector3.zero, typeof(AutoPlaySound)).GetComponent<AutoPlaySound>(), "m_oKeeper", oKeeper, "m_sSound", "amb_forest",
                     "m_bPlayOnlyInGame", true);
 
-                Tune(LevelScene.Link(Body<PRIRALIX.CollisionSoundAndFX>("Crate", V(14.0f, 3.0f, 1.8f), Vector3.one)), "m_oKeeper", oKeeper,
+                SceneKit.Set(LevelScene.Link(Body<PRIRALIX.CollisionSoundAndFX>("Crate", V(14.0f, 3.0f, 1.8f), Vector3.one)), "m_oKeeper", oKeeper,
                     "m_sSoundToTrigger", "sfx_crate_hit", "m_cCollisionVolume", Line(0.0f, 100.0f, 1.0f), "m_cCollisionPitchValue", Line(0.0f, 100.0f, 2.0f),
                     "m_eFX", SFXEnum.DUST_ROCK_HIT);
-                Tune(Body<CollisionSound>("Pebble", V(15.5f, 3.0f, 1.8f), Vector3.one), "m_sSoundToTrigger", "sfx_pebble_hit",
+                SceneKit.Set(Body<CollisionSound>("Pebble", V(15.5f, 3.0f, 1.8f), Vector3.one), "m_sSoundToTrigger", "sfx_pebble_hit",
                     "m_cCollisionVolume", Line(0.0f, 100.0f, 1.0f), "m_cCollisionPitchValue", Line(0.0f, 100.0f, 2.0f));
-                Tune(LevelScene.Keep(OnTheWay<ActivateRigidBodyTrigger>("CrateTrigger", 13.0f)), "m_lmTrampLayer", (LayerMask)(1 << LevelScene.TrampLayer),
+                SceneKit.Set(LevelScene.Keep(OnTheWay<ActivateRigidBodyTrigger>("CrateTrigger", 13.0f)), "m_lmTrampLayer", (LayerMask)(1 << LevelScene.TrampLayer),
                     "m_aoRigidbodies", new[] { GameObject.Find("Crate").GetComponent<Rigidbody>(), GameObject.Find("Pebble").GetComponent<Rigidbody>() });
                 Host.Set(oKeeper.GPManager.EarthRotatePower, "m_fMaxRotation", 30.0f);
-                Tune(Body<DragSoundAndFX>("Boulder", V(17.0f, 0.5f, 1.8f), Vector3.one), "m_oKeeper", oKeeper, "m_sSoundToTrigger", "sfx_boulder_drag",
+                SceneKit.Set(Body<DragSoundAndFX>("Boulder", V(17.0f, 0.5f, 1.8f), Vector3.one), "m_oKeeper", oKeeper, "m_sSoundToTrigger", "sfx_boulder_drag",
                     "m_cCollisionVolume", Line(0.0f, 4.0f, 1.0f), "m_cCollisionPitchValue", Line(0.0f, 4.0f, 1.0f), "m_eFX", SFXEnum.BOULDER_DRAG);
 
                 CollidedWithColliders oBoard = Body<CollidedWithColliders>("SkateBoard", V(24.0f, 0.15f, 1.8f), V(1.5f, 0.3f, 0.5f));
                 oBoard.GetComponent<Rigidbody>().isKinematic = true;
-                Tune(LevelScene.Keep(OnTheWay<SkateImpulse>("SkateImpulse", 22.0f)), "m_oRigidBody", oBoard.GetComponent<Rigidbody>(),
+                SceneKit.Set(LevelScene.Keep(OnTheWay<SkateImpulse>("SkateImpulse", 22.0f)), "m_oRigidBody", oBoard.GetComponent<Rigidbody>(),
                     "m_vForceImpulse", V(100.0f, 0.0f), "m_fDrag", 0.5f);
                 Host.Set(oBoard, "m_aoCollider", new List<Collider> { Point("SkateWall", V(26.5f, 1.5f, 1.8f), typeof(BoxCollider)).GetComponent<BoxCollider>() });
                 GameObject.Find("SkateWall").GetComponent<BoxCollider>().size = V(1.0f, 3.0f, 0.5f);
                 ParticleSystem oSkateDust = SceneKit.Obj("SkateDust", oBoard.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
                 oSkateDust.playOnAwake = false;
-                Tune(LevelScene.Keep(oBoard.gameObject.AddComponent<SkateSFX>()), "m_oRigidBody", oBoard.GetComponent<Rigidbody>(),
+                SceneKit.Set(LevelScene.Keep(oBoard.gameObject.AddComponent<SkateSFX>()), "m_oRigidBody", oBoard.GetComponent<Rigidbody>(),
                     "m_lmRayMask", (LayerMask)(1 << LevelScene.GroundLayer), "m_oParticles", oSkateDust);
-                SkateParkAudio oPark = Tune(LevelScene.Keep(OnTheWay<SkateParkAudio>("SkatePark", 20.5f)), "m_oSkate", oBoard.transform, "m_cMovementVolume", Line(0.0f, 4.0f, 1.0f),
+                SkateParkAudio oPark = SceneKit.Set(LevelScene.Keep(OnTheWay<SkateParkAudio>("SkatePark", 20.5f)), "m_oSkate", oBoard.transform, "m_cMovementVolume", Line(0.0f, 4.0f, 1.0f),
                     "m_lmCollisionMask", (LayerMask)(1 << LevelScene.GroundLayer), "m_oCollidedWithColliders", oBoard);
                 Host.Set(OnTheWay<SkateParkAudioStopper>("SkateStopper", 28.5f), "m_oSkateParkAudio", oPark);
             });
@@ -402,40 +393,40 @@ namespace Example
                 Transform oGroup = SceneKit.Obj("FXGroup", null).transform;
                 GameObject oGlower = SceneKit.Obj("Glower", oGroup, typeof(Animator));
                 oGlower.GetComponent<Animator>().runtimeAnimatorController = new AnimatorGraph().AddState("Idle", 1.0f, true).AddState("Glow", 1.0f, true);
-                Tune(oGroup.gameObject.AddComponent<ActivateAndPlayObjFXAnim>(), "m_bPlayFX", true, "m_bPlayObjWithAnim", true, "m_bActivateObj", true,
+                SceneKit.Set(oGroup.gameObject.AddComponent<ActivateAndPlayObjFXAnim>(), "m_bPlayFX", true, "m_bPlayObjWithAnim", true, "m_bActivateObj", true,
                     "m_bDeactivateAllOnAwake", true, "m_bActivateAllBeforePlay", true, "m_aoFX", new[] { Particles("Spark", oGroup, Vector3.zero) },
                     "m_aoObjWithAnim", new[] { oGlower }, "m_oGeneralAnimClipToPlay", Host.Clip("Glow", 1.0f),
                     "m_aoObj", new[] { SceneKit.Obj("Light1", oGroup), SceneKit.Obj("Light2", oGroup) }, "m_afObjDelayTime", new[] { 0.0f, 0.5f });
 
-                Tune(Particles("GodParticles", null, Vector3.zero).gameObject.AddComponent<SFX_StateSwitch>(), "m_kKeeper", oKeeper,
+                SceneKit.Set(Particles("GodParticles", null, Vector3.zero).gameObject.AddComponent<SFX_StateSwitch>(), "m_kKeeper", oKeeper,
                     "m_mHumanMat", Material(), "m_mGodMat", Material(), "m_cHumanCol", Color.white, "m_cGodCol", Color.blue);
                 SFX_GlyphsPulse oGlyphs = Rendered<SFX_GlyphsPulse>("Glyphs", Vector3.zero);
-                Tune(oGlyphs, "m_oKeeper", oKeeper, "m_cPulse", Line(0.0f, 1.0f, 2.0f), "m_amMats", new[] { oGlyphs.GetComponent<Renderer>().material });
-                Tune(Rendered<UVAnimationGod>("GodWater", Vector3.zero), "m_sTextureField", "_MainTex", "m_vScrollSpeed", new Vector2(0.5f, 0.0f), "m_bContinuous", true);
+                SceneKit.Set(oGlyphs, "m_oKeeper", oKeeper, "m_cPulse", Line(0.0f, 1.0f, 2.0f), "m_amMats", new[] { oGlyphs.GetComponent<Renderer>().material });
+                SceneKit.Set(Rendered<UVAnimationGod>("GodWater", Vector3.zero), "m_sTextureField", "_MainTex", "m_vScrollSpeed", new Vector2(0.5f, 0.0f), "m_bContinuous", true);
                 GameObject oMoon = Point("Moon", Vector3.zero, typeof(SphereCollider), typeof(MeshRenderer), typeof(Moon));
                 oMoon.GetComponent<MeshRenderer>().material = Material();
                 ParticleSystem oGodMoon = Particles("GodMoonSFX", oMoon.transform, Vector3.zero);
-                Tune(oMoon.GetComponent<Moon>(), "m_oKeeper", oKeeper, "m_oMoonSFX", SceneKit.Obj("MoonSFX", oMoon.transform), "m_oGodMoonSFX", oGodMoon,
+                SceneKit.Set(oMoon.GetComponent<Moon>(), "m_oKeeper", oKeeper, "m_oMoonSFX", SceneKit.Obj("MoonSFX", oMoon.transform), "m_oGodMoonSFX", oGodMoon,
                     "m_oGodMoonSFX_SmallScreen", oGodMoon);
                 Transform oPlatform = SceneKit.Obj("MoonPlatform", null).transform;
-                Tune(oPlatform.gameObject.AddComponent<SFX_MoonPlatform>(), "m_oKeeper", oKeeper, "m_oBaseSFX", Particles("MoonBase", oPlatform, Vector3.zero),
+                SceneKit.Set(oPlatform.gameObject.AddComponent<SFX_MoonPlatform>(), "m_oKeeper", oKeeper, "m_oBaseSFX", Particles("MoonBase", oPlatform, Vector3.zero),
                     "m_oActivationSFX", Particles("MoonActivation", oPlatform, Vector3.zero), "m_oNewMoonSFX", Particles("NewMoon", oPlatform, V(-1.0f, 0.0f)),
                     "m_oWaxingMoonSFX", Particles("WaxingMoon", oPlatform, V(0.0f, 1.0f)));
 
-                Tune(Rendered<FX_EmitOnVisible>("Torch", V(3.0f, 2.0f)), "eType", SFXEnum.TRAMP_RESPAWN, "m_fDiscardTime", 3.0f);
-                Tune(Rendered<UVAnimation>("River", Vector3.zero), "m_sTextureField", "_MainTex", "m_vScrollSpeed", new Vector2(0.5f, 0.0f), "m_bContinuous", true);
-                Tune(Rendered<SFX_BKGMovement>("Sky", Vector3.zero), "m_oKeeper", oKeeper, "m_vSpeed", new Vector2(0.0f, 0.5f));
-                Tune(OnTheWay<SFX_EmitterOnCollision>("Crystal", 6.0f), "m_eSFX", SFXEnum.DUST_ROCK_HIT, "m_kLayer", (LayerMask)(1 << LevelScene.TrampLayer),
+                SceneKit.Set(Rendered<FX_EmitOnVisible>("Torch", V(3.0f, 2.0f)), "eType", SFXEnum.TRAMP_RESPAWN, "m_fDiscardTime", 3.0f);
+                SceneKit.Set(Rendered<UVAnimation>("River", Vector3.zero), "m_sTextureField", "_MainTex", "m_vScrollSpeed", new Vector2(0.5f, 0.0f), "m_bContinuous", true);
+                SceneKit.Set(Rendered<SFX_BKGMovement>("Sky", Vector3.zero), "m_oKeeper", oKeeper, "m_vSpeed", new Vector2(0.0f, 0.5f));
+                SceneKit.Set(OnTheWay<SFX_EmitterOnCollision>("Crystal", 6.0f), "m_eSFX", SFXEnum.DUST_ROCK_HIT, "m_kLayer", (LayerMask)(1 << LevelScene.TrampLayer),
                     "m_fTimeSpan", 2.0f, "m_sSoundToPlayOnCollision", "sfx_crystal_touch");
 
                 Transform oCanvas = SceneKit.Obj("EffectsCanvas", null, typeof(RectTransform), typeof(Canvas)).transform;
                 Animation oPanel = SceneKit.Obj("Panel", oCanvas, typeof(RectTransform), typeof(Animation), typeof(GUI_Animator)).GetComponent<Animation>();
                 AnimationClip[] aoClips = { Host.Clip("PanelIn", 0.5f, WrapMode.Once), Host.Clip("PanelOut", 0.5f, WrapMode.Once) };
                 Array.ForEach(aoClips, o => oPanel.AddClip(o, o.name));
-                Tune(oPanel.GetComponent<GUI_Animator>(), "m_aAnimationIn", aoClips[0], "m_aAnimationOut", aoClips[1]);
+                SceneKit.Set(oPanel.GetComponent<GUI_Animator>(), "m_aAnimationIn", aoClips[0], "m_aAnimationOut", aoClips[1]);
                 GameObject oPulse = SceneKit.Obj("Pulse", oCanvas, typeof(RectTransform), typeof(Image), typeof(GUI_PulseEffect));
-                Tune(oPulse.GetComponent<GUI_PulseEffect>(), "m_imgEffect", oPulse.GetComponent<Image>(), "m_fPulseTime", 1.0f);
-                Tune(SceneKit.Obj("Parallax", oCanvas, typeof(RectTransform), typeof(GUI_Parallax)).GetComponent<GUI_Parallax>(), "m_vOffset", new Vector2(100.0f, 50.0f));
+                SceneKit.Set(oPulse.GetComponent<GUI_PulseEffect>(), "m_imgEffect", oPulse.GetComponent<Image>(), "m_fPulseTime", 1.0f);
+                SceneKit.Set(SceneKit.Obj("Parallax", oCanvas, typeof(RectTransform), typeof(GUI_Parallax)).GetComponent<GUI_Parallax>(), "m_vOffset", new Vector2(100.0f, 50.0f));
                 GameObject oIcon = SceneKit.Obj("Icon", oCanvas, typeof(RectTransform), typeof(Image), typeof(UIImageAnimation), typeof(AnimationRandomizer));
                 Sprite[] aoSprites = new Sprite[3];
                 for (int i = 0; i < aoSprites.Length; ++i)
@@ -445,15 +436,15 @@ namespace Example
                 }
                 oIcon.GetComponent<Image>().sprite = aoSprites[0];
                 oIcon.GetComponent<RectTransform>().sizeDelta = new Vector2(32.0f, 32.0f);
-                Tune(oIcon.GetComponent<UIImageAnimation>(), "m_aSprites", aoSprites, "m_iFPS", 10);
+                SceneKit.Set(oIcon.GetComponent<UIImageAnimation>(), "m_aSprites", aoSprites, "m_iFPS", 10);
                 Host.Set(oIcon.GetComponent<AnimationRandomizer>(), "m_aAnims", new LantaRa.BaseAnimation[] { oIcon.GetComponent<UIImageAnimation>() });
                 AnimationElement oBurn = Rendered<AnimationElement>("SpriteSheet", Vector3.zero);
                 oBurn.gameObject.AddComponent<AnimationManager>();
-                Tune(oBurn, "m_sAnimName", "Burn", "me_AnimType", AnimationElement.TextureAnimType.Frames, "m_fFPS", 10.0f, "m_iNumOfColForFrames", 2,
+                SceneKit.Set(oBurn, "m_sAnimName", "Burn", "me_AnimType", AnimationElement.TextureAnimType.Frames, "m_fFPS", 10.0f, "m_iNumOfColForFrames", 2,
                     "m_iNumOfRowForFrames", 2, "m_iLastFrameIndex", 3, "m_eLoopType", AnimationElement.LoopType.NoLoop);
 
                 Host.Set(Point("Eye", V(0.0f, 5.0f), typeof(LookAt)).GetComponent<LookAt>(), "m_oTarget", oKeeper.TrampTransform);
-                Tune(Point("Halo", V(0.0f, 4.0f), typeof(FixedOffset)).GetComponent<FixedOffset>(), "m_oTransform", oKeeper.TrampTransform, "m_bUseX", true);
+                SceneKit.Set(Point("Halo", V(0.0f, 4.0f), typeof(FixedOffset)).GetComponent<FixedOffset>(), "m_oTransform", oKeeper.TrampTransform, "m_bUseX", true);
                 SceneKit.Obj("Banner", oKeeper.TrampTransform, typeof(FixedRotation));
                 Host.Set(Point("ShaderWarmer", Vector3.zero, typeof(AntiShaderBug)).GetComponent<AntiShaderBug>(), "m_vOutCameraPosition", V(0.0f, -100.0f));
             });

@@ -51,7 +51,7 @@ namespace Example
                 LevelScene.SpawnPoint("SpawnPoint", Vector3.zero, true, null);
                 ToolScenes.AudioManager(null);
                 UnityEngine.Camera.main.gameObject.AddComponent<AudioListener>();
-                Set(Keeper.TrampController.GetComponent<CollidedWith>(), "m_lmCollidedWithLayer", Mask(EnemyRockLayer, PropLayer));
+                SceneKit.Set(Keeper.TrampController.GetComponent<CollidedWith>(), "m_lmCollidedWithLayer", Mask(EnemyRockLayer, PropLayer));
                 oContent();
             });
         }
@@ -62,24 +62,24 @@ namespace Example
         private static void Sky()
         {
             Sun oSun = SkyBody<Sun>("Sun", LevelPowers.SunLayer);
-            Set(oSun, "m_iSunLayer", Mask(LevelPowers.SunLayer), "m_fMaxRotation", 80.0f, "m_oGodSFX", Fx("GodSFX", oSun.transform),
+            SceneKit.Set(oSun, "m_iSunLayer", Mask(LevelPowers.SunLayer), "m_fMaxRotation", 80.0f, "m_oGodSFX", Fx("GodSFX", oSun.transform),
                 "m_oSunSFX", Fx("SunSFX", oSun.transform), "m_oActiveSunSFX", Fx("ActiveSunSFX", oSun.transform));
             SunRay oRay = LevelScene.Keep(Obj("SunRay", null).AddComponent<SunRay>());
-            Set(oRay, "m_oSun", oSun, "m_iSunLayer", Mask(LevelPowers.SunLayer), "m_oSunRayReferencePoint", Obj("SunRayPoint", oSun.transform).transform,
+            SceneKit.Set(oRay, "m_oSun", oSun, "m_iSunLayer", Mask(LevelPowers.SunLayer), "m_oSunRayReferencePoint", Obj("SunRayPoint", oSun.transform).transform,
                 "m_oRayGraphic", Obj("RayGraphic", oRay.transform, typeof(MeshRenderer)), "m_lmRayCollisionLayerMask", Mask(LevelPowers.SunRayLayer),
                 "m_oBaseRayParticle", Fx("RayBase", oRay.transform), "m_oEndRayParticle", Fx("RayEnd", oRay.transform));
-            Set(oSun, "m_oSunRay", oRay);
+            SceneKit.Set(oSun, "m_oSunRay", oRay);
             Moon oMoon = SkyBody<Moon>("Moon", LevelPowers.MoonLayer);
-            Set(oMoon, "m_iMoonLayer", Mask(LevelPowers.MoonLayer), "m_oMoonSFX", Obj("MoonSFX", oMoon.transform), "m_oGodMoonSFX", Fx("GodMoonSFX", oMoon.transform));
+            SceneKit.Set(oMoon, "m_iMoonLayer", Mask(LevelPowers.MoonLayer), "m_oMoonSFX", Obj("MoonSFX", oMoon.transform), "m_oGodMoonSFX", Fx("GodMoonSFX", oMoon.transform));
             GameObject oSky = Obj("Sky", UnityEngine.Camera.main.transform, typeof(MeshRenderer));
             AnimationCurve acLinear = new AnimationCurve(new Keyframe(0.0f, 0.0f), new Keyframe(1.0f, 1.0f));
             SunMoonManager oManager = LevelScene.Keep(Obj("SunMoonManager", null).AddComponent<SunMoonManager>());
-            Set(oManager, "m_oSun", oSun, "m_oMoon", oMoon, "m_vOutPositionLeft", new Vector3(-40.0f, 0.0f, 0.0f), "m_vOutPositionRight", new Vector3(40.0f, 0.0f, 0.0f),
+            SceneKit.Set(oManager, "m_oSun", oSun, "m_oMoon", oMoon, "m_vOutPositionLeft", new Vector3(-40.0f, 0.0f, 0.0f), "m_vOutPositionRight", new Vector3(40.0f, 0.0f, 0.0f),
                 "m_fAnimationSpeed", 40.0f, "m_acFogActivation", acLinear, "m_acFogDeactivation", acLinear, "m_oSkyRenderer", oSky.GetComponent<MeshRenderer>(),
                 "m_oStars", Fx("Stars", oSky.transform));
             CelestialPower oPower = LevelScene.Keep(Obj("CelestialPower", Keeper.GPManager.transform).AddComponent<CelestialPower>());
-            Set(oPower, "m_ePowerType", EPower.CELESTIAL, "m_oSunMoonManager", oManager, "m_oSun", oSun, "m_oMoon", oMoon);
-            Set(Keeper.GPManager, "m_oCelestialPower", oPower);
+            SceneKit.Set(oPower, "m_ePowerType", EPower.CELESTIAL, "m_oSunMoonManager", oManager, "m_oSun", oSun, "m_oMoon", oMoon);
+            SceneKit.Set(Keeper.GPManager, "m_oCelestialPower", oPower);
         }
 
         private static T SkyBody<T>(string sName, int iLayer) where T : BaseComponent
@@ -115,8 +115,8 @@ namespace Example
                 "m_fMaxShotDistance", 5.0f, "m_fDelayTimeBetweenHits", 1.0f, "m_fForce", 200.0f);
             States(oRock, dicLinks, typeof(EnemyRockStateBoot), typeof(EnemyRockStateIdle), typeof(EnemyRockStateClosed), typeof(EnemyRockStateInsideAggroArea),
                 typeof(EnemyRockStateWalk), typeof(EnemyRockStateHit), typeof(EnemyStateTurn), typeof(EnemyStateDead));
-            Set(oRock.GetComponent<EnemyRockStateIdle>(), "m_fDelayTime", 3.0f, "mk_sGoToNextState", "ClosedFromIdle");
-            Set(oRock.GetComponent<EnemyRockStateClosed>(), "m_fDelayTime", 2.0f, "mk_sGoToNextState", "IdleFromClosed");
+            SceneKit.Set(oRock.GetComponent<EnemyRockStateIdle>(), "m_fDelayTime", 3.0f, "mk_sGoToNextState", "ClosedFromIdle");
+            SceneKit.Set(oRock.GetComponent<EnemyRockStateClosed>(), "m_fDelayTime", 2.0f, "mk_sGoToNextState", "IdleFromClosed");
             return oRock.GetComponent<FSMRockController>();
         }
 
@@ -145,12 +145,12 @@ namespace Example
         {
             AnimatorGraph oGraph = Graph("Boot:EnemyRockBoot", "Idle:EnemyRockIdle", "Closed:EnemyRockClosed", "Inside:EnemyRockInsideAggroArea",
                 "Walk:EnemyRockWalk", "Hit:EnemyRockHit:1.5", "Turn:EnemyTurn:0.5", "Dead:EnemyDead");
-            On(oGraph, "Boot", "Respawn", "Idle");
-            On(oGraph, "Idle", "InsideFromIdle", "Inside", "ClosedFromIdle", "Closed");
-            On(oGraph, "Closed", "IdleFromClosed", "Idle");
-            On(oGraph, "Inside", "TurnFromInside", "Turn", "HitFromInside", "Hit", "WalkFromInside", "Walk", "IdleFromInside", "Idle");
-            On(oGraph, "Walk", "InsideFromWalk", "Inside", "TurnFromWalk", "Turn");
-            On(oGraph, "Hit", "ManageAggroAreaFromHit", "Inside", "TurnFromHit", "Turn");
+            SceneKit.On(oGraph, "Boot", "Respawn", "Idle");
+            SceneKit.On(oGraph, "Idle", "InsideFromIdle", "Inside", "ClosedFromIdle", "Closed");
+            SceneKit.On(oGraph, "Closed", "IdleFromClosed", "Idle");
+            SceneKit.On(oGraph, "Inside", "TurnFromInside", "Turn", "HitFromInside", "Hit", "WalkFromInside", "Walk", "IdleFromInside", "Idle");
+            SceneKit.On(oGraph, "Walk", "InsideFromWalk", "Inside", "TurnFromWalk", "Turn");
+            SceneKit.On(oGraph, "Hit", "ManageAggroAreaFromHit", "Inside", "TurnFromHit", "Turn");
             oGraph.AddTransition("Hit", "Inside", 1.0f);
             oGraph.AddTransition("Turn", "Inside", 1.0f);
             oGraph.AddEvent("Turn", 0.45f, "FinishedTurn");
@@ -190,7 +190,7 @@ namespace Example
             BoxCollider oProp = Box("LooseProp", null, PropLayer, false, Vector3.zero, Vector3.one);
             oProp.transform.position = v3Position;
             ActivateRigidBodyTrigger oRelease = LevelScene.Keep(Area("PropTrigger", fX, typeof(ActivateRigidBodyTrigger)).GetComponent<ActivateRigidBodyTrigger>());
-            Set(oRelease, "m_lmTrampLayer", Mask(LevelScene.TrampLayer), "m_aoRigidbodies", new[] { oProp.gameObject.AddComponent<Rigidbody>() });
+            SceneKit.Set(oRelease, "m_lmTrampLayer", Mask(LevelScene.TrampLayer), "m_aoRigidbodies", new[] { oProp.gameObject.AddComponent<Rigidbody>() });
         }
 
         /// <summary>
@@ -200,9 +200,9 @@ namespace Example
         private static AnimatorGraph CrystalGraph()
         {
             AnimatorGraph oGraph = Graph("Boot:EnemyBoot", "Delay:EnemyDelay", "Walk:EnemyWalk", "Turn:EnemyTurn", "Hit:EnemyHit", "Dead:EnemyDead", "Empty:EnemyEmpty");
-            On(oGraph, "Boot", "Respawn", "Delay");
-            On(oGraph, "Delay", "WalkFromDelay", "Walk");
-            On(oGraph, "Walk", "TurnFromWalk", "Turn", "HitFromWalk", "Hit");
+            SceneKit.On(oGraph, "Boot", "Respawn", "Delay");
+            SceneKit.On(oGraph, "Delay", "WalkFromDelay", "Walk");
+            SceneKit.On(oGraph, "Walk", "TurnFromWalk", "Turn", "HitFromWalk", "Hit");
             oGraph.AddTransition("Turn", "Delay", 1.0f);
             oGraph.AddTransition("Hit", "Walk", 1.0f);
             oGraph.AddTransition("Dead", "Empty", 1.0f);
@@ -276,7 +276,7 @@ namespace Example
             oRocks.GetComponent<Animation>().clip = oClip;
             GameObject oCore = Obj("PuzzleCore", null, typeof(Animator), typeof(PuzzleCore));
             oCore.GetComponent<Animator>().runtimeAnimatorController = new AnimatorGraph().AddState("Boot", 1.0f, true, new BootPuzzleCoreMachineState());
-            Set(oCore.GetComponent<PuzzleCore>(), "m_oAnimator", oCore.GetComponent<Animator>());
+            SceneKit.Set(oCore.GetComponent<PuzzleCore>(), "m_oAnimator", oCore.GetComponent<Animator>());
             Dictionary<string, object> dicLinks = Links("m_oFinalBoss", oBoss.GetComponent<FinalBoss>(), "m_oAnimator", oModel.GetComponent<Animator>(),
                 "m_oFinalBoss_Animation", oModel.GetComponent<FinalBoss_Animation>(), "m_oFinalBoss_Rocks", oRocks.GetComponent<FinalBoss_Rocks>(),
                 "m_oFinalBossRocksAnim", oRocks.GetComponent<Animation>(), "m_oLeftEye", Eye("LeftEye", oBoss, -1.5f), "m_oRightEye", Eye("RightEye", oBoss, 1.5f),
@@ -427,7 +427,7 @@ namespace Example
         {
             AnimatorGraph oGraph = Graph("Base", "Boot", "Activation:2", "Idle.FinalBoss_idle1:2", "DamageFirstEye", "DamageSecondEye:1.5", "Dead:2", "DoorOpen:2");
             FinalBoss_IdleResetBool oIdleReset = new FinalBoss_IdleResetBool();
-            Set(oIdleReset, "m_asBoolToReset", new[] { "Idle" });
+            SceneKit.Set(oIdleReset, "m_asBoolToReset", new[] { "Idle" });
             oGraph.AddStateMachine("Idle", oIdleReset);
             foreach (string sTrigger in new[] { "DamageFirstEye", "DamageSecondEye", "Dead", "DoorOpen" })
             {
@@ -456,17 +456,17 @@ namespace Example
         {
             Transform oTramp = Keeper.TrampTransform;
             CharGoToFinalWinCinematicAction oGoTo = Action<CharGoToFinalWinCinematicAction>(false, "m_fDelayTime", 2.0f, "m_oPointToReach", Point("FinalWinPoint", null, new Vector3(16.0f, 0.0f, 0.0f)));
-            Set(LevelTramp.Get<CharStateFinalWin>(oTramp), "m_oFinalCustomCamera", Obj("FinalCustomCamera", null));
+            SceneKit.Set(LevelTramp.Get<CharStateFinalWin>(oTramp), "m_oFinalCustomCamera", Obj("FinalCustomCamera", null));
             ActivateAndPlayObjFXAnim oEndFX = Obj("FX_EndGame", null).AddComponent<ActivateAndPlayObjFXAnim>();
-            Set(oEndFX, "m_bPlayFX", true, "m_aoFX", new[] { Fx("EndGameFX", oEndFX.transform) }, "m_oGeneralAnimClipToPlay", Host.Clip("EndGame", 1.0f, WrapMode.Once));
-            Set(LevelTramp.Get<CharStateWalkThroughFinalDoor>(oTramp), "m_oCharGoToFinalWinCinematicAction", oGoTo, "m_oFinalBoss_Animation", oBoss.GetComponentInChildren<FinalBoss_Animation>(),
+            SceneKit.Set(oEndFX, "m_bPlayFX", true, "m_aoFX", new[] { Fx("EndGameFX", oEndFX.transform) }, "m_oGeneralAnimClipToPlay", Host.Clip("EndGame", 1.0f, WrapMode.Once));
+            SceneKit.Set(LevelTramp.Get<CharStateWalkThroughFinalDoor>(oTramp), "m_oCharGoToFinalWinCinematicAction", oGoTo, "m_oFinalBoss_Animation", oBoss.GetComponentInChildren<FinalBoss_Animation>(),
                 "m_oFX_EndGame", oEndFX, "m_aoPathPoints", new[] { Point("DoorPath_0", null, new Vector3(16.0f, 0.0f, 0.0f)), Point("DoorPath_1", null, new Vector3(16.0f, 0.0f, 4.0f)) },
                 "m_fMoveToTime", 2.0f);
             Transform oCanvas = Obj("EndCanvas", null, typeof(RectTransform), typeof(Canvas)).transform;
             GameObject oCredits = Obj("FinalCredits", oCanvas, typeof(RectTransform), typeof(GUI_Credits));
-            Set(oCredits.GetComponent<GUI_Credits>(), "m_fTimePerPage", 0.2f);
+            SceneKit.Set(oCredits.GetComponent<GUI_Credits>(), "m_fTimePerPage", 0.2f);
             FinalBossEndCinematic oEnding = Obj("FinalBossEndCinematic", null).AddComponent<FinalBossEndCinematic>();
-            Set(oEnding, "m_fBeforeFadingOutDelay", 1.0f, "m_fBeforeAlternativeFadingOutDelay", 1.0f, "m_fSkipDelay", 1.0f, "m_oFinalBoss", oBoss,
+            SceneKit.Set(oEnding, "m_fBeforeFadingOutDelay", 1.0f, "m_fBeforeAlternativeFadingOutDelay", 1.0f, "m_fSkipDelay", 1.0f, "m_oFinalBoss", oBoss,
                 "m_oFinalBossEndCinematic", Cinematic("FinalBossEndCinematic", oGoTo).GetComponent<Cinematic>(), "m_oCharStateWalkThroughFinalDoor", LevelTramp.Get<CharStateWalkThroughFinalDoor>(oTramp),
                 "m_aoFinalFadeInText", new[] { LevelCinematics.FadeText("EndText1", oCanvas, 0.5f), LevelCinematics.FadeText("EndText2", oCanvas, 1.0f) },
                 "m_aoFinalFadeOutText", new[] { FadeOut("EndTextOut", oCanvas) }, "m_aoAlternativeFinalFadeInText", new[] { LevelCinematics.FadeText("SecretEndText", oCanvas, 0.5f) },
@@ -477,7 +477,7 @@ namespace Example
         private static FadeTextTrigger FadeOut(string sName, Transform oCanvas)
         {
             FadeTextTrigger oFader = LevelCinematics.FadeText(sName, oCanvas, 0.5f);
-            Set(oFader, "m_bFadeIn", false);
+            SceneKit.Set(oFader, "m_bFadeIn", false);
             return oFader;
         }
 
@@ -488,16 +488,16 @@ namespace Example
         {
             GameObject oObject = Obj(sName, null, typeof(CinematicSequence), typeof(Cinematic));
             Array.ForEach(aoActions, o => o.transform.SetParent(oObject.transform, false));
-            Set(oObject.GetComponent<CinematicSequence>(), "m_aoCinematicActions", aoActions, "m_oGameManager", Keeper.GameManager);
-            Set(oObject.GetComponent<Cinematic>(), "m_oKeeper", Keeper, "m_oCinematicSequence", oObject.GetComponent<CinematicSequence>());
+            SceneKit.Set(oObject.GetComponent<CinematicSequence>(), "m_aoCinematicActions", aoActions, "m_oGameManager", Keeper.GameManager);
+            SceneKit.Set(oObject.GetComponent<Cinematic>(), "m_oKeeper", Keeper, "m_oCinematicSequence", oObject.GetComponent<CinematicSequence>());
             return oObject;
         }
 
         private static T Action<T>(bool bWithPrevious, params object[] aoFieldsAndValues) where T : BaseCinematicAction
         {
             T oAction = Obj(typeof(T).Name, null).AddComponent<T>();
-            Set(oAction, "m_bStartWithPrevious", bWithPrevious);
-            Set(oAction, aoFieldsAndValues);
+            SceneKit.Set(oAction, "m_bStartWithPrevious", bWithPrevious);
+            SceneKit.Set(oAction, aoFieldsAndValues);
             return LevelScene.LinkLater(oAction);
         }
 
@@ -552,7 +552,7 @@ namespace Example
                 m_oState = (FSMBaseState)oEnemy.AddComponent(oType),
                 m_sStateType = (string)oType.GetField("mk_sState", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)
             });
-            Set(oEnemy.GetComponent<FSMController>(), "m_aoStates", aoStates);
+            SceneKit.Set(oEnemy.GetComponent<FSMController>(), "m_aoStates", aoStates);
             Fill(oEnemy.transform, dicLinks);
         }
 
@@ -572,7 +572,7 @@ namespace Example
                 string sFSM = asParts.Length > 1 && !char.IsDigit(asParts[1][0]) ? asParts[1] : null;
                 float fLength = float.Parse(char.IsDigit(asParts[asParts.Length - 1][0]) ? asParts[asParts.Length - 1] : "1", System.Globalization.CultureInfo.InvariantCulture);
                 MecanimState oBehaviour = new MecanimState();
-                Set(oBehaviour, "m_sFSMState", sFSM);
+                SceneKit.Set(oBehaviour, "m_sFSMState", sFSM);
                 oGraph.AddState(asParts[0], fLength, true, sFSM != null ? new StateMachineBehaviour[] { oBehaviour } : new StateMachineBehaviour[0]);
                 bFSM |= sFSM != null;
             }
@@ -582,17 +582,6 @@ namespace Example
                 oGraph.AddAnyStateTransition("Boot", false, AnimatorGraph.Trigger("Reset"));
             }
             return oGraph;
-        }
-
-        /// <summary>
-        /// Transitions from a state: pairs of trigger and target state.
-        /// </summary>
-        private static void On(AnimatorGraph oGraph, string sFrom, params string[] asTriggersAndTargets)
-        {
-            for (int i = 0; i < asTriggersAndTargets.Length; i += 2)
-            {
-                oGraph.AddTransition(sFrom, asTriggersAndTargets[i + 1], AnimatorGraph.Trigger(asTriggersAndTargets[i]));
-            }
         }
 
         /// <summary>
@@ -653,7 +642,7 @@ namespace Example
             for (int i = 0; i < iCount; ++i)
             {
                 aoItems.SetValue(Activator.CreateInstance(oType), i);
-                Set(aoItems.GetValue(i), aoFieldsAndValues);
+                SceneKit.Set(aoItems.GetValue(i), aoFieldsAndValues);
             }
             return aoItems;
         }
@@ -695,14 +684,6 @@ namespace Example
             int iMask = 0;
             Array.ForEach(aiLayers, i => iMask |= 1 << i);
             return iMask;
-        }
-
-        private static void Set(object oTarget, params object[] aoFieldsAndValues)
-        {
-            for (int i = 0; i < aoFieldsAndValues.Length; i += 2)
-            {
-                Host.Set(oTarget, (string)aoFieldsAndValues[i], aoFieldsAndValues[i + 1]);
-            }
         }
         #endregion
     }

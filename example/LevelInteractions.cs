@@ -68,7 +68,7 @@ namespace Example
                 BouncingMaskManager oManager = Keeper(Make<BouncingMaskManager>("BouncingMaskManager", Vector3.zero));
                 BouncingMask oMask = BouncingMask("BouncingMask", new Vector3(10.0f, 3.0f, 0.0f), oManager, new[] { oCrystal });
                 Gate oGate = Gate(Make<Gate>("MaskGate", new Vector3(16.0f, 0.0f, 0.0f)));
-                Set(oManager, "m_aoMasks", new[] { oMask }, "m_oGate", oGate);
+                SceneKit.Set(oManager, "m_aoMasks", new[] { oMask }, "m_oGate", oGate);
             });
         }
 
@@ -88,13 +88,13 @@ namespace Example
             oHead.GetComponent<SphereCollider>().radius = 0.5f;
             oHead.GetComponent<Rigidbody>().isKinematic = true;
             Host.Set(oHead.GetComponent<BMHead>(), "m_oBMask", oMask);
-            Set(oMask, "m_oHeadStearing", oSteering, "m_oHead", oHead.transform, "m_trHeadPosAndScale", oHead.transform,
+            SceneKit.Set(oMask, "m_oHeadStearing", oSteering, "m_oHead", oHead.transform, "m_trHeadPosAndScale", oHead.transform,
                 "m_oHeadDeadCollider", oHead.GetComponent<SphereCollider>(), "m_oHeadPiecesContainer", SceneKit.Obj("Pieces", oHead.transform),
                 "m_aoKillingObject", aoKillingObjects);
-            Set(oMask, "m_aoCharDieObjects", Array.ConvertAll(LevelScene.CurrentKeeper.TrampTransform.GetComponentsInChildren<Collider>(true), o => o.gameObject), "m_fTimeBeforeShoot", 2.0f, "m_fShootSpeed", 4.0f, "m_fStunTimeAfterMiss", 2.0f,
+            SceneKit.Set(oMask, "m_aoCharDieObjects", Array.ConvertAll(LevelScene.CurrentKeeper.TrampTransform.GetComponentsInChildren<Collider>(true), o => o.gameObject), "m_fTimeBeforeShoot", 2.0f, "m_fShootSpeed", 4.0f, "m_fStunTimeAfterMiss", 2.0f,
                 "m_fBackToPositionTime", 1.0f);
             GameObject oGlyph = Drawn(SceneKit.Obj(sName + "_Glyph", oObject.transform, typeof(MeshRenderer), typeof(Glyph)));
-            Set(oMask, "m_oGlyph", oGlyph.GetComponent<Glyph>(), "m_oBMManager", oManager);
+            SceneKit.Set(oMask, "m_oGlyph", oGlyph.GetComponent<Glyph>(), "m_oBMManager", oManager);
             return oMask;
         }
         #endregion
@@ -114,10 +114,10 @@ namespace Example
                 Host.Set(oFirst, "m_oNewMoonPortal", oSecond);
                 Host.Set(oSecond, "m_oNewMoonPortal", oFirst);
                 Portal oLevel = Portal("Portal_Level", new Vector3(-6.0f, 0.0f, 0.0f), oMoon);
-                Set(oLevel, "m_bChangeLevelPortal", true, "m_sNextLevelForTeleport", LevelScene.NextLevel, "m_sNextLevelSpawnPoint", "SpawnPoint_02");
+                SceneKit.Set(oLevel, "m_bChangeLevelPortal", true, "m_sNextLevelForTeleport", LevelScene.NextLevel, "m_sNextLevelSpawnPoint", "SpawnPoint_02");
                 PortalBoulder(new Vector3(12.0f, 0.5f, 0.0f), oFirst);
                 PortalsManager oManager = UnityEngine.Object.FindObjectOfType<PortalsManager>();
-                Set(oManager, "m_aoLevelPortals", new[] { oFirst, oSecond, oLevel },
+                SceneKit.Set(oManager, "m_aoLevelPortals", new[] { oFirst, oSecond, oLevel },
                     "m_aoPortalColliders", new Collider[] { oFirst.GetComponent<Collider>(), oSecond.GetComponent<Collider>(), oLevel.GetComponent<Collider>() });
             });
         }
@@ -130,7 +130,7 @@ namespace Example
             GameObject oObject = TriggerBox(sName, v3Position + new Vector3(0.0f, 1.5f, 0.9f), new Vector3(2.0f, 3.0f, 1.0f), typeof(Portal));
             oObject.layer = LevelScene.PortalLayer;
             Portal oPortal = Keeper(oObject.GetComponent<Portal>());
-            Set(oPortal, "m_iPortalLayer", (LayerMask)(1 << LevelScene.PortalLayer), "m_oMoon", oMoon);
+            SceneKit.Set(oPortal, "m_iPortalLayer", (LayerMask)(1 << LevelScene.PortalLayer), "m_oMoon", oMoon);
             GameObject oPoint = SceneKit.Obj("PointToReach", null);
             oPoint.transform.position = v3Position;
             oPoint.transform.SetParent(oObject.transform, true);
@@ -155,7 +155,7 @@ namespace Example
             }
             oAnimation.clip = oAnimation.GetClip("PortalBoulder01");
             Transform oSnap = Make<Transform>("PortalSnap", v3Position);
-            Set(oBoulder, "m_aoPossiblePortalSnapPosition", new[] { oSnap }, "m_aoPortals", new[] { oPortal });
+            SceneKit.Set(oBoulder, "m_aoPossiblePortalSnapPosition", new[] { oSnap }, "m_aoPortals", new[] { oPortal });
             return oBoulder;
         }
         #endregion
@@ -185,7 +185,7 @@ namespace Example
         {
             GameObject oObject = TriggerBox(sName, v3Position, new Vector3(1.0f, 1.0f, 2.0f), typeof(MeshRenderer), typeof(Animation), typeof(Key));
             Key oKey = Keeper(oObject.GetComponent<Key>());
-            Set(oKey, "m_oKeyManager", oManager, "m_lmTrampLayer", (LayerMask)(1 << LevelScene.TrampLayer),
+            SceneKit.Set(oKey, "m_oKeyManager", oManager, "m_lmTrampLayer", (LayerMask)(1 << LevelScene.TrampLayer),
                 "m_oRenderer", oObject.GetComponent<MeshRenderer>(), "m_oAnimation", oObject.GetComponent<Animation>(),
                 "m_oSFX_KeyTrail", Particles("KeyTrail", oObject.transform), "m_oSFXLoop", Particles("KeyLoop", oObject.transform),
                 "m_oGUIPositioner", SceneKit.Obj("KeyPositioner", GameObject.Find("HUD").transform, typeof(RectTransform)));
@@ -203,7 +203,7 @@ namespace Example
         {
             GameObject oObject = TriggerBox(sName, v3Position + new Vector3(0.0f, 2.0f, 0.0f), new Vector3(2.0f, 4.0f, 4.0f), typeof(GateKey));
             GateKey oGate = Gate(oObject.GetComponent<GateKey>());
-            Set(oGate, "m_lmTrampLayer", (LayerMask)(1 << LevelScene.TrampLayer), "m_iDoorID", iDoorID);
+            SceneKit.Set(oGate, "m_lmTrampLayer", (LayerMask)(1 << LevelScene.TrampLayer), "m_iDoorID", iDoorID);
             GameObject oPoint = SceneKit.Obj("KeyPoint", oObject.transform.Find("Door"));
             oPoint.transform.localPosition = new Vector3(0.0f, 1.0f, -0.5f);
             Host.Set(oGate, "m_oKeyPoint", oPoint);
@@ -220,11 +220,11 @@ namespace Example
             Flat(() =>
             {
                 ProximitySwitch oProximity = Keeper(Make<ProximitySwitch>("Plate", new Vector3(5.0f, 0.0f, 0.0f)));
-                Set(oProximity, "m_oProximityObject", LevelScene.CurrentKeeper.TrampTransform.gameObject, "m_oSwitchOnPosition", oProximity.gameObject,
+                SceneKit.Set(oProximity, "m_oProximityObject", LevelScene.CurrentKeeper.TrampTransform.gameObject, "m_oSwitchOnPosition", oProximity.gameObject,
                     "m_fProximityDistance", 0.6f);
                 Light oLight = Make<Light>("SwitchLight", new Vector3(9.0f, 8.0f, -0.3f));
                 oLight.transform.rotation = Quaternion.Euler(90.0f, 0.0f, 0.0f);
-                LightSwitch oLightSwitch = Set(Keeper(Make<LightSwitch>("LightSwitch", new Vector3(9.0f, 0.05f, -0.3f))), "m_lLight", oLight);
+                LightSwitch oLightSwitch = SceneKit.Set(Keeper(Make<LightSwitch>("LightSwitch", new Vector3(9.0f, 0.05f, -0.3f))), "m_lLight", oLight);
                 Host.Set(Gate(Make<GateSwitch>("GateSwitch", new Vector3(14.0f, 0.0f, 0.0f))), "m_aoSwitch", new Switch[] { oProximity, oLightSwitch });
 
                 LevelPowers.Celestial(new Vector3(-8.0f, 8.0f, 30.0f));
@@ -237,7 +237,7 @@ namespace Example
                 oSunGate.layer = LevelPuzzles.PuzzleLayer;
                 oSunGate.GetComponent<BoxCollider>().size = new Vector3(1.0f, 4.0f, 1.0f);
                 SunGate oGate = Keeper(oSunGate.GetComponent<SunGate>());
-                Set(oGate, "m_oExplosionFX", Particles("ExplosionFX", oSunGate.transform),
+                SceneKit.Set(oGate, "m_oExplosionFX", Particles("ExplosionFX", oSunGate.transform),
                     "m_oCardboard", SceneKit.Obj("Cardboard", oSunGate.transform));
             });
         }
@@ -269,12 +269,12 @@ namespace Example
                 BaseCollectable oFirst = Collectable<BaseCollectable>("Collectable_01", new Vector3(3.0f, 1.0f, 0.0f), oManager);
                 BaseCollectable oSecond = Collectable<BaseCollectable>("Collectable_02", new Vector3(6.0f, 1.0f, 0.0f), oManager);
                 FinalCollectable oFinal = Collectable<FinalCollectable>("FinalCollectable", new Vector3(16.0f, 1.0f, 0.0f), oManager);
-                Set(oFinal, "m_aoParticleSystem", new[] { Particles("FinalFX", null) }, "m_oTextFaderCollectable_03", Fader("Text_03", null));
+                SceneKit.Set(oFinal, "m_aoParticleSystem", new[] { Particles("FinalFX", null) }, "m_oTextFaderCollectable_03", Fader("Text_03", null));
                 Host.Set(oManager, "m_aoCollectables", new[] { oFirst, oSecond, oFinal });
 
                 FinalCollectableArea oArea = TriggerBox("FinalCollectableArea", new Vector3(12.0f, 2.0f, 0.0f), new Vector3(2.0f, 4.0f, 4.0f), typeof(FinalCollectableArea)).GetComponent<FinalCollectableArea>();
                 Gate oGate = Gate(Make<Gate>("FinalGate", new Vector3(13.5f, 0.0f, 0.0f)));
-                Set(oArea, "m_oFinalCollectableGate", oGate,
+                SceneKit.Set(oArea, "m_oFinalCollectableGate", oGate,
                     "m_oFinalCollectableSecretArea", SecretArea("SecretArea_1", new Vector3(16.0f, 2.0f, 0.0f), oArea),
                     "m_oParticleSystem", Particles("AreaFX", oArea.transform), "m_oTextFaderCollectable_01", Fader("Text_01", oArea.transform),
                     "m_oTextFaderCollectable_02", Fader("Text_02", oArea.transform));
@@ -288,7 +288,7 @@ namespace Example
         {
             T oCollectable = Make<T>(sName, v3Position, typeof(MeshRenderer), typeof(VisibilityChecker));
             GameObject oObject = oCollectable.gameObject;
-            Set(oCollectable, "m_oCManager", oManager, "m_oCharacter", LevelScene.CurrentKeeper.TrampTransform,
+            SceneKit.Set(oCollectable, "m_oCManager", oManager, "m_oCharacter", LevelScene.CurrentKeeper.TrampTransform,
                 "m_oVisibility", oObject.GetComponent<VisibilityChecker>());
             return oCollectable;
         }
@@ -337,7 +337,7 @@ namespace Example
             SecretArea.SecretCover oSecretCover = new SecretArea.SecretCover();
             oSecretCover.m_oRenderer = oCover.GetComponent<MeshRenderer>();
             oSecretCover.m_aiMaterialsIndex = new[] { 0 };
-            Set(oArea, "m_aoSecretCover", new[] { oSecretCover }, "m_eEntrance", "LEFT", "m_eExit", "RIGHT", "m_oFinalCollectableArea", oFinalArea);
+            SceneKit.Set(oArea, "m_aoSecretCover", new[] { oSecretCover }, "m_eEntrance", "LEFT", "m_eExit", "RIGHT", "m_oFinalCollectableArea", oFinalArea);
             return oArea;
         }
         #endregion
@@ -412,18 +412,6 @@ namespace Example
         }
 
         /// <summary>
-        /// Sets serialized fields by name: pairs of field and value.
-        /// </summary>
-        private static T Set<T>(T oTarget, params object[] aoFieldsAndValues)
-        {
-            for (int i = 0; i < aoFieldsAndValues.Length; i += 2)
-            {
-                Host.Set(oTarget, (string)aoFieldsAndValues[i], aoFieldsAndValues[i + 1]);
-            }
-            return oTarget;
-        }
-
-        /// <summary>
         /// A cinematic path of three points run in a time (linear).
         /// </summary>
         public static CinematicContainer Cinematic(string sName, float fTime)
@@ -436,7 +424,7 @@ namespace Example
                 aoPath[i] = SceneKit.Obj("Point_" + i, oObject.transform).transform;
                 aoPath[i].localPosition = new Vector3(0.0f, i == 1 ? 1.0f : 0.0f, 0.0f);
             }
-            Set(oCinematic, "m_aoPathToFollow", aoPath, "m_fPathExecutionTime", fTime,
+            SceneKit.Set(oCinematic, "m_aoPathToFollow", aoPath, "m_fPathExecutionTime", fTime,
                 "m_acExecutionRatio", new AnimationCurve(new Keyframe(0.0f, 0.0f), new Keyframe(1.0f, 1.0f)));
             return oCinematic;
         }

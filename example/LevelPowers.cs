@@ -65,23 +65,23 @@ namespace Example
             Material oStone = Mat("Stone");
             oStatue.GetComponent<MeshRenderer>().materials = new[] { oStone };
             GraphicStateSwitch oSwitch = oStatue.GetComponent<GraphicStateSwitch>();
-            Set(oSwitch, "m_oNormalStateMaterials", new[] { oStone }, "m_oGodStateMaterials", new[] { Mat("Gold") });
-            Set(Add<GraphicStateSwitchManager>("GraphicStateSwitchManager", null),
+            SceneKit.Set(oSwitch, "m_oNormalStateMaterials", new[] { oStone }, "m_oGodStateMaterials", new[] { Mat("Gold") });
+            SceneKit.Set(Add<GraphicStateSwitchManager>("GraphicStateSwitchManager", null),
                 "m_oMaskManager", oKeeper.MaskManager, "m_aoSwitches", new[] { oSwitch });
-            Set(Add<SFX_StateSwitch>("Fire", null, typeof(ParticleSystem), typeof(ParticleSystemRenderer)),
+            SceneKit.Set(Add<SFX_StateSwitch>("Fire", null, typeof(ParticleSystem), typeof(ParticleSystemRenderer)),
                 "m_kKeeper", oKeeper, "m_mHumanMat", Mat("FireHuman"), "m_mGodMat", Mat("FireGod"), "m_cHumanCol", Color.red, "m_cGodCol", Color.cyan);
 
             LightmapLoader oLights = Keep(Add<LightmapLoader>("LightmapLoader", null));
-            Set(oLights, "m_oHumanLights", Obj("HumanLights", oLights.transform, typeof(Light)),
+            SceneKit.Set(oLights, "m_oHumanLights", Obj("HumanLights", oLights.transform, typeof(Light)),
                 "m_oGodLights", Obj("GodLights", oLights.transform, typeof(Light)),
                 "m_atxtHumanLightMaps", new[] { new Texture2D(4, 4) { name = "HumanLightmap" } },
                 "m_atxtGodLightMaps", new[] { new Texture2D(4, 4) { name = "GodLightmap" } },
                 "m_cHumanAmbientColor", Color.blue, "m_cGodAmbientColor", Color.yellow, "m_fHumanAmbientIntesity", 1.0f, "m_fGodAmbientIntesity", 2.0f);
 
             HideInGodState oBush = Keep(Add<HideInGodState>("Bush", null, typeof(MeshRenderer)));
-            Set(oBush, "m_aoObjectsToHide", new[] { Obj("Leaves", oBush.transform) });
+            SceneKit.Set(oBush, "m_aoObjectsToHide", new[] { Obj("Leaves", oBush.transform) });
             ActivateByState oGlyph = Keep(Add<ActivateByState>("Glyph", null));
-            Set(oGlyph, "m_bGodStateActive", true, "m_aoGameObject", new[] { Obj("GlyphMesh", oGlyph.transform, typeof(MeshRenderer)) },
+            SceneKit.Set(oGlyph, "m_bGodStateActive", true, "m_aoGameObject", new[] { Obj("GlyphMesh", oGlyph.transform, typeof(MeshRenderer)) },
                 "m_aoParticles", new[] { Particles("GlyphSparks", oGlyph.transform) });
         }
         #endregion
@@ -109,7 +109,7 @@ namespace Example
             oRise.clip = Host.Clip("PyramidRise", 1.0f, WrapMode.Once);
             oRise.AddClip(oRise.clip, oRise.clip.name);
             Obj("PyramidStepBlock", oStep.transform, typeof(BoxCollider), typeof(ParticleSystem));
-            Set(PowerUnlock<CelestialPowerUnlock>("CelestialUnlock", EPower.CELESTIAL), "m_oCinematic", Cinematic("LadderCinematic", 1.0f),
+            SceneKit.Set(PowerUnlock<CelestialPowerUnlock>("CelestialUnlock", EPower.CELESTIAL), "m_oCinematic", Cinematic("LadderCinematic", 1.0f),
                 "m_fDelayWhiteFlashTime", 0.5f, "m_fDelayPiramidEffectTime", 1.0f, "m_oPlatformsToHide", Obj("ArkPlatforms", null),
                 "m_oPiramidLadder", Obj("PyramidLadder", null), "m_aoPiramidCompositionAnim", new[] { oRise },
                 "m_oArkSoundArea", Keep(Add<PlaySoundArea>("ArkSound", null)));
@@ -127,7 +127,7 @@ namespace Example
             MeshRenderer oMask = Add<MeshRenderer>("FloatingMask", oObject.transform);
             oMask.sharedMaterial = Mat("FloatingMask");
             T oUnlock = Keep(oObject.AddComponent<T>());
-            Set(oUnlock, "m_lmTrampLayer", Mask(LevelScene.TrampLayer), "m_ePowerToUnlock", ePower, "m_oMask", oMask,
+            SceneKit.Set(oUnlock, "m_lmTrampLayer", Mask(LevelScene.TrampLayer), "m_ePowerToUnlock", ePower, "m_oMask", oMask,
                 "m_aoObjToDisable", new[] { Obj("Pedestal", oObject.transform, typeof(MeshRenderer)) }, "m_aoParticlesToStop", new[] { oGlow },
                 "m_oCinematic", Keep(Add<Cinematic>(sName + "Cinematic", null)));
             return oUnlock;
@@ -146,11 +146,11 @@ namespace Example
             Place(oMirror, SunRayLayer, V(0.0f, 5.0f, 0.0f), V(2.0f, 0.5f, 4.0f));
             Transform oDirection = Obj("Reflection", oMirror.transform).transform;
             oDirection.localRotation = Quaternion.Euler(0.0f, 0.0f, 90.0f);
-            Set(oMirror.GetComponent<SunReflectionSurface>(), "m_oReflectionDirection", oDirection, "m_oReflectionParticle", Particles("Shine", oMirror.transform));
+            SceneKit.Set(oMirror.GetComponent<SunReflectionSurface>(), "m_oReflectionDirection", oDirection, "m_oReflectionParticle", Particles("Shine", oMirror.transform));
 
             GameObject oGate = Obj("SunGate", null, typeof(BoxCollider), typeof(MeshRenderer), typeof(Animator), typeof(SunGate));
             Place(oGate, SunRayLayer, V(6.0f, 5.0f, 0.0f), V(1.0f, 3.0f, 4.0f));
-            Set(Keep(oGate.GetComponent<SunGate>()), "m_oExplosionFX", Particles("Explosion", oGate.transform), "m_oCardboard", Obj("Cardboard", oGate.transform));
+            SceneKit.Set(Keep(oGate.GetComponent<SunGate>()), "m_oExplosionFX", Particles("Explosion", oGate.transform), "m_oCardboard", Obj("Cardboard", oGate.transform));
 
             // The target: its look, and its selection marker (a ring the pointer hits).
             GameObject oTarget = Obj("GateTarget", null, typeof(MeshRenderer), typeof(SunTarget));
@@ -158,7 +158,7 @@ namespace Example
             GameObject oMarker = Obj("Marker", oTarget.transform, typeof(SphereCollider), typeof(MeshRenderer));
             oMarker.GetComponent<SphereCollider>().radius = 1.5f;
             oMarker.GetComponent<MeshRenderer>().sharedMaterial = Mat("Marker");
-            Set(Keep(oTarget.GetComponent<SunTarget>()), "m_oSelectionRenderer", oMarker.GetComponent<MeshRenderer>(), "m_oSun", oSun);
+            SceneKit.Set(Keep(oTarget.GetComponent<SunTarget>()), "m_oSelectionRenderer", oMarker.GetComponent<MeshRenderer>(), "m_oSun", oSun);
         }
 
         /// <summary>
@@ -172,24 +172,24 @@ namespace Example
             GameObject oGate = Obj("MoonGate", null, typeof(MoonGate));
             oGate.transform.position = V(-4.0f, 0.0f, 0.0f);
             Place(Obj("Door", oGate.transform, typeof(BoxCollider), typeof(Animation)), LevelScene.GroundLayer, V(-4.0f, 2.0f, 0.0f), V(1.0f, 4.0f, 4.0f));
-            Set(Keep(oGate.GetComponent<MoonGate>()), "m_oMoveGate", Host.Clip("MoonGateOpen", 1.0f, WrapMode.Once));
+            SceneKit.Set(Keep(oGate.GetComponent<MoonGate>()), "m_oMoveGate", Host.Clip("MoonGateOpen", 1.0f, WrapMode.Once));
 
             MoonTrap oTrap = Keep(Add<MoonTrap>("MoonTrap", null));
             Transform oSpikes = Obj("Spikes", oTrap.transform, typeof(BoxCollider)).transform;
             oSpikes.position = V(-6.0f, 0.5f, 0.0f);
-            Set(oTrap, "m_oDanger", oSpikes, "m_vMovementOffset", V(0.0f, 1.0f, 0.0f), "m_fShowAnimTime", 0.5f, "m_fHideAnimTime", 0.5f);
+            SceneKit.Set(oTrap, "m_oDanger", oSpikes, "m_vMovementOffset", V(0.0f, 1.0f, 0.0f), "m_fShowAnimTime", 0.5f, "m_fHideAnimTime", 0.5f);
 
             GameObject oPlatform = Obj("MoonPlatform", null, typeof(BoxCollider), typeof(MeshRenderer), typeof(MoonMovingPlatform));
             Place(oPlatform, LevelScene.GroundLayer, V(-9.0f, 1.0f, 0.0f), V(2.0f, 0.5f, 4.0f));
-            Set(oPlatform.GetComponent<MoonMovingPlatform>(), "m_vMoveMinPosition", new Vector2(-9.0f, 1.0f), "m_vMoveMaxPosition", new Vector2(-9.0f, 4.0f),
+            SceneKit.Set(oPlatform.GetComponent<MoonMovingPlatform>(), "m_vMoveMinPosition", new Vector2(-9.0f, 1.0f), "m_vMoveMaxPosition", new Vector2(-9.0f, 4.0f),
                 "m_vSpeed", new Vector2(0.0f, 2.0f), "m_eMoveMoonPhase", Moon.eMoonPhase.WAXING, "m_oMaskManager", LevelScene.CurrentKeeper.MaskManager,
                 "m_oMovingFX", Particles("MovingFX", oPlatform.transform));
 
             Portal oFrom = MoonPortal("PortalA", V(4.0f, 0.0f, 0.0f), oMoon);
             Portal oTo = MoonPortal("PortalB", V(10.0f, 0.0f, 0.0f), oMoon);
-            Set(oFrom, "m_oWaxingMoonPortal", oTo);
-            Set(oTo, "m_oWaxingMoonPortal", oFrom);
-            Set(Object.FindObjectOfType<PortalsManager>(), "m_aoLevelPortals", new[] { oFrom, oTo },
+            SceneKit.Set(oFrom, "m_oWaxingMoonPortal", oTo);
+            SceneKit.Set(oTo, "m_oWaxingMoonPortal", oFrom);
+            SceneKit.Set(Object.FindObjectOfType<PortalsManager>(), "m_aoLevelPortals", new[] { oFrom, oTo },
                 "m_aoPortalColliders", new Collider[] { oFrom.GetComponent<Collider>(), oTo.GetComponent<Collider>() });
         }
 
@@ -203,10 +203,10 @@ namespace Example
             oObject.transform.position = v3Position;
             Trigger(oObject.GetComponent<BoxCollider>(), V(0.0f, 1.0f, 0.0f), V(1.0f, 2.0f, 2.0f));
             Portal oPortal = Keep(oObject.GetComponent<Portal>());
-            Set(oPortal, "m_iPortalLayer", Mask(LevelScene.PortalLayer), "m_oMoon", oMoon, "m_oPointToReach", Obj("PointToReach", oObject.transform).transform);
+            SceneKit.Set(oPortal, "m_iPortalLayer", Mask(LevelScene.PortalLayer), "m_oMoon", oMoon, "m_oPointToReach", Obj("PointToReach", oObject.transform).transform);
             foreach (string sFX in new[] { "m_oNewMoonFX", "m_oWaxingMoonFX", "m_oFullMoonFX", "m_oWaningMoonFX", "m_oMoonGateFX" })
             {
-                Set(oPortal, sFX, Particles(sName + sFX.Substring(3), oObject.transform));
+                SceneKit.Set(oPortal, sFX, Particles(sName + sFX.Substring(3), oObject.transform));
             }
             return oPortal;
         }
@@ -221,38 +221,38 @@ namespace Example
             Keeper oKeeper = LevelScene.CurrentKeeper;
             Transform oCamera = UnityEngine.Camera.main.transform;
             Sun oSun = Keep(SkyBody<Sun>("Sun", SunLayer, v3SkyPosition));
-            Set(oSun, "m_iSunLayer", Mask(SunLayer), "m_fMaxRotation", 80.0f);
+            SceneKit.Set(oSun, "m_iSunLayer", Mask(SunLayer), "m_fMaxRotation", 80.0f);
             foreach (string sField in new[] { "m_oGodSFX", "m_oSunSFX", "m_oActiveSunSFX" })
             {
-                Set(oSun, sField, Particles(sField.Substring(3), oSun.transform));
+                SceneKit.Set(oSun, sField, Particles(sField.Substring(3), oSun.transform));
             }
             SunRay oRay = Keep(Add<SunRay>("SunRay", null));
             GameObject oGraphic = Obj("RayGraphic", oRay.transform, typeof(MeshRenderer));
             oGraphic.GetComponent<MeshRenderer>().sharedMaterial = Mat("Ray");
-            Set(oRay, "m_oSun", oSun, "m_iSunLayer", Mask(SunLayer), "m_oSunRayReferencePoint", Obj("SunRayPoint", oSun.transform).transform,
+            SceneKit.Set(oRay, "m_oSun", oSun, "m_iSunLayer", Mask(SunLayer), "m_oSunRayReferencePoint", Obj("SunRayPoint", oSun.transform).transform,
                 "m_oRayGraphic", oGraphic, "m_lmRayCollisionLayerMask", Mask(SunRayLayer),
                 "m_oBaseRayParticle", Particles("RayBase", oRay.transform), "m_oEndRayParticle", Particles("RayEnd", oRay.transform));
-            Set(oSun, "m_oSunRay", oRay);
+            SceneKit.Set(oSun, "m_oSunRay", oRay);
             MeshRenderer oMarker = Add<MeshRenderer>("SunMarker", oSun.transform);
             oMarker.sharedMaterial = Mat("SunMarker");
-            Set(Keep(oSun.gameObject.AddComponent<SunSelectable>()), "m_oSelectionRenderer", oMarker, "m_oSun", oSun,
+            SceneKit.Set(Keep(oSun.gameObject.AddComponent<SunSelectable>()), "m_oSelectionRenderer", oMarker, "m_oSun", oSun,
                 "m_lmRayCollisionLayerMask", Mask(LevelScene.GroundLayer));
 
             Moon oMoon = Keep(SkyBody<Moon>("Moon", MoonLayer, v3SkyPosition));
-            Set(oMoon, "m_iMoonLayer", Mask(MoonLayer), "m_oMoonSFX", Obj("MoonSFX", oMoon.transform),
+            SceneKit.Set(oMoon, "m_iMoonLayer", Mask(MoonLayer), "m_oMoonSFX", Obj("MoonSFX", oMoon.transform),
                 "m_oGodMoonSFX", Particles("GodMoonSFX", oMoon.transform));
 
             GameObject oSky = Obj("Sky", oCamera, typeof(MeshRenderer));
             oSky.GetComponent<MeshRenderer>().sharedMaterial = Mat("Sky");
             AnimationCurve acLinear = new AnimationCurve(new Keyframe(0.0f, 0.0f), new Keyframe(1.0f, 1.0f));
             SunMoonManager oManager = Keep(Add<SunMoonManager>("SunMoonManager", null));
-            Set(oManager, "m_oSun", oSun, "m_oMoon", oMoon, "m_vOutPositionLeft", V(-40.0f, 0.0f, 0.0f), "m_vOutPositionRight", V(40.0f, 0.0f, 0.0f),
+            SceneKit.Set(oManager, "m_oSun", oSun, "m_oMoon", oMoon, "m_vOutPositionLeft", V(-40.0f, 0.0f, 0.0f), "m_vOutPositionRight", V(40.0f, 0.0f, 0.0f),
                 "m_fAnimationSpeed", 40.0f, "m_acFogActivation", acLinear, "m_acFogDeactivation", acLinear,
                 "m_oSkyRenderer", oSky.GetComponent<MeshRenderer>(), "m_oStars", Particles("Stars", oSky.transform));
 
             CelestialPower oPower = Keep(Add<CelestialPower>("CelestialPower", oKeeper.GPManager.transform));
-            Set(oPower, "m_ePowerType", EPower.CELESTIAL, "m_oSunMoonManager", oManager, "m_oSun", oSun, "m_oMoon", oMoon);
-            Set(oKeeper.GPManager, "m_oCelestialPower", oPower);
+            SceneKit.Set(oPower, "m_ePowerType", EPower.CELESTIAL, "m_oSunMoonManager", oManager, "m_oSun", oSun, "m_oMoon", oMoon);
+            SceneKit.Set(oKeeper.GPManager, "m_oCelestialPower", oPower);
             return oPower;
         }
 
@@ -276,11 +276,11 @@ namespace Example
         {
             Floor();
             Keeper oKeeper = LevelScene.CurrentKeeper;
-            Set(oKeeper.GPManager.RainPower, "m_iCloudLayer", Mask(CloudLayer), "m_fMinDistanceForEffect", 4.0f, "m_iNumCloudForRain", 2,
+            SceneKit.Set(oKeeper.GPManager.RainPower, "m_iCloudLayer", Mask(CloudLayer), "m_fMinDistanceForEffect", 4.0f, "m_iNumCloudForRain", 2,
                 "m_iNumCloudForStorm", 3, "m_iNumCloudForThunderStorm", 4, "m_fResetPosCloudTime", 1.0f, "m_cGodPeace", Color.white, "m_cGodRain", Color.blue);
             CloudGroup oGroup = Add<CloudGroup>("Clouds", null, typeof(BoxCollider));
             Trigger(oGroup.GetComponent<BoxCollider>(), V(0.0f, 7.0f, 0.0f), V(30.0f, 6.0f, 6.0f));
-            Set(oGroup, "m_oStats", oKeeper.GetComponentInChildren<Statistics>(), "m_aoClouds", new[] { Cloud("SmallCloud", oGroup.transform, V(-9.0f, 8.0f, -1.0f), 8.0f),
+            SceneKit.Set(oGroup, "m_oStats", oKeeper.GetComponentInChildren<Statistics>(), "m_aoClouds", new[] { Cloud("SmallCloud", oGroup.transform, V(-9.0f, 8.0f, -1.0f), 8.0f),
                 Cloud("WideCloud", oGroup.transform, V(0.0f, 6.0f, 0.0f), 20.0f) });
 
             Transform oPool = Pool("Pool", V(-5.0f, 0.0f, 0.0f), true);
@@ -288,7 +288,7 @@ namespace Example
             Animation oDoor = Add<Animation>("FountainDoor", oFountain.transform.parent);
             oDoor.clip = Host.Clip("WoodBridgeOpen", 1.0f, WrapMode.Once);
             oDoor.AddClip(oDoor.clip, oDoor.clip.name);
-            Set(oFountain, "m_aoWaterParticles", new[] { Particles("FountainWater", oFountain.transform) }, "m_oPoolTransform", oPool, "m_fHeightForTriggerOpening", 1.5f,
+            SceneKit.Set(oFountain, "m_aoWaterParticles", new[] { Particles("FountainWater", oFountain.transform) }, "m_oPoolTransform", oPool, "m_fHeightForTriggerOpening", 1.5f,
                 "m_oDoor", oDoor, "m_oCinematic", Cinematic("FountainCinematic", 1.0f),
                 "m_oMaskInput", Host.Get<NewMaskInput>(oKeeper.GPManager, "m_oNewMaskInput"));
 
@@ -300,7 +300,7 @@ namespace Example
             }
             GameObject oStem = Obj("PlantStem", oPlant.transform, typeof(BoxCollider));
             AnimationCurve acGrowth = new AnimationCurve(new Keyframe(0.0f, 1.0f), new Keyframe(1.0f, 3.0f));
-            Set(oPlant, "m_oPlantAnimation", oAnimation, "m_oAnimatedSkinnedMesh", Obj("PlantMesh", oPlant.transform, typeof(SkinnedMeshRenderer)),
+            SceneKit.Set(oPlant, "m_oPlantAnimation", oAnimation, "m_oAnimatedSkinnedMesh", Obj("PlantMesh", oPlant.transform, typeof(SkinnedMeshRenderer)),
                 "m_oBaseCollider", oStem, "m_lTrampLayer", Mask(LevelScene.TrampLayer), "m_crvBaseColliderX", new AnimationCurve(new Keyframe(0.0f, 0.0f)),
                 "m_crvBaseColliderY", acGrowth, "m_crvBaseColliderY_Back", acGrowth);
             Receiver<PlantRainCollision>("PlantRain", 0.0f).transform.parent.SetParent(oPlant.transform, true);
@@ -309,19 +309,19 @@ namespace Example
             GameObject oFruit = Obj("Fruit", oTree.transform, typeof(SphereCollider), typeof(Rigidbody), typeof(MeshRenderer), typeof(Fruit));
             oFruit.GetComponent<MeshRenderer>().sharedMaterial = Mat("Fruit");
             oFruit.SetActive(false);
-            Set(oTree, "m_oFruit", oFruit.GetComponent<Fruit>(), "m_iPoolFruitCount", 2, "m_aoFruitsOnTree", new[] { Obj("Branch", oTree.transform) },
+            SceneKit.Set(oTree, "m_oFruit", oFruit.GetComponent<Fruit>(), "m_iPoolFruitCount", 2, "m_aoFruitsOnTree", new[] { Obj("Branch", oTree.transform) },
                 "m_fRainIncrementPerSecond", 2.0f, "m_fRainGrowTime", 0.2f, "m_fScaleGrowRatio", 2.0f, "m_fFruitTimeAfterFalling", 5.0f);
 
             RainMillRotate oMill = Receiver<RainMillRotate>("MillBlades", 10.0f);
-            Set(oMill, "m_oWaterMill", WaterMill("Mill", V(10.0f, 2.0f, 0.0f)), "m_aoTransformToRotate", new[] { oMill.transform },
+            SceneKit.Set(oMill, "m_oWaterMill", WaterMill("Mill", V(10.0f, 2.0f, 0.0f)), "m_aoTransformToRotate", new[] { oMill.transform },
                 "m_fRotationAxis", Vector3.forward, "m_fMaxRotationSpeed", 90.0f, "m_fRotationAcceleration", 90.0f, "m_fRotationDeceleration", 90.0f);
 
             RainMillMove oLift = Receiver<RainMillMove>("SluiceMill", 2.5f);
             Transform oSluiceGate = Obj("SluiceGate", null).transform;
             oSluiceGate.position = V(15.5f, 0.0f, 0.0f);
-            Set(oLift, "m_oWaterMill", WaterMill("SluiceWheel", V(2.5f, 2.0f, 0.0f)), "m_oTransformToMove", oSluiceGate,
+            SceneKit.Set(oLift, "m_oWaterMill", WaterMill("SluiceWheel", V(2.5f, 2.0f, 0.0f)), "m_oTransformToMove", oSluiceGate,
                 "m_fYMaxSpeed", 2.0f, "m_fYAcceleration", 4.0f, "m_fYDeceleration", 4.0f, "m_fYMaxPosition", 2.0f, "m_fYMinPosition", 0.0f);
-            Set(Add<Sluice>("Sluice", null), "m_oRainMill", oLift,
+            SceneKit.Set(Add<Sluice>("Sluice", null), "m_oRainMill", oLift,
                 "m_oLeftPool", Pool("LeftPool", V(14.0f, 0.0f, 0.0f), false).GetComponentInChildren<GFWaterSimply>(),
                 "m_oRightPool", Pool("RightPool", V(17.0f, 1.0f, 0.0f), false).GetComponentInChildren<GFWaterSimply>(),
                 "m_fLeftIncreasePerSecond", 0.5f, "m_fRightDecreasePerSecond", 0.5f);
@@ -336,7 +336,7 @@ namespace Example
             Place(oObject, CloudLayer, v3Position, V(fWidth, 1.5f, 1.0f));
             oObject.GetComponent<MeshRenderer>().sharedMaterial = Mat(sName);
             Cloud oCloud = Keep(oObject.GetComponent<Cloud>());
-            Set(oCloud, "m_oRainCollisionLayer", Mask(RainLayer), "m_oCloudGodSFX", Particles(sName + "GodSFX", oObject.transform));
+            SceneKit.Set(oCloud, "m_oRainCollisionLayer", Mask(RainLayer), "m_oCloudGodSFX", Particles(sName + "GodSFX", oObject.transform));
             return oCloud;
         }
 
@@ -348,12 +348,12 @@ namespace Example
             Transform oVolume = Obj(sName, null).transform;
             oVolume.position = v3Position;
             GameObject oSurface = Obj(sName + "Surface", oVolume, typeof(MeshRenderer), typeof(GFWaterSimply));
-            Set(Keep(oSurface.GetComponent<GFWaterSimply>()), "m_fMaxWaterHeight", 3.0f);
+            SceneKit.Set(Keep(oSurface.GetComponent<GFWaterSimply>()), "m_fMaxWaterHeight", 3.0f);
             if (bRain)
             {
                 GameObject oRain = Obj(sName + "Rain", oSurface.transform, typeof(BoxCollider), typeof(WaterSimplyRainCollision));
                 Place(oRain, RainLayer, v3Position, V(1.6f, 0.2f, 4.0f));
-                Set(Keep(oRain.GetComponent<WaterSimplyRainCollision>()), "m_fRainIncrementPerSecond", 1.0f);
+                SceneKit.Set(Keep(oRain.GetComponent<WaterSimplyRainCollision>()), "m_fRainIncrementPerSecond", 1.0f);
             }
             return oVolume;
         }
@@ -375,7 +375,7 @@ namespace Example
         {
             WaterMill oMill = Keep(Add<WaterMill>(sName, null));
             oMill.transform.position = v3Position;
-            Set(oMill, "m_oWheel", Obj(sName + "Wheel", oMill.transform), "m_fMinRiftLimit", 0.0f, "m_fMaxRiftLimit", 1.0f,
+            SceneKit.Set(oMill, "m_oWheel", Obj(sName + "Wheel", oMill.transform), "m_fMinRiftLimit", 0.0f, "m_fMaxRiftLimit", 1.0f,
                 "m_fMinAngularSpeed", 30.0f, "m_fMaxAngularSpeed", 90.0f, "m_fAngularAccelDecel", 90.0f);
             return oMill;
         }
@@ -391,20 +391,20 @@ namespace Example
         {
             Floor();
             PowerUnlock<BasePowerUnlock>("RiftUnlock", EPower.RIFT);
-            Set(LevelScene.CurrentKeeper.GPManager.RiftPower, "m_iRiftLayer", Mask(RiftLayer));
+            SceneKit.Set(LevelScene.CurrentKeeper.GPManager.RiftPower, "m_iRiftLayer", Mask(RiftLayer));
             Rift oRift = Rift("Rift", V(-4.0f, 3.0f, 0.0f), new Vector2(8.0f, 0.0f), 2.0f);
-            Set(Add<RiftGroup>("RiftGroup", null), "m_aoRiftToCheck",
+            SceneKit.Set(Add<RiftGroup>("RiftGroup", null), "m_aoRiftToCheck",
                 new[] { oRift, Rift("RiftStop", V(4.5f, 3.0f, 0.0f), Vector2.zero, 1.0f) });
 
             WaterMill oMill = WaterMill("RiftMill", V(9.0f, 6.0f, 0.0f));
-            Set(oMill, "m_oRift", oRift);
+            SceneKit.Set(oMill, "m_oRift", oRift);
             GameObject oPlatform = Obj("MillPlatform", null, typeof(BoxCollider), typeof(WaterMillPlatform));
             Place(oPlatform, LevelScene.GroundLayer, V(9.0f, 4.0f, 0.0f), V(2.0f, 0.5f, 4.0f));
             GameObject oTop = Obj("MillPlatformTop", null);
             GameObject oBottom = Obj("MillPlatformBottom", null);
             oTop.transform.position = V(9.0f, 4.0f, 0.0f);
             oBottom.transform.position = V(9.0f, 1.0f, 0.0f);
-            Set(Keep(oPlatform.GetComponent<WaterMillPlatform>()), "m_oWaterMill", oMill, "m_oStart", oTop, "m_oEnd", oBottom, "m_fWaterMillAngularVelocityRatio", 0.05f);
+            SceneKit.Set(Keep(oPlatform.GetComponent<WaterMillPlatform>()), "m_oWaterMill", oMill, "m_oStart", oTop, "m_oEnd", oBottom, "m_fWaterMillAngularVelocityRatio", 0.05f);
 
             BreakingRift oCrack = Keep(Add<BreakingRift>("Crack", null));
             BoxCollider oTrigger = Add<BoxCollider>("CrackTrigger", oCrack.transform);
@@ -412,7 +412,7 @@ namespace Example
             GameObject oBoulder = Obj("Boulder", oCrack.transform, typeof(SphereCollider), typeof(Rigidbody));
             oBoulder.transform.position = V(2.5f, 6.0f, 0.0f);
             oBoulder.GetComponent<Rigidbody>().isKinematic = true;
-            Set(oCrack, "m_oElementToDrop", oBoulder.GetComponent<Rigidbody>(), "m_oTriggerCollider", oTrigger, "m_lmRockLayer", Mask(RiftLayer),
+            SceneKit.Set(oCrack, "m_oElementToDrop", oBoulder.GetComponent<Rigidbody>(), "m_oTriggerCollider", oTrigger, "m_lmRockLayer", Mask(RiftLayer),
                 "m_aoGrabToActive", new[] { Obj("LedgeOnBoulder", oBoulder.transform) });
         }
 
@@ -425,7 +425,7 @@ namespace Example
             Place(oObject, RiftLayer, v3Position, V(fWidth, 2.0f, 2.0f));
             oObject.GetComponent<Rigidbody>().isKinematic = true;
             Rift oRift = Keep(oObject.GetComponent<Rift>());
-            Set(oRift, "m_fPositionOffset", v2Offset, "m_fMaxSpeed", 10.0f);
+            SceneKit.Set(oRift, "m_fPositionOffset", v2Offset, "m_fMaxSpeed", 10.0f);
             return oRift;
         }
         #endregion
@@ -440,10 +440,10 @@ namespace Example
             Floor();
             PowerUnlock<BasePowerUnlock>("EarthRotateUnlock", EPower.EARTHROTATE);
             Keeper oKeeper = LevelScene.CurrentKeeper;
-            Set(oKeeper.GPManager.EarthRotatePower, "m_fMaxRotation", 30.0f, "m_vCameraShakeForce", V(0.1f, 0.1f, 0.0f));
-            Set(Keep(Add<IgnoreEarthQuakeRotation>("Obelisk", null)), "m_fRotationRatio", 1.0f);
-            Set(Keep(Add<IgnoreEarthQuakeRotation>("Flag", null)), "m_fRotationRatio", 0.5f);
-            Set(Keep(Add<RotationObject>("Windmill", null)), "m_fZRotationSpeed", 60.0f,
+            SceneKit.Set(oKeeper.GPManager.EarthRotatePower, "m_fMaxRotation", 30.0f, "m_vCameraShakeForce", V(0.1f, 0.1f, 0.0f));
+            SceneKit.Set(Keep(Add<IgnoreEarthQuakeRotation>("Obelisk", null)), "m_fRotationRatio", 1.0f);
+            SceneKit.Set(Keep(Add<IgnoreEarthQuakeRotation>("Flag", null)), "m_fRotationRatio", 0.5f);
+            SceneKit.Set(Keep(Add<RotationObject>("Windmill", null)), "m_fZRotationSpeed", 60.0f,
                 "m_bPlayOnlyInNormalMode", true, "m_oNewMaskInput", Host.Get<NewMaskInput>(oKeeper.GPManager, "m_oNewMaskInput"));
         }
         #endregion
@@ -465,9 +465,9 @@ namespace Example
         {
             GameObject oObject = Obj(sName, null, typeof(CinematicSequence), typeof(Cinematic));
             CinematicSequence oSequence = oObject.GetComponent<CinematicSequence>();
-            Set(oSequence, "m_fStartDelayTime", fDuration, "m_oGameManager", LevelScene.CurrentKeeper.GameManager);
+            SceneKit.Set(oSequence, "m_fStartDelayTime", fDuration, "m_oGameManager", LevelScene.CurrentKeeper.GameManager);
             Cinematic oCinematic = Keep(oObject.GetComponent<Cinematic>());
-            Set(oCinematic, "m_oCinematicSequence", oSequence);
+            SceneKit.Set(oCinematic, "m_oCinematicSequence", oSequence);
             return oCinematic;
         }
 
@@ -475,14 +475,6 @@ namespace Example
         {
             Host.Set(oComponent, "m_oKeeper", LevelScene.CurrentKeeper);
             return oComponent;
-        }
-
-        private static void Set(object oTarget, params object[] aoFieldsAndValues)
-        {
-            for (int i = 0; i < aoFieldsAndValues.Length; i += 2)
-            {
-                Host.Set(oTarget, (string)aoFieldsAndValues[i], aoFieldsAndValues[i + 1]);
-            }
         }
 
         private static void Place(GameObject oObject, int iLayer, Vector3 v3Position, Vector3 v3Size)

@@ -321,11 +321,7 @@ namespace Example
         /// </summary>
         private static void Set(Component oComponent, params object[] aoFieldsAndValues)
         {
-            for (int i = 0; i < aoFieldsAndValues.Length; i += 2)
-            {
-                Host.Set(oComponent, (string)aoFieldsAndValues[i], aoFieldsAndValues[i + 1]);
-            }
-            LevelScene.LinkLater(oComponent);
+            LevelScene.LinkLater(SceneKit.Set(oComponent, aoFieldsAndValues));
         }
 
         /// <summary>

@@ -143,12 +143,12 @@ namespace Example
             }
 
             // Tuning of the prefab.
-            Tune(oTramp.GetComponent<CharGravity>(), "m_fGravity", -50.0f);
-            Tune(oTramp.GetComponent<CharFloating>(), "m_fNormalGravity", -50.0f, "m_fFloatDensity", 20.0f);
-            Tune(oTramp.GetComponent<CharMoveOnAxe>(), "m_fMinSpeed", 1.0f, "m_fMaxSpeed", 6.0f, "m_fAcceleration", 30.0f, "m_fDeceleration", 30.0f);
-            Tune(oTramp.GetComponent<CharCollision>(), "m_iUpCollisionIterations", 3);
-            Tune(oController, "m_fMinPropImpactToDie", 50.0f, "m_fMinEnemyRockImpactToDie", 50.0f);
-            Tune(oTramp.GetComponent<TrampPlayerInput>(), "m_acVSGroundMoveMapping",
+            SceneKit.Set(oTramp.GetComponent<CharGravity>(), "m_fGravity", -50.0f);
+            SceneKit.Set(oTramp.GetComponent<CharFloating>(), "m_fNormalGravity", -50.0f, "m_fFloatDensity", 20.0f);
+            SceneKit.Set(oTramp.GetComponent<CharMoveOnAxe>(), "m_fMinSpeed", 1.0f, "m_fMaxSpeed", 6.0f, "m_fAcceleration", 30.0f, "m_fDeceleration", 30.0f);
+            SceneKit.Set(oTramp.GetComponent<CharCollision>(), "m_iUpCollisionIterations", 3);
+            SceneKit.Set(oController, "m_fMinPropImpactToDie", 50.0f, "m_fMinEnemyRockImpactToDie", 50.0f);
+            SceneKit.Set(oTramp.GetComponent<TrampPlayerInput>(), "m_acVSGroundMoveMapping",
                 new AnimationCurve(new Keyframe(0.0f, 0.0f), new Keyframe(0.2f, 0.0f), new Keyframe(1.0f, 1.0f)));
 
             // The states, each on its own object, listed in the controller.
@@ -161,10 +161,10 @@ namespace Example
                 aoStates.Add(new FSMController.FSMStateData { m_oState = oComponent, m_sStateType = oState.Key });
             }
             Host.Set(oController, "m_aoStates", aoStates.ToArray());
-            Tune(Get<CharStateTrampJump>(oStates), "m_fMinHeightForDie", 12.0f, "m_fMinHeightForDieOnImpact", 10.0f);
-            Tune(Get<CharStateDrop>(oStates), "m_fMinHeightForDie", 12.0f, "m_fMinHeightForDieOnImpact", 10.0f);
-            Tune(Get<CharStateTrampWalk>(oStates), "m_fDecelerationWhenFalling", 30.0f, "m_fBounceBackDistance", 0.3f);
-            Tune(Get<CharStateAnimationCorrection>(oStates), "m_aoAnimationCorrections", new[]
+            SceneKit.Set(Get<CharStateTrampJump>(oStates), "m_fMinHeightForDie", 12.0f, "m_fMinHeightForDieOnImpact", 10.0f);
+            SceneKit.Set(Get<CharStateDrop>(oStates), "m_fMinHeightForDie", 12.0f, "m_fMinHeightForDieOnImpact", 10.0f);
+            SceneKit.Set(Get<CharStateTrampWalk>(oStates), "m_fDecelerationWhenFalling", 30.0f, "m_fBounceBackDistance", 0.3f);
+            SceneKit.Set(Get<CharStateAnimationCorrection>(oStates), "m_aoAnimationCorrections", new[]
             {
                 Correction(new Vector3(0.0f, 0.0f, 0.0f)),
                 Correction(new Vector3(0.0f, 0.0f, 0.0f)),
@@ -231,14 +231,6 @@ namespace Example
                 }
             }
             LevelScene.LinkLater(oComponent);
-        }
-
-        private static void Tune(object oTarget, params object[] aoFieldsAndValues)
-        {
-            for (int i = 0; i < aoFieldsAndValues.Length; i += 2)
-            {
-                Host.Set(oTarget, (string)aoFieldsAndValues[i], aoFieldsAndValues[i + 1]);
-            }
         }
         #endregion
 
@@ -322,32 +314,32 @@ namespace Example
                 oGraph.AddTransition(asEnd[0], asEnd[1], 1.0f);
             }
 
-            On(oGraph, "Idle", "WalkFromIdle", "Walk", "JumpFromIdle", "Jump", "StairsIn_Down_FromIdle", "StairsInDown",
+            SceneKit.On(oGraph, "Idle", "WalkFromIdle", "Walk", "JumpFromIdle", "Jump", "StairsIn_Down_FromIdle", "StairsInDown",
                 "StairsIn_Up_FromLateral_Left", "StairsInUpLeft", "StairsIn_Up_FromLateral_Right", "StairsInUpRight",
                 "StairsIn_Up_FromIdle_Left", "StairsInUpLeft", "StairsIn_Up_FromIdle_Right", "StairsInUpRight",
                 "SwimIdleFromIdle", "SwimIdle", "FallDropFromIdle", "Drop", "MaskOn", "MaskOn", "IdleToAscension", "Ascension");
-            On(oGraph, "Walk", "IdleFromWalk", "Idle", "Bounce", "Bounce", "JumpFromWalk", "Jump",
+            SceneKit.On(oGraph, "Walk", "IdleFromWalk", "Idle", "Bounce", "Bounce", "JumpFromWalk", "Jump",
                 "StairsIn_Up_FromLateral_Left", "StairsInUpLeft", "StairsIn_Up_FromLateral_Right", "StairsInUpRight", "StairsIn_Down", "StairsInDown",
                 "FallDropFromWalk", "Drop", "SwimIdleFromWalk", "SwimIdle", "PAFromWalk", "PowerAcquisition", "WalkToFinalWin", "FinalWin",
                 "PortalInFromWalk", "PortalIn", "KeyInteraction", "KeyInteraction");
-            On(oGraph, "Jump", "IdleFromJump", "Idle", "WalkFromJump", "Walk", "JumpToGrabLand", "GrabLanding", "JumpToHangLand", "HangLanding",
+            SceneKit.On(oGraph, "Jump", "IdleFromJump", "Idle", "WalkFromJump", "Walk", "JumpToGrabLand", "GrabLanding", "JumpToHangLand", "HangLanding",
                 "SwimFromJump", "SwimIdle", "FallToDeath", "FallToDeath", "StairsIn_FromJump", "StairsInFromJump", "JumpToGrabIdle", "Grab",
                 "JumpToHangIdle", "Hang", "KeyInteraction", "KeyInteraction", "PAFromJump", "PowerAcquisition");
-            On(oGraph, "Drop", "IdleFromDrop", "Idle", "WalkFromFallDrop", "Walk", "JumpFromDropFall", "Jump", "GrabLandFromFallDrop", "GrabLanding",
+            SceneKit.On(oGraph, "Drop", "IdleFromDrop", "Idle", "WalkFromFallDrop", "Walk", "JumpFromDropFall", "Jump", "GrabLandFromFallDrop", "GrabLanding",
                 "HangLandFromFallDrop", "HangLanding", "SwimFromDrop", "SwimIdle", "FallToDeath", "FallToDeath");
-            On(oGraph, "Bounce", "SwimIdleFromBounce", "SwimIdle", "IdleFromBounce", "Idle", "WalkFromBounce", "Walk", "JumpFromBounce", "Jump");
-            On(oGraph, "Grab", "ClimbUp", "ClimbUp", "JumpFromGrab", "Jump", "Drop", "Drop");
-            On(oGraph, "Hang", "ClimbUp", "HangClimbUp", "JumpFromGrab", "Jump", "Drop", "Drop");
-            On(oGraph, "StairsIdle", "StairsIdleToClimb", "StairsClimb", "StairsOutJump", "Jump", "StairsOutDown", "StairsOutDown",
+            SceneKit.On(oGraph, "Bounce", "SwimIdleFromBounce", "SwimIdle", "IdleFromBounce", "Idle", "WalkFromBounce", "Walk", "JumpFromBounce", "Jump");
+            SceneKit.On(oGraph, "Grab", "ClimbUp", "ClimbUp", "JumpFromGrab", "Jump", "Drop", "Drop");
+            SceneKit.On(oGraph, "Hang", "ClimbUp", "HangClimbUp", "JumpFromGrab", "Jump", "Drop", "Drop");
+            SceneKit.On(oGraph, "StairsIdle", "StairsIdleToClimb", "StairsClimb", "StairsOutJump", "Jump", "StairsOutDown", "StairsOutDown",
                 "StairsOutUpLeft", "StairsOutUpLeft", "StairsOutUpRight", "StairsOutUpRight");
-            On(oGraph, "StairsClimb", "StairsClimbToIdle", "StairsIdle", "StairsOutJump", "Jump", "StairsOutDown", "StairsOutDown",
+            SceneKit.On(oGraph, "StairsClimb", "StairsClimbToIdle", "StairsIdle", "StairsOutJump", "Jump", "StairsOutDown", "StairsOutDown",
                 "StairsOutUpLeft", "StairsOutUpLeft", "StairsOutUpRight", "StairsOutUpRight");
-            On(oGraph, "SwimIdle", "Swim", "Swim", "IdleFromSwimIdle", "Idle", "SwimClimbFromIdle", "SwimClimb", "MaskOn", "MaskOnWater",
+            SceneKit.On(oGraph, "SwimIdle", "Swim", "Swim", "IdleFromSwimIdle", "Idle", "SwimClimbFromIdle", "SwimClimb", "MaskOn", "MaskOnWater",
                 "MaskOff", "MaskOffWater", "MaskIdleFromSwimIdle", "God");
-            On(oGraph, "Swim", "SwimIdleFromSwim", "SwimIdle", "SwimClimb", "SwimClimb", "IdleFromSwim", "Idle");
-            On(oGraph, "God", "MaskOff", "MaskOff", "SwimIdleFromGod", "SwimIdle");
-            On(oGraph, "PortalIn", "PortalOut", "PortalOut");
-            On(oGraph, "KeyInteraction", "IdleAfterKeyInteraction", "Idle");
+            SceneKit.On(oGraph, "Swim", "SwimIdleFromSwim", "SwimIdle", "SwimClimb", "SwimClimb", "IdleFromSwim", "Idle");
+            SceneKit.On(oGraph, "God", "MaskOff", "MaskOff", "SwimIdleFromGod", "SwimIdle");
+            SceneKit.On(oGraph, "PortalIn", "PortalOut", "PortalOut");
+            SceneKit.On(oGraph, "KeyInteraction", "IdleAfterKeyInteraction", "Idle");
             return oGraph;
         }
 
@@ -357,17 +349,6 @@ namespace Example
             oBehaviour.name = sState;
             Host.Set(oBehaviour, "m_sFSMState", sFSMState);
             oGraph.AddState(sState, fLength, bLoop, oBehaviour);
-        }
-
-        /// <summary>
-        /// Transitions from a state: pairs of trigger and target state.
-        /// </summary>
-        private static void On(AnimatorGraph oGraph, string sFrom, params string[] asTriggersAndTargets)
-        {
-            for (int i = 0; i < asTriggersAndTargets.Length; i += 2)
-            {
-                oGraph.AddTransition(sFrom, asTriggersAndTargets[i + 1], AnimatorGraph.Trigger(asTriggersAndTargets[i]));
-            }
         }
         #endregion
     }

@@ -47,6 +47,29 @@ namespace Example
         }
 
         /// <summary>
+        /// Sets serialized fields by name: pairs of field and value.
+        /// </summary>
+        public static T Set<T>(T oTarget, params object[] aoFieldsAndValues)
+        {
+            for (int i = 0; i < aoFieldsAndValues.Length; i += 2)
+            {
+                Host.Set(oTarget, (string)aoFieldsAndValues[i], aoFieldsAndValues[i + 1]);
+            }
+            return oTarget;
+        }
+
+        /// <summary>
+        /// Transitions from a state: pairs of trigger and target state.
+        /// </summary>
+        public static void On(AnimatorGraph oGraph, string sFrom, params string[] asTriggersAndTargets)
+        {
+            for (int i = 0; i < asTriggersAndTargets.Length; i += 2)
+            {
+                oGraph.AddTransition(sFrom, asTriggersAndTargets[i + 1], AnimatorGraph.Trigger(asTriggersAndTargets[i]));
+            }
+        }
+
+        /// <summary>
         /// Fills the serialized object references that hold nothing: a shared instance of the type, else a new child
         /// object (with the component, itself wired down to iDepth levels).
         /// </summary>
