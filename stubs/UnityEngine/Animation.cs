@@ -208,8 +208,6 @@ namespace UnityEngine
 
         private List<string> m_asNames = new List<string>();
 
-        private bool m_bPlayAutomatically = true;
-
         /// <summary>
         /// The states, made from the clips; readonly so that Instantiate gives the copy its own.
         /// </summary>
@@ -231,15 +229,6 @@ namespace UnityEngine
                     AddClip(value, value.name);
                 }
             }
-        }
-
-        /// <summary>
-        /// Whether the default clip starts when the component is enabled.
-        /// </summary>
-        public bool playAutomatically
-        {
-            get { return m_bPlayAutomatically; }
-            set { m_bPlayAutomatically = value; }
         }
 
         public bool isPlaying
@@ -398,7 +387,7 @@ namespace UnityEngine
         {
             s_aoPlaying.Add(this);
             m_asQueued.Clear();
-            if (m_bPlayAutomatically && m_oClip != null)
+            if (m_oClip != null)
             {
                 Play();
             }
@@ -475,15 +464,6 @@ namespace UnityEngine
             oClip.m_fLength = fLength;
             oClip.wrapMode = eWrapMode;
             return oClip;
-        }
-
-        /// <summary>
-        /// An animation event: at fTime seconds into the clip, the function is sent by SendMessage to the object
-        /// playing it, with the parameter if one is given.
-        /// </summary>
-        public static void AddAnimationEvent(AnimationClip oClip, float fTime, string sFunction, object oParameter = null)
-        {
-            oClip.AddEvent(fTime, sFunction, oParameter);
         }
     }
 }

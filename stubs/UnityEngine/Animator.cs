@@ -40,14 +40,6 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Hash of the state's own name.
-        /// </summary>
-        public int shortNameHash
-        {
-            get { return m_iShortNameHash; }
-        }
-
-        /// <summary>
         /// Time in the state in loops of its clip: the integer part counts the loops done.
         /// </summary>
         public float normalizedTime
@@ -127,13 +119,6 @@ namespace UnityEngine
         /// Called when a transition goes to a sub-state machine (not straight to one of its states).
         /// </summary>
         public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash)
-        {
-        }
-
-        /// <summary>
-        /// Never called here (there are no Exit nodes).
-        /// </summary>
-        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash)
         {
         }
 

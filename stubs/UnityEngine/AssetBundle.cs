@@ -12,8 +12,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, string[]> s_asRegistered = new Dictionary<string, string[]>();
 
-        private string[] m_asScenes;
-
         static AssetBundle()
         {
             Engine.Resetting += s_asRegistered.Clear;
@@ -27,12 +25,11 @@ namespace UnityEngine
             string sName = sPath.Replace('\\', '/');
             string sRoot = Application.streamingAssetsPath.Replace('\\', '/') + "/";
             sName = sName.StartsWith(sRoot) ? sName.Substring(sRoot.Length) : Path.GetFileName(sName);
-            string[] asScenes;
-            if (!s_asRegistered.TryGetValue(sName, out asScenes))
+            if (!s_asRegistered.ContainsKey(sName))
             {
                 return null;
             }
-            return new AssetBundle { name = sName, m_asScenes = asScenes };
+            return new AssetBundle { name = sName };
         }
 
         /// <summary>
@@ -47,11 +44,6 @@ namespace UnityEngine
                 return (T)(Object)new AssetBundleManifest(asBundles.ToArray());
             }
             return null;
-        }
-
-        public string[] GetAllScenePaths()
-        {
-            return (string[])m_asScenes.Clone();
         }
 
         public void Unload(bool bUnloadAllLoadedObjects)

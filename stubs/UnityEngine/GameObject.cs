@@ -275,23 +275,12 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string sTag)
-        {
-            return tag == sTag;
-        }
-
         /// <summary>
         /// Active object by name, or by path "a/b".
         /// </summary>
         public static GameObject Find(string sName)
         {
             return Engine.FindGameObject(sName);
-        }
-
-        public static GameObject FindWithTag(string sTag)
-        {
-            GameObject[] aoFound = FindGameObjectsWithTag(sTag);
-            return aoFound.Length > 0 ? aoFound[0] : null;
         }
 
         public static GameObject[] FindGameObjectsWithTag(string sTag)
@@ -423,11 +412,6 @@ namespace UnityEngine
         {
             m_oGameObject.BroadcastMessage(sMethodName, oValue, eOptions);
         }
-
-        public bool CompareTag(string sTag)
-        {
-            return m_oGameObject.tag == sTag;
-        }
         #endregion
 
         #region Engine hooks
@@ -554,26 +538,6 @@ namespace UnityEngine
         public void Invoke(string sMethodName, float fTime)
         {
             Engine.Invoke(this, sMethodName, fTime, -1.0f);
-        }
-
-        public void CancelInvoke()
-        {
-            m_aoInvokes.Clear();
-        }
-
-        public void CancelInvoke(string sMethodName)
-        {
-            m_aoInvokes.RemoveAll(o => o.m_sMethod == sMethodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return m_aoInvokes.Count > 0;
-        }
-
-        public bool IsInvoking(string sMethodName)
-        {
-            return m_aoInvokes.Exists(o => o.m_sMethod == sMethodName);
         }
         #endregion
 

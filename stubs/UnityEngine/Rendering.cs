@@ -270,14 +270,6 @@ namespace UnityEngine
         {
             s_asKeywords.Remove(keyword);
         }
-
-        /// <summary>
-        /// Whether a global shader keyword is on.
-        /// </summary>
-        public static bool IsKeywordEnabled(string keyword)
-        {
-            return s_asKeywords.Contains(keyword);
-        }
         #endregion
     }
 

@@ -44,27 +44,9 @@ namespace UnityEngine.SceneManagement
             get { return m_sName ?? string.Empty; }
         }
 
-        public bool isLoaded
-        {
-            get
-            {
-                int iHandle = m_iHandle;
-                return Engine.LoadedScenes.Exists(o => o.m_iHandle == iHandle);
-            }
-        }
-
         public bool IsValid()
         {
             return m_iHandle != 0;
-        }
-
-        /// <summary>
-        /// The scene's objects that have no parent.
-        /// </summary>
-        public GameObject[] GetRootGameObjects()
-        {
-            int iHandle = m_iHandle;
-            return Engine.AllGameObjects().FindAll(o => o.transform.parent == null && o.m_oScene.m_iHandle == iHandle).ToArray();
         }
 
         public static bool operator ==(Scene oA, Scene oB)
@@ -106,11 +88,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene()
         {
             return Engine.ActiveScene;
-        }
-
-        public static Scene GetSceneByName(string sName)
-        {
-            return Engine.LoadedScenes.Find(o => o.name == sName);
         }
 
         /// <summary>

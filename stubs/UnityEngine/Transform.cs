@@ -252,25 +252,9 @@ namespace UnityEngine
             v3Local = Quaternion.Inverse(m_qLocalRotation) * (v3Local - m_v3LocalPosition);
             return new Vector3(Divide(v3Local.x, m_v3LocalScale.x), Divide(v3Local.y, m_v3LocalScale.y), Divide(v3Local.z, m_v3LocalScale.z));
         }
-
-        public Vector3 TransformDirection(Vector3 v3Direction)
-        {
-            return rotation * v3Direction;
-        }
-
         #endregion
 
         #region Movement
-        public void Translate(Vector3 v3Translation, Space eRelativeTo = Space.Self)
-        {
-            position += eRelativeTo == Space.World ? v3Translation : TransformDirection(v3Translation);
-        }
-
-        public void Translate(float fX, float fY, float fZ, Space eRelativeTo = Space.Self)
-        {
-            Translate(new Vector3(fX, fY, fZ), eRelativeTo);
-        }
-
         /// <summary>
         /// Rotates by Euler angles, in local space by default.
         /// </summary>

@@ -244,12 +244,6 @@ namespace UnityEngine.UI
         [SerializeField]
         private Selectable m_oSelectOnDown;
 
-        [SerializeField]
-        private Selectable m_oSelectOnLeft;
-
-        [SerializeField]
-        private Selectable m_oSelectOnRight;
-
         public Mode mode
         {
             get { return m_eMode; }
@@ -266,18 +260,6 @@ namespace UnityEngine.UI
         {
             get { return m_oSelectOnDown; }
             set { m_oSelectOnDown = value; }
-        }
-
-        public Selectable selectOnLeft
-        {
-            get { return m_oSelectOnLeft; }
-            set { m_oSelectOnLeft = value; }
-        }
-
-        public Selectable selectOnRight
-        {
-            get { return m_oSelectOnRight; }
-            set { m_oSelectOnRight = value; }
         }
         #endregion
     }
