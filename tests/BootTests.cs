@@ -38,17 +38,11 @@ namespace Tests
         public void TheStartOpensAnySceneByNameAndPlugsInThePadThatDrivesMenuAndTramp()
         {
             Assert.Equal("Scene 'Level_99' is not registered", Program.Command("load Level_99"));
-            foreach (string sLine in new[] { "load GUI_MainMenu", "frames 2", "pad attach", "frames 2", "axis joystick 1 analog 1 -1", "frames 2", "axis joystick 1 analog 1 0", "frames 2" })
-            {
-                Assert.Null(Program.Command(sLine));
-            }
+            Type("load GUI_MainMenu", "frames 2", "pad attach", "frames 2", "axis joystick 1 analog 1 -1", "frames 2", "axis joystick 1 analog 1 0", "frames 2");
             Assert.Equal("OptionsButton", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
 
             SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)TouchInputType.VIRTUAL_STICK);
-            foreach (string sLine in new[] { "load Moves_Walk", "frames 200", "axis joystick 1 analog 0 1", "frames 30", "pad detach", "frames 30" })
-            {
-                Assert.Null(Program.Command(sLine));
-            }
+            Type("load Moves_Walk", "frames 200", "axis joystick 1 analog 0 1", "frames 30", "pad detach", "frames 30");
             Assert.True(Object.FindObjectOfType<Keeper>().TrampTransform.position.x > 2.0f, Scenes.Status());
         }
     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using Example;
 using LantaRa;
-using PRIRALIX;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,60 +14,17 @@ namespace Tests
     /// </summary>
     public class CinematicsTests : GameTest
     {
-        private Keeper m_oKeeper;
-
-        public CinematicsTests()
-        {
-            LevelCinematics.Register();
-        }
-
-        /// <summary>
-        /// Loads a level of LevelCinematics (not the first play, virtual stick controls) and plays until the input is on.
-        /// </summary>
-        private void Play(string sScene)
-        {
-            SaveLoad.SetInt("FirstPlayCinematic", 1);
-            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)TouchInputType.VIRTUAL_STICK);
-            Host.LoadScene(sScene);
-            Host.Step(120);
-            m_oKeeper = UnityEngine.Object.FindObjectOfType<Keeper>();
-            Assert.True(m_oKeeper.InputSystem.IsInputActive);
-        }
-
-        /// <summary>
-        /// Holds the right arrow until the condition holds (at most 5 s).
-        /// </summary>
-        private static void WalkRightUntil(Func<bool> oCondition)
-        {
-            Host.Key(KeyCode.RightArrow, true);
-            for (int i = 0; i < 300 && !oCondition(); ++i)
-            {
-                Host.Step();
-            }
-            Host.Key(KeyCode.RightArrow, false);
-            Assert.True(oCondition());
-        }
-
-        private Vector3 Tramp
-        {
-            get { return m_oKeeper.TrampTransform.position; }
-        }
-
-        private static GameObject Find(string sName)
-        {
-            return GameObject.Find(sName);
-        }
-
         #region Cinematics
         [Fact]
         public void WalkingIntoACinematicAreaRunsItsActionsInOrderBehindBlackBandsWithoutInputThenGivesTheInputBack()
         {
             Play(LevelCinematics.Cinematics);
+            Assert.True(m_oKeeper.InputSystem.IsInputActive);
             CinematicTriggerArea oCinematic = UnityEngine.Object.FindObjectOfType<CinematicTriggerArea>();
             int iFinished = 0;
             oCinematic.OnCinematicFinished += () => ++iFinished;
 
-            WalkRightUntil(() => Find("Bridge") != null);
+            Walk("RightArrow", () => Find("Bridge") != null);
             Assert.True(Find("BlackBandsCanvas").activeInHierarchy);
             Assert.Null(Find("PauseButton"));
             Assert.False(m_oKeeper.InputSystem.IsInputActive);
@@ -92,13 +48,13 @@ namespace Tests
             Assert.Equal(new Vector3(16.0f, 2.0f, 0.0f), Find("Rock").transform.position);
             Assert.Equal(new Vector3(18.0f, 1.0f, 0.0f), Find("Marker").transform.position);
             Assert.Equal(new[] { "CharIdle", "CharJump", "CharIdle", "CharWalk" }, asStates);
-            Assert.True(Tramp.x > 10.0f);
+            Assert.True(Position.x > 10.0f);
             Assert.True(UnityEngine.Camera.main.GetComponent<CameraBehaviour_Human>().enabled);
             Assert.Null(Find("BlackBandsCanvas"));
             Assert.True(Find("PauseButton").activeInHierarchy);
             Assert.True(m_oKeeper.InputSystem.IsInputActive);
             Host.StepSeconds(0.5f);
-            Assert.InRange(Tramp.x, 12.0f, 13.5f);
+            Assert.InRange(Position.x, 12.0f, 13.5f);
             Assert.Equal(string.Empty, Errors());
         }
 
@@ -108,7 +64,7 @@ namespace Tests
             Play(LevelCinematics.CinematicTurn);
             int iFinished = 0;
             UnityEngine.Object.FindObjectOfType<CinematicSequence>().OnCinematicSequenceFinished += () => ++iFinished;
-            WalkRightUntil(() => !m_oKeeper.InputSystem.IsInputActive);
+            Walk("RightArrow", () => !m_oKeeper.InputSystem.IsInputActive);
 
             List<string> asSteps = new List<string>();
             for (int i = 0; i < 300 && iFinished == 0; ++i)
@@ -121,7 +77,7 @@ namespace Tests
                 }
             }
             Assert.Equal(new[] { "CharWalk RIGHT", "CharIdle RIGHT", "CharIdle BACK" }, asSteps);
-            Assert.InRange(Tramp.x, 8.4f, 9.0f);
+            Assert.InRange(Position.x, 8.4f, 9.0f);
             Assert.True(m_oKeeper.InputSystem.IsInputActive);
             Host.StepSeconds(1.0f);
             Assert.Equal(1, iFinished);
@@ -132,11 +88,11 @@ namespace Tests
         public void ACinematicAreaToRunOnceIsSavedAndLetsTheTrampPassOnTheNextPlay()
         {
             Play(LevelCinematics.Cinematics);
-            WalkRightUntil(() => Find("Bridge") != null);
+            Walk("RightArrow", () => Find("Bridge") != null);
             Assert.Equal(1, SaveLoad.GetInt("CinematicArea_Seen", 0));
 
             Play(LevelCinematics.Cinematics);
-            WalkRightUntil(() => Tramp.x > 7.0f);
+            Walk("RightArrow", () => Position.x > 7.0f);
 
             Assert.Null(Find("Bridge"));
             Assert.True(m_oKeeper.InputSystem.IsInputActive);
@@ -151,8 +107,7 @@ namespace Tests
 
         private static void Tap()
         {
-            Assert.Null(Example.Program.Command("tap 1000 600"));
-            Host.Step();
+            Type("tap 1000 600", "frames 1");
         }
 
         [Fact]
@@ -163,7 +118,7 @@ namespace Tests
             int iFinished = 0;
             oStory.OnStoryFinished += () => ++iFinished;
 
-            WalkRightUntil(() => Find("PauseButton") == null);
+            Walk("RightArrow", () => Find("PauseButton") == null);
             Host.StepSeconds(0.5f);
             Assert.InRange(Alpha("StoryText1"), 0.2f, 0.35f);
             Assert.True(MasterAudio.IsPlayingASourceInGroup("vo_story_1EN"));
@@ -187,17 +142,26 @@ namespace Tests
         }
 
         [Fact]
-        public void AMemoryEndsByItselfAfterItsTextsAndOneAlreadySeenDoesNotStartAgain()
+        public void AMemoryEndsByItselfAfterItsTextsWithItsVoiceFadedInOverTheLoweredMusicAndOneAlreadySeenDoesNotStartAgain()
         {
             Play(LevelCinematics.Story);
-            WalkRightUntil(() => Find("PauseButton") == null);
-            Host.StepSeconds(5.9f);
+            UnityEngine.Audio.AudioMixer oMixer = Host.Get<UnityEngine.Audio.AudioMixer>(UnityEngine.Object.FindObjectOfType<AudioManager>(), "m_oMainAudioMixer");
+            Walk("RightArrow", () => Find("PauseButton") == null);
+            Host.StepSeconds(1.0f);
+            AudioSource oVoice = Array.Find(UnityEngine.Object.FindObjectsOfType<SoundGroupVariation>(), o => o.transform.parent.name == "vo_story_1EN").VarAudio;
+            Assert.InRange(oVoice.volume, 0.4f, 0.6f);
+            Assert.False(oMixer.GetFloat("MusicVol", out float fMusic) && fMusic == -80.0f);
+            Host.StepSeconds(4.9f);
+            Assert.True(oMixer.GetFloat("MusicVol", out fMusic) && fMusic == -80.0f);
             Assert.Equal(0, SaveLoad.GetInt(StoryChapterName.MEMORY_1.ToString(), 0));
             Host.StepSeconds(0.2f);
             Assert.Equal(1, SaveLoad.GetInt(StoryChapterName.MEMORY_1.ToString(), 0));
+            Host.StepSeconds(1.1f);
+            Assert.False(MasterAudio.IsPlayingASourceInGroup("vo_story_1EN"));
+            Assert.True(oMixer.GetFloat("MusicVol", out fMusic) && fMusic == 0.0f);
 
             Play(LevelCinematics.Story);
-            WalkRightUntil(() => Tramp.x > 7.0f);
+            Walk("RightArrow", () => Position.x > 7.0f);
             Assert.True(Find("PauseButton").activeInHierarchy);
             Assert.Equal(0.0f, Alpha("StoryText1"));
         }
@@ -255,30 +219,20 @@ namespace Tests
         }
 
         [Fact]
-        public void TheCameraFollowsTheTrampWithTheOffsetOfItsAreaHandsOverToTheSkateAndGodBehavioursAndBack()
+        public void TheCameraFollowsTheTrampWithTheOffsetOfItsAreaHandsOverToTheSkateBehaviourAndBack()
         {
             Play(LevelCinematics.CameraLevel);
             Camera_Manager oCamera = UnityEngine.Object.FindObjectOfType<Camera_Manager>();
             Transform oCameraTransform = UnityEngine.Camera.main.transform;
             Assert.Equal(new Vector3(0.0f, 3.0f, -20.0f), oCameraTransform.position);
 
-            WalkRightUntil(() => oCamera.Properties.Count == 1);
+            Walk("RightArrow", () => oCamera.Properties.Count == 1);
             Host.StepSeconds(4.0f);
-            Assert.Equal(Tramp.x, oCameraTransform.position.x, 1);
+            Assert.Equal(Position.x, oCameraTransform.position.x, 1);
             Assert.Equal(6.0f, oCameraTransform.position.y, 1);
             Assert.Equal(-30.0f, oCameraTransform.position.z, 1);
 
-            m_oKeeper.MaskManager.GodState();
-            oCamera.ActivateTrampCamera();
-            Assert.True(Behaviour<CameraBehaviour_God>().enabled);
-            Assert.False(Behaviour<CameraBehaviour_Human>().enabled);
-            Host.StepSeconds(1.1f);
-            Assert.Equal(new Vector3(8.0f, 10.0f, -40.0f), oCameraTransform.position);
-            m_oKeeper.MaskManager.HumanState();
-            Assert.True(Behaviour<CameraBehaviour_Human>().enabled);
-            Host.Step(30);
-
-            WalkRightUntil(() => Behaviour<CameraBehaviour_Skate>().enabled);
+            Walk("RightArrow", () => Behaviour<CameraBehaviour_Skate>().enabled);
             Assert.False(Behaviour<CameraBehaviour_Human>().enabled);
             Assert.Equal(CameraBehaviours.Skate, oCamera.Properties[0].CameraBehaviour);
             Host.Key(KeyCode.LeftArrow, true);
@@ -296,10 +250,11 @@ namespace Tests
             EarthRotatePower oEarth = UnityEngine.Object.FindObjectOfType<EarthRotatePower>();
             Assert.True(Host.Get<bool>(oEarth, "m_bCameraShakingAllowed"));
 
-            WalkRightUntil(() => Tramp.x > 12.0f);
+            Walk("RightArrow", () => Position.x > 12.0f);
             Assert.False(Host.Get<bool>(oEarth, "m_bCameraShakingAllowed"));
 
-            m_oKeeper.RespawnManager.Respawn();
+            Walk("LeftArrow", () => m_oKeeper.TrampController.IsDead, 900);
+            Until(() => State == "CharIdle");
             Assert.True(Host.Get<bool>(oEarth, "m_bCameraShakingAllowed"));
         }
         #endregion

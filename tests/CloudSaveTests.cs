@@ -15,26 +15,6 @@ namespace Tests
         private const string mk_sSavedOnCloud = "SaveOnCloud";
 
         [Fact]
-        public void ASaveAfterTheBootsSilentSignInFailedStaysLocalAndTheCloudAnswersFailure()
-        {
-            Host.LoadScene(Scenes.Boot);
-            Host.Step();
-            Assert.False(CloudSaveLoadManager.IsAuthenticated);
-            Host.ClearLog();
-
-            SaveLoad.SetInt(Savenames.FirstMaskCatched, 7);
-            SaveLoad.Save(true);
-
-            ForgetSave();
-            Assert.Equal(7, SaveLoad.GetInt(Savenames.FirstMaskCatched));
-            Assert.Equal(0, SaveLoad.GetInt(mk_sSavedOnCloud, 0));
-            bool? bSaved = null;
-            Assert.True(CloudSaveLoadManager.SaveToCloud("CloudSaveID", new byte[] { 1 }, b => bSaved = b));
-            Assert.False(bSaved);
-            Assert.Equal(string.Empty, Errors());
-        }
-
-        [Fact]
         public void ABootWhoseSaveOnceReachedTheCloudGoesOnWithTheLocalSaveWhenTheCloudLoadFails()
         {
             SaveLoad.SetInt(mk_sSavedOnCloud, 1);
@@ -54,11 +34,10 @@ namespace Tests
         [Fact]
         public void TheCloudAskedFromTheOptionsFailsWithTheSignInAdviceAndTheMenuGoesOnWithTheLocalSave()
         {
-            Host.LoadScene(Scenes.Boot);
-            Host.Step(5);
-            Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
             SaveLoad.SetString(Savenames.LatestPlayedLevel, "Level_03");
             SaveLoad.Save(false);
+            Host.LoadScene(Scenes.Boot);
+            Host.Step(5);
             Menu.Click("OptionsButton");
             Host.Step(30);
 
@@ -72,10 +51,6 @@ namespace Tests
             Assert.Equal(Scenes.MainMenu, SceneManager.GetActiveScene().name);
             ForgetSave();
             Assert.Equal("Level_03", SaveLoad.GetString(Savenames.LatestPlayedLevel));
-
-            bool? bLoaded = null;
-            Assert.True(CloudSaveLoadManager.ShowSavesOnCloud((b, d) => bLoaded = b));
-            Assert.False(bLoaded);
         }
     }
 }

@@ -1,5 +1,4 @@
 using Example;
-using LantaRa;
 using PRIRALIX;
 using UnityEngine;
 using Xunit;
@@ -12,54 +11,11 @@ namespace Tests
     /// </summary>
     public class HazardsTests : GameTest
     {
-        #region Helpers
-        private Keeper m_oKeeper;
-
-        public HazardsTests()
-        {
-            LevelHazards.Register();
-        }
-
-        /// <summary>
-        /// Plays a level (virtual stick controls) until the Tramp stands at its spawn point.
-        /// </summary>
-        private void Play(string sScene)
-        {
-            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)TouchInputType.VIRTUAL_STICK);
-            SaveLoad.SetInt("FirstPlayCinematic", 1);
-            Host.LoadScene(sScene);
-            Host.Step(200);
-            m_oKeeper = Object.FindObjectOfType<Keeper>();
-        }
-
-        private static void Key(string sKey, bool bDown)
-        {
-            Assert.Null(Example.Program.Command("key " + sKey + (bDown ? " down" : " up")));
-        }
-
-        private static void StepUntil(System.Func<bool> oCondition, int iMax)
-        {
-            for (int i = 0; i < iMax && !oCondition(); ++i)
-            {
-                Host.Step();
-            }
-            Assert.True(oCondition());
-        }
-
-        private static T Find<T>(string sName) where T : Component
-        {
-            return GameObject.Find(sName).GetComponent<T>();
-        }
-        #endregion
-
         #region Water
         [Fact]
         public void TheTiltedPoolSpillsUntilEmptyWhichEndsTheUnderWaterEffectAndRainFillsItBackUpToTheRim()
         {
-            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
-            SaveLoad.SetInt(Savenames.GodPowerPrefix + EPower.EARTHROTATE, 1);
-            SaveLoad.SetInt(Savenames.GodPowerPrefix + EPower.RAIN, 1);
-            Play(LevelHazards.WaterScene);
+            Play(LevelHazards.WaterScene, TouchInputType.VIRTUAL_STICK, 200, EPower.EARTHROTATE, EPower.RAIN);
             Transform oPool = GameObject.Find("Pool").transform;
             GameObject oRock = GameObject.Find("UnderWaterRock");
             WaterImageEffect oEffect = Camera.main.GetComponent<WaterImageEffect>();
@@ -91,9 +47,7 @@ namespace Tests
             // Back to the Tramp the world stands straight; in God mode again the small cloud dragged to the wide one rains.
             Mask();
             Mask();
-            Vector3 v3Small = Camera.main.WorldToScreenPoint(GameObject.Find("SmallCloud").transform.position);
-            Vector3 v3Near = Camera.main.WorldToScreenPoint(new Vector3(7.0f, 6.0f, -1.0f));
-            Type("touch 0 " + (int)v3Small.x + " " + (int)v3Small.y + " down", "frames 2", "touch 0 " + (int)v3Near.x + " " + (int)v3Near.y + " down", "frames 120");
+            Type("touch 0 " + At(Screen(GameObject.Find("SmallCloud").transform.position)) + " down", "frames 2", "touch 0 " + At(Screen(new Vector3(7.0f, 6.0f, -1.0f))) + " down", "frames 120");
             Assert.InRange(oPool.position.y, 0.0f, 0.02f);
             Assert.True(Find<GFWater>("Water").IsActive);
             Assert.Equal(26, oRock.layer);
@@ -102,31 +56,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// The mask's key, into God mode or back.
-        /// </summary>
-        private static void Mask()
-        {
-            Key("Tab", true);
-            Host.Step();
-            Key("Tab", false);
-            Host.Step(90);
-        }
-
-        private static void Type(params string[] asLines)
-        {
-            foreach (string sLine in asLines)
-            {
-                Assert.Null(Example.Program.Command(sLine));
-            }
-        }
-
-        /// <summary>
         /// The second finger put at an angle (degrees) around the first one, at (640, 360).
         /// </summary>
         private static void Turn(float fDegrees)
         {
             Vector3 v3 = new Vector3(640.0f, 360.0f, 0.0f) + Quaternion.Euler(0.0f, 0.0f, fDegrees) * Vector3.right * 200.0f;
-            Type("touch 1 " + (int)v3.x + " " + (int)v3.y + " down", "frames 1");
+            Type("touch 1 " + At(v3) + " down", "frames 1");
         }
         #endregion
 
@@ -140,14 +75,14 @@ namespace Tests
             float fOwnMin = float.MaxValue, fOwnMax = float.MinValue;
             Assert.Equal(-1.0f, oSpikes.position.y, 3);
 
-            Key("RightArrow", true);
-            StepUntil(() => m_oKeeper.TrampController.IsDead, 120);
-            Key("RightArrow", false);
+            Type("key RightArrow down");
+            Until(() => m_oKeeper.TrampController.IsDead, 120);
+            Type("key RightArrow up");
             Assert.InRange(m_oKeeper.TrampTransform.position.x, 4.5f, 5.5f);
             Host.Step(20);
             Assert.Equal(0.5f, oSpikes.position.y, 3);
 
-            StepUntil(() => m_oKeeper.TrampController.CurrentState == "CharIdle", 300);
+            Until(() => m_oKeeper.TrampController.CurrentState == "CharIdle", 300);
             Assert.Equal(Vector3.zero, m_oKeeper.TrampTransform.position);
             Assert.Equal(-1.0f, oSpikes.position.y, 3);
             for (int i = 0; i < 240; ++i)
@@ -166,8 +101,8 @@ namespace Tests
         public void ASpikeKillsTheTrampThatComesNearIt()
         {
             Play(LevelHazards.TrapScene);
-            Key("LeftArrow", true);
-            StepUntil(() => m_oKeeper.TrampController.IsDead, 120);
+            Type("key LeftArrow down");
+            Until(() => m_oKeeper.TrampController.IsDead, 120);
             Assert.InRange(m_oKeeper.TrampTransform.position.x, -4.2f, -3.9f);
         }
         #endregion
@@ -181,15 +116,15 @@ namespace Tests
             GameObject oBridge = Host.Get<GameObject[]>(Find<PRIRALIX.ActivateTrigger>("ActivateTriggerPRIRALIX"), "m_aoObjectsToActivate")[0];
             GameObject oWall = GameObject.Find("Wall");
 
-            Key("RightArrow", true);
-            StepUntil(() => m_oKeeper.TrampTransform.position.x > 9.0f, 200);
+            Type("key RightArrow down");
+            Until(() => m_oKeeper.TrampTransform.position.x > 9.0f, 200);
             Assert.True(oGate.activeSelf);
             Assert.True(oBridge.activeSelf);
             Assert.False(oWall.activeSelf);
 
-            StepUntil(() => m_oKeeper.TrampController.IsDead, 100);
-            Key("RightArrow", false);
-            StepUntil(() => m_oKeeper.TrampController.CurrentState == "CharIdle", 300);
+            Until(() => m_oKeeper.TrampController.IsDead, 100);
+            Type("key RightArrow up");
+            Until(() => m_oKeeper.TrampController.CurrentState == "CharIdle", 300);
             Assert.False(oGate.activeSelf);
             Assert.False(oBridge.activeSelf);
             Assert.True(oWall.activeSelf);

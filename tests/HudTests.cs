@@ -1,8 +1,6 @@
 using System.Linq;
-using System.Reflection;
 using Example;
 using LantaRa;
-using PRIRALIX;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -17,26 +15,6 @@ namespace Tests
     public class HudTests : GameTest
     {
         #region Helpers
-        private Keeper m_oKeeper;
-
-        public HudTests()
-        {
-            Host.ScreenSize(1280, 720);
-            LevelHud.Register();
-        }
-
-        /// <summary>
-        /// Plays a level (not the first play: no cinematic) with the virtual stick's controls until the input is on.
-        /// </summary>
-        private void Play(string sLevel = LevelHud.Level)
-        {
-            SaveLoad.SetInt("FirstPlayCinematic", 1);
-            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)TouchInputType.VIRTUAL_STICK);
-            Host.LoadScene(sLevel);
-            Host.Step(200);
-            m_oKeeper = Object.FindObjectOfType<Keeper>();
-        }
-
         private static void Hold(KeyCode eKey, int iFrames)
         {
             Host.Key(eKey, true);
@@ -53,11 +31,6 @@ namespace Tests
             Menu.PointAt("tap", oButton);
         }
 
-        private static void Tap(string sButton)
-        {
-            Tap(GameObject.Find(sButton));
-        }
-
         private static GameObject MapPoint(string sLevel, string sSpawnPoint)
         {
             return Object.FindObjectsOfType<MapSpawnPoint>().Single(o => o.Level == sLevel && o.name == sSpawnPoint).gameObject;
@@ -67,31 +40,17 @@ namespace Tests
         {
             return GameObject.Find(sObject) != null;
         }
-
-        private Vector3 Position
-        {
-            get { return m_oKeeper.TrampTransform.position; }
-        }
-
-        private string GameState
-        {
-            get
-            {
-                object oState = typeof(FSM).GetField("m_oCurrentState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_oKeeper.GameManager);
-                return ((FSM.FSM_State)oState).m_sStateName;
-            }
-        }
         #endregion
 
         #region Map
         [Fact]
         public void TheMapShowsTheReachedSpawnPointsAndTeleportsToOneOnceTheAdviceIsAnswered()
         {
-            Play();
+            Play(LevelHud.Level);
             Hold(KeyCode.RightArrow, 240);
             Assert.Equal("SpawnPoint_02", m_oKeeper.RespawnManager.LastSpawnPointFired.name);
 
-            Tap("MapButton");
+            Menu.Tap("MapButton");
             Assert.Equal("Pause", GameState);
             Assert.True(Shown("MapTutorial"));
             Assert.Equal(1, SaveLoad.GetInt(GUI_Map.MapSeenKey, 0));
@@ -103,7 +62,7 @@ namespace Tests
 
             Tap(MapPoint(LevelHud.Level, "SpawnPoint"));
             Assert.True(Shown("AdvicePanel"));
-            Tap("Yes");
+            Menu.Tap("Yes");
             Host.Step(120);
 
             Assert.Equal("Play", GameState);
@@ -117,23 +76,23 @@ namespace Tests
         [Fact]
         public void AnUnreachedSpawnPointOrARefusedAdviceDoesNotTeleportAndClosingTheMapResumes()
         {
-            Play();
+            Play(LevelHud.Level);
             Hold(KeyCode.RightArrow, 60);
             Vector3 v3Before = Position;
-            Tap("MapButton");
+            Menu.Tap("MapButton");
 
             Tap(MapPoint(LevelHud.Level, "SpawnPoint_03"));
             Assert.False(Shown("AdvicePanel"));
             Tap(MapPoint(LevelHud.Level, "SpawnPoint"));
-            Tap("No");
+            Menu.Tap("No");
             Host.Step(60);
             Assert.Equal(v3Before, Position);
             Assert.Equal("Pause", GameState);
 
-            Tap("CloseMapButton");
+            Menu.Tap("CloseMapButton");
             Assert.Equal("Play", GameState);
             Assert.True(Shown("MapButton"));
-            Tap("MapButton");
+            Menu.Tap("MapButton");
             Assert.False(Shown("MapTutorial"));
         }
 
@@ -141,11 +100,11 @@ namespace Tests
         public void TeleportingToASpawnPointOfAnotherLevelLoadsThatLevelThere()
         {
             SaveLoad.SetInt(Scenes.FirstLevel + "SpawnPoint_02", (int)MapSpawnPointStatus.DONE);
-            Play();
+            Play(LevelHud.Level);
 
-            Tap("MapButton");
+            Menu.Tap("MapButton");
             Tap(MapPoint(Scenes.FirstLevel, "SpawnPoint_02"));
-            Tap("Yes");
+            Menu.Tap("Yes");
             Host.Step(200);
 
             Assert.Equal(Scenes.FirstLevel, SceneManager.GetActiveScene().name);
@@ -156,9 +115,9 @@ namespace Tests
         [Fact]
         public void ThePadsRightStickScrollsTheOpenMap()
         {
-            Play();
+            Play(LevelHud.Level);
             Host.AttachPad();
-            Tap("MapButton");
+            Menu.Tap("MapButton");
             RectTransform oMap = GameObject.Find("Map").GetComponent<RectTransform>();
             Assert.Equal(new Vector2(-100.0f, 0.0f), oMap.anchoredPosition);
 
@@ -171,7 +130,7 @@ namespace Tests
         [Fact]
         public void TheMapAreaUnlocksTheMapAndTheMapButtonPulsesUntilTheMapIsSeen()
         {
-            Play();
+            Play(LevelHud.Level);
             GameObject oPulse = Host.Get<Image>(Object.FindObjectOfType<GUI_MapButtonEffect>(), "m_imgEffect").gameObject;
             Assert.False(oPulse.activeSelf);
 
@@ -179,8 +138,8 @@ namespace Tests
             Assert.Equal(1, SaveLoad.GetInt(GUI_Map.MapUnlockedKey, 0));
             Assert.True(oPulse.activeSelf);
 
-            Tap("MapButton");
-            Tap("CloseMapButton");
+            Menu.Tap("MapButton");
+            Menu.Tap("CloseMapButton");
             Assert.False(oPulse.activeSelf);
         }
         #endregion
@@ -190,7 +149,7 @@ namespace Tests
         public void InAPuzzlesAreaTheGodGuisResetButtonResetsThePuzzle()
         {
             SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
-            Play();
+            Play(LevelHud.Level);
             Hold(KeyCode.Tab, 90);
             Assert.True(m_oKeeper.MaskManager.IsInGodState);
             Assert.False(Shown("ResetPuzzleButton"));
@@ -200,7 +159,7 @@ namespace Tests
             Hold(KeyCode.Tab, 90);
             Assert.True(Shown("ResetPuzzleButton"));
             Assert.False(Shown("MapButton"));
-            Tap("ResetPuzzleButton");
+            Menu.Tap("ResetPuzzleButton");
             Host.Step(30);
 
             Assert.Equal(new Vector3(-8.0f, 0.0f, 0.0f), Position);
@@ -212,7 +171,7 @@ namespace Tests
         public void WalkingIsCountedAndSavedAndSetsTheWalkAchievementWhenItsRatioReachesOne()
         {
             SaveLoad.SetFloat("Save_WALK_FOR_MILES", 1790.0f);
-            Play();
+            Play(LevelHud.Level);
 
             Hold(KeyCode.RightArrow, 330);
             Assert.Equal(1790.0f, SaveLoad.GetFloat("Save_WALK_FOR_MILES"));
@@ -248,7 +207,7 @@ namespace Tests
         [Fact]
         public void PlayTimeIsCountedByTheMinuteButNotWhilePaused()
         {
-            Play();
+            Play(LevelHud.Level);
             int iMinutes = SaveLoad.GetInt(Statistics.PlayedTimeToken, 0);
 
             Host.Step(3600);

@@ -1,4 +1,3 @@
-using System;
 using Example;
 using LantaRa;
 using PRIRALIX;
@@ -15,59 +14,6 @@ namespace Tests
     /// </summary>
     public class InteractionsTests : GameTest
     {
-        #region Helpers
-        private Keeper m_oKeeper;
-
-        public InteractionsTests()
-        {
-            Host.ScreenSize(1280, 720);
-            LevelInteractions.Register();
-        }
-
-        /// <summary>
-        /// Loads a scene with the controls chosen (the virtual stick unless told), past the first play's cinematic, and
-        /// plays until the Tramp stands at its spawn point with the input on.
-        /// </summary>
-        private void Play(string sScene, TouchInputType eControls = TouchInputType.VIRTUAL_STICK)
-        {
-            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)eControls);
-            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
-            SaveLoad.SetInt(Savenames.GodPowerPrefix + EPower.CELESTIAL, 1);
-            SaveLoad.SetInt("FirstPlayCinematic", 1);
-            Host.LoadScene(sScene);
-            Host.Step(120);
-            m_oKeeper = UnityEngine.Object.FindObjectOfType<Keeper>();
-        }
-
-        private static void Type(params string[] asLines)
-        {
-            foreach (string sLine in asLines)
-            {
-                Assert.Null(Example.Program.Command(sLine));
-            }
-        }
-
-        private static string At(Vector3 v3Screen)
-        {
-            return (int)v3Screen.x + " " + (int)v3Screen.y;
-        }
-
-        private string State
-        {
-            get { return m_oKeeper.TrampController.CurrentState; }
-        }
-
-        private Vector3 Position
-        {
-            get { return m_oKeeper.TrampTransform.position; }
-        }
-
-        private static T Find<T>(string sName) where T : Component
-        {
-            return GameObject.Find(sName).GetComponent<T>();
-        }
-        #endregion
-
         #region Bouncing masks
         private static Transform MaskHead
         {
@@ -109,7 +55,7 @@ namespace Tests
         [Fact]
         public void TheTrampBouncesBackFromTheHeadStuckInTheGroundAfterAMiss()
         {
-            Play(LevelInteractions.Masks);
+            Play(LevelInteractions.Masks, TouchInputType.VIRTUAL_STICK, 120);
 
             Type("key RightArrow down", "frames 50", "key RightArrow up", "frames 95", "key LeftArrow down", "frames 30", "key LeftArrow up", "frames 60");
             Assert.Equal(5.4f, MaskHead.position.x, 1);
@@ -132,14 +78,6 @@ namespace Tests
 
         #region Portals
         /// <summary>
-        /// The mask's key, into God mode or back.
-        /// </summary>
-        private static void Mask()
-        {
-            Type("key Tab down", "frames 1", "key Tab up", "frames 60");
-        }
-
-        /// <summary>
         /// In God mode the moon brought in place of the sun (R) at its new phase, then whatever keys, then back.
         /// </summary>
         private static Moon ShowMoon(params string[] asThen)
@@ -156,7 +94,7 @@ namespace Tests
         [Fact]
         public void ThePlayerEntersAMoonPortalAndComesOutAtItsPair()
         {
-            Play(LevelInteractions.Portals);
+            Play(LevelInteractions.Portals, TouchInputType.VIRTUAL_STICK, 200, EPower.CELESTIAL);
             ShowMoon();
 
             Type("key RightArrow down", "key UpArrow down", "frames 60");
@@ -174,11 +112,10 @@ namespace Tests
         [Fact]
         public void ATapOnAnOpenPortalWalksTheTrampIntoIt()
         {
-            Play(LevelInteractions.Portals, TouchInputType.GESTURE);
+            Play(LevelInteractions.Portals, TouchInputType.GESTURE, 200, EPower.CELESTIAL);
             ShowMoon();
-            Vector3 v3Tap = Camera.main.WorldToScreenPoint(new Vector3(5.0f, 2.5f, 0.0f));
-
-            Type("tap " + (int)v3Tap.x + " " + (int)v3Tap.y, "frames 60");
+            
+            Type("tap " + At(Screen(new Vector3(5.0f, 2.5f, 0.0f))), "frames 60");
             Assert.Equal("TrampPortal", State);
             Type("frames 120");
             Assert.Equal(new Vector3(25.0f, 0.0f, 0.0f), Position);
@@ -187,7 +124,7 @@ namespace Tests
         [Fact]
         public void AMoonPortalIsClosedWithoutTheMoonOrAtAPhaseWithoutItsPair()
         {
-            Play(LevelInteractions.Portals);
+            Play(LevelInteractions.Portals, TouchInputType.VIRTUAL_STICK, 200, EPower.CELESTIAL);
 
             Type("key RightArrow down", "key UpArrow down", "frames 90", "key RightArrow up", "key UpArrow up", "frames 30");
             Assert.Equal("CharIdle", State);
@@ -203,7 +140,7 @@ namespace Tests
         [Fact]
         public void TheLevelPortalLoadsTheNextLevelAtTheSpawnPointItNames()
         {
-            Play(LevelInteractions.Portals);
+            Play(LevelInteractions.Portals, TouchInputType.VIRTUAL_STICK, 200, EPower.CELESTIAL);
 
             Type("key LeftArrow down", "key UpArrow down", "frames 90");
             Assert.Equal("TrampPortal", State);
@@ -219,7 +156,7 @@ namespace Tests
         [Fact]
         public void ABoulderAtAPortalRollsThroughItOnceThePortalLeadsSomewhere()
         {
-            Play(LevelInteractions.Portals);
+            Play(LevelInteractions.Portals, TouchInputType.VIRTUAL_STICK, 200, EPower.CELESTIAL);
             PortalBoulder oBoulder = Find<PortalBoulder>("PortalBoulder");
             Animation oAnimation = oBoulder.GetComponent<Animation>();
             Assert.False(oAnimation.isPlaying);
@@ -230,11 +167,7 @@ namespace Tests
             Assert.True(oAnimation.IsPlaying("PortalBoulder01"));
             Assert.True(oBoulder.GetComponent<Rigidbody>().isKinematic);
 
-            for (int i = 0; i < 70 && oBoulder.GetComponent<Rigidbody>().isKinematic; ++i)
-            {
-                Type("frames 1");
-            }
-            Assert.False(oBoulder.GetComponent<Rigidbody>().isKinematic);
+            Until(() => !oBoulder.GetComponent<Rigidbody>().isKinematic, 70);
         }
         #endregion
 
@@ -299,7 +232,7 @@ namespace Tests
         [Fact]
         public void TheSwitchGateOpensWhenBothSwitchesAreOnAndClosesWhenNoneIs()
         {
-            Play(LevelInteractions.Gates);
+            Play(LevelInteractions.Gates, TouchInputType.VIRTUAL_STICK, 200, EPower.CELESTIAL);
             GateSwitch oGate = Find<GateSwitch>("GateSwitch");
             Assert.False(oGate.GateOpen);
 
@@ -315,7 +248,7 @@ namespace Tests
         [Fact]
         public void TheMoonGateIsOpenWhileTheMoonShows()
         {
-            Play(LevelInteractions.Gates);
+            Play(LevelInteractions.Gates, TouchInputType.VIRTUAL_STICK, 200, EPower.CELESTIAL);
             MoonGate oGate = Find<MoonGate>("MoonGate");
 
             Mask();
@@ -330,7 +263,7 @@ namespace Tests
         [Fact]
         public void TheLayerGateOpensWhenTheTrampWalksIn()
         {
-            Play(LevelInteractions.Gates);
+            Play(LevelInteractions.Gates, TouchInputType.VIRTUAL_STICK, 200, EPower.CELESTIAL);
             GateLayer oGate = Find<GateLayer>("GateLayer");
 
             Type("key RightArrow down", "frames 240");
@@ -341,14 +274,11 @@ namespace Tests
         [Fact]
         public void TheSunGateBreaksAfterTheSunRayHoldsOnIt()
         {
-            Play(LevelInteractions.Gates);
+            Play(LevelInteractions.Gates, TouchInputType.VIRTUAL_STICK, 200, EPower.CELESTIAL);
             SunGate oGate = Find<SunGate>("SunGate");
 
             Mask();
-            Vector3 v3Sun = Camera.main.WorldToScreenPoint(Find<Sun>("Sun").transform.position);
-            Vector3 v3Above = new Vector3(Camera.main.WorldToScreenPoint(oGate.transform.position).x, v3Sun.y, 0.0f);
-            Type("touch 0 " + At(v3Sun) + " down", "frames 2", "touch 0 " + At(v3Above) + " down", "frames 2",
-                "touch 1 " + At(v3Above + Vector3.down * 150.0f) + " down", "frames 30");
+            Shine(oGate.transform.position, 30);
             Assert.True(oGate.GetComponent<Renderer>().enabled);
 
             Type("frames 40");

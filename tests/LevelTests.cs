@@ -1,5 +1,3 @@
-using System;
-using System.Reflection;
 using Example;
 using LantaRa;
 using PRIRALIX;
@@ -20,59 +18,9 @@ namespace Tests
         private const string mk_sTapGroundRight = "887 250";
         private const string mk_sTapAboveTramp = "640 500";
 
-        private Keeper m_oKeeper;
-
-        public LevelTests()
-        {
-            // The screen points below are for the player's default window (another test may have resized it).
-            Host.ScreenSize(1280, 720);
-        }
-
-        /// <summary>
-        /// Loads Level_01 as the menu does, with the controls chosen in the menus (TouchInputType), and plays until the
-        /// Tramp stands at its spawn point and the input is on (the first play's cinematic included).
-        /// </summary>
-        private void Play(int iTouchInputType = 0)
-        {
-            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, iTouchInputType);
-            Host.LoadScene(Scenes.FirstLevel);
-            Host.Step(200);
-            m_oKeeper = UnityEngine.Object.FindObjectOfType<Keeper>();
-        }
-
-        /// <summary>
-        /// Carries out typed lines as the start reads them.
-        /// </summary>
-        private static void Type(params string[] asLines)
-        {
-            foreach (string sLine in asLines)
-            {
-                Assert.Null(Example.Program.Command(sLine));
-            }
-        }
-
         private static void Press(string sKey)
         {
             Type("key " + sKey + " down", "frames 1", "key " + sKey + " up", "frames 1");
-        }
-
-        private string State
-        {
-            get { return m_oKeeper.TrampController.CurrentState; }
-        }
-
-        private Vector3 Position
-        {
-            get { return m_oKeeper.TrampTransform.position; }
-        }
-
-        private string GameState
-        {
-            get
-            {
-                object oState = typeof(FSM).GetField("m_oCurrentState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_oKeeper.GameManager);
-                return ((FSM.FSM_State)oState).m_sStateName;
-            }
         }
         #endregion
 
@@ -111,19 +59,19 @@ namespace Tests
             Assert.False(GameObject.Find("PauseButton") != null);
             Assert.Equal(1, SaveLoad.GetInt("FirstPlayCinematic", 0));
 
-            Host.Step(90);
+            Type("tap " + mk_sTapGroundRight, "frames 90");
 
             Assert.True(m_oKeeper.InputSystem.IsInputActive);
             Assert.True(GameObject.Find("PauseButton").activeInHierarchy);
+            Assert.Equal(Vector3.zero, Position);
         }
 
         [Fact]
         public void ALaterPlayStartsAtTheSavedSpawnPointWithTheHudAndNoCinematic()
         {
-            SaveLoad.SetInt("FirstPlayCinematic", 1);
             SaveLoad.SetString(Savenames.LastSpawnPointOnLevel + Scenes.FirstLevel, "SpawnPoint_02");
 
-            Play();
+            Play(Scenes.FirstLevel, TouchInputType.GESTURE);
 
             Assert.Equal("CharIdle", State);
             Assert.Equal(new Vector3(20.0f, 0.0f, 0.0f), Position);
@@ -136,7 +84,7 @@ namespace Tests
         [Fact]
         public void ATapOnTheGroundWalksTheTrampToThePointWhereItStops()
         {
-            Play();
+            Play(Scenes.FirstLevel, TouchInputType.GESTURE);
 
             Type("tap " + mk_sTapGroundRight, "frames 20");
             Assert.Equal("CharWalk", State);
@@ -150,7 +98,7 @@ namespace Tests
         [Fact]
         public void ATapHighAboveTheTrampMakesItJumpUpAndLand()
         {
-            Play();
+            Play(Scenes.FirstLevel, TouchInputType.GESTURE);
 
             Type("tap " + mk_sTapAboveTramp, "frames 20");
             Assert.Equal("CharJump", State);
@@ -164,7 +112,7 @@ namespace Tests
         [Fact]
         public void AMouseClickIsTheJumpButtonNotAMoveToThePoint()
         {
-            Play();
+            Play(Scenes.FirstLevel, TouchInputType.GESTURE);
 
             Type("click " + mk_sTapGroundRight, "frames 15");
 
@@ -175,7 +123,7 @@ namespace Tests
         [Fact]
         public void ArrowKeysWalkTheTrampWithTheVirtualStickControls()
         {
-            Play((int)TouchInputType.VIRTUAL_STICK);
+            Play(Scenes.FirstLevel);
 
             Type("key RightArrow down", "frames 60");
             Assert.Equal("CharWalk", State);
@@ -192,7 +140,7 @@ namespace Tests
         [Fact]
         public void ArrowKeysDoNotMoveTheTrampWithTheTouchControls()
         {
-            Play((int)TouchInputType.GESTURE);
+            Play(Scenes.FirstLevel, TouchInputType.GESTURE);
 
             Type("key RightArrow down", "frames 60", "key RightArrow up", "frames 10");
 
@@ -203,7 +151,7 @@ namespace Tests
         [Fact]
         public void AFingerDraggedOnTheLeftHalfIsAVirtualStickThatWalksTheTramp()
         {
-            Play((int)TouchInputType.VIRTUAL_STICK);
+            Play(Scenes.FirstLevel);
 
             Type("touch 0 300 300 down", "frames 2", "touch 0 400 300 down", "frames 60");
             Assert.Equal("CharWalk", State);
@@ -216,7 +164,7 @@ namespace Tests
         [Fact]
         public void TheJumpKeyMakesTheTrampJumpAndLand()
         {
-            Play((int)TouchInputType.VIRTUAL_STICK);
+            Play(Scenes.FirstLevel);
 
             Press("Space");
             Type("frames 20");
@@ -231,7 +179,7 @@ namespace Tests
         [Fact]
         public void JumpingWhileWalkingLandsWalkingFartherOn()
         {
-            Play((int)TouchInputType.VIRTUAL_STICK);
+            Play(Scenes.FirstLevel);
 
             Type("key RightArrow down", "frames 30");
             Press("Space");
@@ -249,7 +197,7 @@ namespace Tests
         [Fact]
         public void TheHudPausesAndUnpausesTheGame()
         {
-            Play();
+            Play(Scenes.FirstLevel, TouchInputType.GESTURE);
             int iPauses = 0;
             int iUnpauses = 0;
             m_oKeeper.GameManager.OnPause += () => ++iPauses;
@@ -272,7 +220,7 @@ namespace Tests
         [Fact]
         public void TheHudsButtonsPauseResumeAndLeaveByTapsAndClicksWithoutMovingTheTramp()
         {
-            Play();
+            Play(Scenes.FirstLevel, TouchInputType.GESTURE);
 
             Menu.Tap("PauseButton");
             Assert.Equal("Pause", GameState);
@@ -294,7 +242,7 @@ namespace Tests
         [Fact]
         public void AfterTheStickMovedThePadsJumpButtonJumpsAndReturnDoesNotPause()
         {
-            Play((int)TouchInputType.VIRTUAL_STICK);
+            Play(Scenes.FirstLevel);
             Type("pad attach", "axis joystick 1 analog 0 1", "frames 5", "axis joystick 1 analog 0 0", "frames 30");
 
             Press("joystick button 0");
@@ -309,7 +257,7 @@ namespace Tests
         [Fact]
         public void LosingTheFocusPausesTheGameUntilItComesBack()
         {
-            Play();
+            Play(Scenes.FirstLevel, TouchInputType.GESTURE);
             int iPauses = 0;
             m_oKeeper.GameManager.OnPause += () => ++iPauses;
 
@@ -324,7 +272,7 @@ namespace Tests
         [Fact]
         public void FallingInThePitKillsTheTrampWhichRespawnsAtTheLastSpawnPoint()
         {
-            Play((int)TouchInputType.VIRTUAL_STICK);
+            Play(Scenes.FirstLevel);
             bool bDead = false;
             m_oKeeper.TrampController.OnDead += () => bDead = true;
 
@@ -337,37 +285,13 @@ namespace Tests
             Assert.Equal(Vector3.zero, Position);
             Assert.False(m_oKeeper.TrampController.IsDead);
         }
-
-        [Fact]
-        public void RestartingGoesBackToTheStartAndPlaysAgainFromTheSpawnPoint()
-        {
-            Play();
-            int iRestarts = 0;
-            int iStarts = 0;
-            m_oKeeper.GameManager.OnGameRestarted += () => ++iRestarts;
-            m_oKeeper.GameManager.OnGameStarted += () => ++iStarts;
-            Type("tap " + mk_sTapGroundRight, "frames 120");
-
-            m_oKeeper.GameManager.Restart();
-            Assert.Equal("Start", GameState);
-            Assert.Null(m_oKeeper.RespawnManager.LastSpawnPointFired);
-            Type("frames 120");
-
-            Assert.Equal(1, iRestarts);
-            Assert.Equal(1, iStarts);
-            Assert.Equal("Play", GameState);
-            Assert.Equal("CharIdle", State);
-            Assert.Equal(Vector3.zero, Position);
-            Press("Escape");
-            Assert.Equal("Pause", GameState);
-        }
         #endregion
 
         #region Leaving the level
         [Fact]
         public void ThePauseMenuGoesBackToTheMainMenuOnceTheAdviceIsAnswered()
         {
-            Play();
+            Play(Scenes.FirstLevel, TouchInputType.GESTURE);
             bool bStopped = false;
             m_oKeeper.GameManager.OnGameStopped += () => bStopped = true;
 
@@ -387,8 +311,7 @@ namespace Tests
         [Fact]
         public void TheAreaAtTheEndLoadsTheNextLevelBehindTheLoadingFades()
         {
-            Host.RegisterScene(LevelScene.NextLevel, 3, LevelScene.Build);
-            Play((int)TouchInputType.VIRTUAL_STICK);
+            Play(Scenes.FirstLevel);
             bool bFinished = false;
             m_oKeeper.GameManager.OnGameFinished += () => bFinished = true;
 

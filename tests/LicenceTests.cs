@@ -12,7 +12,6 @@ namespace Tests
 
         public LicenceTests()
         {
-            ToolScenes.Register();
             Host.Platform(RuntimePlatform.Android);
         }
 

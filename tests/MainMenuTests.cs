@@ -120,12 +120,9 @@ namespace Tests
             Host.LoadScene(Scenes.Boot);
             Host.Step();
             // Play, then Return answers the sign-in advice the first save brings (its only button, Yes, is selected).
-            foreach (string sLine in new[] { "frames 60", "key Return down", "frames 1", "key Return up", "frames 30",
+            Type("frames 60", "key Return down", "frames 1", "key Return up", "frames 30",
                 "key Return down", "frames 1", "key Return up", "frames 1",
-                "key DownArrow down", "frames 1", "key DownArrow up", "frames 1", "key Return down", "frames 1", "key Return up" })
-            {
-                Assert.Null(Program.Command(sLine));
-            }
+                "key DownArrow down", "frames 1", "key DownArrow up", "frames 1", "key Return down", "frames 1", "key Return up");
             Assert.Equal("Keyboard", Menu.Selected());
 
             Host.Step(120);
@@ -135,7 +132,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PlayWithoutSaveShowsTheControlsThenFadesInAndLoadsTheFirstLevel()
+        public void PlayWithoutSaveShowsTheControlsSavesLocallyThenFadesInAndLoadsTheFirstLevel()
         {
             Menu.Open();
 
@@ -151,7 +148,9 @@ namespace Tests
 
             Assert.Equal(Scenes.FirstLevel, SceneManager.GetActiveScene().name);
             Assert.Equal(2, SaveLoad.GetInt(PRIRALIX.TrampPlayerInput.TouchInputTypeKey, -1));
+            ForgetSave();
             Assert.Equal(1, SaveLoad.GetInt(mk_sSaveGameAvailable, 0));
+            Assert.Equal(0, SaveLoad.GetInt("SaveOnCloud", 0));
         }
 
         [Fact]
@@ -222,7 +221,7 @@ namespace Tests
         [Fact]
         public void ThePadReachesTheStoryMenuAndTheSocialLinksBelowTheColumn()
         {
-            Assert.Null(Program.Command("pad attach"));
+            Type("pad attach");
             Menu.Open();
 
             foreach (string sWay in new[] { "down", "down", "down", "down", "right", "down" })

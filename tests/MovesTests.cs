@@ -14,34 +14,9 @@ namespace Tests
     public class MovesTests : GameTest
     {
         #region Helpers
-        private Keeper m_oKeeper;
-
-        public MovesTests()
-        {
-            LevelMoves.Register();
-        }
-
-        /// <summary>
-        /// Loads a scene of the moves with the virtual stick controls and plays until the Tramp stands at its spawn point.
-        /// </summary>
-        private void Play(string sScene)
-        {
-            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)TouchInputType.VIRTUAL_STICK);
-            Host.LoadScene(sScene);
-            Host.Step(200);
-            m_oKeeper = Object.FindObjectOfType<Keeper>();
-        }
-
-        private static void Key(string sKey, bool bDown)
-        {
-            Assert.Null(Example.Program.Command("key " + sKey + (bDown ? " down" : " up")));
-        }
-
         private static void Press(string sKey)
         {
-            Key(sKey, true);
-            Host.Step();
-            Key(sKey, false);
+            Type("key " + sKey + " down", "frames 1", "key " + sKey + " up");
         }
 
         /// <summary>
@@ -61,24 +36,9 @@ namespace Tests
             return asStates.ToArray();
         }
 
-        private string State
-        {
-            get { return m_oKeeper.TrampController.CurrentState; }
-        }
-
-        private Vector3 Position
-        {
-            get { return m_oKeeper.TrampTransform.position; }
-        }
-
         private CharRotation.eRotationState Rotation
         {
             get { return m_oKeeper.TrampController.CurrentRotation; }
-        }
-
-        private static T Find<T>(string sName) where T : Component
-        {
-            return GameObject.Find(sName).GetComponent<T>();
         }
         #endregion
 
@@ -88,19 +48,19 @@ namespace Tests
         {
             Play(LevelMoves.WalkScene);
 
-            Key("LeftArrow", true);
+            Type("key LeftArrow down");
             Assert.Equal(new[] { "CharWalk", "CharBounce" }, States(100));
-            Key("LeftArrow", false);
+            Type("key LeftArrow up");
             Assert.Equal(new[] { "CharBounce", "CharIdle" }, States(60));
             Assert.Equal(CharRotation.eRotationState.LEFT, Rotation);
             Assert.Equal(-9.2f, Position.x, 1);
 
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Assert.Equal(new[] { "CharWalk", "CharDrop", "CharWalk" }, States(360));
             Assert.Equal(CharRotation.eRotationState.RIGHT, Rotation);
             Assert.Equal(-3.0f, Position.y, 3);
 
-            Key("RightArrow", false);
+            Type("key RightArrow up");
             Host.Step(10);
             float fStop = Position.x;
             Assert.Equal(new[] { "CharIdle" }, States(60));
@@ -112,9 +72,9 @@ namespace Tests
         public void TheTrampStandingStillTurnsToFaceTheCamera()
         {
             Play(LevelMoves.WalkScene);
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Host.Step(60);
-            Key("RightArrow", false);
+            Type("key RightArrow up");
             Host.Step(5);
             Assert.Equal(CharRotation.eRotationState.RIGHT, Rotation);
 
@@ -133,9 +93,9 @@ namespace Tests
             GrabbableManager oGrabbables = Object.FindObjectOfType<GrabbableManager>();
             Vector3 v3Grab = m_oKeeper.TrampTransform.Find("GrabCollider").position;
             Assert.Null(oGrabbables.GetNearestGrabbable(v3Grab));
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Host.Step(60);
-            Key("RightArrow", false);
+            Type("key RightArrow up");
 
             Press("Space");
             Assert.Equal(new[] { "CharJump", "CharGrabLanding", "CharGrab" }, States(60));
@@ -143,12 +103,12 @@ namespace Tests
             Host.Step(60);
             Assert.Same(Find<GFTerrain>("Ledge"), oGrabbables.GetNearestGrabbable(m_oKeeper.TrampTransform.Find("GrabCollider").position));
 
-            Key("DownArrow", true);
+            Type("key DownArrow down");
             Assert.Equal(new[] { "CharDrop", "CharIdle" }, States(60));
-            Key("DownArrow", false);
+            Type("key DownArrow up");
             Assert.Equal(0.0f, Position.y, 3);
 
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Host.Step(20);
             Press("Space");
             Assert.Equal(new[] { "CharJump", "CharGrabLanding", "CharGrab", "CharAnimationMove", "CharIdle", "CharWalk" }, States(150));
@@ -161,13 +121,13 @@ namespace Tests
         public void JumpingAwayFromTheLedgeLetsItGo()
         {
             Play(LevelMoves.GrabScene);
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Host.Step(60);
-            Key("RightArrow", false);
+            Type("key RightArrow up");
             Press("Space");
             Host.Step(60);
 
-            Key("LeftArrow", true);
+            Type("key LeftArrow down");
             Host.Step(2);
             Press("Space");
 
@@ -184,13 +144,13 @@ namespace Tests
         private void ClimbToTheTop()
         {
             Play(LevelMoves.LadderScene);
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Host.Step(90);
-            Key("RightArrow", false);
+            Type("key RightArrow up");
             Host.Step(10);
-            Key("UpArrow", true);
+            Type("key UpArrow down");
             Assert.Equal(new[] { "CharAnimationCorrection", "CharStairsIdle", "CharStairsClimb", "CharStairsIdle" }, States(200));
-            Key("UpArrow", false);
+            Type("key UpArrow up");
         }
 
         [Fact]
@@ -201,9 +161,9 @@ namespace Tests
             Assert.Equal(6.0f, Position.y, 3);
             Assert.Same(Find<Ladder>("Ladder"), m_oKeeper.TrampController.CurrentLadder);
 
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Assert.Equal(new[] { "CharAnimationCorrection", "CharIdle", "CharWalk" }, States(70));
-            Key("RightArrow", false);
+            Type("key RightArrow up");
 
             Assert.True(Position.x > 9.0f);
             Assert.Equal(6.0f, Position.y, 3);
@@ -214,15 +174,15 @@ namespace Tests
         public void TheTrampWalkingOntoTheLadderFromAboveClimbsDownAndLeavesItAtTheBottom()
         {
             ClimbToTheTop();
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Host.Step(80);
-            Key("RightArrow", false);
+            Type("key RightArrow up");
             Host.Step(20);
 
-            Key("LeftArrow", true);
+            Type("key LeftArrow down");
             Assert.Equal(new[] { "CharWalk", "CharAnimationCorrection" }, States(90));
-            Key("LeftArrow", false);
-            Key("DownArrow", true);
+            Type("key LeftArrow up");
+            Type("key DownArrow down");
             Assert.Equal(new[] { "CharAnimationCorrection", "CharStairsIdle", "CharStairsClimb", "CharAnimationMove", "CharIdle" }, States(300));
 
             Assert.Equal(7.0f, Position.x, 3);
@@ -234,7 +194,7 @@ namespace Tests
         {
             ClimbToTheTop();
 
-            Key("LeftArrow", true);
+            Type("key LeftArrow down");
             Press("Space");
 
             Assert.Equal(new[] { "CharJump", "CharWalk" }, States(120));
@@ -249,17 +209,17 @@ namespace Tests
         {
             Play(LevelMoves.SwimScene);
 
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Assert.Equal(new[] { "CharWalk", "CharSwimIdle", "CharSwim" }, States(150));
-            Key("RightArrow", false);
+            Type("key RightArrow up");
             Host.Step(480);
             Assert.Equal("CharSwimIdle", State);
             Assert.InRange(Position.y, -2.5f, -1.0f);
             Assert.True(m_oKeeper.TrampController.IsInWater);
 
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Assert.Equal(new[] { "CharSwim", "CharAnimationCorrection", "CharIdle", "CharWalk" }, States(150));
-            Key("RightArrow", false);
+            Type("key RightArrow up");
             Assert.Equal(0.0f, Position.y, 3);
             Assert.True(Position.x > 20.0f);
             Assert.InRange(SaveLoad.GetFloat("Save_" + AchievementType.SWIM_FOR_TIME), 8.0f, 12.0f);
@@ -275,14 +235,14 @@ namespace Tests
             int iDeaths = 0;
             m_oKeeper.TrampController.OnDead += () => ++iDeaths;
             Rigidbody oRock = Find<Rigidbody>("Rock_01");
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Host.Step(50);
-            Key("RightArrow", false);
+            Type("key RightArrow up");
             Assert.False(oRock.isKinematic);
 
-            Key("LeftArrow", true);
+            Type("key LeftArrow down");
             Assert.Equal(new[] { "CharWalk", "CharDead" }, States(150));
-            Key("LeftArrow", false);
+            Type("key LeftArrow up");
             Assert.Equal(1, iDeaths);
             Assert.Equal(new[] { "CharDead", "CharBoot", "CharRespawn", "CharIdle" }, States(240));
 
@@ -302,9 +262,9 @@ namespace Tests
             oBased.OnSpawnPoint += () => ++iFired;
             Assert.False(oBased.IsSpawnPointFired);
 
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Assert.Equal(new[] { "CharWalk", "CharDrop", "CharDead" }, States(300));
-            Key("RightArrow", false);
+            Type("key RightArrow up");
             Assert.True(oBased.IsSpawnPointFired);
             Assert.Equal(1, iFired);
             Host.Step(240);
@@ -320,14 +280,8 @@ namespace Tests
         private static RockBullet NextShot()
         {
             RockBullet[] aoRocks = GameObject.Find("EnemyRock").GetComponentsInChildren<RockBullet>();
-            for (int i = 0; i < 300 && System.Array.Exists(aoRocks, o => o.IsShot); ++i)
-            {
-                Host.Step();
-            }
-            for (int i = 0; i < 600 && !System.Array.Exists(aoRocks, o => o.IsShot); ++i)
-            {
-                Host.Step();
-            }
+            Until(() => !System.Array.Exists(aoRocks, o => o.IsShot), 300);
+            Until(() => System.Array.Exists(aoRocks, o => o.IsShot));
             return System.Array.Find(aoRocks, o => o.IsShot);
         }
 
@@ -335,9 +289,9 @@ namespace Tests
         public void TheRockEnemyShootsTheTrampDeadUnlessItJumpsOverTheRock()
         {
             Play(LevelMoves.DeathScene);
-            Key("LeftArrow", true);
+            Type("key LeftArrow down");
             Host.Step(36);
-            Key("LeftArrow", false);
+            Type("key LeftArrow up");
 
             RockBullet oRock = NextShot();
             Press("Space");
@@ -354,17 +308,14 @@ namespace Tests
         {
             Play(LevelMoves.PulleyScene);
             Transform oCrate = GameObject.Find("PulleyCrate").transform;
-            Key("RightArrow", true);
+            Type("key RightArrow down");
             Assert.Equal(new[] { "CharWalk", "CharDead" }, States(60));
-            Key("RightArrow", false);
+            Type("key RightArrow up");
             Vector3 v3Stopped = oCrate.position;
             Host.Step(60);
             Assert.Equal(v3Stopped, oCrate.position);
 
-            while (State != "CharBoot")
-            {
-                Host.Step();
-            }
+            Until(() => State == "CharBoot");
 
             Assert.Equal(12.0f, oCrate.position.x, 0);
             Host.Step(30);

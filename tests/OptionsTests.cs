@@ -109,7 +109,7 @@ namespace Tests
             Menu.Click("Yes");
 
             Assert.True(Host.QuitRequested);
-            Assert.Equal(640, Screen.width);
+            Assert.Equal(640, UnityEngine.Screen.width);
             ForgetSave();
             Assert.Equal(0, SaveLoad.GetInt("Resolution", -1));
         }
@@ -127,8 +127,8 @@ namespace Tests
 
             Assert.False(Menu.Shown("GraphicsWindow"));
             Assert.Equal(4, QualitySettings.antiAliasing);
-            Assert.False(Screen.fullScreen);
-            Assert.Equal(1920, Screen.width);
+            Assert.False(UnityEngine.Screen.fullScreen);
+            Assert.Equal(1920, UnityEngine.Screen.width);
             Assert.Equal("Sound", Menu.Selected());
             ForgetSave();
             Assert.Equal(LantaRa.QualityLevel.LOW, Quality.QualityLevel);
@@ -153,8 +153,6 @@ namespace Tests
 
             ForgetSave();
             SetLanguageAsAtStart(LanguageCode.EN);
-            AudioManager.SetSoundOn(true);
-            AudioManager.SetMusicOn(true);
             Host.LoadScene(Scenes.Boot);
             Host.Step(5);
             Menu.Click("OptionsButton");
@@ -201,7 +199,7 @@ namespace Tests
         [Fact]
         public void ThePadChangesEachGraphicSettingInTheWindowAndItsListsThenAppliesThem()
         {
-            Assert.Null(Example.Program.Command("pad attach"));
+            Type("pad attach");
             OpenOptions();
             Menu.Stick("down");
             Menu.Stick("down");
@@ -228,7 +226,7 @@ namespace Tests
 
             Assert.False(Menu.Shown("GraphicsWindow"));
             Assert.Equal(4, QualitySettings.antiAliasing);
-            Assert.False(Screen.fullScreen);
+            Assert.False(UnityEngine.Screen.fullScreen);
             Assert.Equal("Sound", Menu.Selected());
             ForgetSave();
             Assert.Equal(LantaRa.QualityLevel.LOW, Quality.QualityLevel);

@@ -1,7 +1,5 @@
-using System;
 using DarkTonic.MasterAudio;
 using Example;
-using LantaRa;
 using PRIRALIX;
 using UnityEngine;
 using Xunit;
@@ -15,106 +13,12 @@ namespace Tests
     public class PlatformsTests : GameTest
     {
         #region Helpers
-        private Keeper m_oKeeper;
-
-        public PlatformsTests()
-        {
-            LevelPlatforms.Register();
-            Host.ScreenSize(1280, 720);
-        }
-
-        /// <summary>
-        /// Plays a level with the powers owned, until the Tramp stands at the spawn point (touch controls).
-        /// </summary>
-        private void Play(string sScene, params EPower[] aePowers)
-        {
-            foreach (EPower ePower in aePowers)
-            {
-                SaveLoad.SetInt(Savenames.GodPowerPrefix + ePower, 1);
-            }
-            SaveLoad.SetInt("FirstPlayCinematic", 1);
-            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
-            Host.LoadScene(sScene);
-            Host.Step(120);
-            m_oKeeper = UnityEngine.Object.FindObjectOfType<Keeper>();
-        }
-
-        private static void Type(params string[] asLines)
-        {
-            foreach (string sLine in asLines)
-            {
-                Assert.Null(Example.Program.Command(sLine));
-            }
-        }
-
-        private static string At(Vector3 v3Screen)
-        {
-            return ((int)v3Screen.x) + " " + ((int)v3Screen.y);
-        }
-
-        private static string Screen(Vector3 v3World)
-        {
-            return At(Camera.main.WorldToScreenPoint(v3World));
-        }
-
         /// <summary>
         /// Taps the ground at a point: the Tramp walks there.
         /// </summary>
         private static void WalkTo(float fX, float fY, int iFrames)
         {
-            Type("tap " + Screen(new Vector3(fX, fY, 0.0f)), "frames " + iFrames);
-        }
-
-        /// <summary>
-        /// Steps frames until a condition holds (at most iMax frames).
-        /// </summary>
-        private static void StepUntil(Func<bool> oCondition, int iMax)
-        {
-            for (int i = 0; i < iMax && !oCondition(); ++i)
-            {
-                Host.Step();
-            }
-            Assert.True(oCondition());
-        }
-
-        /// <summary>
-        /// Presses and releases the Tramp: God mode on (a tap on it: off).
-        /// </summary>
-        private void PressTramp()
-        {
-            string sTramp = Screen(Tramp.position + Vector3.up);
-            Type("touch 0 " + sTramp + " down", "frames 2", "touch 0 " + sTramp + " up", "frames 90");
-        }
-
-        /// <summary>
-        /// In God mode: drags the sun (first finger) above a point and shoots its ray down (second finger, kept down for
-        /// some frames); answers where the first finger is.
-        /// </summary>
-        private static Vector3 Shine(Vector3 v3Target, int iFrames)
-        {
-            Vector3 v3Sun = Camera.main.WorldToScreenPoint(UnityEngine.Object.FindObjectOfType<Sun>().transform.position);
-            Vector3 v3Above = new Vector3(Camera.main.WorldToScreenPoint(v3Target).x, v3Sun.y, 0.0f);
-            Type("touch 0 " + At(v3Sun) + " down", "frames 2");
-            for (int i = 1; i <= 10; ++i)
-            {
-                Type("touch 0 " + At(Vector3.Lerp(v3Sun, v3Above, i / 10.0f)) + " down", "frames 1");
-            }
-            Type("touch 1 " + At(v3Above + Vector3.down * 150.0f) + " down", "frames " + iFrames);
-            return v3Above;
-        }
-
-        /// <summary>
-        /// In God mode: two fingers turn the earth 1 degree a frame for some frames, then lift.
-        /// </summary>
-        private static void Turn(int iDegrees)
-        {
-            Type("touch 0 400 360 down", "touch 1 880 360 down", "frames 2");
-            for (int i = 1; i <= iDegrees; ++i)
-            {
-                Vector3 v3Half = Quaternion.Euler(0.0f, 0.0f, i) * new Vector3(240.0f, 0.0f, 0.0f);
-                Type("touch 0 " + At(new Vector3(640.0f, 360.0f, 0.0f) - v3Half) + " down", "touch 1 " + At(new Vector3(640.0f, 360.0f, 0.0f) + v3Half) + " down", "frames 1");
-            }
-            Type("touch 0 400 360 up", "touch 1 880 360 up", "frames 2");
+            Type("tap " + At(Screen(new Vector3(fX, fY, 0.0f))), "frames " + iFrames);
         }
 
         private static float Signed(float fAngle)
@@ -122,19 +26,9 @@ namespace Tests
             return fAngle > 180.0f ? fAngle - 360.0f : fAngle;
         }
 
-        private static Transform Find(string sName)
-        {
-            return GameObject.Find(sName).transform;
-        }
-
         private Transform Tramp
         {
             get { return m_oKeeper.TrampTransform; }
-        }
-
-        private string State
-        {
-            get { return m_oKeeper.TrampController.CurrentState; }
         }
         #endregion
 
@@ -142,22 +36,22 @@ namespace Tests
         [Fact]
         public void TheLiftTheTrampStepsOnCarriesItAndTheCrateOnItUpAndIsBackDownOnRespawn()
         {
-            Play(LevelPlatforms.Ride);
-            Transform oLift = Find("Lift");
-            Transform oCrate = Find("Crate");
+            Play(LevelPlatforms.Ride, TouchInputType.GESTURE);
+            Transform oLift = Find("Lift").transform;
+            Transform oCrate = Find("Crate").transform;
 
             WalkTo(5.0f, 0.0f, 150);
             Assert.Equal("CharIdle", State);
             Assert.Equal(4.95f, oLift.position.y, 3);
             Assert.Same(oLift, Tramp.parent);
-            Assert.Equal(4.95f, Tramp.position.y, 2);
+            Assert.Equal(4.95f, Position.y, 2);
             Assert.Same(oLift, oCrate.parent);
             Assert.Equal(5.45f, oCrate.position.y, 3);
 
             WalkTo(12.0f, 5.0f, 30);
-            StepUntil(() => m_oKeeper.TrampController.IsDead, 300);
-            StepUntil(() => State == "CharIdle", 300);
-            Assert.Equal(Vector3.zero, Tramp.position);
+            Until(() => m_oKeeper.TrampController.IsDead, 300);
+            Until(() => State == "CharIdle", 300);
+            Assert.Equal(Vector3.zero, Position);
             Assert.Null(Tramp.parent);
             Assert.Equal(-0.05f, oLift.position.y, 3);
             Assert.Equal(string.Empty, Errors());
@@ -166,9 +60,9 @@ namespace Tests
         [Fact]
         public void AFlyingPlatformSinksUnderARockLandingOnItAndRisesAgainOnceTheEarthsRotationSlidesTheRockOff()
         {
-            Play(LevelPlatforms.Ride, EPower.EARTHROTATE);
-            Transform oPlatform = Find("FlyingPlatform");
-            Transform oRock = Find("Rock");
+            Play(LevelPlatforms.Ride, TouchInputType.GESTURE, 200, EPower.EARTHROTATE);
+            Transform oPlatform = Find("FlyingPlatform").transform;
+            Transform oRock = Find("Rock").transform;
             Assert.Equal(3.0f, oPlatform.position.y, 3);
 
             WalkTo(-3.0f, 0.0f, 240);
@@ -188,30 +82,30 @@ namespace Tests
         [Fact]
         public void TheFallingPlatformLowersTheTrampOntoTheCrumblingOneWhichBreaksUnderItAndBothAreBackOnRespawn()
         {
-            Play(LevelPlatforms.Fall);
-            Transform oFalling = Find("FallingPlatform");
-            Transform oPiece = Find("Piece0");
+            Play(LevelPlatforms.Fall, TouchInputType.GESTURE);
+            Transform oFalling = Find("FallingPlatform").transform;
+            Transform oPiece = Find("Piece0").transform;
             Rigidbody oBody = oPiece.GetComponent<Rigidbody>();
 
             WalkTo(4.5f, 0.0f, 60);
             Assert.Equal(-0.05f, oFalling.position.y, 3);
             Type("frames 90");
             Assert.Equal(-2.05f, oFalling.position.y, 3);
-            Assert.Equal(-2.05f, Tramp.position.y, 2);
+            Assert.Equal(-2.05f, Position.y, 2);
             Assert.Equal("CharIdle", State);
 
             WalkTo(7.5f, -2.0f, 30);
             Assert.Null(Tramp.parent);
-            StepUntil(() => !oBody.isKinematic, 180);
+            Until(() => !oBody.isKinematic, 180);
             Assert.True(Find("Dust").GetComponent<ParticleSystem>().isPlaying);
             Assert.True(oPiece.gameObject.activeSelf);
 
             // The pieces fall, the Tramp with them.
-            StepUntil(() => m_oKeeper.TrampController.IsDead, 300);
+            Until(() => m_oKeeper.TrampController.IsDead, 300);
             Assert.True(oPiece.position.y < -2.5f);
             Assert.False(oPiece.gameObject.activeSelf);
-            StepUntil(() => State == "CharIdle", 300);
-            Assert.Equal(Vector3.zero, Tramp.position);
+            Until(() => State == "CharIdle", 300);
+            Assert.Equal(Vector3.zero, Position);
             Assert.Equal(-0.05f, oFalling.position.y, 3);
             Assert.True(oPiece.gameObject.activeSelf);
             Assert.True(oBody.isKinematic);
@@ -222,7 +116,7 @@ namespace Tests
         [Fact]
         public void TheBigMouthLitBySunShowsTheAppearingPlatformWhichHoldsTheTrampUntilItFadesAway()
         {
-            Play(LevelPlatforms.Fall, EPower.CELESTIAL);
+            Play(LevelPlatforms.Fall, TouchInputType.GESTURE, 200, EPower.CELESTIAL);
             AppearingPlatform oPlatform = UnityEngine.Object.FindObjectOfType<AppearingPlatform>();
             Renderer oRenderer = oPlatform.GetComponent<Renderer>();
             Assert.False(oRenderer.enabled);
@@ -236,13 +130,13 @@ namespace Tests
             WalkTo(-5.5f, 0.0f, 90);
             Assert.Equal(1.0f, oRenderer.material.color.a, 3);
             Assert.Equal("CharIdle", State);
-            Assert.InRange(Tramp.position.x, -7.0f, -4.0f);
-            Assert.Equal(-0.05f, Tramp.position.y, 2);
+            Assert.InRange(Position.x, -7.0f, -4.0f);
+            Assert.Equal(-0.05f, Position.y, 2);
 
-            StepUntil(() => !oPlatform.GetComponent<Collider>().enabled, 300);
+            Until(() => !oPlatform.GetComponent<Collider>().enabled, 300);
             Assert.False(oRenderer.enabled);
             Assert.Equal(0.0f, oRenderer.material.color.a, 3);
-            StepUntil(() => Tramp.position.y < -1.0f, 60);
+            Until(() => Position.y < -1.0f, 60);
         }
         #endregion
 
@@ -250,15 +144,15 @@ namespace Tests
         [Fact]
         public void InGodModeTheSwingFollowsTheEarthRotationAndBackInHumanModeSwingsToRest()
         {
-            Play(LevelPlatforms.Swing, EPower.EARTHROTATE);
-            Transform oArm = Find("SwingArmBase");
-            Transform oPlatform = Find("SwingPlatform");
+            Play(LevelPlatforms.Swing, TouchInputType.GESTURE, 200, EPower.EARTHROTATE);
+            Transform oArm = Find("SwingArmBase").transform;
+            Transform oPlatform = Find("SwingPlatform").transform;
             PressTramp();
             Assert.Equal("CharGod", State);
 
             Turn(40);
             Assert.Equal(-30.0f, Signed(oArm.eulerAngles.z), 2);
-            Assert.Equal(Find("SwingArmJoint").position, oPlatform.position);
+            Assert.Equal(Find("SwingArmJoint").transform.position, oPlatform.position);
             Assert.True(oPlatform.position.x < 3.0f);
 
             PressTramp();
@@ -279,8 +173,8 @@ namespace Tests
         [Fact]
         public void TheSunRayHeldOnASunPlatformSetsItMovingOnceBackInHumanModeAndTheMoonStopsIt()
         {
-            Play(LevelPlatforms.SunLift, EPower.CELESTIAL);
-            Transform oLift = Find("SunLift");
+            Play(LevelPlatforms.SunLift, TouchInputType.GESTURE, 200, EPower.CELESTIAL);
+            Transform oLift = Find("SunLift").transform;
             Sun oSun = UnityEngine.Object.FindObjectOfType<Sun>();
             PressTramp();
 
@@ -297,7 +191,7 @@ namespace Tests
 
             // Back in God mode, the sun flicked away: the moon shows.
             PressTramp();
-            Vector3 v3From = Camera.main.WorldToScreenPoint(oSun.transform.position);
+            Vector3 v3From = Screen(oSun.transform.position);
             for (int i = 0; i <= 5; ++i)
             {
                 Type("touch 0 " + At(v3From + Vector3.right * 60.0f * i) + " down", "frames 1");
@@ -316,8 +210,8 @@ namespace Tests
         [Fact]
         public void TheTrampFellsTheColumnIntoTheCatapultWhichKillsTheRockAndTheRespawnSetsTheColumnBack()
         {
-            Play(LevelPlatforms.ColumnFall);
-            Transform oColumn = Find("Column");
+            Play(LevelPlatforms.ColumnFall, TouchInputType.GESTURE);
+            Transform oColumn = Find("Column").transform;
             GameObject oSupport = GameObject.Find("ColumnSupport");
             Animator oCatapult = Find("Catapult").GetComponent<Animator>();
             FSMRockController oRock = UnityEngine.Object.FindObjectOfType<FSMRockController>();
@@ -330,16 +224,16 @@ namespace Tests
             Assert.False(oSupport.activeSelf);
 
             // It falls into the catapult and rests on its base.
-            StepUntil(() => oCatapult.GetCurrentAnimatorStateInfo(0).IsName("Launch"), 120);
+            Until(() => oCatapult.GetCurrentAnimatorStateInfo(0).IsName("Launch"), 120);
             Type("frames 70");
             Assert.Equal(-3.5f, oColumn.position.y, 3);
             Assert.Equal("EnemyDead", oRock.CurrentState);
 
             WalkTo(6.0f, 0.0f, 0);
-            StepUntil(() => m_oKeeper.TrampController.IsDead, 300);
+            Until(() => m_oKeeper.TrampController.IsDead, 300);
             Host.Step();
             Assert.True(oColumn.GetComponent<Rigidbody>().isKinematic);
-            StepUntil(() => State == "CharIdle", 300);
+            Until(() => State == "CharIdle", 300);
             Assert.True(oSupport.activeSelf);
             Assert.Equal(new Vector3(8.0f, 3.0f, 0.0f), oColumn.position);
             Assert.False(oColumn.GetComponent<Rigidbody>().isKinematic);

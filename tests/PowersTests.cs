@@ -13,60 +13,6 @@ namespace Tests
     public class PowersTests : GameTest
     {
         #region Helpers
-        private Keeper m_oKeeper;
-
-        public PowersTests()
-        {
-            Host.ScreenSize(1280, 720);
-            LevelPowers.Register();
-        }
-
-        private void Play(string sLevel, params EPower[] aePowers)
-        {
-            Play(sLevel, true, aePowers);
-        }
-
-        /// <summary>
-        /// Loads a level (the mask caught or not, powers owned) and plays until the Tramp stands at its spawn point.
-        /// </summary>
-        private void Play(string sLevel, bool bMaskCaught, params EPower[] aePowers)
-        {
-            foreach (EPower ePower in aePowers)
-            {
-                SaveLoad.SetInt(Savenames.GodPowerPrefix + ePower, 1);
-            }
-            SaveLoad.SetInt("FirstPlayCinematic", 1);
-            SaveLoad.SetInt(Savenames.FirstMaskCatched, bMaskCaught ? 1 : 0);
-            Host.LoadScene(sLevel);
-            Host.Step(200);
-            m_oKeeper = UnityEngine.Object.FindObjectOfType<Keeper>();
-        }
-
-        private static void Type(params string[] asLines)
-        {
-            foreach (string sLine in asLines)
-            {
-                Assert.Null(Example.Program.Command(sLine));
-            }
-        }
-
-        private void GodMode()
-        {
-            string sTramp = Screen(m_oKeeper.TrampTransform.position + Vector3.up);
-            Type("touch 0 " + sTramp + " down", "frames 2", "touch 0 " + sTramp + " up", "frames 90");
-            Assert.Equal("CharGod", m_oKeeper.TrampController.CurrentState);
-        }
-
-        private static Vector3 ScreenPoint(Vector3 v3World)
-        {
-            return UnityEngine.Camera.main.WorldToScreenPoint(v3World);
-        }
-
-        private static string At(Vector3 v3Screen)
-        {
-            return ((int)v3Screen.x) + " " + ((int)v3Screen.y);
-        }
-
         /// <summary>
         /// A finger put down at a point and moved to another in steps (one frame each), kept down.
         /// </summary>
@@ -88,19 +34,15 @@ namespace Tests
             Drag(0, v3From, v3From + v3Direction * 300.0f, 5);
             Type("touch 0 " + At(v3From + v3Direction * 300.0f) + " up", "frames 1");
         }
-
-        private static string Screen(Vector3 v3World)
-        {
-            return At(ScreenPoint(v3World));
-        }
         #endregion
 
         #region The mask
         [Fact]
         public void PressingAndReleasingTheTrampSwitchesIntoGodModeAndATapOnItBackWithEverythingReacting()
         {
-            Play(LevelPowers.MaskLevel);
-            string sTramp = Screen(m_oKeeper.TrampTransform.position + Vector3.up);
+            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
+            Play(LevelPowers.MaskLevel, TouchInputType.GESTURE);
+            string sTramp = At(Screen(Position + Vector3.up));
             Renderer oStatue = GameObject.Find("Statue").GetComponent<Renderer>();
             ParticleSystem oFire = GameObject.Find("Fire").GetComponent<ParticleSystem>();
             Assert.Equal("Stone", oStatue.sharedMaterial.name);
@@ -146,13 +88,14 @@ namespace Tests
         [Fact]
         public void TheMaskSwitchesOnlyOnceCaughtAPressReleasedAwayFromTheTrampIsCancelledAndTabSwitchesAtOnce()
         {
-            Play(LevelPowers.MaskLevel, false);
-            string sTramp = Screen(m_oKeeper.TrampTransform.position + Vector3.up);
-            string sAway = Screen(m_oKeeper.TrampTransform.position + new Vector3(0.0f, 1.0f, 0.0f) + Vector3.right * 4.0f);
+            Play(LevelPowers.MaskLevel, TouchInputType.GESTURE);
+            string sTramp = At(Screen(Position + Vector3.up));
+            string sAway = At(Screen(Position + new Vector3(4.0f, 1.0f, 0.0f)));
             Type("touch 0 " + sTramp + " down", "frames 2", "touch 0 " + sTramp + " up", "frames 2", "key Tab down", "frames 1", "key Tab up", "frames 60");
             Assert.False(m_oKeeper.MaskManager.IsInGodState);
 
-            Play(LevelPowers.MaskLevel);
+            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
+            Play(LevelPowers.MaskLevel, TouchInputType.GESTURE);
             NewMaskInput oMaskInput = UnityEngine.Object.FindObjectOfType<NewMaskInput>();
             Type("touch 0 " + sTramp + " down", "frames 2");
             Assert.True(oMaskInput.IsInTransitionToGodState);
@@ -161,9 +104,9 @@ namespace Tests
             Assert.False(m_oKeeper.MaskManager.IsInGodState);
             Assert.Equal(0.0f, m_oKeeper.TrampTransform.position.x, 3);
 
-            Type("key Tab down", "frames 1", "key Tab up", "frames 90");
+            Mask();
             Assert.Equal("CharGod", m_oKeeper.TrampController.CurrentState);
-            Type("key Tab down", "frames 1", "key Tab up", "frames 90");
+            Mask();
             Assert.Equal("CharIdle", m_oKeeper.TrampController.CurrentState);
             Assert.False(m_oKeeper.MaskManager.IsInGodState);
         }
@@ -171,17 +114,18 @@ namespace Tests
         [Fact]
         public void APowerNotAcquiredDoesNothingInGodMode()
         {
-            Play(LevelPowers.RainLevel);
-            GodMode();
+            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
+            Play(LevelPowers.RainLevel, TouchInputType.GESTURE);
+            PressTramp();
             Transform oCloud = GameObject.Find("SmallCloud").transform;
-            Drag(0, ScreenPoint(oCloud.position), ScreenPoint(new Vector3(2.5f, 8.0f, -1.0f)), 10);
-            Type("touch 0 " + At(ScreenPoint(new Vector3(2.5f, 8.0f, -1.0f))) + " up", "frames 1");
+            Drag(0, Screen(oCloud.position), Screen(new Vector3(2.5f, 8.0f, -1.0f)), 10);
+            Type("touch 0 " + At(Screen(new Vector3(2.5f, 8.0f, -1.0f))) + " up", "frames 1");
             Assert.Equal(-9.0f, oCloud.position.x, 3);
 
-            Play(LevelPowers.RiftLevel);
-            GodMode();
+            Play(LevelPowers.RiftLevel, TouchInputType.GESTURE);
+            PressTramp();
             Transform oRift = GameObject.Find("Rift").transform;
-            Drag(1, ScreenPoint(oRift.position), ScreenPoint(oRift.position) + Vector3.right * 200.0f, 20);
+            Drag(1, Screen(oRift.position), Screen(oRift.position) + Vector3.right * 200.0f, 20);
             Assert.Equal(-4.0f, oRift.position.x, 3);
         }
         #endregion
@@ -190,11 +134,12 @@ namespace Tests
         [Fact]
         public void WalkingIntoAnUnlockMakesTheTrampAcquireThePowerWhichIsSavedAndRestoredOnTheNextPlay()
         {
-            Play(LevelPowers.UnlockLevel);
+            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
+            Play(LevelPowers.UnlockLevel, TouchInputType.GESTURE);
             Assert.False(m_oKeeper.GPManager.IsPowerOwned(EPower.RAIN));
             Assert.False(m_oKeeper.GPManager.RainPower.Available);
 
-            Type("tap " + Screen(new Vector3(8.0f, 0.0f, 0.0f)), "frames 60");
+            Type("tap " + At(Screen(new Vector3(8.0f, 0.0f, 0.0f))), "frames 60");
             Assert.Equal("TrampPA", m_oKeeper.TrampController.CurrentState);
             Assert.False(m_oKeeper.InputSystem.IsInputActive);
             Assert.True(m_oKeeper.GPManager.IsPowerOwned(EPower.RAIN));
@@ -208,9 +153,9 @@ namespace Tests
             Assert.True(m_oKeeper.InputSystem.IsInputActive);
             Assert.False(GameObject.Find("FloatingMask") != null);
 
-            Type("tap " + Screen(m_oKeeper.TrampTransform.position + Vector3.up), "frames 60", "key Escape down", "frames 1", "key Escape up", "frames 1");
+            Type("tap " + At(Screen(Position + Vector3.up)), "frames 60", "key Escape down", "frames 1", "key Escape up", "frames 1");
             ForgetSave();
-            Play(LevelPowers.UnlockLevel);
+            Play(LevelPowers.UnlockLevel, TouchInputType.GESTURE);
             Assert.True(m_oKeeper.GPManager.IsPowerOwned(EPower.RAIN));
             Assert.True(m_oKeeper.GPManager.RainPower.Available);
             Assert.False(GameObject.Find("RainUnlock").GetComponent<Collider>().enabled);
@@ -222,11 +167,12 @@ namespace Tests
         [Fact]
         public void TheCelestialUnlockBuildsThePyramidAndShowsItsLadderBeforeTheGodMode()
         {
-            Play(LevelPowers.CelestialUnlockLevel);
+            SaveLoad.SetInt(Savenames.FirstMaskCatched, 1);
+            Play(LevelPowers.CelestialUnlockLevel, TouchInputType.GESTURE);
             Assert.False(GameObject.Find("PyramidLadder") != null);
             Assert.False(GameObject.Find("PyramidStep") != null);
 
-            Type("tap " + Screen(new Vector3(8.0f, 0.0f, 0.0f)), "frames 130");
+            Type("tap " + At(Screen(new Vector3(8.0f, 0.0f, 0.0f))), "frames 130");
             Assert.Equal(1, SaveLoad.GetInt(Savenames.GodPowerPrefix + EPower.CELESTIAL, 0));
             Assert.False(GameObject.Find("ArkPlatforms") != null);
             Assert.True(GameObject.Find("PyramidStep").GetComponent<Animation>().IsPlaying("PyramidRise"));
@@ -250,18 +196,18 @@ namespace Tests
         [Fact]
         public void TheSunDraggedAboveAMirrorShinesItsRayOnItWhichBouncesOntoTheSunGateAndBreaksIt()
         {
-            Play(LevelPowers.SunLevel, EPower.CELESTIAL);
-            GodMode();
+            Play(LevelPowers.SunLevel, TouchInputType.GESTURE, 200, EPower.CELESTIAL);
+            PressTramp();
             Sun oSun = UnityEngine.Object.FindObjectOfType<Sun>();
             SunRay oRay = UnityEngine.Object.FindObjectOfType<SunRay>();
             GameObject oMirror = GameObject.Find("Mirror");
             GameObject oGate = GameObject.Find("SunGate");
-            Vector3 v3Sun = ScreenPoint(oSun.transform.position);
-            Vector3 v3Above = new Vector3(ScreenPoint(oMirror.transform.position).x, v3Sun.y, 0.0f);
+            Vector3 v3Sun = Screen(oSun.transform.position);
+            Vector3 v3Above = new Vector3(Screen(oMirror.transform.position).x, v3Sun.y, 0.0f);
 
             Drag(0, v3Sun, v3Above, 10);
             Assert.True(oSun.Selected);
-            Assert.Equal(v3Above.x, ScreenPoint(oSun.transform.position).x, 0);
+            Assert.Equal(v3Above.x, Screen(oSun.transform.position).x, 0);
             Assert.False(oRay.IsObjectHitBySun(oMirror));
 
             Type("touch 1 " + At(v3Above + Vector3.down * 150.0f) + " down", "frames 10");
@@ -288,8 +234,8 @@ namespace Tests
         [Fact]
         public void FlickingTheSunAwayBringsTheNightWhoseMoonPhasesByTapOpenPortalsAndGatesAndMovePlatforms()
         {
-            Play(LevelPowers.SunMoonLevel, EPower.CELESTIAL);
-            GodMode();
+            Play(LevelPowers.SunMoonLevel, TouchInputType.GESTURE, 200, EPower.CELESTIAL);
+            PressTramp();
             Sun oSun = UnityEngine.Object.FindObjectOfType<Sun>();
             Moon oMoon = UnityEngine.Object.FindObjectOfType<Moon>();
             MoonGate oGate = UnityEngine.Object.FindObjectOfType<MoonGate>();
@@ -299,7 +245,7 @@ namespace Tests
             Assert.False(oMoon.IsVisible);
             Assert.Equal(-0.5f, oSpikes.position.y, 3);
 
-            Flick(ScreenPoint(oSun.transform.position), Vector3.right);
+            Flick(Screen(oSun.transform.position), Vector3.right);
             Type("frames 150");
             Assert.True(oMoon.IsVisible);
             Assert.False(oSun.IsVisible);
@@ -310,14 +256,14 @@ namespace Tests
             Assert.False(oPortal.CanBeUsed());
             Assert.Equal(1.0f, oPlatform.position.y, 3);
 
-            Type("tap " + At(ScreenPoint(oMoon.transform.position)), "frames 120");
+            Type("tap " + At(Screen(oMoon.transform.position)), "frames 120");
             Assert.Equal(Moon.eMoonPhase.WAXING, oMoon.CurrentPhase);
             Assert.True(oPortal.CanBeUsed());
             Assert.Equal("PortalB", oPortal.DestinationPortal.name);
             Assert.True(GameObject.Find("PortalAWaxingMoonFX").GetComponent<ParticleSystem>().isPlaying);
             Assert.Equal(4.0f, oPlatform.position.y, 3);
 
-            Flick(ScreenPoint(oMoon.transform.position), Vector3.left);
+            Flick(Screen(oMoon.transform.position), Vector3.left);
             Type("frames 150");
             Assert.True(oSun.IsVisible);
             Assert.False(oMoon.IsVisible);
@@ -331,20 +277,20 @@ namespace Tests
         [Fact]
         public void MoonPhasesFollowOneAnotherAndOnlyTheWaxingMoonLinksThePortalAndMovesItsPlatform()
         {
-            Play(LevelPowers.SunMoonLevel, EPower.CELESTIAL);
-            GodMode();
+            Play(LevelPowers.SunMoonLevel, TouchInputType.GESTURE, 200, EPower.CELESTIAL);
+            PressTramp();
             Moon oMoon = UnityEngine.Object.FindObjectOfType<Moon>();
             Portal oPortal = GameObject.Find("PortalA").GetComponent<Portal>();
             Transform oPlatform = GameObject.Find("MoonPlatform").transform;
             Type("key R down", "frames 1", "key R up", "frames 150");
             Assert.True(oMoon.IsVisible);
 
-            Type("tap " + At(ScreenPoint(oMoon.transform.position)), "frames 40");
+            Type("tap " + At(Screen(oMoon.transform.position)), "frames 40");
             Assert.Equal(Moon.eMoonPhase.WAXING, oMoon.CurrentPhase);
             Assert.True(oPortal.CanBeUsed());
             Assert.True(oPlatform.position.y > 1.0f);
 
-            Type("key F down", "frames 1", "key F up", "frames 30", "tap " + At(ScreenPoint(oMoon.transform.position)), "frames 150");
+            Type("key F down", "frames 1", "key F up", "frames 30", "tap " + At(Screen(oMoon.transform.position)), "frames 150");
             Assert.Equal(Moon.eMoonPhase.FULL, oMoon.CurrentPhase);
             Assert.False(oPortal.CanBeUsed());
             float fStopped = oPlatform.position.y;
@@ -361,14 +307,14 @@ namespace Tests
         [Fact]
         public void BackFromGodModeTheTrampWalksIntoThePortalTheWaxingMoonOpenedAndComesOutAtItsPair()
         {
-            Play(LevelPowers.SunMoonLevel, EPower.CELESTIAL);
-            GodMode();
+            Play(LevelPowers.SunMoonLevel, TouchInputType.GESTURE, 200, EPower.CELESTIAL);
+            PressTramp();
             Moon oMoon = UnityEngine.Object.FindObjectOfType<Moon>();
-            Type("key R down", "frames 1", "key R up", "frames 150", "tap " + At(ScreenPoint(oMoon.transform.position)), "frames 40");
+            Type("key R down", "frames 1", "key R up", "frames 150", "tap " + At(Screen(oMoon.transform.position)), "frames 40");
             Assert.Equal(Moon.eMoonPhase.WAXING, oMoon.CurrentPhase);
-            Type("tap " + Screen(m_oKeeper.TrampTransform.position + Vector3.up), "frames 90");
+            Type("tap " + At(Screen(Position + Vector3.up)), "frames 90");
 
-            Type("tap " + Screen(new Vector3(4.0f, 1.0f, 0.0f)), "frames 60");
+            Type("tap " + At(Screen(new Vector3(4.0f, 1.0f, 0.0f))), "frames 60");
             Assert.Equal("TrampPortal", m_oKeeper.TrampController.CurrentState);
             Type("frames 120");
             Assert.Equal(new Vector3(10.0f, 0.0f, 0.0f), m_oKeeper.TrampTransform.position);
@@ -378,14 +324,15 @@ namespace Tests
         [Fact]
         public void InGodModeTheKeysSelectTheSunThenTheTargetBesideItWhichTheRayShinesOnWhileReturnIsHeld()
         {
-            Play(LevelPowers.SunLevel, EPower.CELESTIAL);
+            Play(LevelPowers.SunLevel, TouchInputType.GESTURE, 200, EPower.CELESTIAL);
             Renderer oSunMarker = GameObject.Find("SunMarker").GetComponent<Renderer>();
             Transform oTarget = GameObject.Find("Marker").transform;
             SunRay oRay = UnityEngine.Object.FindObjectOfType<SunRay>();
             GameObject oGate = GameObject.Find("SunGate");
             Assert.False(oSunMarker.enabled);
 
-            Type("key Tab down", "frames 1", "key Tab up", "frames 90", "key Return down", "frames 1", "key Return up", "frames 2");
+            Mask();
+            Type("key Return down", "frames 1", "key Return up", "frames 2");
             Assert.True(oSunMarker.enabled);
             Assert.Equal(0.75f, oSunMarker.material.mainTextureOffset.x);
 
@@ -400,7 +347,7 @@ namespace Tests
             Assert.Equal(1.0f, oTarget.localScale.x, 3);
             Assert.False(oRay.IsObjectHitBySun(oGate));
 
-            Type("key Tab down", "frames 1", "key Tab up", "frames 90");
+            Mask();
             Assert.False(oSunMarker.enabled);
             Assert.Equal(string.Empty, Errors());
         }
@@ -408,20 +355,20 @@ namespace Tests
         [Fact]
         public void InGodModeASunTargetUnderTheFingerIsSelectedHighlightedAndShoneOnUntilReleased()
         {
-            Play(LevelPowers.SunLevel, EPower.CELESTIAL);
+            Play(LevelPowers.SunLevel, TouchInputType.GESTURE, 200, EPower.CELESTIAL);
             Transform oMarker = GameObject.Find("Marker").transform;
             Assert.False(oMarker.GetComponent<Renderer>().enabled);
-            GodMode();
+            PressTramp();
             SunRay oRay = UnityEngine.Object.FindObjectOfType<SunRay>();
             GameObject oGate = GameObject.Find("SunGate");
             Assert.True(oMarker.GetComponent<Renderer>().enabled);
             Assert.Equal(Vector3.one, oMarker.localScale);
 
-            Type("touch 0 " + At(ScreenPoint(oMarker.position)) + " down", "frames 10");
+            Type("touch 0 " + At(Screen(oMarker.position)) + " down", "frames 10");
             Assert.Equal(1.25f, oMarker.localScale.x, 3);
             Assert.True(oRay.IsObjectHitBySun(oGate));
 
-            Type("touch 0 " + At(ScreenPoint(oMarker.position)) + " up", "frames 2");
+            Type("touch 0 " + At(Screen(oMarker.position)) + " up", "frames 2");
             Assert.Equal(Vector3.one, oMarker.localScale);
             Assert.False(oRay.IsObjectHitBySun(oGate));
             Assert.True(oGate.GetComponent<Renderer>().enabled);
@@ -433,8 +380,8 @@ namespace Tests
         [Fact]
         public void DraggingACloudNearAnotherMakesItRainWhichFillsWaterGrowsPlantsAndFruitTurnsMillsAndOpensTheFountain()
         {
-            Play(LevelPowers.RainLevel, EPower.RAIN);
-            GodMode();
+            Play(LevelPowers.RainLevel, TouchInputType.GESTURE, 200, EPower.RAIN);
+            PressTramp();
             Transform oSmall = GameObject.Find("SmallCloud").transform;
             Transform oPool = GameObject.Find("Pool").transform;
             Transform oWheel = GameObject.Find("MillWheel").transform;
@@ -444,8 +391,8 @@ namespace Tests
             Assert.False(DarkTonic.MasterAudio.MasterAudio.IsPlayingASourceInGroup("sfx_powers_storm_rain"));
             Assert.Equal(0.0f, oPool.position.y);
 
-            Vector3 v3Near = ScreenPoint(new Vector3(2.5f, 8.0f, -1.0f));
-            Drag(0, ScreenPoint(oSmall.position), v3Near, 10);
+            Vector3 v3Near = Screen(new Vector3(2.5f, 8.0f, -1.0f));
+            Drag(0, Screen(oSmall.position), v3Near, 10);
             Assert.True(DarkTonic.MasterAudio.MasterAudio.IsPlayingASourceInGroup("sfx_powers_storm_rain"));
             Type("frames 120");
 
@@ -473,11 +420,11 @@ namespace Tests
         [Fact]
         public void ARiftDraggedInGodModeSlidesWithinItsLimitsAndWhatListensMovesWithIt()
         {
-            Play(LevelPowers.RiftLevel, EPower.RIFT);
+            Play(LevelPowers.RiftLevel, TouchInputType.GESTURE, 200, EPower.RIFT);
             Transform oRift = GameObject.Find("Rift").transform;
             Transform oPlatform = GameObject.Find("MillPlatform").transform;
             Rigidbody oBoulder = GameObject.Find("Boulder").GetComponent<Rigidbody>();
-            Vector3 v3Rift = ScreenPoint(oRift.position);
+            Vector3 v3Rift = Screen(oRift.position);
             Vector3 v3Far = v3Rift + Vector3.right * 800.0f;
 
             // Out of God mode the drag is not heard.
@@ -485,7 +432,7 @@ namespace Tests
             Type("touch 1 " + At(v3Far) + " up", "frames 2");
             Assert.Equal(-4.0f, oRift.position.x, 3);
 
-            GodMode();
+            PressTramp();
             Drag(1, v3Rift, v3Rift + Vector3.left * 100.0f, 5);
             Type("touch 1 " + At(v3Rift + Vector3.left * 100.0f) + " up", "frames 2");
             Assert.Equal(-4.0f, oRift.position.x, 3);
@@ -511,11 +458,11 @@ namespace Tests
         [Fact]
         public void TwoFingersTurningInGodModeTiltTheWorldTheCameraAndGravityAndWhatListensRotates()
         {
-            Play(LevelPowers.EarthLevel, EPower.EARTHROTATE);
+            Play(LevelPowers.EarthLevel, TouchInputType.GESTURE, 200, EPower.EARTHROTATE);
             Transform oWindmill = GameObject.Find("Windmill").transform;
             Transform oObelisk = GameObject.Find("Obelisk").transform;
             Transform oCamera = UnityEngine.Camera.main.transform;
-            GodMode();
+            PressTramp();
             float fWindmill = oWindmill.rotation.eulerAngles.z;
 
             Vector3 v3Center = new Vector3(640.0f, 360.0f, 0.0f);
@@ -539,7 +486,7 @@ namespace Tests
             Assert.False(DarkTonic.MasterAudio.MasterAudio.IsPlayingASourceInGroup("sfx_powers_earthquake_big"));
             Assert.Equal(fWindmill, oWindmill.rotation.eulerAngles.z, 3);
 
-            Type("tap " + Screen(m_oKeeper.TrampTransform.position + Vector3.up), "frames 90");
+            Type("tap " + At(Screen(Position + Vector3.up)), "frames 90");
             Assert.False(m_oKeeper.MaskManager.IsInGodState);
             Assert.Equal(0.0f, oCamera.rotation.eulerAngles.z, 3);
             Assert.Equal(new Vector3(0.0f, -9.8f, 0.0f), Physics.gravity);

@@ -16,70 +16,13 @@ namespace Tests
     public class PropsTests : GameTest
     {
         #region Helpers
-        private Keeper m_oKeeper;
-
-        public PropsTests()
-        {
-            Host.ScreenSize(1280, 720);
-            LevelProps.Register();
-        }
-
-        private void Play(string sScene, TouchInputType eInput = TouchInputType.VIRTUAL_STICK)
-        {
-            SaveLoad.SetInt(TrampPlayerInput.TouchInputTypeKey, (int)eInput);
-            SaveLoad.SetInt("FirstPlayCinematic", 1);
-            Host.LoadScene(sScene);
-            Host.Step(200);
-            m_oKeeper = Object.FindObjectOfType<Keeper>();
-        }
-
-        private static void Type(params string[] asLines)
-        {
-            foreach (string sLine in asLines)
-            {
-                Assert.Null(Example.Program.Command(sLine));
-            }
-        }
-
-        private static void StepUntil(System.Func<bool> oCondition, int iMax)
-        {
-            for (int i = 0; i < iMax && !oCondition(); ++i)
-            {
-                Host.Step();
-            }
-            Assert.True(oCondition());
-        }
-
-        /// <summary>
-        /// Holds a key until the Tramp has passed a point (to the right or left), then lets it go.
-        /// </summary>
-        private void WalkPast(float fX)
-        {
-            bool bRight = fX > X;
-            Type("key " + (bRight ? "RightArrow" : "LeftArrow") + " down");
-            StepUntil(() => bRight ? X > fX : X < fX, 400);
-            Type("key " + (bRight ? "RightArrow" : "LeftArrow") + " up");
-        }
-
         /// <summary>
         /// Walks right into the spikes at 28 and plays until the Tramp stands again at its last spawn point.
         /// </summary>
         private void DieAndRespawn()
         {
-            Type("key RightArrow down");
-            StepUntil(() => m_oKeeper.TrampController.IsDead, 400);
-            Type("key RightArrow up");
-            StepUntil(() => m_oKeeper.TrampController.CurrentState == "CharIdle", 300);
-        }
-
-        private float X
-        {
-            get { return m_oKeeper.TrampTransform.position.x; }
-        }
-
-        private static T Find<T>(string sName) where T : Component
-        {
-            return GameObject.Find(sName).GetComponent<T>();
+            Walk("RightArrow", () => m_oKeeper.TrampController.IsDead);
+            Until(() => State == "CharIdle", 300);
         }
         #endregion
 
@@ -102,7 +45,7 @@ namespace Tests
             oTramp.OnTriggerTrampExit += () => asEvents.Add("tramp-");
             oTramp.OnTriggerTrampUpdate += () => ++iStays;
 
-            WalkPast(12.5f);
+            WalkTo(12.5f);
             Host.Step(90);
             Assert.Contains("layer+Capsule", asEvents);
             Assert.Contains("layer-Capsule", asEvents);
@@ -134,7 +77,7 @@ namespace Tests
             oPlate.GetComponent<CollidedWith>().OnCollidedWith += (oBody, iLayer) => asEvents.Add("with " + oBody.name + " " + iLayer);
             Assert.False(MasterAudio.IsPlayingASourceInGroup("sfx_ambience_rockShatter"));
 
-            WalkPast(-2.0f);
+            WalkTo(-2.0f);
             Host.Step(90);
             Assert.Single(av3Speeds);
             Assert.True(av3Speeds[0].y < -5.0f);
@@ -159,13 +102,13 @@ namespace Tests
             Assert.False(oDoor.isPlaying);
             Assert.Equal(0.0f, oHint.color.a);
 
-            WalkPast(7.0f);
+            WalkTo(7.0f);
             Assert.True(oDoor.isPlaying);
             Host.Step(40);
             Assert.Equal(1.0f, oHint.color.a);
             Assert.Equal(1, SaveLoad.GetInt(LevelProps.HintSave));
 
-            WalkPast(23.0f);
+            WalkTo(23.0f);
             ForgetSave();
             Play(LevelProps.PropsScene);
             Assert.Equal(1.0f, Find<Text>("Hint").color.a);
@@ -178,16 +121,16 @@ namespace Tests
         {
             Play(LevelProps.PropsScene);
             ParticleSystem oDust = Find<ParticleSystem>("Dust");
-            WalkPast(8.9f);
+            WalkTo(8.9f);
             Host.Step(2);
             Assert.True(oDust.isPlaying);
             Assert.Same(m_oKeeper.TrampTransform, oDust.transform.parent);
             Assert.Equal(new Vector3(0.0f, 0.5f, 0.0f), oDust.transform.localPosition);
 
-            WalkPast(10.5f);
+            WalkTo(10.5f);
             Host.Step(2);
             Assert.False(oDust.isPlaying);
-            WalkPast(8.9f);
+            WalkTo(8.9f);
             Host.Step(2);
             Assert.False(oDust.isPlaying);
             Assert.Equal(string.Empty, Errors());
@@ -202,7 +145,7 @@ namespace Tests
             Assert.False(oView.activeSelf);
 
             Type("key Space down", "frames 1", "key Space up");
-            StepUntil(() => oView.activeSelf, 60);
+            Until(() => oView.activeSelf, 60);
             Assert.True(m_oKeeper.TrampTransform.position.y >= 0.5f);
             Assert.Equal(string.Empty, Errors());
         }
@@ -222,14 +165,14 @@ namespace Tests
             }
             Assert.True(Find<Rigidbody>("GravityStone").IsSleeping());
 
-            WalkPast(12.0f);
+            WalkTo(12.0f);
             Assert.False(oLoose.isKinematic);
-            StepUntil(() => oLoose.transform.position.y < 0.6f, 120);
-            WalkPast(23.0f);
+            Until(() => oLoose.transform.position.y < 0.6f, 120);
+            WalkTo(23.0f);
             // The rock let fall at 24 breaks the plank off its post.
             GameObject oPlank = GameObject.Find("Plank");
-            WalkPast(24.5f);
-            StepUntil(() => oPlank.GetComponent<HingeJoint>() == null && oPlank.transform.position.y < 1.0f, 120);
+            WalkTo(24.5f);
+            Until(() => oPlank.GetComponent<HingeJoint>() == null && oPlank.transform.position.y < 1.0f, 120);
 
             Vector3 v3Loose = Vector3.zero;
             Vector3 v3Boulder = Vector3.zero;
@@ -239,7 +182,7 @@ namespace Tests
                 v3Boulder = GameObject.Find("Boulder").transform.position;
             };
             DieAndRespawn();
-            Assert.Equal(22.0f, X, 3);
+            Assert.Equal(22.0f, Position.x, 3);
             Assert.Equal(new Vector3(11.0f, 6.0f, 0.0f), v3Loose);
             Assert.Equal(new Vector3(13.0f, 3.0f, 0.0f), v3Boulder);
             Assert.Equal(new Vector3(15.0f, 0.5f, 0.0f), GameObject.Find("GravityCrate").transform.position);
@@ -256,23 +199,17 @@ namespace Tests
         #endregion
 
         #region Input
-        private static string Screen(Vector3 v3World)
-        {
-            Vector3 v3Screen = Camera.main.WorldToScreenPoint(v3World);
-            return (int)v3Screen.x + " " + (int)v3Screen.y;
-        }
-
         [Fact]
         public void InsideThePointOffsetAreaATapOnTheGroundIsReadHigherSoTheTrampJumpsAndOutsideItWalks()
         {
             Play(LevelProps.InputScene, TouchInputType.GESTURE);
-            Type("tap " + Screen(new Vector3(3.0f, 0.2f, 0.0f)), "frames 3");
-            Assert.Equal("CharJump", m_oKeeper.TrampController.CurrentState);
-            StepUntil(() => m_oKeeper.TrampController.CurrentState == "CharIdle", 200);
-            Assert.True(X > 2.0f);
+            Type("tap " + At(Screen(new Vector3(3.0f, 0.2f, 0.0f))), "frames 3");
+            Assert.Equal("CharJump", State);
+            Until(() => State == "CharIdle", 200);
+            Assert.True(Position.x > 2.0f);
 
-            Type("tap " + Screen(new Vector3(X + 3.0f, 0.2f, 0.0f)), "frames 3");
-            Assert.Equal("CharWalk", m_oKeeper.TrampController.CurrentState);
+            Type("tap " + At(Screen(new Vector3(Position.x + 3.0f, 0.2f, 0.0f))), "frames 3");
+            Assert.Equal("CharWalk", State);
             Assert.Equal(string.Empty, Errors());
         }
 
@@ -282,13 +219,13 @@ namespace Tests
             Play(LevelProps.InputScene);
             SunRay oRay = Object.FindObjectOfType<SunRay>();
             Assert.Equal(0.0f, Host.Get<Plane>(oRay, "m_oRayPositionPlane").distance);
-            WalkPast(5.8f);
+            WalkTo(5.8f);
             Host.Step(2);
             Plane oPlane = Host.Get<Plane>(oRay, "m_oRayPositionPlane");
             Assert.Equal(3.0f, Mathf.Abs(oPlane.distance), 3);
             Assert.Equal(Vector3.back, oPlane.normal);
 
-            WalkPast(8.0f);
+            WalkTo(8.0f);
             Host.Step(2);
             Assert.Equal(0.0f, Host.Get<Plane>(oRay, "m_oRayPositionPlane").distance, 3);
         }

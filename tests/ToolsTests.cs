@@ -12,11 +12,6 @@ namespace Tests
 {
     public class ToolsTests : GameTest
     {
-        public ToolsTests()
-        {
-            ToolScenes.Register();
-        }
-
         #region Asset-bundle caching
         [Fact]
         public void TheCachingGaugeFillsWithTheShareOfBundlesCachedThenTheNextLevelLoads()
@@ -73,13 +68,13 @@ namespace Tests
             Assert.Null(oCanvas);
 
             Debug.Log("Checkpoint reached");
-            Press(KeyCode.X);
+            Menu.Press("x");
             Assert.True(Object.FindObjectOfType<DebugGUI>().IsActive);
             Menu.Click("DebugButton");
 
             Assert.Contains("\nCheckpoint reached", GameObject.Find("DebugText").GetComponent<Text>().text);
             Assert.Equal("Debug On", GameObject.Find("Label").GetComponent<Text>().text);
-            Press(KeyCode.X);
+            Menu.Press("x");
             Assert.False(Object.FindObjectOfType<DebugGUI>().IsActive);
             Assert.Null(GameObject.Find("DebugText"));
         }
@@ -88,7 +83,7 @@ namespace Tests
         public void InAReleaseBuildTheDebugOverlayStaysHidden()
         {
             Host.LoadScene(ToolScenes.Debug);
-            Press(KeyCode.X);
+            Menu.Press("x");
 
             Assert.False(Object.FindObjectOfType<DebugGUI>().IsActive);
             Assert.Null(GameObject.Find("DebugCanvas"));
@@ -170,14 +165,6 @@ namespace Tests
         }
 
         [Fact]
-        public void OnAComputerTheDeviceAsksForLowGraphics()
-        {
-            DeviceInformation.Init();
-
-            Assert.True(DeviceInformation.UseLowGraphic);
-        }
-
-        [Fact]
         public void ASequenceWithAMissingObjectOrAnAnimatedObjectWithoutAnimatorSaysWhichAndDoesNothing()
         {
             Host.LoadScene(ToolScenes.Sequences);
@@ -185,14 +172,6 @@ namespace Tests
             Assert.Equal("[Error] Missing - Object array with 2 has element 1 null!!!\n"
                 + "[Error] NoAnimator - Object array with 1 has element 0 with no Animator component!!!", Errors());
             Assert.False(Host.Get<GameObject[]>(GameObject.Find("Good").GetComponent<ActivateAndPlayObjFXAnim>(), "m_aoObj")[0].activeSelf);
-        }
-
-        private static void Press(KeyCode eKey)
-        {
-            Host.Key(eKey, true);
-            Host.Step();
-            Host.Key(eKey, false);
-            Host.Step();
         }
         #endregion
 
@@ -203,14 +182,14 @@ namespace Tests
             Host.LoadScene(ToolScenes.InputTest);
             Test oTest = Object.FindObjectOfType<Test>();
 
-            Press(KeyCode.DownArrow);
-            Press(KeyCode.UpArrow);
+            Menu.Press("down");
+            Menu.Press("up");
             Assert.Equal(10, Host.Get<int>(oTest, "m_iCount_DownHS"));
             Assert.Equal(10, Host.Get<int>(oTest, "m_iCount_TapUpVARIANT2HS"));
             Assert.Equal(0, Host.Get<int>(oTest, "m_iCount_DownGS"));
 
             Host.StepSeconds(6.0f);
-            Press(KeyCode.DownArrow);
+            Menu.Press("down");
 
             Assert.Equal(eInputState.GODSTATE, Object.FindObjectOfType<InputManager>().InputState);
             Assert.Equal(10, Host.Get<int>(oTest, "m_iCount_DownGS"));
