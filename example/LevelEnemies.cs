@@ -110,7 +110,7 @@ namespace Example
                 "m_oCollider", Box("Collider", oRock.transform, 0, false, Vector3.zero, Vector3.one * 1.5f),
                 "m_oCoreTrigger", Box("CoreTrigger", oRock.transform, 0, true, Vector3.zero, Vector3.one),
                 "m_oHitTrigger", Box("HitTrigger", oRock.transform, 0, true, Vector3.zero, Vector3.one * 1.2f),
-                "m_oPlatformGrab", Obj("PlatformGrab", oRock.transform), "m_fxMain", Fx("FXMain", oRock.transform), "m_FXRockBullet", Fx("FXRockBullet", oRock.transform),
+                "m_oPlatformGrab", Obj("PlatformGrab", oRock.transform), "m_oSFXPosition", oRock.transform, "m_fxMain", Fx("FXMain", oRock.transform), "m_FXRockBullet", Fx("FXRockBullet", oRock.transform),
                 "m_oRock", new[] { Bullet("RockBullet_0", oRock.transform, new Vector3(0.0f, 1.6f, 0.5f)), Bullet("RockBullet_1", oRock.transform, new Vector3(0.0f, 1.6f, -0.5f)) },
                 "m_fMaxShotDistance", 5.0f, "m_fDelayTimeBetweenHits", 1.0f, "m_fForce", 200.0f);
             States(oRock, dicLinks, typeof(EnemyRockStateBoot), typeof(EnemyRockStateIdle), typeof(EnemyRockStateClosed), typeof(EnemyRockStateInsideAggroArea),

@@ -238,6 +238,7 @@ namespace Tests
             Assert.Equal(new Vector3(8.0f, 3.0f, 0.0f), oColumn.position);
             Assert.False(oColumn.GetComponent<Rigidbody>().isKinematic);
             Assert.True(oCatapult.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
+            Assert.Equal(string.Empty, Errors());
         }
         #endregion
     }
