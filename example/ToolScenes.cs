@@ -34,7 +34,7 @@ namespace Example
             Host.RegisterScene(InputTest, 14, BuildInputTest);
             Host.RegisterScene(CristalPuzzle, 15, BuildCristalPuzzle);
             Host.RegisterScene(Sequences, 16, BuildSequences);
-            Host.RegisterAssetBundle(ABUtils.LevelsBundle + "/" + Scenes.FirstLevel.ToLower(), Scenes.FirstLevel);
+            Host.RegisterAssetBundle(ABUtils.LevelsBundle + "/" + Scenes.FirstLevel.ToLower());
             Host.RegisterAssetBundle("environment" + ABUtils.HighQualitySuffix);
             Host.RegisterAssetBundle("environment" + ABUtils.LowQualitySuffix);
             Host.RegisterAssetBundle("characters");

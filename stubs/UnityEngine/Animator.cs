@@ -165,24 +165,16 @@ namespace UnityEngine
         internal enum ConditionMode
         {
             Trigger,
-            If,
-            IfNot,
-            FloatGreater,
-            FloatLess,
-            IntGreater,
-            IntLess,
-            IntEquals,
-            IntNotEqual
+            If
         }
 
         /// <summary>
-        /// A condition of a transition on a parameter; make them with AnimatorGraph.Trigger, If, IntEquals, ...
+        /// A condition of a transition on a parameter; make them with AnimatorGraph.Trigger or If.
         /// </summary>
         public sealed class Condition
         {
             internal ConditionMode m_eMode;
             internal int m_iParameter;
-            internal float m_fThreshold;
         }
 
         internal sealed class Machine
@@ -345,7 +337,7 @@ namespace UnityEngine
         /// </summary>
         public static Condition Trigger(string sParameter)
         {
-            return MakeCondition(ConditionMode.Trigger, sParameter, 0.0f);
+            return MakeCondition(ConditionMode.Trigger, sParameter);
         }
 
         /// <summary>
@@ -353,50 +345,12 @@ namespace UnityEngine
         /// </summary>
         public static Condition If(string sParameter)
         {
-            return MakeCondition(ConditionMode.If, sParameter, 0.0f);
+            return MakeCondition(ConditionMode.If, sParameter);
         }
 
-        /// <summary>
-        /// The bool is false.
-        /// </summary>
-        public static Condition IfNot(string sParameter)
+        private static Condition MakeCondition(ConditionMode eMode, string sParameter)
         {
-            return MakeCondition(ConditionMode.IfNot, sParameter, 0.0f);
-        }
-
-        public static Condition FloatGreater(string sParameter, float fValue)
-        {
-            return MakeCondition(ConditionMode.FloatGreater, sParameter, fValue);
-        }
-
-        public static Condition FloatLess(string sParameter, float fValue)
-        {
-            return MakeCondition(ConditionMode.FloatLess, sParameter, fValue);
-        }
-
-        public static Condition IntGreater(string sParameter, int iValue)
-        {
-            return MakeCondition(ConditionMode.IntGreater, sParameter, iValue);
-        }
-
-        public static Condition IntLess(string sParameter, int iValue)
-        {
-            return MakeCondition(ConditionMode.IntLess, sParameter, iValue);
-        }
-
-        public static Condition IntEquals(string sParameter, int iValue)
-        {
-            return MakeCondition(ConditionMode.IntEquals, sParameter, iValue);
-        }
-
-        public static Condition IntNotEqual(string sParameter, int iValue)
-        {
-            return MakeCondition(ConditionMode.IntNotEqual, sParameter, iValue);
-        }
-
-        private static Condition MakeCondition(ConditionMode eMode, string sParameter, float fThreshold)
-        {
-            return new Condition { m_eMode = eMode, m_iParameter = Animator.StringToHash(sParameter), m_fThreshold = fThreshold };
+            return new Condition { m_eMode = eMode, m_iParameter = Animator.StringToHash(sParameter) };
         }
         #endregion
 
@@ -1029,27 +983,7 @@ namespace UnityEngine
 
         private bool Holds(AnimatorGraph.Condition oCondition)
         {
-            int iId = oCondition.m_iParameter;
-            switch (oCondition.m_eMode)
-            {
-                case AnimatorGraph.ConditionMode.Trigger:
-                case AnimatorGraph.ConditionMode.If:
-                    return GetBool(iId);
-                case AnimatorGraph.ConditionMode.IfNot:
-                    return !GetBool(iId);
-                case AnimatorGraph.ConditionMode.FloatGreater:
-                    return GetFloat(iId) > oCondition.m_fThreshold;
-                case AnimatorGraph.ConditionMode.FloatLess:
-                    return GetFloat(iId) < oCondition.m_fThreshold;
-                case AnimatorGraph.ConditionMode.IntGreater:
-                    return GetInteger(iId) > oCondition.m_fThreshold;
-                case AnimatorGraph.ConditionMode.IntLess:
-                    return GetInteger(iId) < oCondition.m_fThreshold;
-                case AnimatorGraph.ConditionMode.IntEquals:
-                    return GetInteger(iId) == (int)oCondition.m_fThreshold;
-                default:
-                    return GetInteger(iId) != (int)oCondition.m_fThreshold;
-            }
+            return GetBool(oCondition.m_iParameter);
         }
 
         /// <summary>

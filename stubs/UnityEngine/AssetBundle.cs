@@ -10,7 +10,7 @@ namespace UnityEngine
     /// </summary>
     public class AssetBundle : Object
     {
-        private static readonly Dictionary<string, string[]> s_asRegistered = new Dictionary<string, string[]>();
+        private static readonly List<string> s_asRegistered = new List<string>();
 
         static AssetBundle()
         {
@@ -25,7 +25,7 @@ namespace UnityEngine
             string sName = sPath.Replace('\\', '/');
             string sRoot = Application.streamingAssetsPath.Replace('\\', '/') + "/";
             sName = sName.StartsWith(sRoot) ? sName.Substring(sRoot.Length) : Path.GetFileName(sName);
-            if (!s_asRegistered.ContainsKey(sName))
+            if (!s_asRegistered.Contains(sName))
             {
                 return null;
             }
@@ -39,7 +39,7 @@ namespace UnityEngine
         {
             if (typeof(T) == typeof(AssetBundleManifest))
             {
-                List<string> asBundles = new List<string>(s_asRegistered.Keys);
+                List<string> asBundles = new List<string>(s_asRegistered);
                 asBundles.Remove(name);
                 return (T)(Object)new AssetBundleManifest(asBundles.ToArray());
             }
@@ -51,9 +51,12 @@ namespace UnityEngine
             m_bDestroyed = true;
         }
 
-        internal static void Register(string sName, string[] asScenes)
+        internal static void Register(string sName)
         {
-            s_asRegistered[sName] = asScenes;
+            if (!s_asRegistered.Contains(sName))
+            {
+                s_asRegistered.Add(sName);
+            }
         }
     }
 
@@ -78,11 +81,11 @@ namespace UnityEngine
     public static partial class Host
     {
         /// <summary>
-        /// Registers an asset bundle by name (e.g. "levels/level_01") with the scenes it holds.
+        /// Registers an asset bundle by name (e.g. "levels/level_01").
         /// </summary>
-        public static void RegisterAssetBundle(string sName, params string[] asScenes)
+        public static void RegisterAssetBundle(string sName)
         {
-            AssetBundle.Register(sName, asScenes);
+            AssetBundle.Register(sName);
         }
     }
 }

@@ -90,12 +90,6 @@ namespace UnityEngine
             get { return new Color(1f, 0f, 1f, 1f); }
         }
 
-        /// <summary>Fully transparent (0, 0, 0, 0).</summary>
-        public static Color clear
-        {
-            get { return new Color(0f, 0f, 0f, 0f); }
-        }
-
         #endregion
 
         /// <summary>

@@ -254,28 +254,6 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Calls the named method on the object and all its parents.
-        /// </summary>
-        public void SendMessageUpwards(string sMethodName, object oValue = null, SendMessageOptions eOptions = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform oCurrent = m_oTransform; oCurrent != null; oCurrent = oCurrent.m_oParent)
-            {
-                Engine.SendMessage(oCurrent.gameObject, sMethodName, oValue, SendMessageOptions.DontRequireReceiver);
-            }
-        }
-
-        /// <summary>
-        /// Calls the named method on the object and all its children.
-        /// </summary>
-        public void BroadcastMessage(string sMethodName, object oValue = null, SendMessageOptions eOptions = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Transform oChild in m_oTransform.GetComponentsInChildren<Transform>(true))
-            {
-                Engine.SendMessage(oChild.gameObject, sMethodName, oValue, SendMessageOptions.DontRequireReceiver);
-            }
-        }
-
-        /// <summary>
         /// Active object by name, or by path "a/b".
         /// </summary>
         public static GameObject Find(string sName)
@@ -401,16 +379,6 @@ namespace UnityEngine
         public void SendMessage(string sMethodName, SendMessageOptions eOptions)
         {
             m_oGameObject.SendMessage(sMethodName, eOptions);
-        }
-
-        public void SendMessageUpwards(string sMethodName, object oValue = null, SendMessageOptions eOptions = SendMessageOptions.RequireReceiver)
-        {
-            m_oGameObject.SendMessageUpwards(sMethodName, oValue, eOptions);
-        }
-
-        public void BroadcastMessage(string sMethodName, object oValue = null, SendMessageOptions eOptions = SendMessageOptions.RequireReceiver)
-        {
-            m_oGameObject.BroadcastMessage(sMethodName, oValue, eOptions);
         }
         #endregion
 

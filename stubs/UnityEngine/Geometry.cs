@@ -204,63 +204,6 @@ namespace UnityEngine
             Encapsulate(bounds.center + bounds.extents);
         }
 
-        /// <summary>
-        /// True when the ray meets the box.
-        /// </summary>
-        public bool IntersectRay(Ray ray)
-        {
-            float fDistance;
-            return IntersectRay(ray, out fDistance);
-        }
-
-        /// <summary>
-        /// True when the ray meets the box; distance is along the ray to the entry point (negative when the origin is inside).
-        /// </summary>
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 vOrigin = ray.origin;
-            Vector3 vDir = ray.direction;
-            Vector3 vMin = min;
-            Vector3 vMax = max;
-            float fNear = float.NegativeInfinity;
-            float fFar = float.PositiveInfinity;
-            distance = 0f;
-
-            for (int iAxis = 0; iAxis < 3; iAxis++)
-            {
-                float fOrigin = iAxis == 0 ? vOrigin.x : iAxis == 1 ? vOrigin.y : vOrigin.z;
-                float fDir = iAxis == 0 ? vDir.x : iAxis == 1 ? vDir.y : vDir.z;
-                float fLow = iAxis == 0 ? vMin.x : iAxis == 1 ? vMin.y : vMin.z;
-                float fHigh = iAxis == 0 ? vMax.x : iAxis == 1 ? vMax.y : vMax.z;
-
-                if (Math.Abs(fDir) < 1e-12f)
-                {
-                    // Parallel to this slab: the origin must lie within it.
-                    if (fOrigin < fLow || fOrigin > fHigh)
-                    {
-                        return false;
-                    }
-                    continue;
-                }
-                float fT1 = (fLow - fOrigin) / fDir;
-                float fT2 = (fHigh - fOrigin) / fDir;
-                if (fT1 > fT2)
-                {
-                    float fSwap = fT1;
-                    fT1 = fT2;
-                    fT2 = fSwap;
-                }
-                fNear = Math.Max(fNear, fT1);
-                fFar = Math.Min(fFar, fT2);
-                if (fNear > fFar || fFar < 0f)
-                {
-                    return false;
-                }
-            }
-            distance = float.IsNegativeInfinity(fNear) ? 0f : fNear;
-            return true;
-        }
-
         /// <summary>True when both boxes have the same center and extents.</summary>
         public static bool operator ==(Bounds lhs, Bounds rhs)
         {

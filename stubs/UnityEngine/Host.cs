@@ -244,12 +244,6 @@ namespace UnityEngine
             Input.acceleration = v3Value;
         }
 
-        public static void ScreenSize(int iWidth, int iHeight)
-        {
-            Screen.width = iWidth;
-            Screen.height = iHeight;
-        }
-
         public static void Platform(RuntimePlatform ePlatform)
         {
             Application.platform = ePlatform;
@@ -280,11 +274,6 @@ namespace UnityEngine
                 Console.WriteLine(sLine);
             }
             Application.RaiseLog(sMessage, string.Empty, eType);
-        }
-
-        public static void ClearLog()
-        {
-            s_asLog.Clear();
         }
 
         /// <summary>

@@ -33,13 +33,6 @@ namespace UnityEngine
         #endregion
 
         #region Public functions
-        /// <summary>
-        /// Unique id of this object.
-        /// </summary>
-        public int GetInstanceID()
-        {
-            return m_iInstanceID;
-        }
 
         /// <summary>
         /// Name and type, as Unity prints it.

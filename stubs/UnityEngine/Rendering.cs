@@ -486,11 +486,6 @@ namespace UnityEngine
         /// <summary>
         /// A texture property (none when not set).
         /// </summary>
-        public Texture GetTexture(string name)
-        {
-            return GetTexture(Shader.PropertyToID(name));
-        }
-
         public Texture GetTexture(int nameID)
         {
             return m_aoTextures.TryGetValue(nameID, out Texture oValue) ? oValue : null;
