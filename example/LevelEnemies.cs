@@ -372,8 +372,9 @@ namespace Example
                 "m_aoKillingObject", new List<GameObject> { oRift }, "m_aoRift", new List<GameObject> { oRift },
                 "m_aoCharDieObjects", new List<GameObject> { Keeper.TrampTransform.GetComponentInChildren<CapsuleCollider>().gameObject },
                 "m_oHeadDeadCollider", oCollider.GetComponent<BoxCollider>(), "m_oHeadPiecesContainer", oPieces, "m_oHead", oHead, "m_oHeadStearing", oStearing,
-                "m_trHeadPosAndScale", oHead, "m_cBackToPlaceXFluctuation", new AnimationCurve(new Keyframe(0.0f, 0.0f), new Keyframe(1.0f, 0.0f)), "m_aoHeadChildrenToReset", new[] { oPieces.transform },
+                "m_trHeadPosAndScale", oHead, "m_cBackToPlaceXFluctuation", new AnimationCurve(new Keyframe(0.0f, 0.0f), new Keyframe(1.0f, 0.0f)),
                 "m_fYHeadStartPosition", 4.0f);
+            Host.Set(oObject.GetComponent<FinalBoss_Head>(), "m_aoHeadChildrenToReset", new[] { oPieces.transform });
         }
 
         /// <summary>
