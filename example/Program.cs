@@ -61,7 +61,7 @@ namespace Example
                     case "key":
                         bool bDown = asWords[asWords.Length - 1] == "down";
                         string sKey = string.Join(" ", asWords, 1, asWords.Length - 2);
-                        if (Enum.TryParse(sKey, out KeyCode eKey))
+                        if (!int.TryParse(sKey, out _) && Enum.TryParse(sKey, out KeyCode eKey))
                         {
                             Host.Key(eKey, bDown);
                         }
@@ -114,7 +114,8 @@ namespace Example
                         return null;
                 }
             }
-            catch (Exception oException) when (oException is FormatException || oException is IndexOutOfRangeException)
+            catch (Exception oException) when (oException is FormatException || oException is IndexOutOfRangeException
+                || (oException is ArgumentOutOfRangeException && asWords[0] != "load"))
             {
                 return "bad line: " + sLine;
             }

@@ -45,5 +45,14 @@ namespace Tests
             Type("load Moves_Walk", "frames 200", "axis joystick 1 analog 0 1", "frames 30", "pad detach", "frames 30");
             Assert.True(Object.FindObjectOfType<Keeper>().TrampTransform.position.x > 2.0f, Scenes.Status());
         }
+
+        [Fact]
+        public void AKeyLineWithoutAKeyIsABadLineAndADigitPressesItsKey()
+        {
+            Assert.Equal("bad line: key", Program.Command("key"));
+            Type("key 9 down", "frames 1");
+            Assert.True(Input.GetKey(KeyCode.Alpha9));
+            Assert.False(Input.GetKey(KeyCode.Tab));
+        }
     }
 }
