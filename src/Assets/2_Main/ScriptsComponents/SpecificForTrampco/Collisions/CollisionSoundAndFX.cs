@@ -47,7 +47,7 @@ namespace PRIRALIX
                     m_cCollisionPitchValue.Evaluate(collision.relativeVelocity.sqrMagnitude));
            }
 
-            if (m_iFXIndex != -1 && !SFXManager.GetSFX(m_eFX, m_iFXIndex).activeInHierarchy)
+            if (m_iFXIndex != -1 && SFXManager.GetSFX(m_eFX, m_iFXIndex).activeInHierarchy)
                 return;
 
             if (CheckFX())
