@@ -213,12 +213,9 @@ public class ColumnFallTrigger : BaseComponent
     {
         base.GameRestarted();
 
-        if (m_oBasedOnSpawnPoint != null)
+        if (m_oBasedOnSpawnPoint == null || !m_oBasedOnSpawnPoint.IsSpawnPointFired)
         {
-            if(!m_oBasedOnSpawnPoint.IsSpawnPointFired)
-            {
-                Reset();
-            }
+            Reset();
         }
     }
 
