@@ -33,7 +33,7 @@ namespace LantaRa {
 
 		protected virtual void Start()
 		{
-			if(m_bAutoPlay)
+			if(m_bAutoPlay && !m_bPlaying)
 			{
 				PlayRandomAnim();
 			}
