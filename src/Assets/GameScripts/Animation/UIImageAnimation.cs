@@ -44,7 +44,7 @@ namespace LantaRa
 
             foreach(Sprite kSprite in m_aSprites)
             {
-                if(kSprite.name == m_kImage.sprite.name)
+                if(m_kImage.sprite != null && kSprite.name == m_kImage.sprite.name)
                 {
                     vSizeDeltaRelative = new Vector2(m_vOriginalSize.x / kSprite.rect.width, m_vOriginalSize.y / kSprite.rect.height);
                 }
