@@ -17,6 +17,7 @@ public class ListenerOffset : MonoBehaviour
 
     void Start()
     {
+        m_oOrigTarget = m_oTarget;
         m_oTransform = transform; 
 
         if (m_oTarget == null)
