@@ -132,7 +132,7 @@ public class BaseRotation : BaseMovementComponent
 				}
 				else if (m_eLaterRotateToState == eRotationState.CUSTOM)
 				{
-					RotateToCustomTarget(m_oCustomTarget);
+					RotateToCustomTarget(m_oCustomTarget, true);
 				}
 
 				// Rotation finished event
@@ -204,13 +204,14 @@ public class BaseRotation : BaseMovementComponent
 			return;
 		}
 
+		GameObject oPreviousCustomTarget = m_oCustomTarget;
 		m_oCustomTarget = oCustomTarget;
 
 		if (!bForceNormalRotation && m_bRotating)
 		{
 			m_eLaterRotateToState = eRotationState.CUSTOM;
 		}
-		else if (bForceNormalRotation || m_eRotationState != eRotationState.CUSTOM)
+		else if (bForceNormalRotation || m_eRotationState != eRotationState.CUSTOM || oPreviousCustomTarget != m_oCustomTarget)
 		{
 			Vector3 v3TargetPos = m_oCustomTarget.transform.position;
 			v3TargetPos.y = m_oRotationCenter.transform.position.y;
