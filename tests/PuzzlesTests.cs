@@ -149,7 +149,9 @@ namespace Tests
             Assert.True(oGem.GetCurrentAnimatorStateInfo(0).IsName("Loop"));
             Host.StepSeconds(0.5f);
             Assert.True(GameObject.Find("Platform1").GetComponent<BoxCollider>().enabled);
-            Host.StepSeconds(4.0f);
+            Host.StepSeconds(1.0f);
+            Assert.True(GameObject.Find("Platform2").GetComponent<BoxCollider>().enabled);
+            Host.StepSeconds(3.0f);
             Assert.False(oPlatform.enabled);
             Assert.Equal(string.Empty, Errors());
         }

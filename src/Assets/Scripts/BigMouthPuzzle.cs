@@ -214,10 +214,10 @@ public class BigMouthPuzzle : SunReactiveElement {
 		m_aoPlatforms[m_iNextPlatform].Show();
 		m_iNextPlatform++;
 		
-		if(m_iNextPlatform + 1 < m_aoPlatforms.Length) {
+		if(m_iNextPlatform < m_aoPlatforms.Length) {
 			m_oTimer.Start(m_afPlatformsDelay[m_iNextPlatform], ShowNextPlatform);
 		} else {
-			m_oTimer.Start(m_afPlatformsDelay[m_iNextPlatform], SequenceFinished);
+			m_oTimer.Start(m_iNextPlatform < m_afPlatformsDelay.Length ? m_afPlatformsDelay[m_iNextPlatform] : 0f, SequenceFinished);
 		}
 		
 		m_oRayAudioFade.PlayAndFadeIn(mk_sRaySound, m_oRayGraphic.transform.position);
