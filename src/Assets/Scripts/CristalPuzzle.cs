@@ -171,6 +171,17 @@ public class CristalPuzzle : GameComponent
                 m_oActivationAnim.SetTrigger(m_iResetTriggerHash);
             }
             
+            if(m_bPuzzleDone)
+            {
+                iTween.Stop(gameObject);
+                if(m_oCinematic != null)
+                {
+                    m_oCinematic.OnCinematicFinished -= ActivePulley;
+                }
+                m_bPuzzleDone = false;
+                WrongSpotCollision();
+            }
+
             m_bPuzzleDone = false;
 
             m_oPulley.enabled = false;
