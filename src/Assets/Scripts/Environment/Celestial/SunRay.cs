@@ -603,7 +603,7 @@ public class SunRay : GameComponent
 
                 if ( m_bDebug ) { Debug.DrawRay( vLastHitPoint, -oSunReflectionSurface.Reflection.up * mk_fMaxRayDistance, Color.cyan ); }
 
-                while ( hits != null && hits.Length > 0 && iGraphicRaysIndex < mk_iMaxRays )
+                while ( hits != null && hits.Length > 0 && iGraphicRaysIndex < mk_iMaxRays && m_iHitBySunCount < mk_iMaxRays )
                 {
                     iNearestHit = GetNearestHitIndex( hits );
 
