@@ -22,7 +22,7 @@ public class Switch : GameComponent {
 	{
 		base.GameRestarted();
 		
-		m_bLastSpawnOn = m_bOn = m_bInitOn;
+		m_bLastSpawnOn = m_bLastOn = m_bOn = m_bInitOn;
 	}
 	protected override void SpawnPointFired()
 	{
