@@ -65,7 +65,6 @@ namespace Example
                 FlyingPlatform oFlyingPlatform = Keep(oFlying.GetComponent<FlyingPlatform>());
                 Host.Set(oFlyingPlatform, "m_fUpLimitOffset", 1.0f);
                 Host.Set(oFlyingPlatform, "m_fDownLimitOffset", -1.0f);
-                Host.Set(oFlyingPlatform, "m_fMoveDownSpeed", -1.0f);
                 Host.Set(oFlyingPlatform, "m_oRockLayer", (LayerMask)(1 << PropLayer));
                 Host.Set(LevelScene.CurrentKeeper.GPManager.EarthRotatePower, "m_fMaxRotation", 30.0f);
                 GameObject oRelease = SceneKit.Obj("RockTrigger", null, typeof(BoxCollider), typeof(ActivateRigidBodyTrigger));

@@ -48,7 +48,7 @@ public class FlyingPlatform : MovingPlatform
 			if(m_oTransform.position.y > m_fDownLimitOffset)
 			{
 				Vector3 vNewPos = m_oTransform.position;
-				vNewPos.y += m_fMoveDownSpeed * Time.deltaTime;
+				vNewPos.y -= m_fMoveDownSpeed * Time.deltaTime;
 				vNewPos.y = Mathf.Max(vNewPos.y, m_fDownLimitOffset);
 				m_oTransform.position = vNewPos;
 			}
