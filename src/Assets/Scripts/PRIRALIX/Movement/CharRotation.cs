@@ -163,7 +163,7 @@ namespace PRIRALIX
 
                 if (m_eLaterRotateToState != eRotationState.NONE)
                 {
-                    RotateTo(m_eLaterRotateToState, m_fLaterRotationTime);
+                    RotateTo(m_eLaterRotateToState, m_fLaterRotationTime, m_eLaterRotateToState == eRotationState.CUSTOM, m_oCustomTarget);
                     m_eLaterRotateToState = eRotationState.NONE;
                 }
 
@@ -201,6 +201,7 @@ namespace PRIRALIX
                 return false;
             }
 
+            GameObject oPreviousCustomTarget = m_oCustomTarget;
             m_oCustomTarget = oCustomTarget;
 
             if(m_bRotating && !bForceNormalRotation)
@@ -210,7 +211,7 @@ namespace PRIRALIX
                 return false;
             }
                 
-            if(m_eRotationState == eRotationState.CUSTOM && !bForceNormalRotation)
+            if(m_eRotationState == eRotationState.CUSTOM && !bForceNormalRotation && oPreviousCustomTarget == m_oCustomTarget)
             {
                 return false;
             }
