@@ -448,7 +448,7 @@ public class Rift : GameComponent
     {
         if (IsSelected)
         {
-            DeselectRift(Vector3.zero, 0);
+            DeselectRift(Vector3.zero, m_iMySelectionID);
         }
     }
     #endregion
