@@ -475,7 +475,8 @@ public class Statistics : GameComponent
 			if (m_fMoonShowTime > mk_fMoonShowUpdateTime)
 			{
         		UpdatePlayByNightAchievement();
-				m_fMoonShowTime -= mk_fMoonShowUpdateTime;
+				if (m_fMoonShowTime > mk_fMoonShowUpdateTime)
+					m_fMoonShowTime -= mk_fMoonShowUpdateTime;
 			}
 		}
 	}
