@@ -99,10 +99,11 @@ public class Sun : GameComponent
         {
             m_bWasInputDeactivate = false;
 
-            if (m_bWasSunCanRotate)
+            if (m_bWasSunCanRotate && !m_bSunCanRotate)
             {
                 SunRotate();
             }
+            m_bWasSunCanRotate = false;
         }
 
         if(!Paused)
@@ -273,6 +274,7 @@ public class Sun : GameComponent
         else
         {
             ResetSunCanRotate();
+            m_bWasSunCanRotate = false;
             if (OnStopSunCanRotate != null)
             {
                 OnStopSunCanRotate();
