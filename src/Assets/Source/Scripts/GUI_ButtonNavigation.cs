@@ -24,6 +24,8 @@ public class GUI_ButtonNavigation : MonoBehaviour
 
 	private Button m_oMyButton = null;
 
+	private bool m_bSearching = false;
+
 	#endregion // Private Fields
 
 	#region Functions
@@ -35,6 +37,11 @@ public class GUI_ButtonNavigation : MonoBehaviour
 
 	public GUI_ButtonNavigation GetNextButton(int iDirection)
 	{
+		if (m_bSearching)
+		{
+			return null;
+		}
+
 		switch (iDirection)
 		{
 			case 1:
@@ -47,7 +54,7 @@ public class GUI_ButtonNavigation : MonoBehaviour
 				{
 					if ((m_oNextButtonUp.gameObject.activeInHierarchy == false  || m_oNextButtonUp.IsInteractable() == false))
 					{
-						return m_oNextButtonUp.GetNextButton(iDirection);
+						return GetNextButtonFrom(m_oNextButtonUp, iDirection);
 					}
 				}
 			} break;
@@ -62,7 +69,7 @@ public class GUI_ButtonNavigation : MonoBehaviour
 				{
 					if ((m_oNextButtonDown.gameObject.activeInHierarchy == false  || m_oNextButtonDown.IsInteractable() == false))
 					{
-						return m_oNextButtonDown.GetNextButton(iDirection);
+						return GetNextButtonFrom(m_oNextButtonDown, iDirection);
 					}
 				}
 			} break;
@@ -77,7 +84,7 @@ public class GUI_ButtonNavigation : MonoBehaviour
 				{
 					if ((m_oNextButtonLeft.gameObject.activeInHierarchy == false  || m_oNextButtonLeft.IsInteractable() == false))
 					{
-						return m_oNextButtonLeft.GetNextButton(iDirection);
+						return GetNextButtonFrom(m_oNextButtonLeft, iDirection);
 					}
 				}
 			} break;
@@ -92,7 +99,7 @@ public class GUI_ButtonNavigation : MonoBehaviour
 				{
 					if ((m_oNextButtonRight.gameObject.activeInHierarchy == false || m_oNextButtonRight.IsInteractable() == false))
 					{
-						return m_oNextButtonRight.GetNextButton(iDirection);
+						return GetNextButtonFrom(m_oNextButtonRight, iDirection);
 					}
 				}
 			} break;
@@ -104,6 +111,19 @@ public class GUI_ButtonNavigation : MonoBehaviour
 		}
 
 		return null;
+	}
+
+	private GUI_ButtonNavigation GetNextButtonFrom(GUI_ButtonNavigation oNext, int iDirection)
+	{
+		m_bSearching = true;
+		try
+		{
+			return oNext.GetNextButton(iDirection);
+		}
+		finally
+		{
+			m_bSearching = false;
+		}
 	}
 
 	// Virtual function cause dropdown navigation can't be seen it
