@@ -593,7 +593,7 @@ public class JoystickNavigation : MonoBehaviour
                 PressSelected();
             }
         }
-        else if (bSubmitUp && !m_bSelectedByPointer)
+        else if (bSubmitUp && !(m_bSelectedByPointer && (Input.GetMouseButton(mk_iLeftMouseButton) || Input.touchCount > 0)))
         {
             ReleaseSelected();
         }
