@@ -544,7 +544,7 @@ public class FinalBoss_Crystals : GameComponent
 			}
 			break;
 		case EFinalBossCrystalsPhase.TWO_CRYSTALS:
-			++m_iEventsCount;
+			FinishedShootSequence(eFinalBoss_CrystalLaser);
 
 			if (m_oFinalBoss_LeftCrystalLaser.IsDestroyed && m_PlaySoundResult_sfx_boss_phase3_crystalLeft_move != null)
 			{
