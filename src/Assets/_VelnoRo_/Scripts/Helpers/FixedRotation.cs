@@ -24,24 +24,24 @@ public class FixedRotation : MonoBehaviour
 		}
 		else
 		{
-			Quaternion qNewRot = transform.rotation;
+			Vector3 v3NewRot = transform.rotation.eulerAngles;
 
 			if(m_bFixedXRot)
 			{
-				qNewRot.x = m_oInitRot.x;
+				v3NewRot.x = m_oInitRot.eulerAngles.x;
 			}
 
 			if(m_bFixedYRot)
 			{
-				qNewRot.y = m_oInitRot.y;
+				v3NewRot.y = m_oInitRot.eulerAngles.y;
 			}
 
 			if(m_bFixedZRot)
 			{
-				qNewRot.z = m_oInitRot.z;
+				v3NewRot.z = m_oInitRot.eulerAngles.z;
 			}
 
-			transform.rotation = qNewRot;
+			transform.rotation = Quaternion.Euler(v3NewRot);
 		}
 	}
 }
