@@ -136,7 +136,7 @@ namespace PRIRALIX
             else
             {
                 Vector3 vNewPosition = Position;
-                vNewPosition.x = Mathf.Lerp(m_vInitialPosition.x, m_vEndPosition.x, fTime);
+                vNewPosition.x = Mathf.Lerp(m_vInitialPosition.x, m_vEndPosition.x, fTime) + (m_bUseLocalPosition ? m_oTargetTransform.parent.position.x : 0f);
 
                 m_oCharGravity.Center = m_oTargetTransform.position;
 
