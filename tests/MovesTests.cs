@@ -258,6 +258,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AfterTheRespawnTheTrampWalkingIntoTheTriggerAgainLetsTheRocksFallAgain()
+        {
+            Play(LevelMoves.DeathScene);
+            Rigidbody oRock = Find<Rigidbody>("Rock_02");
+
+            WalkTo(5.5f);
+            Assert.Equal(new[] { "CharIdle", "CharDead" }, States(90));
+            Assert.Equal(new[] { "CharDead", "CharBoot", "CharRespawn", "CharIdle" }, States(240));
+            Assert.True(oRock.isKinematic);
+
+            WalkTo(5.5f);
+            Assert.False(oRock.isKinematic);
+        }
+
+        [Fact]
         public void AFallFromTheCliffKillsTheTrampAndTheRocksStayDownOnceTheirSpawnPointFired()
         {
             Play(LevelMoves.DeathScene);

@@ -91,6 +91,8 @@ public class RigidbodyEnabler : BaseComponent
     {
         base.ResetComponent();
 
+        m_oTriggerCollider.enabled = true;
+
         // RESET RIGIDBODIES
         for (int i = 0; i < m_aoRigidbody.Length; ++i)
         {
