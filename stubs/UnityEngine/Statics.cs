@@ -60,6 +60,14 @@ namespace UnityEngine
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
+        /// <summary>
+        /// Time at the start of the last fixed step.
+        /// </summary>
+        public static float fixedTime
+        {
+            get { return s_fFixedTime; }
+        }
+
         public static float timeScale { get; set; } = 1.0f;
 
         public static int frameCount

@@ -19,6 +19,8 @@ public class RigidbodyGravityNormalMode : GameComponent
 
     private bool m_bWasKinematic;
 
+    private float m_fReleaseFixedTime;
+
     private Vector3 m_v3InitPos;
     private Quaternion m_qInitRot;
 
@@ -61,7 +63,7 @@ public class RigidbodyGravityNormalMode : GameComponent
 
         if (m_bFreezeIfNotMoving && !m_oRigidbody.isKinematic)
         {
-            if (m_oRigidbody.velocity.magnitude <= float.Epsilon)
+            if (m_oRigidbody.velocity.magnitude <= float.Epsilon && Time.fixedTime > m_fReleaseFixedTime)
             {
                 m_oRigidbody.isKinematic = true;
             }
@@ -94,6 +96,7 @@ public class RigidbodyGravityNormalMode : GameComponent
     {
         m_oRigidbody.isKinematic = false;
         m_oRigidbody.useGravity = true;
+        m_fReleaseFixedTime = Time.fixedTime;
     }
 
     protected override void Pause()
