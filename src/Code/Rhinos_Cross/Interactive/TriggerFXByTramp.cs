@@ -29,7 +29,7 @@ public class TriggerFXByTramp : BaseComponent
         m_oTrigger = gameObject.AddComponent<TriggeredByTramp>();
 
         gameObject.GetComponent<BoxCollider>().isTrigger = true;
-        m_v3LocalPos = m_oFX.transform.position;
+        m_v3LocalPos = m_oFX.transform.localPosition;
         m_oFX.transform.parent = transform;
         m_oFX.transform.localPosition = Vector3.zero;
     }
