@@ -184,9 +184,14 @@ namespace Tests
             Transform oRift = GameObject.Find("Rift").transform;
             Until(() => oHead.IsActive);
             WalkTo(9.0f);
+            // The God camera, within a pixel of its rest above the Tramp after 120 frames more (the head's attack leaves
+            // no time for longer), shows the rift at (738, 112). The rift moves by the screen's span measured from the
+            // human camera when it started (148 px for 3 along x), so the finger ends at (590, 211): the rift under the
+            // head at x = 9 and up against its limit at y = -0.5.
             PressTramp();
-            Vector3 v3Under = Screen(new Vector3(GameObject.Find("HeadPieces").transform.position.x, -0.5f, 0.0f));
-            Drag(1, Screen(oRift.position), v3Under, 40);
+            Type("frames 120");
+            Vector3 v3Under = new Vector3(590.0f, 211.0f, 0.0f);
+            Drag(1, new Vector3(738.0f, 112.0f, 0.0f), v3Under, 40);
             Type("touch 1 " + At(v3Under) + " up", "frames 2");
             Assert.Equal(-0.5f, oRift.position.y, 1);
             PressTramp();

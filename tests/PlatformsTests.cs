@@ -123,6 +123,7 @@ namespace Tests
             Assert.False(oPlatform.GetComponent<Collider>().enabled);
 
             PressTramp();
+            Type("frames 180");
             Vector3 v3Above = Shine(GameObject.Find("BigMouth").transform.position, 100);
             Type("touch 1 " + At(v3Above + Vector3.down * 150.0f) + " up", "touch 0 " + At(v3Above) + " up", "frames 2");
             Assert.True(oRenderer.enabled);

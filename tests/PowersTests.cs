@@ -419,18 +419,22 @@ namespace Tests
             Type("touch 1 " + At(v3Far) + " up", "frames 2");
             Assert.Equal(-4.0f, oRift.position.x, 3);
 
+            // In God mode the God camera, once at rest, shows the rift at (508, 294).
             PressTramp();
-            Drag(1, v3Rift, v3Rift + Vector3.left * 100.0f, 5);
-            Type("touch 1 " + At(v3Rift + Vector3.left * 100.0f) + " up", "frames 2");
+            Type("frames 180");
+            Vector3 v3GodRift = new Vector3(508.0f, 294.0f, 0.0f);
+            Vector3 v3GodFar = new Vector3(1208.0f, 294.0f, 0.0f);
+            Drag(1, v3GodRift, v3GodRift + Vector3.left * 100.0f, 5);
+            Type("touch 1 " + At(v3GodRift + Vector3.left * 100.0f) + " up", "frames 2");
             Assert.Equal(-4.0f, oRift.position.x, 3);
 
-            Drag(1, v3Rift, v3Rift + Vector3.right * 100.0f, 10);
+            Drag(1, v3GodRift, v3GodRift + Vector3.right * 100.0f, 10);
             Assert.True(oRift.position.x > -3.0f);
             Assert.True(GameObject.Find("RiftMillWheel").transform.rotation.eulerAngles.z > 0.0f);
             Assert.True(oPlatform.position.y < 4.0f);
             Assert.True(oBoulder.isKinematic);
 
-            Drag(1, v3Rift + Vector3.right * 100.0f, v3Far, 60);
+            Drag(1, v3GodRift + Vector3.right * 100.0f, v3GodFar, 60);
             Assert.Equal(3.0f, oRift.position.x, 1);
             Assert.Equal(3.0f, oRift.position.y, 3);
             Assert.False(oBoulder.isKinematic);

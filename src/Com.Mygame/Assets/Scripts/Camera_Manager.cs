@@ -146,7 +146,7 @@ public class Camera_Manager : BaseComponent
 
     private void OnGodModeEnter()
     {
-        if (m_eCurrentBehaviour == CameraBehaviours.NONE)
+        if (m_eCurrentBehaviour == CameraBehaviours.Human)
             ActivateBehaviour(CameraBehaviours.God);
     }
 
