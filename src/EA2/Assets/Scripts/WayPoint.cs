@@ -132,6 +132,7 @@ public class WayPoint : MonoBehaviour
     {
         if ( m_bRotating == false )
         {
+            m_oTimer.Discard();
             StopCurrentWayPoints( true );
             ResetCurrentPath();
 
@@ -366,6 +367,10 @@ public class WayPoint : MonoBehaviour
         m_fEntryExecutionSpeed						= fEntryExecutionSpeed;
 
         CheckExecutionDirection();
+        if ( m_bExecuting == false )
+        {
+            return;
+        }
 
         for (int i = 0; i < m_aoNextWayPoints.Length; ++i)
         {
