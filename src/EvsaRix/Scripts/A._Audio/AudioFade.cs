@@ -198,6 +198,11 @@ public class AudioFade : MonoBehaviour
 				m_oSoundResult.ActingVariation.VarAudio.maxDistance = fMaxDistance;
 			}
 		}
+		else
+		{
+			m_bFadingInSound = false;
+			m_bFadingOutSound = false;
+		}
 	}
 
 	public void ChangePosition(Vector3 vNewPosition)
