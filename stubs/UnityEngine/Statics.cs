@@ -1,5 +1,5 @@
 // Stand-in of the Unity engine for the game's scripts: Time, Debug (to the console and the host's log),
-// PlayerPrefs (kept in a file under the persistent data path), Application, Screen, SystemInfo and Resources.
+// PlayerPrefs (kept in a file under the persistent data path), Application, Screen, Cursor, SystemInfo and Resources.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -330,6 +330,14 @@ namespace UnityEngine
         {
             return width + " x " + height + " @ " + refreshRate + "Hz";
         }
+    }
+
+    /// <summary>
+    /// The mouse cursor, shown unless the game hides it.
+    /// </summary>
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
     }
 
     /// <summary>

@@ -197,6 +197,6 @@ public class GUI_ButtonTransition : GUI_Button
             m_bWasNull = true;
         }
 
-        return m_oInputManager.GetCurrentInputControllerProcessed() == eInputController.MOUSE;
+        return !Cursor.visible && m_oInputManager.GetCurrentInputControllerProcessed() == eInputController.MOUSE;
     }
 }

@@ -187,7 +187,7 @@ public class GUI_DropdownTransition : MonoBehaviour
             m_bWasNull = true;
         }
 
-        return m_oInputManager.GetCurrentInputControllerProcessed() == eInputController.MOUSE;
+        return !Cursor.visible && m_oInputManager.GetCurrentInputControllerProcessed() == eInputController.MOUSE;
     }
 
     protected virtual void OnClick()
