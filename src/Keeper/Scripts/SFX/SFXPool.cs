@@ -36,6 +36,7 @@ public class SFXPool : Pool
 
 	private void CheckHash(int iElem, Hashtable oHash)
 	{
+		m_vEmitterOffset.x = m_vOrigEmitterOffset.x;
 		if(oHash != null)
 		{
 			m_aSFXSystemPool[iElem].startSize = (oHash["size"] != null) ? (float)oHash["size"] : m_aSFXSystemPool[iElem].startSize;

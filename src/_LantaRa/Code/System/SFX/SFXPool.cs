@@ -80,6 +80,7 @@ namespace LantaRa
 
 		private void CheckHash(int iElem, Hashtable oHash)
 		{
+			m_vEmitterOffset.x = m_vOrigEmitterOffset.x;
 			if(oHash != null)
 			{
 				//--------------
