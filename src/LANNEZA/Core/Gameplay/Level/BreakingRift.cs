@@ -113,6 +113,11 @@ public class BreakingRift : BaseComponent
 		m_oElementToDrop.transform.localPosition = m_vElementToDropInitialLocalPosition;
 		
 		m_oTriggerCollider.enabled = true;
+		
+		for(int i = 0; i < m_aoGrabToActive.Length; ++i)
+		{
+			m_aoGrabToActive[i].SetActive(false);
+		}
 	}
 	
 	void TriggerRockEnter(GameObject oRock)
