@@ -159,6 +159,8 @@ namespace LantaRa.InputSystem
         private void UpdateMouse()
         {
             Vector3 v3MousePosition = Input.mousePosition;
+            // a finger also presses the simulated mouse: the UI hears the finger alone, the mouse keeps where it pressed
+            bool bSimulated = Input.touchCount > 0 && Input.simulateMouseWithTouches;
 
             if (!m_bMouseUsed)
             {
@@ -194,9 +196,9 @@ namespace LantaRa.InputSystem
                 if (Input.GetMouseButtonDown(i))
                 {
                     oData.pressPosition = v3MousePosition;
-                    Press(oData);
+                    Press(oData, !bSimulated);
                 }
-                if (Input.GetMouseButtonUp(i))
+                if (Input.GetMouseButtonUp(i) && !bSimulated)
                 {
                     Release(oData);
                 }
@@ -206,12 +208,13 @@ namespace LantaRa.InputSystem
 
         /// <summary>
         /// Sends the press to the UI element under the pointer (to the first of it and its parents that takes a
-        /// press, else that takes a click).
+        /// press, else that takes a click); without bSendEvents, only notes what would take it.
         /// </summary>
-        private void Press(PointerEventData oData)
+        private void Press(PointerEventData oData, bool bSendEvents = true)
         {
             oData.rawPointerPress = ElementUnder(oData);
-            oData.pointerPress = ExecuteEvents.ExecuteHierarchy(oData.rawPointerPress, oData, ExecuteEvents.pointerDownHandler)
+            oData.pointerPress = (bSendEvents ? ExecuteEvents.ExecuteHierarchy(oData.rawPointerPress, oData, ExecuteEvents.pointerDownHandler)
+                : ExecuteEvents.GetEventHandler<IPointerDownHandler>(oData.rawPointerPress))
                 ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(oData.rawPointerPress);
         }
 

@@ -100,6 +100,14 @@ namespace UnityEngine
             get { return s_aoTouches.ToArray(); }
         }
 
+        /// <summary>
+        /// The host sets touches and the mouse apart: a touch never moves or presses the mouse.
+        /// </summary>
+        public static bool simulateMouseWithTouches
+        {
+            get { return false; }
+        }
+
         #endregion
 
         #region Public functions
