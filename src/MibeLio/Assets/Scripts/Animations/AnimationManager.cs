@@ -58,6 +58,7 @@ public class AnimationManager : MonoBehaviour {
 			m_oCurrentAnimation.Stop();
 			m_oCurrentAnimation = null;
 		}
+		m_sCurrentAnim = string.Empty;
 	}
 	
 	public void PauseAnim()
