@@ -28,6 +28,10 @@ namespace LantaRa
             {
                 ((PlayGamesPlatform)Social.Active).Authenticate(oAuthenticateCallback, bSilent);
             }
+            else if (oAuthenticateCallback != null)
+            {
+                oAuthenticateCallback(true);
+            }
         }
 
         public static bool IsAuthenticated()
