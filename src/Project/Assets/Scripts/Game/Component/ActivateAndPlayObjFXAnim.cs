@@ -261,7 +261,9 @@ public class ActivateAndPlayObjFXAnim : MonoBehaviour {
 				} 
 				else 
 				{
-					m_aoObjDelaySortedList.Add (m_afObjDelayTime [iGo], iGo);
+					if (!m_aoObjDelaySortedList.ContainsKey (m_afObjDelayTime [iGo]))
+						m_aoObjDelaySortedList.Add (m_afObjDelayTime [iGo], new ArrayList ());
+					((ArrayList)m_aoObjDelaySortedList [m_afObjDelayTime [iGo]]).Add (iGo);
 					m_aoObjDelayTimer [iGo].Start (m_afObjDelayTime [iGo], ActiveObj);
 				}
 			}
@@ -283,10 +285,13 @@ public class ActivateAndPlayObjFXAnim : MonoBehaviour {
 			foreach (float fDelaySearch in m_aoObjDelaySortedList.Keys)
 			{
 				fKey = fDelaySearch;
-				SetActive (m_aoObj[(int)m_aoObjDelaySortedList[fDelaySearch]], true);
+				ArrayList aiObj = (ArrayList)m_aoObjDelaySortedList[fDelaySearch];
+				SetActive (m_aoObj[(int)aiObj[0]], true);
+				aiObj.RemoveAt (0);
 				break;
 			}
-			m_aoObjDelaySortedList.Remove (fKey);
+			if (((ArrayList)m_aoObjDelaySortedList[fKey]).Count == 0)
+				m_aoObjDelaySortedList.Remove (fKey);
 		}
 	}
 
