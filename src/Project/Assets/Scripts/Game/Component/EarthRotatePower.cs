@@ -87,6 +87,15 @@ public class EarthRotatePower : BasePower
 				Rotate();
 				iTween.Stop(Camera.main.gameObject);
 			}
+			if(m_bIsShaking)
+			{
+				if (m_bCameraShakingAllowed)
+				{
+					iTween.Stop(Camera.main.gameObject);
+				}
+				m_oAudioFade.FadeOutAndStop (mk_fSoundFadeTime);
+				m_bIsShaking = false;
+			}
 			return;
 		}
 
