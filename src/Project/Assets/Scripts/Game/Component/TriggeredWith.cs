@@ -26,7 +26,10 @@ public class TriggeredWith : MonoBehaviour {
 					Rigidbody oRigToUse = m_oThisRigidbody;
 					if (m_bOtherRigidbody)
 						oRigToUse = other.attachedRigidbody;
-					OnTriggeredWith(oRigToUse.velocity, oRigToUse.position, other.gameObject.layer);
+					if (m_bOtherRigidbody && oRigToUse == null)
+						OnTriggeredWith(Vector3.zero, other.transform.position, other.gameObject.layer);
+					else
+						OnTriggeredWith(oRigToUse.velocity, oRigToUse.position, other.gameObject.layer);
 				}
 			}
 		}
