@@ -138,6 +138,7 @@ namespace Tests
             Until(() => StateOf(oShadow) == "Dead", 360);
             Assert.Equal(9.0f, oShadow.transform.position.x, 0);
             Assert.True(oShadow.IsDead);
+            Assert.False(MasterAudio.IsPlayingASourceInGroup("sfx_enemy2_float"));
             Host.Step(1);
             Assert.True(oAnimator.GetCurrentAnimatorStateInfo(0).IsName("Dead"));
             Until(() => !GameObject.Find("Shadow/Model").GetComponent<Renderer>().enabled, 360);

@@ -544,7 +544,7 @@ public class EnemyShadow : BaseCharacter
 			OnWalkEnter();
 		}
 		
-		if(m_oFloatSoundResult == null || (m_oFloatSoundResult != null && m_oFloatSoundResult.SoundPlayed))
+		if(m_oFloatSoundResult == null || !m_oFloatSoundResult.SoundPlayed)
 		{
 			m_oFloatSoundResult = AudioManager.PlaySoundAndFollow(m_sSound_sfx_enemy2_float, transform);
 		}
@@ -554,9 +554,10 @@ public class EnemyShadow : BaseCharacter
 	{
 		base.Boot_Enter();
 
-		if(m_oFloatSoundResult != null && !m_oFloatSoundResult.SoundPlayed)
+		if(m_oFloatSoundResult != null && m_oFloatSoundResult.SoundPlayed)
 		{
 			AudioManager.Stop3DSound(m_sSound_sfx_enemy2_float, transform);
+			m_oFloatSoundResult = null;
 		}
 	}
 
@@ -567,9 +568,10 @@ public class EnemyShadow : BaseCharacter
 			OnTurnEnter();
 		}
 		
-		if(m_oFloatSoundResult != null && !m_oFloatSoundResult.SoundPlayed)
+		if(m_oFloatSoundResult != null && m_oFloatSoundResult.SoundPlayed)
 		{
 			AudioManager.Stop3DSound(m_sSound_sfx_enemy2_float, transform);
+			m_oFloatSoundResult = null;
 		}
 		
 		AudioManager.Play3DSound(m_sSound_sfx_enemy2_turn, transform);
@@ -597,9 +599,10 @@ public class EnemyShadow : BaseCharacter
 			OnHitEnter();
 		}
 		
-		if(m_oFloatSoundResult != null && !m_oFloatSoundResult.SoundPlayed)
+		if(m_oFloatSoundResult != null && m_oFloatSoundResult.SoundPlayed)
 		{
 			AudioManager.Stop3DSound(m_sSound_sfx_enemy2_float, transform);
+			m_oFloatSoundResult = null;
 		}
 	}
 	
@@ -627,7 +630,7 @@ public class EnemyShadow : BaseCharacter
 		
 		m_oEnemyShadowMove.FollowSpeed();
 		
-		if(m_oFloatSoundResult == null || (m_oFloatSoundResult != null && m_oFloatSoundResult.SoundPlayed))
+		if(m_oFloatSoundResult == null || !m_oFloatSoundResult.SoundPlayed)
 		{
 			m_oFloatSoundResult = AudioManager.PlaySoundAndFollow(m_sSound_sfx_enemy2_float, transform);
 		}
@@ -720,9 +723,10 @@ public class EnemyShadow : BaseCharacter
 		m_oAggroArea.enabled = false;
 		m_oSFXDeathTimer.Start(m_fSFXDeathTime, PlaySFXDeath);
 		
-		if(m_oFloatSoundResult != null && !m_oFloatSoundResult.SoundPlayed)
+		if(m_oFloatSoundResult != null && m_oFloatSoundResult.SoundPlayed)
 		{
 			AudioManager.Stop3DSound(m_sSound_sfx_enemy2_float, transform);
+			m_oFloatSoundResult = null;
 		}
 		
 		AudioManager.Play3DSound(m_sSound_sfx_enemy2_die, transform);
@@ -752,7 +756,7 @@ public class EnemyShadow : BaseCharacter
 
 		for(int j = 0; j < m_aoKillColliders.Length; ++j)
 		{
-			m_aoKillColliders[j].enabled = true;
+			m_aoKillColliders[j].enabled = false;
 		}
 
 		m_oAggroArea.enabled = true;
