@@ -382,11 +382,11 @@ public class Cloud : GameComponent
 		// We have at least one element, use it
 		if (aoRaycastHit.Length > 0)
 		{
-			fNerestDistance = aoRaycastHit[0].distance;
-			oNerestObject = aoRaycastHit[0].collider.gameObject;
+			fNerestDistance = float.MaxValue;
+			oNerestObject = null;
 			
-			// Use the rest to find the nearest
-			for (int i = 1; i < aoRaycastHit.Length; ++i)
+			// Use all of them to find the nearest
+			for (int i = 0; i < aoRaycastHit.Length; ++i)
 			{
 				// Check distance and that is not FLOATABLE
 				if (fNerestDistance > aoRaycastHit[i].distance)
