@@ -257,7 +257,7 @@ public class GFWater : GFWaterBase
                 SpawnWaterParticlesRift( m_fCurrentRiftRatio );
             }
 
-            m_v3LastSpawnPos = gameObject.transform.parent.position;
+            m_v3LastPos = gameObject.transform.parent.position;
         }
         else if (m_bNotChangeVolumeOnWaterLoss)
         {
@@ -304,7 +304,7 @@ public class GFWater : GFWaterBase
 	{
 		base.GameRestarted();
 
-		m_bActive = true;
+		ShowWater();
 		m_fCurrentRiftRatio = 0.0f;
 
 		gameObject.transform.parent.localScale = m_v3InitScale;
@@ -354,7 +354,7 @@ public class GFWater : GFWaterBase
 			v3LocalScale.y -= fVolumeDecrease;
 			if( v3LocalScale.y <= mk_fMinValidScale )
 			{
-				fCalcDecrease += mk_fMinValidScale - v3LocalScale.y;
+				fCalcDecrease -= mk_fMinValidScale - v3LocalScale.y;
 				v3LocalScale.y = mk_fMinValidScale;
 				HideWater();
 			}
