@@ -84,9 +84,9 @@ public class BaseJump : BaseMovementComponent
     {
         return ( Movement.Gravity.IsGrounded
                  ||
-                 Movement.Floating == null || !Movement.Floating.IsFloating
+                 Movement.Floating != null && Movement.Floating.IsFloating
                  ||
-                 ( Movement.Grab == null || Movement.Grab.IsGrabbed ) && ( Movement.Climbing == null || !Movement.Climbing.IsClimbing ) );
+                 ( Movement.Grab != null && Movement.Grab.IsGrabbed ) && ( Movement.Climbing == null || !Movement.Climbing.IsClimbing ) );
     }
 
 
