@@ -116,7 +116,7 @@ namespace Tests
             EnemyShadow oShadow = Find<EnemyShadow>();
             Assert.Equal("Walk", StateOf(oShadow));
             Until(() => StateOf(oShadow) == "Turn");
-            Assert.InRange(oShadow.transform.position.x, 11.0f, 12.0f);
+            Assert.InRange(oShadow.transform.position.x, 12.0f, 12.2f);
             Until(() => StateOf(oShadow) == "Walk");
             Host.Step(30);
             Assert.True(oShadow.transform.position.x < 11.0f);
@@ -134,9 +134,10 @@ namespace Tests
             Assert.False(GameObject.Find("Shadow/KillCollider").GetComponent<Collider>().enabled);
 
             PressTramp();
+            Host.Step(180);
             Shine(new Vector3(9.0f, 1.0f, 0.0f));
             Until(() => StateOf(oShadow) == "Dead", 360);
-            Assert.Equal(9.0f, oShadow.transform.position.x, 0);
+            Assert.Equal(8.5f, oShadow.transform.position.x, 1);
             Assert.True(oShadow.IsDead);
             Assert.False(MasterAudio.IsPlayingASourceInGroup("sfx_enemy2_float"));
             Host.Step(1);

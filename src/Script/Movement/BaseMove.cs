@@ -354,7 +354,7 @@ public class BaseMove : BaseMovementComponent
 
     protected virtual void InitializeSpeed( Vector3 v3InitialSpeed )
     {
-        Movement.Speed = v3InitialSpeed;
+        Movement.Speed = m_v3SpeedUpdate = v3InitialSpeed;
     }
 
 

@@ -420,10 +420,7 @@ public class BaseMovement : MonoBehaviour
 
 		set 
 		{ 
-			if (value != m_v3Speed)
-			{
-				m_v3Speed = value;
-			}
+			m_v3Speed = value;
 		}
 	}
 	
