@@ -106,7 +106,7 @@ public class WaterImageEffect : MonoBehaviour
 
     private void Update()
     {
-        if (m_oSecondCamera.targetTexture == null)
+        if (m_bUseEffect && m_oSecondCamera.targetTexture == null)
         {
             SetupTextures();
         }
