@@ -45,7 +45,7 @@ namespace LantaRa.InputSystem {
     public override void SetPlatformPointerInputModule(PlatformPointerInputModule oPlatformPointerInputModule) {
       PlatformPointerInputModule = oPlatformPointerInputModule;
       if(m_iAllCommandLength > 0) { 
-        m_aoPointExtraData = new PointExtraData[m_iAllCommandLength];
+        m_aoPointExtraData = new PointExtraData[m_aeAllKeyCodeUsed.Length];
         for(int i = 0; i < m_aoPointExtraData.Length; i++) {
           m_aoPointExtraData[i] = new PointExtraData();
         }
