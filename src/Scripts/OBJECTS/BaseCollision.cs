@@ -126,6 +126,7 @@ public class BaseCollision : BaseMovementComponent
                 {
                     OnCollisionUp();
                 }
+                break;
             }
             v3Origins.x += fStep;
         }
