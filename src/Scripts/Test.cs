@@ -77,16 +77,19 @@ public class Test : MonoBehaviour {
   // === PRIVATE METHODS ===========================================================================
 
   private void DownHS(Vector3 v3Pos, int iID) { 
+    if(m_iCount_DownHS >= m_afCallTime_DownHS.Length) m_iCount_DownHS = 0;
     m_afCallTime_DownHS[m_iCount_DownHS] = Time.realtimeSinceStartup;
     m_iCount_DownHS++;
   }
 
   private void TapUpVARIANT1HS(Vector3 v3Pos, int iID) {
+    if(m_iCount_TapUpVARIANT1HS >= m_afCallTime_TapUpVARIANT1HS.Length) m_iCount_TapUpVARIANT1HS = 0;
     m_afCallTime_TapUpVARIANT1HS[m_iCount_TapUpVARIANT1HS] = Time.realtimeSinceStartup;
     m_iCount_TapUpVARIANT1HS++;
   }
 
   private void TapUpVARIANT2HS(Vector3 v3Pos, int iID) {
+    if(m_iCount_TapUpVARIANT2HS >= m_afCallTime_TapUpVARIANT2HS.Length) m_iCount_TapUpVARIANT2HS = 0;
     m_afCallTime_TapUpVARIANT2HS[m_iCount_TapUpVARIANT2HS] = Time.realtimeSinceStartup;
     m_iCount_TapUpVARIANT2HS++;
 
@@ -97,16 +100,19 @@ public class Test : MonoBehaviour {
   }
 
   private void DownGS(Vector3 v3Pos, int iID) {
+    if(m_iCount_DownGS >= m_afCallTime_DownGS.Length) m_iCount_DownGS = 0;
     m_afCallTime_DownGS[m_iCount_DownGS] = Time.realtimeSinceStartup;
     m_iCount_DownGS++;
   }
 
   private void TapUpVARIANT1GS(Vector3 v3Pos, int iID) {
+    if(m_iCount_TapUpVARIANT1GS >= m_afCallTime_TapUpVARIANT1GS.Length) m_iCount_TapUpVARIANT1GS = 0;
     m_afCallTime_TapUpVARIANT1GS[m_iCount_TapUpVARIANT1GS] = Time.realtimeSinceStartup;
     m_iCount_TapUpVARIANT1GS++;
   }
 
   private void TapUpVARIANT2GS(Vector3 v3Pos, int iID) {
+    if(m_iCount_TapUpVARIANT2GS >= m_afCallTime_TapUpVARIANT2GS.Length) m_iCount_TapUpVARIANT2GS = 0;
     m_afCallTime_TapUpVARIANT2GS[m_iCount_TapUpVARIANT2GS] = Time.realtimeSinceStartup;
     m_iCount_TapUpVARIANT2GS++;
 
