@@ -49,7 +49,7 @@ namespace LantaRa
             else if (this != m_scpInstance)
             {
                 Destroy(gameObject);
-                m_scpInstance = null;
+                return;
             }
 
             //Initialize singleton only once
@@ -107,7 +107,7 @@ namespace LantaRa
         {
             UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnSceneLoaded;
 
-            if (!m_bDontDestroyOnLoad)
+            if (!m_bDontDestroyOnLoad && m_scpInstance == this)
             {
                 m_scpInstance = null;
             }
@@ -121,7 +121,7 @@ namespace LantaRa
         protected virtual void OnSceneLoaded(UnityEngine.SceneManagement.Scene oScene, UnityEngine.SceneManagement.LoadSceneMode eSceneMode)
         {
             //nullify if it's not persistant
-            if (!m_bDontDestroyOnLoad)
+            if (!m_bDontDestroyOnLoad && m_scpInstance == this)
             {
                 m_scpInstance = null;
             }
