@@ -49,7 +49,7 @@ namespace PRIRALIX
 						m_bOnPortalAnimation = true;
 						m_oRigidBody.isKinematic = true;
 						m_oAnimation.Play( m_asBoulderAnimations[ i ] );
-						m_oTimer.Start( m_oAnimation.clip.length, PortalAnimationFinished );
+						m_oTimer.Start( m_oAnimation[ m_asBoulderAnimations[ i ] ].length, PortalAnimationFinished );
 					}
 				}
 			}
