@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class SFX_GlyphsPulse : GameComponent
 {
-    const string m_ssProperty = "_EmissiveIntensity";
+    const string mk_sEmissiveIntensity = "_EmissiveIntensity";
 
     [SerializeField] AnimationCurve m_cPulse;
     [SerializeField] Material[] m_amMats;
@@ -16,7 +16,7 @@ public class SFX_GlyphsPulse : GameComponent
         m_bActive = false;
         foreach(Material mMat in m_amMats)
         {
-            if(!mMat.HasProperty(m_ssProperty))
+            if(!mMat.HasProperty(mk_sEmissiveIntensity))
             {
                 Debug.LogWarning("SFX_GlyphsPulse - Material is null or without _EmissiveIntensity property.");
             }
@@ -40,7 +40,7 @@ public class SFX_GlyphsPulse : GameComponent
 
         foreach(Material mMat in m_amMats)
         {
-            mMat.SetFloat(m_ssProperty, m_cPulse.Evaluate(m_fTime));
+            mMat.SetFloat(mk_sEmissiveIntensity, m_cPulse.Evaluate(m_fTime));
         }
     }
 

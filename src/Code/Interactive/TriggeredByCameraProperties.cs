@@ -23,16 +23,16 @@ public class TriggeredByCameraProperties : TriggeredByColliderNoStay
 
     public void CheckCollider(Collider other, bool bEnter)
     {
-        CameraProperties oPec = other.gameObject.GetComponent<CameraProperties>(); 
-        if (oPec != null)
+        CameraProperties oCameraProperties = other.gameObject.GetComponent<CameraProperties>(); 
+        if (oCameraProperties != null)
         {
             if (bEnter)
             {
-                if (OnTriggerCameraPropertiesEnter != null) OnTriggerCameraPropertiesEnter(oPec);
+                if (OnTriggerCameraPropertiesEnter != null) OnTriggerCameraPropertiesEnter(oCameraProperties);
             }
             else
             {
-                if (OnTriggerCameraPropertiesExit != null) OnTriggerCameraPropertiesExit(oPec);
+                if (OnTriggerCameraPropertiesExit != null) OnTriggerCameraPropertiesExit(oCameraProperties);
             }
         }
     }

@@ -405,19 +405,18 @@ namespace PRIRALIX
         {
             if (oRB.isKinematic || oRB.IsSleeping()) return;
 
-            float fVel = oRB.velocity.magnitude;
-            fVel = 0.5f * oRB.mass * (Mathf.Pow(oRB.velocity.magnitude, 2));
+            float fImpactEnergy = 0.5f * oRB.mass * (Mathf.Pow(oRB.velocity.magnitude, 2));
 
             if (iLayer != m_iLayerEnemyRock)
             {
                 if (oRB.position.y >= m_oTrampData.m_vPosition.y)
                 {
-                    if (fVel >= m_fMinPropImpactToDie) Die();
+                    if (fImpactEnergy >= m_fMinPropImpactToDie) Die();
                 }
             }
             else
             {
-                if (fVel >= m_fMinEnemyRockImpactToDie)
+                if (fImpactEnergy >= m_fMinEnemyRockImpactToDie)
                 {
                     Die();
 

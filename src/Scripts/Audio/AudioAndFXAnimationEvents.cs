@@ -8,7 +8,7 @@ public class AudioAndFXAnimationEvents : BaseComponent
     private const float mk_fMinChanceForPlayVO = 0.25f;
     private const string mk_sSoundHangClimb_Rope = "sfx_char_ladder_climb";
     private const string mk_sSoundHangClimb_Rock = "sfx_char_ladder_rock_climb";
-    private readonly string[] mao_HangClimbSounds = { mk_sSoundHangClimb_Rock, mk_sSoundHangClimb_Rope, mk_sSoundHangClimb_Rope };
+    private readonly string[] mk_asHangClimbSounds = { mk_sSoundHangClimb_Rock, mk_sSoundHangClimb_Rope, mk_sSoundHangClimb_Rope };
     #endregion
 
     #region SERIALIZED FIELDS
@@ -239,9 +239,9 @@ public class AudioAndFXAnimationEvents : BaseComponent
     {
         Ladder oLadder = TrampController.CurrentLadder;
 
-        if (oLadder != null && (int)oLadder.LadderType < mao_HangClimbSounds.Length)
+        if (oLadder != null && (int)oLadder.LadderType < mk_asHangClimbSounds.Length)
         {
-            AudioManager.Play3DSound(mao_HangClimbSounds[(int)oLadder.LadderType], m_oLeftHandIndex3.transform);
+            AudioManager.Play3DSound(mk_asHangClimbSounds[(int)oLadder.LadderType], m_oLeftHandIndex3.transform);
         }
     }
     #endregion

@@ -9,7 +9,7 @@ public class MapNavigator : GameComponent
     private const float mk_fYLimit = 427.0f;
     private const float mk_fThreshold = 0.2f;
     private const float mk_fMinDistanceForActivate = 0.48f;
-    private const float mkfMinYDistanceForActivate = 0.48f;
+    private const float mk_fMinYDistanceForActivate = 0.48f;
 
     [SerializeField]
     private RectTransform m_oMap = null;
@@ -126,7 +126,7 @@ public class MapNavigator : GameComponent
                 // Compute Distance
                 Vector2 vDistance = new Vector2((oRectTransform.position.x / Screen.width) - 0.5f,
                                                 (oRectTransform.position.y / Screen.height) - 0.5f);
-                if (vDistance.magnitude <= mk_fMinDistanceForActivate && Mathf.Abs(vDistance.y) < mkfMinYDistanceForActivate)
+                if (vDistance.magnitude <= mk_fMinDistanceForActivate && Mathf.Abs(vDistance.y) < mk_fMinYDistanceForActivate)
                 {
                     m_aoSpawnPointSelectable[iSpawnIndex].AddToList();
                 }

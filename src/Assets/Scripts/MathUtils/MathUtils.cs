@@ -61,8 +61,8 @@ public class MathUtils
         return v3ObjPosInput;
     }
 
-    public static float Remap( float fValue, float fFrom1, float fTo1, float Ffrom2, float fTo2 )
+    public static float Remap( float fValue, float fFrom1, float fTo1, float fFrom2, float fTo2 )
     {
-        return ( fValue - fFrom1 ) / ( fTo1 - fFrom1 ) * ( fTo2 - Ffrom2 ) + Ffrom2;
+        return ( fValue - fFrom1 ) / ( fTo1 - fFrom1 ) * ( fTo2 - fFrom2 ) + fFrom2;
     }
 }

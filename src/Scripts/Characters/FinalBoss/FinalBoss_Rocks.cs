@@ -511,24 +511,24 @@ public class FinalBoss_Rocks : GameComponent
     }
     private void Fade()
     {
-        float m_fFadeValue = 0.0f;
+        float fFadeValue = 0.0f;
         if (m_bAccelerate)
         {
             if (m_fActualAngularAcceleration < 0.0f)
-                m_fFadeValue = (m_fActualAngularSpeed / m_fInitAngularSpeed);
+                fFadeValue = (m_fActualAngularSpeed / m_fInitAngularSpeed);
             else
-                m_fFadeValue = (m_fActualAngularSpeed / m_fTargetAngularSpeed);
+                fFadeValue = (m_fActualAngularSpeed / m_fTargetAngularSpeed);
         }
         else
         {
             if (m_fActualAngularAcceleration < 0.0f)
-                m_fFadeValue = 0.0f;
+                fFadeValue = 0.0f;
             else
-                m_fFadeValue = 1.0f;
+                fFadeValue = 1.0f;
         }
 
 
-        m_rSFX_RocksWind.material.SetFloat(m_ksSFXRocksWindAlpha, m_fFadeValue);
+        m_rSFX_RocksWind.material.SetFloat(m_ksSFXRocksWindAlpha, fFadeValue);
     }
     private void AccelerateOrDecelerateSetting(float fTargetAngularSpeed, float fActualAngularAccel, float fActualAngularDecel)
     {
