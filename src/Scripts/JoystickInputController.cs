@@ -75,7 +75,7 @@ namespace LantaRa.InputSystem {
     private List<UnityInputDevice> m_alDevices = new List<UnityInputDevice>();
 
     private void UpdateJoysticks() {
-      m_oUnityInputDeviceManager.Update((ulong)0, Time.unscaledDeltaTime);
+      m_oUnityInputDeviceManager.Update(0, Time.unscaledDeltaTime);
       UpdateActiveDevice();
     }
 

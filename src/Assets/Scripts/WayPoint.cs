@@ -90,7 +90,7 @@ public class WayPoint : MonoBehaviour
 
         if ( SaveLoad.GetInt( m_ksFinalPuzzle, 0 ) == 1 )
         {
-            m_eCurrentDirection						        = (eWayPointDirection)SaveLoad.GetInt( m_ksSolvedWayPoint + this.gameObject.name, (int)(-1) );
+            m_eCurrentDirection						        = (eWayPointDirection)SaveLoad.GetInt( m_ksSolvedWayPoint + this.gameObject.name, -1 );
             switch ( m_eCurrentDirection )
             {
             case eWayPointDirection.UP:

@@ -37,7 +37,7 @@ public class CollidedWith : MonoBehaviour
 							v3ContactPoint += collision.contacts[i].point;
 						}
 
-						OnCollidedWithCollision(nRB, collision.gameObject.layer, v3ContactPoint / (float)collision.contacts.Length);
+						OnCollidedWithCollision(nRB, collision.gameObject.layer, v3ContactPoint / collision.contacts.Length);
 					}
 				}
 			}

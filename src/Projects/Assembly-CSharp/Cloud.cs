@@ -314,7 +314,7 @@ public class Cloud : GameComponent
 			}
 		}
 
-		CloudState eState = m_eState; 
+		CloudState eState; 
 
 		if (iAdj >= m_oRainPower.NumCloudForThunderStorm)
 		{
@@ -350,7 +350,7 @@ public class Cloud : GameComponent
 	{
 		if (m_eState != CloudState.PEACE)
 		{
-			float fPointWay = m_oMyCollider.bounds.size.x / ((float)mk_iRainCollisionIterations - 1f);
+			float fPointWay = m_oMyCollider.bounds.size.x / (mk_iRainCollisionIterations - 1f);
 			Vector3 vPosition = m_oMyTransform.position;
 			vPosition.x = m_oMyCollider.bounds.center.x - m_oMyCollider.bounds.extents.x;
 			Vector3 vDirection = Vector3.Lerp(Physics.gravity.normalized, Vector3.down, mk_fGravityRayAttenuation);

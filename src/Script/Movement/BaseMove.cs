@@ -447,7 +447,7 @@ public class BaseMove : BaseMovementComponent
 
     protected virtual void UpdateAcceleration( bool bAccelOrDecel, Vector3 v3Accel )
     {
-        Vector3 v3 = Movement.Acceleration;
+        Vector3 v3;
         if ( Movement.Speed == Vector3.zero )
         {
             v3 = Vector3.zero;

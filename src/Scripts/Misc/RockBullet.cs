@@ -141,7 +141,7 @@ public class RockBullet : MonoBehaviour
             {
                 v3HitPos += collision.contacts[i].point;
             }
-            HideAtCollision(v3HitPos / (float)collision.contacts.Length);
+            HideAtCollision(v3HitPos / collision.contacts.Length);
         }
     }
     //--------------------------------------------------------------------------------------

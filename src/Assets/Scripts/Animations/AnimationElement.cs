@@ -407,7 +407,7 @@ public class AnimationElement : MonoBehaviour{
 				Quaternion rotation = Quaternion.Euler(0, 0, 0);
 				
 				// Calcualte our col and row based on how many cols and rows we have
-			    int thisFrameRow = (int)(m_iCurrentAnimFrame / m_iNumOfColForFrames) + 1;
+			    int thisFrameRow = m_iCurrentAnimFrame / m_iNumOfColForFrames + 1;
 			    int thisFrameCol = m_iCurrentAnimFrame % m_iNumOfColForFrames;
 			
 			    Vector2 thisFrameCoord; 

@@ -24,7 +24,7 @@ public class MathUtils
     // returns a float rounded to the specific number of decimals
     public static float Roundf(float f, uint uDecimals )
     {
-        float factor = Mathf.Pow(10.0f, (float)uDecimals );
+        float factor = Mathf.Pow(10.0f, uDecimals );
         float roundedRet = Mathf.Round(f * factor) / factor;
         return roundedRet;
     }

@@ -209,7 +209,7 @@ public class SFXPool : Pool
 		
 		for(int c = 0; c < Size; c++)
 		{
-			aoGameObjects[c] = (m_aSFXDataPool[c] as SFXData).gameObject;
+			aoGameObjects[c] = m_aSFXDataPool[c].gameObject;
 		}
 		
 		return aoGameObjects;
@@ -219,7 +219,7 @@ public class SFXPool : Pool
 	{
 		if(iIndex >= 0 && iIndex < Size)
 		{
-			return (m_aSFXDataPool[iIndex] as SFXData).gameObject;
+			return m_aSFXDataPool[iIndex].gameObject;
 		}
 		return null;
 	}

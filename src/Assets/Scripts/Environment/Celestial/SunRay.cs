@@ -265,7 +265,7 @@ public class SunRay : GameComponent
 
         for ( int iRayIndex = 0; iRayIndex < mk_iMaxRays; iRayIndex++ )
         {
-            m_aoGraphicRays[ iRayIndex ] = Instantiate( m_oRayGraphic ) as GameObject;
+            m_aoGraphicRays[ iRayIndex ] = Instantiate( m_oRayGraphic );
             m_aoGraphicRays[ iRayIndex ].transform.parent = transform;
             m_aoGraphicRays[ iRayIndex ].SetActive( false );
         }
