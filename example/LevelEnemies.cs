@@ -457,19 +457,19 @@ namespace Example
         #region Ending
         /// <summary>
         /// The end: when the boss dies, a cinematic walks the Tramp (2 s later, back from God mode) to x = 16 where it
-        /// wins and walks through the door; two texts fade in with the outro voice (one for the secret ending), one
+        /// wins to its music and walks through the door with its sound (both without a place: 2D); two texts fade in with the outro voice (one for the secret ending), one
         /// fades out, the credits scroll and the game goes back to the menu.
         /// </summary>
         private static void Ending(FinalBoss oBoss)
         {
             Transform oTramp = Keeper.TrampTransform;
             CharGoToFinalWinCinematicAction oGoTo = Action<CharGoToFinalWinCinematicAction>(false, "m_fDelayTime", 2.0f, "m_oPointToReach", Point("FinalWinPoint", null, new Vector3(16.0f, 0.0f, 0.0f)));
-            SceneKit.Set(LevelTramp.Get<CharStateFinalWin>(oTramp), "m_oFinalCustomCamera", Obj("FinalCustomCamera", null));
+            SceneKit.Set(LevelTramp.Get<CharStateFinalWin>(oTramp), "m_oFinalCustomCamera", Obj("FinalCustomCamera", null), "m_sSound", "music_final_win", "m_bIsMusic", true);
             ActivateAndPlayObjFXAnim oEndFX = Obj("FX_EndGame", null).AddComponent<ActivateAndPlayObjFXAnim>();
             SceneKit.Set(oEndFX, "m_bPlayFX", true, "m_aoFX", new[] { Fx("EndGameFX", oEndFX.transform) }, "m_oGeneralAnimClipToPlay", Host.Clip("EndGame", 1.0f, WrapMode.Once));
             SceneKit.Set(LevelTramp.Get<CharStateWalkThroughFinalDoor>(oTramp), "m_oCharGoToFinalWinCinematicAction", oGoTo, "m_oFinalBoss_Animation", oBoss.GetComponentInChildren<FinalBoss_Animation>(),
                 "m_oFX_EndGame", oEndFX, "m_aoPathPoints", new[] { Point("DoorPath_0", null, new Vector3(16.0f, 0.0f, 0.0f)), Point("DoorPath_1", null, new Vector3(16.0f, 0.0f, 4.0f)) },
-                "m_fMoveToTime", 2.0f);
+                "m_fMoveToTime", 2.0f, "m_sSound", "sfx_final_door");
             Transform oCanvas = Obj("EndCanvas", null, typeof(RectTransform), typeof(Canvas)).transform;
             GameObject oCredits = Obj("FinalCredits", oCanvas, typeof(RectTransform), typeof(GUI_Credits));
             SceneKit.Set(oCredits.GetComponent<GUI_Credits>(), "m_fTimePerPage", 0.2f);

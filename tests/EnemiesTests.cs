@@ -287,8 +287,11 @@ namespace Tests
             WinTheFight();
             Until(() => State == "CharFinalWin");
             Assert.Equal(16.0f, Position.x, 0);
+            Host.Step(1);
+            Assert.True(MasterAudio.IsPlayingASourceInGroup("music_final_win"));
             Until(() => State == "CharWalkThroughFinalDoor");
             Host.Step(1);
+            Assert.True(MasterAudio.IsPlayingASourceInGroup("sfx_final_door"));
             Assert.True(m_oBoss.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName("DoorOpen"));
             Assert.True(GameObject.Find("EndGameFX").GetComponent<ParticleSystem>().isPlaying);
             UnityEngine.UI.Text oText = GameObject.Find("EndText1").GetComponent<UnityEngine.UI.Text>();

@@ -171,6 +171,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ThePadsStickLetGoInTheFrameAnArrowIsPressedStopsTheTramp()
+        {
+            Play(Scenes.FirstLevel);
+            Type("pad attach", "axis joystick 1 analog 0 1", "frames 30");
+            Assert.Equal("CharWalk", State);
+
+            Type("axis joystick 1 analog 0 0", "key LeftArrow down", "frames 1", "key LeftArrow up", "frames 30");
+            float fStop = Position.x;
+            Type("frames 60");
+
+            Assert.Equal("CharIdle", State);
+            Assert.Equal(fStop, Position.x, 3);
+        }
+
+        [Fact]
         public void TheJumpKeyMakesTheTrampJumpAndLand()
         {
             Play(Scenes.FirstLevel);

@@ -367,7 +367,7 @@ namespace LantaRa.InputSystem
 
         private void PhysicStick(Vector3 v3Direction, int iID)
         {
-            if (m_oTempStickInput.m_iID == iID || v3Direction != Vector3.zero)
+            if (m_aoStickInputs[(int)InputPriority.JOYSTICK].m_iID == iID || v3Direction != Vector3.zero)
             {
                 m_oTempStickInput = m_aoStickInputs[(int)InputPriority.JOYSTICK];
                 m_oTempStickInput.m_bUsed = v3Direction.sqrMagnitude > m_fPhysicStickSqrDeadzone;

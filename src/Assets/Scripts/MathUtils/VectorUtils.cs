@@ -5,17 +5,17 @@ using UnityEngine;
 /// </summary>
 public static class VectorUtils
 {
-    public static void SetX(Vector3 vRef, float fValue)
+    public static void SetX(ref Vector3 vRef, float fValue)
     {
         vRef = CreateVector( fValue, vRef.y, vRef.z );
     }
     
-    public static void SetY( this Vector3 vRef, float fValue)
+    public static void SetY( ref this Vector3 vRef, float fValue)
     {
         vRef = CreateVector( vRef.x, fValue, vRef.z );
     }
     
-    public static void SetZ( this Vector3 vRef, float fValue)
+    public static void SetZ( ref this Vector3 vRef, float fValue)
     {
         vRef = CreateVector( vRef.x, vRef.y, fValue );
     }

@@ -88,8 +88,8 @@ namespace PRIRALIX
 
 		private void PlaySoundWalkThroughFinalDoor()
 		{
-			if( m_trPosition != null && m_sSound != string.Empty )
-				m_oAudioFade.PlayAndFadeIn( m_sSound, m_trPosition.position, m_fFadeInTime, 0.0f, m_bIsMusic );
+			if( m_sSound != string.Empty )
+				m_oAudioFade.PlayAndFadeIn( m_sSound, m_trPosition != null ? m_trPosition.position : FindObjectOfType<AudioListener>().transform.position, m_fFadeInTime, 0.0f, m_bIsMusic );
 		}
 
 		private void UpdateTrampPos( float fValue )

@@ -143,9 +143,9 @@ namespace PRIRALIX
 
         void PlaySoundVictory ()
         {
-            if (m_trPosition != null && m_sSound != string.Empty)
+            if (m_sSound != string.Empty)
             {
-                m_oAudioFade.PlayAndFadeIn(m_sSound, m_trPosition.position, m_fFadeInTime, 0f, m_bIsMusic);
+                m_oAudioFade.PlayAndFadeIn(m_sSound, m_trPosition != null ? m_trPosition.position : FindObjectOfType<AudioListener>().transform.position, m_fFadeInTime, 0f, m_bIsMusic);
             }
         }
 
