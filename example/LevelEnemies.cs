@@ -457,8 +457,9 @@ namespace Example
         #region Ending
         /// <summary>
         /// The end: when the boss dies, a cinematic walks the Tramp (2 s later, back from God mode) to x = 16 where it
-        /// wins to its music and walks through the door with its sound (both without a place: 2D); two texts fade in with the outro voice (one for the secret ending), one
-        /// fades out, the credits scroll and the game goes back to the menu.
+        /// wins to its music and walks through the door with its sound (both without a place: 2D); two texts fade in
+        /// with the outro voice (one for the secret ending), one fades out, the credits scroll and the game goes back
+        /// to the menu.
         /// </summary>
         private static void Ending(FinalBoss oBoss)
         {
